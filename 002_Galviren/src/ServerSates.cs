@@ -1,0 +1,7 @@
+using Galviren;
+using Galviren.ConvertObjects;
+using System.Xml.Serialization;
+
+namespace Galviren
+{
+}

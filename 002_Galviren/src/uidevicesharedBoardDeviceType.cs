@@ -1,0 +1,5 @@
+using Galviren.ConvertObjects;
+
+namespace Galviren
+{
+}

@@ -1,0 +1,45 @@
+namespace Galviren;
+
+/// <summary>
+/// Expressions and Null and Extensions
+/// </summary>
+public class NULLSupport
+{
+    #region Match
+    public static R Match<T,R>(T obj, Func<T,R> ifSome, Func<R> ifNone)
+    {
+        // For a value type, obj is never null, so ifSome always runs.
+        if(obj==null)
+            return ifNone();
+        return ifSome(obj);
+    }
+    public static void Match<T>(T obj, Action<T> ifSome, Action ifNone)
+    {
+        // The boolean results only adapt the actions to the function overload and are discarded.
+        Match(obj, _ =>
+        {
+            ifSome(obj);
+            return true;
+        }, () =>
+        {
+            ifNone();
+            return true;
+        });
+    }
+    public static void IfNone<T>(T? obj,  Action ifNone)
+    {
+        Match(obj,  _ => { }, ifNone);
+    }
+    public static  T? IfNone<T>(T? obj,  Func<T>? ifNone)
+    {
+        // When obj is null and ifNone is null, the call to ifNone throws.
+        return Match(obj, _=>obj, ifNone!);
+    }
+    public static void IfSome<T>(T? obj,  Action<T> ifSome)
+    {
+        Match(obj,  ifSome,()=> { });
+    }
+
+
+    #endregion
+}
