@@ -59,7 +59,7 @@ namespace Callisto.Api.Core
             {
                 { "username" , userName },
                 { "password" , password },
-                { "grant_type", ApiLoginGrantTypes.Password.ToString() }
+                { "grant_type", ApiLoginGrantTypes.Password.ToString().ToLowerInvariant() }
             };
             // device_id is added only when the instance was built with a non-blank one. The same
             // rule applies to every call below except Ping.
@@ -76,7 +76,7 @@ namespace Callisto.Api.Core
             {
                 { "username" , userName },
                 { "password" , password },
-                { "grant_type", ApiLoginGrantTypes.Password.ToString() }
+                { "grant_type", ApiLoginGrantTypes.Password.ToString().ToLowerInvariant() }
             };
             if (!String.IsNullOrWhiteSpace(_deviceId))
                 postData["device_id"] = _deviceId;
