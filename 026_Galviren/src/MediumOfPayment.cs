@@ -43,7 +43,7 @@ namespace Galviren
         [LocalizedDescription("MediumOfPaymentBank")]
         [XmlTag("banka", 70)]
         BankTransaction = 100,
-        [LocalizedDescription("MediumOfPaymentQR")]
+        [LocalizedDescription("MediumOfPaymentQr")]
         [XmlTag("qr", 71)]
         QRTransaction = 101
     }
