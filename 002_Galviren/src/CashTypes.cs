@@ -121,18 +121,18 @@ namespace Galviren
 		/// as comma-separated text. None is the default value 0, which is distinct from NoSet.
 		/// </summary>
 		[Browsable(true)]
-		[CashPrinterType(false, 40, 56, "27, 105", 10, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(false, 40, 56, "27, 105", 10, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeNone")]
 		None = 0,
-		[CashPrinterType(true, 42, 56, "27, 105", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 42, 56, "27, 105", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeEpsonTM88Desc")]
 		[Browsable(true)]
 		EpsonTM88 = 3,
-		[CashPrinterType(true, 56, 42, "27, 105", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 56, 42, "27, 105", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeEpsonTMH6000Desc")]
 		[Browsable(true)]
 		EpsonTMH6000 = 100,
-		[CashPrinterType(true, 40, 30, "27, 105", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 40, 30, "27, 105", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeEpsonTMU950Desc")]
 		[Browsable(true)]
 		EpsonTMU950 = 110,
@@ -146,37 +146,37 @@ namespace Galviren
 		/// <summary>
 		/// Takes 611 from SunmiV2PRO = 610. SunmiT2m below becomes 612.
 		/// </summary>
-		[CashPrinterType(true, 48, 48, "29, 86, 48", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 48, 48, "29, 86, 48", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeSunmiT1Desc")]
 		[Browsable(true)]
 		SunmiT1,
-		[CashPrinterType(true, 32, 32, "29, 86, 48", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 32, 32, "29, 86, 48", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeSunmiT2mDesc")]
 		[Browsable(true)]
 		SunmiT2m,
-		[CashPrinterType(true, 32, 48, "29, 86, 48", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 32, 48, "29, 86, 48", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeiMinD1Desc")]
 		[Browsable(true)]
 		iMinD1 = 630,
 		/// <summary>
 		/// Follows iMinD1 = 630, so it becomes 631.
 		/// </summary>
-		[CashPrinterType(true, 48, 62, "29, 86, 48", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 48, 62, "29, 86, 48", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeiMinD4Desc")]
 		[Browsable(true)]
 		iMinD4,
 		/// <summary>
 		/// Both escape sequence arguments are empty strings here.
 		/// </summary>
-		[CashPrinterType(true, 32, 32, "", 5, TextConvertType.Default, "")]
+		[CashPrinterType(true, 32, 32, "", 5, TextConvertType.None, "")]
 		[LocalizedDescription("CashPrinterTypePaxA920ProDesc")]
 		[Browsable(true)]
 		PaxA920Pro = 641,
-		[CashPrinterType(true, 42, 42, "27, 105", 6, TextConvertType._1250, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 42, 42, "27, 105", 6, TextConvertType.Windows1250, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeFiskalProVX520Desc")]
 		[Browsable(true)]
 		FiskalProVX520 = 500,
-		[CashPrinterType(true, 32, 42, "", 3, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 32, 42, "", 3, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeRongtaRPP200Desc")]
 		[Browsable(true)]
 		RongtaRPP200 = 600,
@@ -184,61 +184,61 @@ namespace Galviren
 		/// RongtaRPP210 through RongtaRPP8502 run 601 to 605. The next explicit values, 607 and
 		/// 608, do not collide with them.
 		/// </summary>
-		[CashPrinterType(true, 22, 42, "29, 86, 48", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 22, 42, "29, 86, 48", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeRongtaRPP210Desc")]
 		[Browsable(true)]
 		RongtaRPP210,
-		[CashPrinterType(true, 48, 64, "29, 86, 48", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 48, 64, "29, 86, 48", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeRongtaRPP300Desc")]
 		[Browsable(true)]
 		RongtaRPP300,
-		[CashPrinterType(true, 48, 64, "29, 86, 48", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 48, 64, "29, 86, 48", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeRongtaRPP328Desc")]
 		[Browsable(true)]
 		RongtaRPP328,
-		[CashPrinterType(true, 48, 64, "29, 86, 48", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 48, 64, "29, 86, 48", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeRongtaRPP850Desc")]
 		[Browsable(true)]
 		RongtaRPP850,
-		[CashPrinterType(true, 42, 56, "29, 86, 48", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 42, 56, "29, 86, 48", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeRongtaRPP8502Desc")]
 		[Browsable(true)]
 		RongtaRPP8502,
-		[CashPrinterType(true, 32, 32, "", 2, TextConvertType.Default, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 32, 32, "", 2, TextConvertType.None, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeGoojPRTPT210Desc")]
 		[Browsable(true)]
 		GoojPRTPT210 = 608,
-		[CashPrinterType(true, 32, 42, "", 3, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 32, 42, "", 3, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeCashinoPTP2Desc")]
 		[Browsable(true)]
 		CashinoPTP2 = 607,
 		/// <summary>
 		/// The named drawer properties override the attribute's defaults for this model only.
 		/// </summary>
-		[CashPrinterType(true, 32, 42, "", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1", OpenDrawerSequencePin42 = "27, 64", OpenDrawerSequencePin45 = "27, 64")]
+		[CashPrinterType(true, 32, 42, "", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1", OpenDrawerSequencePin42 = "27, 64", OpenDrawerSequencePin45 = "27, 64")]
 		[LocalizedDescription("CashPrinterTypeOCOM58ZXDesc")]
 		[Browsable(true)]
 		OCOM58ZX = 620,
-		[CashPrinterType(true, 48, 64, "29, 86, 48", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 48, 64, "29, 86, 48", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeOCOM88ADesc")]
 		[Browsable(true)]
 		OCOM88A = 621,
-		[CashPrinterType(true, 42, 56, "13, 10,29,86,1, 13, 10", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 42, 56, "13, 10,29,86,1, 13, 10", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeSamsungSRP350Desc")]
 		[Browsable(true)]
 		SamsungSRP350 = 1,
-		[CashPrinterType(true, 33, 40, "13, 10,29,86,1, 13, 10", 10, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 33, 40, "13, 10,29,86,1, 13, 10", 10, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeBixolonSRP275Desc")]
 		[Browsable(true)]
 		BixolonSRP275 = 4,
 		/// <summary>
 		/// Follows BixolonSRP275 = 4, so it becomes 5. ElcomLKD30 = 6 is the next value.
 		/// </summary>
-		[CashPrinterType(true, 42, 56, "27, 105", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 42, 56, "27, 105", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeElcomLKT20Desc")]
 		[Browsable(true)]
 		ElcomLKT20,
-		[CashPrinterType(false, 33, 40, "27, 105", 10, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(false, 33, 40, "27, 105", 10, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeElcomLKD30Desc")]
 		[Browsable(true)]
 		ElcomLKD30 = 6,
@@ -246,35 +246,35 @@ namespace Galviren
 		/// This uses the overload that takes a PrinterProtocol. Entries without one rely on the
 		/// attribute's default protocol.
 		/// </summary>
-		[CashPrinterType(false, 42, 35, "27, 100, 0", 10, TextConvertType._852, PrinterProtocol.Star, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(false, 42, 35, "27, 100, 0", 10, TextConvertType.Latin2, PrinterProtocol.Star, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeStarSP500Desc")]
 		[Browsable(true)]
 		StarSP500 = 200,
-		[CashPrinterType(true, 48, 64, "27, 100, 0", 6, TextConvertType._852, PrinterProtocol.Star, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 48, 64, "27, 100, 0", 6, TextConvertType.Latin2, PrinterProtocol.Star, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeStarTSP650Desc")]
 		[Browsable(true)]
 		StarTSP650 = 230,
-		[CashPrinterType(true, 48, 64, "27, 100, 0", 6, TextConvertType._852, PrinterProtocol.Star, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 48, 64, "27, 100, 0", 6, TextConvertType.Latin2, PrinterProtocol.Star, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeStarHSP7000Desc")]
 		[Browsable(true)]
 		StarHSP7000 = 250,
-		[CashPrinterType(false, 33, 40, "27, 105", 10, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(false, 33, 40, "27, 105", 10, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeEpsonTMU220ADesc")]
 		[Browsable(true)]
 		EpsonTMU220A = 2,
-		[CashPrinterType(true, 42, 56, "27, 105", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 42, 56, "27, 105", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeEpsonTMT20Desc")]
 		[Browsable(true)]
 		EpsonTMT20 = 120,
-		[CashPrinterType(true, 48, 64, "27, 105", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 48, 64, "27, 105", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeEpsonTMT202Desc")]
 		[Browsable(true)]
 		EpsonTMT202 = 122,
-		[CashPrinterType(true, 48, 64, "27, 105", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 48, 64, "27, 105", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypePartnerRP300Desc")]
 		[Browsable(true)]
 		PartnerRP300 = 300,
-		[CashPrinterType(true, 48, 24, "27, 105", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 48, 24, "27, 105", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeOkPrintOK085Desc")]
 		[Browsable(true)]
 		OkPrintOK085 = 400,
@@ -282,7 +282,7 @@ namespace Galviren
 		/// NoSet is a separate value, 999999, and is still listed as browsable.
 		/// default(CashPrinterType) is None, not NoSet.
 		/// </summary>
-		[CashPrinterType(true, 42, 56, "27, 105", 6, TextConvertType._852, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
+		[CashPrinterType(true, 42, 56, "27, 105", 6, TextConvertType.Latin2, "29, 40, 76, 6, 0, 48, 69, 32, 32, 1, 1")]
 		[LocalizedDescription("CashPrinterTypeNoSet")]
 		[Browsable(true)]
 		NoSet = 999999

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Galviren.Classes
+namespace Galviren
 {
     /// <summary>
     /// Per-client state kept on the server, one state for the client key and one for each

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace Galviren.Classes
+namespace Galviren
 {
     /// <summary>
     /// Info vrácena při provádění příkazu

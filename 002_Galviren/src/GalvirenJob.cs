@@ -189,10 +189,10 @@ namespace Galviren
                 deviceTypeStr = value;
                 
                 // An unknown name is kept in deviceTypeStr, so the XML round trip does not lose
-                // it. deviceType falls back to Undefined.
+                // it. deviceType falls back to Unknow.
                 if (!Enum.TryParse(deviceTypeStr, out deviceType))
                 {
-                    deviceType = DeviceType.Undefined;
+                    deviceType = DeviceType.Unknow;
                 }
                 else
                 {

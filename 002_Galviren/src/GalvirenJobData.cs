@@ -6,11 +6,10 @@ using System.Runtime.Serialization;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 using Tools;
-using Tools.XmlTools;
 
 #endregion
 
-namespace Galviren.Classes.ProcessingData
+namespace Galviren
 {
     /// <summary>
     /// A sales or command task whose receipt can be given as XML text, JSON text or a Bill object;
@@ -18,7 +17,7 @@ namespace Galviren.Classes.ProcessingData
     /// </summary>
     [DataContract]
     [ComVisible(false)]
-    public class XmlTask
+    public class GalvirenJobData
     {
         private string xml;
         private string jsondata;
@@ -30,7 +29,7 @@ namespace Galviren.Classes.ProcessingData
 
         [DataMember]
         [JsonIgnore]
-        public string Xml
+        public string XmlData
         {
             get
             {
@@ -183,6 +182,21 @@ namespace Galviren.Classes.ProcessingData
 
         [XmlIgnore]
         [JsonIgnore]
-        public ListeningServerType SourceServerType { get; set; }
+        public CommServerType SourceServerType { get; set; }
+
+        public static GalvirenJobData FromJSON(string json) => JsonConvert.DeserializeObject<GalvirenJobData>(json, GalvirenJobConverter.Settings);
+
+        /// <summary>
+        /// JSON settings of the jobs and their answers (GalvirenJob).
+        /// </summary>
+        public static class GalvirenJobConverter
+        {
+            public static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
+            {
+                MetadataPropertyHandling = MetadataPropertyHandling.Ignore,
+                DateParseHandling = DateParseHandling.None,
+                Converters = { new Newtonsoft.Json.Converters.IsoDateTimeConverter { DateTimeStyles = System.Globalization.DateTimeStyles.AssumeUniversal } }
+            };
+        }
     }
 }

@@ -45,7 +45,11 @@ namespace Galviren
 		HttpServer = 5,
 		[LocalizedDescription("POSClientType_DiscoveryServer")]
 		[Browsable(false)]
-		DiscoveryServer
+		DiscoveryServer,
+		/// <summary>
+		/// LAN client: HTTP API when the server answers it, else net.tcp (POSClientConfig.LanTransport).
+		/// </summary>
+		Lan
 	}
 
 	/// <summary>
@@ -58,7 +62,9 @@ namespace Galviren
 		FileServer = 1,
 		WcfServer = 2,
 		MirovikServer = 3,
-		PomServer = 4
+		PomServer = 4,
+		Http = 5,
+		DiscoveryService = 6
 	}
 
 	public enum DeviceStateType
@@ -115,6 +121,36 @@ namespace Galviren
 		PayPrintCopyLast = 38,
 		ScaleWeight = 39,
 		JobCancel = 40,
+		// Bill features that Country.AllowedOperation answers per country.
+		BillPaymentCheque = 41,
+		BillPaymentVoucher = 42,
+		Prepayment = 43,
+		VoucherTicket = 44,
+		PrepaidTicketForEvent = 45,
+		ReservedTable = 46,
+		SalaryAccount = 47,
+		TestPrint = 48,
+		CashSaleWithRegistration = 49,
+		PrepaidCard = 50,
+		Cash = 51,
+		Card = 52,
+		Voucher = 53,
+		Check = 54,
+		SalesType = 55,
+		OperationStorno = 56,
+		OtherStorno = 57,
+		Stornation = 58,
+		Receipt = 59,
+		DiscountOnBill = 60,
+		DiscountOnItem = 61,
+		Complaint = 62,
+		PackageReceipt = 63,
+		Reset = 64,
+		LongText = 65,
+		CreditNote = 66,
+		PageBreak = 67,
+		Textile = 68,
+		Paragon = 69,
 	}
 
 	public enum DrawerConnectorType

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using Tools.Enums;
 
-namespace Galviren.Classes
+namespace Galviren
 {
     /// <summary>
     /// Argument události změny zařízení na COM portu
@@ -29,7 +29,7 @@ namespace Galviren.Classes
         public string PortFriendlyName
         {
             // An empty or null name reads as the localized unknown-device text, never null.
-            get { return string.IsNullOrEmpty(this.portFriendlyName) ? Galviren.Properties.Resources.UnknownDevice : this.portFriendlyName; }
+            get { return string.IsNullOrEmpty(this.portFriendlyName) ? Galviren.Models.Devices.Properties.ModelsDevicesResources.UnknownDevice : this.portFriendlyName; }
             set { this.portFriendlyName = value; }
         }
         /// <summary>
@@ -69,7 +69,7 @@ namespace Galviren.Classes
             {
                 string typeName = ChangeType.GetDescription();
                 // The resource format takes the type description as {0} and the port name as {1}.
-                return string.Format(Galviren.Properties.Resources.HWChangeOccoured, typeName, this.PortFriendlyName);
+                return string.Format(Galviren.Models.Devices.Properties.ModelsDevicesResources.HWChangeOccoured, typeName, this.PortFriendlyName);
             }
         }
 

@@ -51,7 +51,7 @@ namespace Galviren
         public DeviceType DeviceType { get => deviceType; set { base.Set(ref deviceType, value); deviceTypeStr = null; } }
 
         [XmlIgnore, JsonIgnore, IgnoreDataMember]
-        public DeviceTypeSystem DeviceSystemType => (this.DeviceType.GetAttribute<DeviceSystemTypeAttribute>(new DeviceSystemTypeAttribute(DeviceTypeSystem.Other))?.DeviceSystemType) ?? DeviceTypeSystem.Other;
+        public DeviceTypeSystem DeviceSystemType => (this.DeviceType.GetAttribute<DeviceSystemTypeAttribute>(new DeviceSystemTypeAttribute(DeviceTypeSystem.Others))?.DeviceSystemType) ?? DeviceTypeSystem.Others;
 
         [XmlIgnore, JsonIgnore, IgnoreDataMember]
         public string DeviceTypeName => this.DeviceType.GetAttribute<DescriptionAttribute>(new DescriptionAttribute(Resources.UnknownDevice)).Description;

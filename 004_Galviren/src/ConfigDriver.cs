@@ -258,7 +258,7 @@ namespace Galviren
                     // Only POS-type client devices whose key is not yet initialized get a key, and
                     // only when running embedded with a non-empty ClientKey; devices that already
                     // carry a key are left untouched.
-                    List<ConfigDevice> clientsInit = result.ConfigDevices.Where(x => x.DeviceType == DeviceType.POSServerClient && x.ConfigDeviceInternal is Galviren.Devices.ServerService.POSClientConfig && (x.ConfigDeviceInternal as Galviren.Devices.ServerService.POSClientConfig).ClientType == CommClientType.Pos && !(x.ConfigDeviceInternal as Galviren.Devices.ServerService.POSClientConfig).IsClientKeyInitialized).ToList();
+                    List<ConfigDevice> clientsInit = result.ConfigDevices.Where(x => x.DeviceType == DeviceType.POSServerClient && x.ConfigDeviceInternal is Galviren.Devices.ServerService.POSClientConfig && (x.ConfigDeviceInternal as Galviren.Devices.ServerService.POSClientConfig).ClientType == CommClientType.MessagingServer && !(x.ConfigDeviceInternal as Galviren.Devices.ServerService.POSClientConfig).IsClientKeyInitialized).ToList();
                     if (clientsInit.Count > 0)
                     {// spracuje sa iba první Server/Clien cievoje nezadané ID bude generované
                         (clientsInit[0].ConfigDeviceInternal as Galviren.Devices.ServerService.POSClientConfig).ClientKey = result.ClientKey;
@@ -268,7 +268,7 @@ namespace Galviren
                         // the last three characters are cut and "-" plus a two-digit number is
                         // appended.
                         int x = 1;
-                        foreach (Galviren.Devices.ServerService.ConfigDevice item in clientsInit.Skip(1))
+                        foreach (Galviren.ConfigDevice item in clientsInit.Skip(1))
                         {
                             x++;
                             (item.ConfigDeviceInternal as Galviren.Devices.ServerService.POSClientConfig).ClientKey = result.ClientKey.Substring(0, result.ClientKey.Length - 3) + "-" + x.ToString().PadLeft(2, '0');
@@ -567,7 +567,7 @@ namespace Galviren
                 return new ConfigDriver()
                 {
                     PomServer = true,
-                    ConfigDevices = new List<ConfigDevice>() { new ConfigDevice() { Active = true, Codes = new List<string> { "" }, DeviceType = DeviceType.Unknown } }
+                    ConfigDevices = new List<ConfigDevice>() { new ConfigDevice() { Active = true, Codes = new List<string> { "" }, DeviceType = DeviceType.Unknow } }
                 };
             },
             () =>
@@ -575,7 +575,7 @@ namespace Galviren
                 return new ConfigDriver()
                 {
                     PomServer = true,
-                    ConfigDevices = new List<ConfigDevice>() { new ConfigDevice() { Active = true, Codes = new List<string> { "" }, DeviceType = DeviceType.Unknown } }
+                    ConfigDevices = new List<ConfigDevice>() { new ConfigDevice() { Active = true, Codes = new List<string> { "" }, DeviceType = DeviceType.Unknow } }
                 };
             }
             );
@@ -587,7 +587,7 @@ namespace Galviren
         /// <param name="filePath">Cesta k súboru</param>
         /// <param name="throwExIfError">Či sa má v prípade chyby vyvolať výnimka alebo či sa má aplikácia snažiť poskytnúť defaultné hodnoty inicializácie</param>
         /// <returns>Inicializovaný objekt ConfigDriver</returns>
-        static public ConfigDriver Load(bool throwExIfError, string embeddedStrConfig)
+        static public ConfigDriver Load(bool throwExIfError = false, string embeddedStrConfig = null)
         {
             return Load(ConfigFileFullName, throwExIfError, embeddedStrConfig);
         }

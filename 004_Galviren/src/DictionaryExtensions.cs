@@ -8,10 +8,10 @@ namespace Galviren;
     /// <summary>
     /// Extensions
     /// </summary>
-    public class DictionaryExtensions
+    public static class DictionaryExtensions
     {
         #region TryGetValue
-    public static T? TryGetValue<K,T>(IDictionary<K, T> dic, K key, Func<T>? defaultValue=null)
+    public static T? TryGetValue<K,T>(this IDictionary<K, T> dic, K key, Func<T>? defaultValue=null)
     {
        
         // A missing key yields the factory result, or default(T) when no factory is given; the
@@ -26,7 +26,7 @@ namespace Galviren;
 
 
     
-    public static T TryGetOrAdd<K, T>(IDictionary<K, T> dic, K key, Func<T> create)
+    public static T TryGetOrAdd<K, T>(this IDictionary<K, T> dic, K key, Func<T> create)
     {
         // The first lookup runs without the lock; only a miss takes the lock and looks again, so
         // two racing callers cannot both create and store a value.
@@ -44,7 +44,7 @@ namespace Galviren;
         })!;
     }
 
-    public static void TryUpdate<K,T>(IDictionary<K,T> dic, K key,Func<T, T> update)
+    public static void TryUpdate<K,T>(this IDictionary<K,T> dic, K key,Func<T, T> update)
     {
         // Locking on the dictionary instance only excludes other callers that lock the same
         // object; a missing key leaves the dictionary untouched.
@@ -60,7 +60,7 @@ namespace Galviren;
         #endregion
 
     #region TryRemove
-    public static void TryRemove<K, T>(IDictionary<K, T> dic, Func<KeyValuePair<K, T>, bool> predicte)
+    public static void TryRemove<K, T>(this IDictionary<K, T> dic, Func<KeyValuePair<K, T>, bool> predicte)
     {
         lock (dic)
         {

@@ -1,18 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.Linq;
-using Galviren.Log;
 using Galviren.ProcessingData;
+using Galviren.Devices.ServerService;
 using Galviren.Models;
-using Tools.Devices.Config;
-using Tools.Language;
-using Tools.Service;
 using Tools.Xml;
-using Galviren.Abstracts.Config;
-using Galviren.Models.Converters.DeviceState;
 using Tools;
 using Tools.Enums;
-using Galviren.Abstracts.GlobalEvents;
 
 namespace Galviren
 {
@@ -647,7 +641,7 @@ namespace Galviren
             /// <summary>
             /// Reads the device type's attribute; when the enum value has none, KeepIt is used.
             /// </summary>
-            public DeviceTypeSystem DeviceTypeSystem => DeviceType.GetAttribute(new DeviceSystemTypeAttribute(DeviceTypeSystem.KeepIt))?.DeviceSystemType ?? DeviceTypeSystem.KeepIt;
+            public DeviceTypeSystem DeviceTypeSystem => DeviceType.GetAttribute(new DeviceSystemTypeAttribute(DeviceTypeSystem.Others))?.DeviceSystemType ?? DeviceTypeSystem.Others;
 
             public string Text { get; set; }
             public TraceEventType ProgressType { get; set; } = TraceEventType.Information;
@@ -723,6 +717,14 @@ namespace Galviren
         }
 
         #endregion
+
+        // Command AppExit: the host ends the program; true when a host handles it.
+        public event EventHandler AppExit;
+        public bool OnAppExit()
+        {
+            AppExit?.Invoke(this, EventArgs.Empty);
+            return AppExit != null;
+        }
 
         #region Connectivity Changed
 

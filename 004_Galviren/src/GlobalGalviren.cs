@@ -722,7 +722,7 @@ namespace Galviren
             try
             {
                 string clientKey = null;
-                if (configDevice.DeviceType == DeviceType.GalvirenServerClient && configDevice.ConfigDeviceInternal != null && configDevice.ConfigDeviceInternal is POSClientConfig)
+                if (configDevice.DeviceType == DeviceType.POSServerClient && configDevice.ConfigDeviceInternal != null && configDevice.ConfigDeviceInternal is POSClientConfig)
                 {
                     clientKey = (configDevice.ConfigDeviceInternal as POSClientConfig).ClientKey;
                 }
@@ -780,7 +780,7 @@ namespace Galviren
                 if (!(configDevice.ConfigDeviceInternal is POSClientConfig)) {
                     return false;
                 }
-                if (configDevice.DeviceType == DeviceType.GalvirenServerClient && configDevice.ConfigDeviceInternal != null && configDevice.ConfigDeviceInternal is POSClientConfig)
+                if (configDevice.DeviceType == DeviceType.POSServerClient && configDevice.ConfigDeviceInternal != null && configDevice.ConfigDeviceInternal is POSClientConfig)
                 {
                     clientKey = (configDevice.ConfigDeviceInternal as POSClientConfig).ClientKey;
                 }
@@ -818,7 +818,7 @@ namespace Galviren
         /// Rebuilds all devices from config: the old ones are disposed first, and only active
         /// entries get a device.
         /// </summary>
-        internal static void CreateOutputDevices()
+        public static void CreateOutputDevices()
         {
             try
             {
@@ -866,7 +866,7 @@ namespace Galviren
         /// </summary>
         public static List<DeviceState4> GetOwnDevicesStates()
         {
-            return GlobalGalviren.OutputDevices?.Where(x => x.ConfigDevice?.DeviceType != DeviceType.GalvirenServerClient)?.Select(x => x.DeviceState.Copy())?.ToList() ?? new List<DeviceState4>();
+            return GlobalGalviren.OutputDevices?.Where(x => x.ConfigDevice?.DeviceType != DeviceType.POSServerClient)?.Select(x => x.DeviceState.Copy())?.ToList() ?? new List<DeviceState4>();
         }
         /// <summary>
         /// Removes relayed GalvirenServerClient entries from a received state. The state is rewritten
@@ -879,11 +879,11 @@ namespace Galviren
                 return;
             }
             var devicesStates4 = state.GetDevicesStates4();
-            if (devicesStates4 == null || !devicesStates4.Any(s => s?.DeviceType == DeviceType.GalvirenServerClient))
+            if (devicesStates4 == null || !devicesStates4.Any(s => s?.DeviceType == DeviceType.POSServerClient))
             {
                 return;
             }
-            state.SetDevicesStates4Xml(devicesStates4.Where(s => s != null && s.DeviceType != DeviceType.GalvirenServerClient).ToList());
+            state.SetDevicesStates4Xml(devicesStates4.Where(s => s != null && s.DeviceType != DeviceType.POSServerClient).ToList());
         }
         //return ok or with problems
         public static ServerState TestDevicesReady()
@@ -898,7 +898,7 @@ namespace Galviren
             {
                 try
                 {
-                    if (dev?.ConfigDevice?.DeviceType == DeviceType.GalvirenServerClient)
+                    if (dev?.ConfigDevice?.DeviceType == DeviceType.POSServerClient)
                     {
                         // odds LAN klienti bezia na vlastnom vlakne s kratshim timeoutom (viac cez update) - nebrzdia kolekciu stavu
                         if (!dev.ConfigDevice.Dynamic)
@@ -958,8 +958,8 @@ namespace Galviren
             return AddOutputDevices(new ConfigDevice
             {
                 Active = true,
-                ConfigDeviceInternal = new POSClientConfig { ClientType = CommClientType.ServerNetStream, TryTSClientIP = false, DnsBackup = false, ClientKey = clientKey },
-                DeviceType = DeviceType.GalvirenServerClient
+                ConfigDeviceInternal = new POSClientConfig { ClientType = CommClientType.WCFServer, TryTSClientIP = false, DnsBackup = false, ClientKey = clientKey },
+                DeviceType = DeviceType.POSServerClient
             }, false);
         }
 
@@ -981,7 +981,7 @@ namespace Galviren
                 Dynamic = true,
                 ConfigDeviceInternal = new POSClientConfig
                 {
-                    ClientType = CommClientType.ServerHttpApi,
+                    ClientType = CommClientType.HttpServer,
                     ServerIP = serverIp,
                     ServerPort = serverPort,
                     ServerPath = serverPath,
@@ -993,7 +993,7 @@ namespace Galviren
                     ClientKey = instanceId,
                     DeviceName = deviceName
                 },
-                DeviceType = DeviceType.GalvirenServerClient
+                DeviceType = DeviceType.POSServerClient
             };
             configDevice.Codes = deviceCodes;
             lock (outputDevicesLock) {
@@ -1014,7 +1014,7 @@ namespace Galviren
                     }
                     // zhodny kod v dalsom POS Manazerovi = konflikt konfiguracie (uloha ide na prvy najden)
                     WarnOnLanCodeConflict(instanceId, deviceCodes);
-                    if (dev != null && dev.POSClient != null && dev.ConfigDevice.Dynamic && dev.ConfigDevice.DeviceType == DeviceType.GalvirenServerClient)
+                    if (dev != null && dev.POSClient != null && dev.ConfigDevice.Dynamic && dev.ConfigDevice.DeviceType == DeviceType.POSServerClient)
                     {
                         // configDevice is the fresh announcement. dev may be the older device kept
                         // under the same key.
@@ -1113,7 +1113,7 @@ namespace Galviren
                 }
                 foreach (OutputDevice other in OutputDevicesRaw) {
                     ConfigDevice cfg = other?.ConfigDevice;
-                    if (cfg == null || !cfg.Active || cfg.DeviceType != DeviceType.GalvirenServerClient || other.IsRetired) {
+                    if (cfg == null || !cfg.Active || cfg.DeviceType != DeviceType.POSServerClient || other.IsRetired) {
                         continue;
                     }
                     string otherKey = (cfg.ConfigDeviceInternal as POSClientConfig)?.ClientKey;
@@ -1151,7 +1151,7 @@ namespace Galviren
                 }
                 POSClientConfig cfg = outputDevice.ConfigDevice.ConfigDeviceInternal as POSClientConfig;
                 string instanceId = cfg?.ClientKey;
-                if (outputDevice.ConfigDevice.DeviceType != DeviceType.GalvirenServerClient || string.IsNullOrEmpty(instanceId)) {
+                if (outputDevice.ConfigDevice.DeviceType != DeviceType.POSServerClient || string.IsNullOrEmpty(instanceId)) {
                     return;
                 }
                 if (outputDevice.MarkUnreachable()) {
@@ -1402,15 +1402,18 @@ namespace Galviren
 
         public static Answer AppExit()
         {
-            return new Answer(Command.WM_Exit, Properties.Resources.NotSupportedCommand);
+            // The host that ends the program answers the AppExit event; without one the command is not supported.
+            if (GalvirenEvents.OnAppExit())
+                return new Answer(string.Empty, Command.AppExit);
+            return new Answer(Command.AppExit, Properties.Resources.NotSupportedCommand);
         }
         public static Answer AppMax()
         {
-            return new Answer(Command.WM_Max, Properties.Resources.NotSupportedCommand);
+            return new Answer(Command.AppMax, Properties.Resources.NotSupportedCommand);
         }
         public static Answer AppMin()
         {
-            return new Answer(Command.WM_Min, Properties.Resources.NotSupportedCommand);
+            return new Answer(Command.AppMin, Properties.Resources.NotSupportedCommand);
         }
 
         public static GalvirenGlobalEvents GalvirenEvents
@@ -1521,6 +1524,7 @@ namespace Galviren
         public static void HandleException(DeviceState4 deviceState, Exception ex, bool showMsg, string userMessage) { HandleException(ex, showMsg, userMessage, null, null, deviceState); }
         public static void HandleException(OutputDevice outputDevice, Exception ex, bool showMsg) { HandleException(ex, showMsg, null, null, outputDevice, outputDevice.DeviceState); }
         public static void HandleException(OutputDevice outputDevice, Exception ex, bool showMsg, string userMessage) { HandleException(ex, showMsg, userMessage, null, outputDevice, outputDevice.DeviceState); }
+        public static void HandleException(Exception ex) { HandleException(ex, false); }
         public static void HandleException(Exception ex, bool showMsg, params object[] customData) { HandleException(ex, showMsg, (string)null, customData); }
         public static void HandleException(CommClientType commClientType, Exception ex, bool showMsg, params object[] customData) { HandleException(ex, showMsg, null, null, null, null, commClientType.ToString(), customData); }
         public static void HandleException(Exception ex, bool showMsg, string userMessage, params object[] customData) { HandleException(ex, showMsg, userMessage, null, null, null, string.Empty, customData); }
@@ -1530,9 +1534,9 @@ namespace Galviren
         /// message. For an AggregateException the message of the first inner exception is used.
         /// Device codes, or the given code or type, are added as a prefix, e.g. "k1, k2: timeout".
         /// </summary>
-        public static void HandleException(Exception ex, bool showMsg, string userMessage, TraceEventType? logEventType, OutputDevice sourceOutputDevice, DeviceState4 deviceStateToChange, string deviceCodeOrType, params object[] customData)
+        public static void HandleException(Exception ex, bool showMsg, string userMessage, TraceEventType? logEventType, OutputDevice sourceOutputDevice, DeviceState4 deviceStateToChange, string deviceCodeOrType = null, params object[] customData)
         {
-            if (!ex.Data.Contains("DllVersion"))
+            if (ex != null && !ex.Data.Contains("DllVersion"))
             {
                 ex.Data.Add("DllVersion", GalvirenVersion);
             }
@@ -1646,6 +1650,7 @@ namespace Galviren
             }
         }
 
+        public static void HandleMessage(TraceEventType traceEventType, string message) { HandleMessage(traceEventType, message, false); }
         public static void HandleMessage(TraceEventType traceEventType, string message, bool showMsg)
         {
             HandleMessage(traceEventType, message, showMsg, false, string.Empty);
@@ -1698,7 +1703,7 @@ namespace Galviren
             }
             else
             {
-                GlobalGalviren.GalvirenEvents.OnShowProgress(null, new GalvirenGlobalEvents.ShowProgressArgs(deviceCodeOrType, DeviceType.UNDEF, message, traceEventType, TimeSpan.FromMilliseconds(showTime), showBalon));
+                GlobalGalviren.GalvirenEvents.OnShowProgress(null, new GalvirenGlobalEvents.ShowProgressArgs(deviceCodeOrType, DeviceType.None, message, traceEventType, TimeSpan.FromMilliseconds(showTime), showBalon));
             }
         }
 
@@ -2036,14 +2041,14 @@ namespace Galviren
                     // fiscal register or ECR in CZ.
                     if (string.IsNullOrEmpty(deviceCode))
                     {
-                        if (Country.IsSK && dev.ConfigDevice.DeviceSystemType == DeviceTypeSystem.Ecr || Country.IsCZ && dev.ConfigDevice.DeviceSystemType.InList(DeviceTypeSystem.FiscalCashRegister, DeviceTypeSystem.Ecr))
+                        if (Country.IsSK && dev.ConfigDevice.DeviceSystemType == DeviceTypeSystem.Bill || Country.IsCZ && dev.ConfigDevice.DeviceSystemType.InList(DeviceTypeSystem.Printers, DeviceTypeSystem.Bill))
                         {
                             return dev;
                         }
                     }
                     else
                     {
-                        if (dev.ConfigDevice.DeviceType == DeviceType.GalvirenServerClient && dev.OutputDriver is POSServerDevice) {
+                        if (dev.ConfigDevice.DeviceType == DeviceType.POSServerClient && dev.OutputDriver is POSServerDevice) {
                             POSServerDevice posDev = dev.OutputDriver as POSServerDevice;
                             // A server client that has not made its first request is tested
                             // synchronously, so it can report its device codes before it is
@@ -2077,7 +2082,7 @@ namespace Galviren
             // device.
             if (string.IsNullOrEmpty(deviceCode))
             {
-                OutputDevice dev = allOutputDevices.Where(x => x.ConfigDevice.Active && x.ConfigDevice.DeviceType == DeviceType.GalvirenServerClient).FirstOrDefault();
+                OutputDevice dev = allOutputDevices.Where(x => x.ConfigDevice.Active && x.ConfigDevice.DeviceType == DeviceType.POSServerClient).FirstOrDefault();
                 if (dev == null) {
                     dev = allOutputDevices.Where(x => x.ConfigDevice.Active).FirstOrDefault();
                 }
@@ -2110,7 +2115,7 @@ namespace Galviren
         /// Relayed GalvirenServerClient entries are ignored.
         /// </summary>
         static bool HasServerDeviceCode(OutputDevice device, string deviceCode, bool includeRelayed) {
-            return (device?.OutputDriver as POSServerDevice)?.ServerDevicesStates?.Any(c => c != null && (includeRelayed || c.DeviceType != DeviceType.GalvirenServerClient) && c.DeviceCodes?.Any(e => string.Equals(e, deviceCode, StringComparison.CurrentCultureIgnoreCase)) == true) ?? false;
+            return (device?.OutputDriver as POSServerDevice)?.ServerDevicesStates?.Any(c => c != null && (includeRelayed || c.DeviceType != DeviceType.POSServerClient) && c.DeviceCodes?.Any(e => string.Equals(e, deviceCode, StringComparison.CurrentCultureIgnoreCase)) == true) ?? false;
         }
 
         static OutputDevice GetServerOutputDeviceByCode(string deviceCode, bool throwExIfNoExist, Bill bill = null)
@@ -2135,14 +2140,14 @@ namespace Galviren
                 {
                     if (string.IsNullOrEmpty(deviceCode))
                     {
-                        if (Country.IsSK && dev.ConfigDevice.DeviceSystemType == DeviceTypeSystem.Ecr || Country.IsCZ && dev.ConfigDevice.DeviceSystemType.InList(DeviceTypeSystem.FiscalCashRegister, DeviceTypeSystem.Ecr))
+                        if (Country.IsSK && dev.ConfigDevice.DeviceSystemType == DeviceTypeSystem.Bill || Country.IsCZ && dev.ConfigDevice.DeviceSystemType.InList(DeviceTypeSystem.Printers, DeviceTypeSystem.Bill))
                         {
                             return dev;
                         }
                     }
                     else
                     {
-                        if (dev.ConfigDevice.DeviceType == DeviceType.GalvirenServerClient && dev.OutputDriver is POSServerDevice)
+                        if (dev.ConfigDevice.DeviceType == DeviceType.POSServerClient && dev.OutputDriver is POSServerDevice)
                         {
                             var d = dev.OutputDriver as POSServerDevice;
                             if (d.POSClient != null && !d.POSClient.WasFirstRequest)
@@ -2201,7 +2206,7 @@ namespace Galviren
             }
             if (string.IsNullOrEmpty(deviceCode))
             {
-                OutputDevice dev = allOutputDevices.Where(x => x.ConfigDevice.Active && x.ConfigDevice.DeviceType == DeviceType.GalvirenServerClient).FirstOrDefault();
+                OutputDevice dev = allOutputDevices.Where(x => x.ConfigDevice.Active && x.ConfigDevice.DeviceType == DeviceType.POSServerClient).FirstOrDefault();
                 if (dev == null) {
                     dev = allOutputDevices.Where(x => x.ConfigDevice.Active).FirstOrDefault();
                 }
@@ -2410,7 +2415,7 @@ namespace Galviren
         {
             string sufix = ".cc";
             // Only successful payments are counted. The amount is added to the daily card total.
-            if (payData == null || payData.odpoved != PayResult.Ok) {
+            if (payData == null || payData.odpoved != PayResult.Approved) {
                 return;
             }
             if (statPay == null)
@@ -2442,7 +2447,7 @@ namespace Galviren
                 statDevPay = new IntervalCounter(IntervalCounter.IntervalType.Day);
                 statDevPay.Deserialize(GetStatValue(sufix + "cc"));
             }
-            statDevPay.Add(billData.Payments?.Where(x => x.MediumOfPayment == MediumOfPayment.Card).Sum(e => e.PaymentValue) ?? 0);
+            statDevPay.Add(billData.Payments?.Where(x => x.MediumOfPayment == MediumOfPayment.CreditCard).Sum(e => e.PaymentValue) ?? 0);
             SetStatValue(sufix + "cc", statDevPay.Serialize());
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Text.Json.Nodes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
@@ -116,9 +115,9 @@ namespace Galviren
 
                 // These four members are never written; Ignored also keeps them from being read
                 // back on deserialize.
-                if (property.PropertyName == nameof(IConfigDevice.CustomProperties)
-                    || property.PropertyName == nameof(IConfigDevice.ExpandableString)
-                    || property.PropertyName == nameof(IConfigDevice.Expandable)
+                if (property.PropertyName == "CustomProperties"
+                    || property.PropertyName == "ExpandableString"
+                    || property.PropertyName == "Expandable"
                     || property.PropertyName =="DynamicAttributeManager")
                 {
                     property.Ignored = true;

@@ -3,7 +3,7 @@ namespace Galviren;
 /// <summary>
 ///  Extensions
 /// </summary>
-public class IEnumerableExtensions
+public static class IEnumerableExtensions
 {
     #region IEnumarable
     /// <summary>
@@ -12,7 +12,7 @@ public class IEnumerableExtensions
     /// <typeparam name="T"></typeparam>
     /// <param name="list">The list.</param>
     /// <param name="iter">The iter.</param>
-    public static void Iter<T>(IEnumerable<T> list, Action<T> iter)
+    public static void Iter<T>(this IEnumerable<T> list, Action<T> iter)
     {
         // The sequence is enumerated once, eagerly, in order; an exception from the action stops
         // the loop.

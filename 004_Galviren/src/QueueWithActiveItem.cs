@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Galviren.Annotations;
-using Galviren.Devices.Debug;
 using Galviren.Devices.ServerService;
-using Galviren.ProcessingData.Operations;
 using Galviren.Properties;
 using Tools;
 

@@ -1,6 +1,6 @@
 using System;
 using Galviren.Properties;
-using Galviren.Tools;
+using Galviren.Storage;
 
 namespace Galviren
 {

@@ -400,7 +400,7 @@ namespace Galviren
             }
         }
 
-        [JsonProperty("danTypZa"), DefaultValue(CustomerIDType.VATNr)]
+        [JsonProperty("danTypZa"), DefaultValue(CustomerIDType.ICDPH)]
         public CustomerIDType VATLinkType
         {
             get

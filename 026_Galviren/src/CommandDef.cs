@@ -40,9 +40,9 @@ namespace Galviren
             get
             {
                 // After XML load only the text is filled, so the first read resolves the enum from
-                // it and caches the first match; text with no match leaves Empty and is tried
+                // it and caches the first match; text with no match leaves None and is tried
                 // again on every read.
-                if (command == Command.Empty && !string.IsNullOrEmpty(commandText))
+                if (command == Command.None && !string.IsNullOrEmpty(commandText))
                 {
                     Command[] c = Bill.GetCommands(commandText);
                     if (c.Length > 0)
@@ -71,7 +71,7 @@ namespace Galviren
 		/// property.
 		/// </summary>
 		[JsonIgnore]
-		public Command command = Command.Empty;
+		public Command command = Command.None;
 
 		[JsonIgnore]
 		[XmlIgnore()]
@@ -208,7 +208,7 @@ namespace Galviren
                 var displayPosition = 1;
                 var displayText = "";
 
-                var position = text.IndexOf(EnumService.GetAttribute(Command.DisplayShowText, Command.DisplayShowText).ToString());
+                var position = text.IndexOf(EnumService.GetAttribute<CommandAttribute>(Command.DisplayShowText).Ident);
                 var restOfText = text.Substring(position);
 
                 var commentStart = restOfText.IndexOf("/*");
@@ -276,7 +276,7 @@ namespace Galviren
                 {
                     // The medium is first tried as a number, with any integer cast straight to the
                     // enum, then matched by XmlTag ignoring case and trimming.
-                    var mopNumber = vals[3].ToInt(0);
+                    var mopNumber = vals[3].ToInt();
 
                     if (mopNumber != null)
                     {

@@ -99,7 +99,7 @@ namespace Galviren
         [JsonProperty("hodnota"), System.Runtime.Serialization.DataMember, DefaultValue(0)]
         public decimal? Amount;
 
-        [JsonProperty("typ"), System.Runtime.Serialization.DataMember, DefaultValue(MediumOfPayment.Unknown)]
+        [JsonProperty("typ"), System.Runtime.Serialization.DataMember, DefaultValue(MediumOfPayment.None)]
         public MediumOfPayment? Medium { get; set; }
     }
 }

@@ -45,6 +45,11 @@ namespace Galviren
         BankTransaction = 100,
         [LocalizedDescription("MediumOfPaymentQr")]
         [XmlTag("qr", 71)]
-        QRTransaction = 101
+        QRTransaction = 101,
+        /// <summary>
+        /// Named by the Euro driver (015): a payment by returned containers and a cash movement in both currencies; no job tag carries them.
+        /// </summary>
+        RetrunContainer = 102,
+        CashBilateral = 103
     }
 }

@@ -30,7 +30,7 @@ namespace Galviren
 			return LogDataToString(data.ToArray());
 		}
 
-		static public List<string> LogDataToString(object[] data)
+		static public List<string> LogDataToString(params object[] data)
 		{
 			var strData = new List<string>();
 

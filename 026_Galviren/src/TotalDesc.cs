@@ -35,6 +35,8 @@ namespace Galviren
 			get { return new TotalDesc(false, null, null, null, null); }
 		}
 
+		public TotalDesc() : this(false, null, null, null, null) { }
+
 		public TotalDesc(bool printTotal, decimal? total, string? text, string? currency, FontAttribute? font, decimal? totalPayments = null, decimal? totalOverpaid = null)
 		{
 			Text = text;

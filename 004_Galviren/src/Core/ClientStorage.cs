@@ -4,7 +4,7 @@ namespace Galviren.Core
 {
     public class ClientStorage
     {
-        public static T GetItemOrDefault<T>(string key, T defaultValue)
+        public static T GetItemOrDefault<T>(string key, T defaultValue = default)
         {
             return ClientSessionManagement.Session.GetItem(key, () => defaultValue);
         }

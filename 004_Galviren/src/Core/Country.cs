@@ -164,13 +164,13 @@ namespace Galviren.Core
                     return IsSK;
                 case Operation.TestPrint:
                     return true;
-                case Operation.NewDayReport:
+                case Operation.DayReport:
                     return true;
                 case Operation.CashSaleWithRegistration:
                     return IsSK;
                 case Operation.PrepaidCard:
                     return IsSK;
-                case Operation.Text:
+                case Operation.PrintFreeText:
                     return true;
                 case Operation.Cash:
                     return true;

@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using Galviren.Tools;
+using Galviren.Storage;
 
 namespace Galviren.Core;
 

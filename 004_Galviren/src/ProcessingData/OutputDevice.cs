@@ -3,8 +3,8 @@ using Galviren.Models;
 using Galviren.Models.Devices;
 using Tools.ConvertObjects;
 using Tools.Enums;
-using Galviren.Models.Messaging;
 using System.Diagnostics;
+using System.Threading;
 using System.Xml.Linq;
 using Galviren.Properties;
 using Galviren.Core;
@@ -320,7 +320,7 @@ namespace Galviren.ProcessingData
                 // connected.
                 if (!TestDeviceReady(false, !deviceBill.NonFiscal))
                 {
-                    deviceBill.ReturnedAnswerCollection.Add(new Answer(Command.PrintBill, DeviceState.EventText));
+                    deviceBill.ReturnedAnswerCollection.Add(new Answer(Command.Sale, DeviceState.EventText));
                     return;
                 }
                 else
@@ -348,7 +348,7 @@ namespace Galviren.ProcessingData
                     // if there were none, or the first existing answer is flagged as an error if
                     // none was flagged.
                     if (deviceBill.ReturnedAnswerCollection.Count == 0)
-                        deviceBill.ReturnedAnswerCollection.Add(new Answer(Command.PrintBill, msg));
+                        deviceBill.ReturnedAnswerCollection.Add(new Answer(Command.Sale, msg));
                     else if (!deviceBill.ReturnedAnswerCollection.Any(x => x.IsError))
                         deviceBill.ReturnedAnswerCollection[0].IsError = true;
 
@@ -368,13 +368,13 @@ namespace Galviren.ProcessingData
 
                     // Bill number and sale date are kept only where the country and device allow
                     // reading them back. Otherwise they become 0 and the current time.
-                    deviceBill.NewBillNo = IsFunctionAllow(Operation.GetLastBillNo) ? deviceBill.NewBillNo : 0;
-                    deviceBill.NewBillSaleDate = IsFunctionAllow(Operation.GetLastBillDate) ? deviceBill.NewBillSaleDate : DateTime.Now;
+                    deviceBill.NewBillNo = IsFunctionAllow(Operation.ReadLastBillNo) ? deviceBill.NewBillNo : 0;
+                    deviceBill.NewBillSaleDate = IsFunctionAllow(Operation.ReadLastBillDate) ? deviceBill.NewBillSaleDate : DateTime.Now;
 
                     // A plain success answer is added only when the caller wants answers and none
                     // were produced by commands or the driver.
                     if (deviceBill.ReturnAnswer && deviceBill.ReturnedAnswerCollection.Count == 0)
-                        deviceBill.ReturnedAnswerCollection.Add(new Answer(Command.PrintBill, deviceBill.NewBillSaleDate, deviceBill.NewBillNo));
+                        deviceBill.ReturnedAnswerCollection.Add(new Answer(Command.Sale, deviceBill.NewBillSaleDate, deviceBill.NewBillNo));
 
                     // The automatic copy uses the same embedded and standalone split as the drawer
                     // option. Its answer is discarded.
@@ -389,10 +389,8 @@ namespace Galviren.ProcessingData
             catch (Exception ex)
             {
                 HandleException(ex, false);
-                // deviceBill is dereferenced here. A null bill has already thrown inside the try,
-                // so this line would throw again from the catch.
-                if (deviceBill.ReturnAnswer)
-                    deviceBill.ReturnedAnswerCollection.Add(new Answer(Command.PrintBill, Resources.BillPrintingFailed + ". " + ex.Message));
+                if (deviceBill?.ReturnAnswer == true)
+                    deviceBill.ReturnedAnswerCollection.Add(new Answer(Command.Sale, Resources.BillPrintingFailed + ". " + ex.Message));
 
             }
         }
@@ -419,7 +417,7 @@ namespace Galviren.ProcessingData
                 // Answers are kept only when the command asks for one, or when the commands are
                 // run standalone for a non-POS source.
                 if ((ans != null) && (cmd != null))
-                    if (cmd.Answer || (!isFromBillSale && sourceServerType != CommServerType.POS))
+                    if (cmd.Answer || (!isFromBillSale && sourceServerType != CommServerType.FileServer))
                         ansCollection.Add(ans);
             }
 
@@ -455,63 +453,63 @@ namespace Galviren.ProcessingData
                     return null;
 
                 // Display data comes often, so it is kept out of the action log.
-                if (eCommand != Command.DisplayData)
+                if (eCommand != Command.DisplaySaleItem)
                 {
                     GlobalGalviren.ServerManager.LogAction(string.Format(Resources.CommandInProgress, LocalResourceManager.GetEnumDescription(eCommand)));
                 }
 
                 switch (eCommand)
                 {
-                    case Command.PrintDayReport:
+                    case Command.DayReport:
                         return DayReport(false, false);
 
-                    case Command.PrintMonthReport:
+                    case Command.MonthReport:
                         return MonthReport(false, false);
 
-                    case Command.TestDevice:
+                    case Command.None:
                         return new Answer(eCommand, DateTime.Now, Resources.NotSupportedCommand);
 
-                    case Command.OpenDrawerPrinter:
+                    case Command.OpenDrawer:
                         return OpenDrawerWithPrinter();
 
-                    case Command.CopyBill:
+                    case Command.PrintCopyBill:
                         return CopyLastBill(false);
 
-                    case Command.PrintXReport:
+                    case Command.XReport:
                         return XReport(false);
 
-                    case Command.CreateCheckStateFile:
+                    case Command.CheckState:
                         // The status file is written only for commands coming from the POS server.
                         // The WithPayments variant never writes it.
-                        return CreateCheckStateFile(cmd, sourceServerType == CommServerType.POS, false, this);
+                        return CreateCheckStateFile(cmd, sourceServerType == CommServerType.FileServer, false, this);
 
-                    case Command.CreateCheckStateFileWithPayments:
+                    case Command.CheckState2:
                         return CreateCheckStateFile(cmd, false, false, this);
 
-                    case Command.CreateCheckStateFileWithNoPrinting:
+                    case Command.CheckPrintState:
                         // Readiness is checked without the ready-to-sale requirement, for clients
                         // that only print non-fiscal documents.
-                        return CreateCheckStateFile(cmd, sourceServerType == CommServerType.POS, true, this);
+                        return CreateCheckStateFile(cmd, sourceServerType == CommServerType.FileServer, true, this);
 
-                    case Command.PalmStart:
+                    case Command.ServerStart:
                         return GlobalGalviren.ServerManager.StartServer(true);
 
-                    case Command.PalmStop:
+                    case Command.ServerStop:
                         return GlobalGalviren.ServerManager.StopServer(false);
 
-                    case Command.Exit:
+                    case Command.AppExit:
                         return GlobalGalviren.AppExit();
 
-                    case Command.MaximazeWindow:
+                    case Command.AppMax:
                         return GlobalGalviren.AppMax();
 
                     case Command.DisplayClear:
                         return DisplayClear();
 
-                    case Command.DisplayShowDemo:
+                    case Command.DisplayRunDemo:
                         return DisplayRunDemo();
 
-                    case Command.DisplayText:
+                    case Command.DisplayShowText:
                         GlobalGalviren.ServerManager.LogAction(string.Format(Resources.DisplayTextInProgress, cmd.DisplayText));
                         return DisplayShowText(cmd.DisplayPosition, cmd.DisplayText);
 
@@ -523,10 +521,10 @@ namespace Galviren.ProcessingData
                         GlobalGalviren.ServerManager.LogAction(string.Format(Resources.CashOutInProgress, cmd.DecValue, cmd.DisplayText));
                         return CashOut(cmd.DecValue, cmd.DisplayText, cmd.MediumOfPayment);
 
-                    case Command.DisplayDataToXml:
+                    case Command.DisplayTotal:
                         return DisplayData(cmd);
 
-                    case Command.DisplayData:
+                    case Command.DisplaySaleItem:
                         return DisplayData(cmd);
 
                     case Command.DisplayBill:
@@ -535,20 +533,20 @@ namespace Galviren.ProcessingData
                     case Command.DisplayHtml:
                         return DisplayHtml(cmd);
 
-                    case Command.OnlineSale:
-                        return new Answer(Command.OnlineSale, Resources.NotSupportedCommand);
+                    case Command.LoadJournal:
+                        return new Answer(Command.LoadJournal, Resources.NotSupportedCommand);
 
-                    case Command.GetLogServer:
-                        return new Answer(Command.GetLogServer, Resources.NotSupportedCommand);
+                    case Command.RunJournalApp:
+                        return new Answer(Command.RunJournalApp, Resources.NotSupportedCommand);
 
-                    case Command.ActivitiesNRSR:
-                        return new Answer(Command.ActivitiesNRSR, Resources.NotSupportedCommand);
+                    case Command.ClearJournal:
+                        return new Answer(Command.ClearJournal, Resources.NotSupportedCommand);
 
-                    case Command.CopySaleDocument:
+                    case Command.PrintCopyDocument:
                         return CopyDocument(cmd);
 
-                    case Command.PrintWorkingRegImage:
-                        return new Answer(string.Empty, Command.PrintWorkingRegImage);
+                    case Command.GetVersion:
+                        return new Answer(string.Empty, Command.GetVersion);
 
                     case Command.ExportJournalToExternDevice:
                         return ExportJournalToExternDevice(false, false);
@@ -571,10 +569,10 @@ namespace Galviren.ProcessingData
                     case Command.SetDateTime:
                         return SetDateTime(cmd);
 
-                    case Command.SendEETData:
+                    case Command.EET:
                         return SendEETData(cmd);
 
-                    case Command.SetLocation:
+                    case Command.EkasaLocation:
                         return null;
 
                     case Command.PrintIntervalReport:
@@ -583,16 +581,16 @@ namespace Galviren.ProcessingData
                     case Command.ConfirmInspectionRequest:
                         return ConfirmInspectionRequest(false);
 
-                    case Command.PayExecute:
+                    case Command.PAY:
                         return PayExecute(cmd);
 
-                    case Command.SendDataNow:
+                    case Command.EkasaSend:
                         return SendDataNow(cmd);
 
-                    case Command.SendDataNowX:
+                    case Command.EkasaXSend:
                         return SendDataNowX(cmd, IntervalData.FromGalvirenXmlCommand(cmd.CommandText));
 
-                    case Command.GetUnprocessedRequests:
+                    case Command.EKasaUnprocessedRequests:
                         return GetUprocessedRequests(false);
 
                     case Command.PayLinkTest:
@@ -601,13 +599,13 @@ namespace Galviren.ProcessingData
                     case Command.PayPrintCopyLast:
                         return PayPrintCopyLast(false);
 
-                    case Command.PayPayDayReport:
-                        return PayPayDayReport(Command.PayPayDayReport, false, false);
+                    case Command.PayDayReportTotal:
+                        return PayPayDayReport(Command.PayDayReportTotal, false, false);
 
-                    case Command.PayPayMonthReport:
-                        return PayPayDayReport(Command.PayPayMonthReport, false, false);
+                    case Command.PayDayReportSubTotal:
+                        return PayPayDayReport(Command.PayDayReportSubTotal, false, false);
 
-                    case Command.ScaleExecute:
+                    case Command.ScaleData:
                         return ScaleExecute(cmd);
                         
                     case Command.JobCancel:
@@ -629,7 +627,7 @@ namespace Galviren.ProcessingData
             {
                 if (!(OutputDriver is ICancelJob))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
-                if (!IsFunctionAllow(Operation.AllowJobCancel))
+                if (!IsFunctionAllow(Operation.JobCancel))
                     return new Answer(Command.JobCancel, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 var res = (OutputDriver as ICancelJob).CancelJob(cmd.TaskId);
@@ -741,9 +739,9 @@ namespace Galviren.ProcessingData
                 // Ready to sale is not required, so a day report can still run while sale is
                 // blocked.
                 if (!TestDeviceReady(false, false))
-                    return new Answer(Command.PrintDayReport, DeviceState.EventText);
+                    return new Answer(Command.DayReport, DeviceState.EventText);
 
-                Answer ansver = new Answer(string.Empty, Command.PrintDayReport);
+                Answer ansver = new Answer(string.Empty, Command.DayReport);
 
                 if (isCopy)
                 {
@@ -755,11 +753,11 @@ namespace Galviren.ProcessingData
                 }
                 else
                 {
-                    if (!IsFunctionAllow(Operation.PrintDayReport))
-                        return new Answer(Command.PrintDayReport, Resources.DayReportNotSupported, TraceEventType.Warning);
+                    if (!IsFunctionAllow(Operation.DayReport))
+                        return new Answer(Command.DayReport, Resources.DayReportNotSupported, TraceEventType.Warning);
 
                     if (showMessage && !GlobalGalviren.GalvirenMsg.ShowQuestionBox(Resources.DayReportQuestion))
-                        return new Answer(Command.PrintDayReport, Resources.ActionStoppedByUser);
+                        return new Answer(Command.DayReport, Resources.ActionStoppedByUser);
 
                     bool retVal = false;
                     try
@@ -774,10 +772,10 @@ namespace Galviren.ProcessingData
                         retVal = reportInfo != null ? reportInfo.ReportPrinted : false;
 
                         if (!retVal)
-                            ansver = new Answer(Command.PrintDayReport, Resources.DayReportNotPrinted);
+                            ansver = new Answer(Command.DayReport, Resources.DayReportNotPrinted);
                         else
                         {
-                            ansver = new Answer(string.Empty, Command.PrintDayReport, reportInfo.ReportInfoType, reportInfo.RerortInfoText ?? string.Empty)
+                            ansver = new Answer(string.Empty, Command.DayReport, reportInfo.ReportInfoType, reportInfo.RerortInfoText ?? string.Empty)
                             {
                                 EventTypeApp = reportInfo.ReportInfoType,
                                 BillNo = reportInfo.ReportNo ?? 0,
@@ -810,7 +808,7 @@ namespace Galviren.ProcessingData
 
                         HandleException(ex, showMessage);
 
-                        return new Answer(string.Empty, Command.PrintDayReport, ex.EventTypeApp, ex.Message)
+                        return new Answer(string.Empty, Command.DayReport, ex.EventTypeApp, ex.Message)
                         {
                             EventTypeApp = ex.EventTypeApp
                         };
@@ -821,7 +819,7 @@ namespace Galviren.ProcessingData
             catch (Exception ex)
             {
                 HandleException(ex, showMessage);
-                return new Answer(Command.PrintDayReport, ex.Message);
+                return new Answer(Command.DayReport, ex.Message);
             }
         }
 
@@ -834,9 +832,9 @@ namespace Galviren.ProcessingData
             try
             {
                 if (!TestDeviceReady(false, false))
-                    return new Answer(Command.PrintMonthReport, DeviceState.EventText);
+                    return new Answer(Command.MonthReport, DeviceState.EventText);
 
-                Answer ansver = new Answer(string.Empty, Command.PrintMonthReport);
+                Answer ansver = new Answer(string.Empty, Command.MonthReport);
 
                 if (!(OutputDriver is ICash))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
@@ -851,11 +849,11 @@ namespace Galviren.ProcessingData
                 }
                 else
                 {
-                    if (!IsFunctionAllow(Operation.PrintMonthReport))
-                        return new Answer(Command.PrintMonthReport, Resources.MonthReportNotSupported, TraceEventType.Warning);
+                    if (!IsFunctionAllow(Operation.MonthReport))
+                        return new Answer(Command.MonthReport, Resources.MonthReportNotSupported, TraceEventType.Warning);
 
                     if (showMessage && !GlobalGalviren.GalvirenMsg.ShowQuestionBox(Resources.MonthReportQuestion))
-                        return new Answer(Command.PrintMonthReport, Resources.ActionStoppedByUser);
+                        return new Answer(Command.MonthReport, Resources.ActionStoppedByUser);
 
                     bool retVal = false;
                     try
@@ -868,12 +866,12 @@ namespace Galviren.ProcessingData
                         retVal = reportInfo != null ? reportInfo.ReportPrinted : false;
 
                         if (!retVal)
-                            ansver = new Answer(Command.PrintMonthReport, Resources.MonthReportNotPrinted);
+                            ansver = new Answer(Command.MonthReport, Resources.MonthReportNotPrinted);
                         else
                             if (string.IsNullOrEmpty(reportInfo.RerortInfoText))
-                                ansver = new Answer(Command.PrintMonthReport, reportInfo.ClosedDay ?? DateTime.Now, reportInfo.ReportNo ?? 0);
+                                ansver = new Answer(Command.MonthReport, reportInfo.ClosedDay ?? DateTime.Now, reportInfo.ReportNo ?? 0);
                             else
-                                ansver = new Answer(string.Empty, Command.PrintMonthReport, reportInfo.ReportInfoType, reportInfo.RerortInfoText)
+                                ansver = new Answer(string.Empty, Command.MonthReport, reportInfo.ReportInfoType, reportInfo.RerortInfoText)
                                 {
                                     EventTypeApp = reportInfo.ReportInfoType,
                                     BillNo = reportInfo.ReportNo ?? 0,
@@ -896,7 +894,7 @@ namespace Galviren.ProcessingData
 
                         HandleException(ex, showMessage);
 
-                        return new Answer(string.Empty, Command.PrintMonthReport, ex.EventTypeApp, ex.Message)
+                        return new Answer(string.Empty, Command.MonthReport, ex.EventTypeApp, ex.Message)
                         {
                             EventTypeApp = ex.EventTypeApp
                         };
@@ -907,7 +905,7 @@ namespace Galviren.ProcessingData
             catch (Exception ex)
             {
                 HandleException(ex, showMessage);
-                return new Answer(Command.PrintMonthReport, ex.Message);
+                return new Answer(Command.MonthReport, ex.Message);
             }
         }
 
@@ -973,17 +971,17 @@ namespace Galviren.ProcessingData
             if (IsFunctionAllow(Operation.CopyLastBill))
             {
                 if (!TestDeviceReady(false, false))
-                    return new Answer(Command.CopyBill, DeviceState.EventText);
+                    return new Answer(Command.PrintCopyBill, DeviceState.EventText);
 
                 GetUseDevice();
 
                 (OutputDriver as ICash).CopyLastBill();
 
                 GlobalGalviren.ServerManager.LogAction(Resources.CommandPrintCopyBill);
-                return new Answer(string.Empty, Command.CopyBill);
+                return new Answer(string.Empty, Command.PrintCopyBill);
             }
             else
-                return new Answer(Command.CopyBill, Resources.CommandPrintCopyBillNotSupported, TraceEventType.Warning);
+                return new Answer(Command.PrintCopyBill, Resources.CommandPrintCopyBillNotSupported, TraceEventType.Warning);
         }
 
         /// <summary>
@@ -999,31 +997,31 @@ namespace Galviren.ProcessingData
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
                 if (!IsFunctionAllow(Operation.CopyDocument))
-                    return new Answer(Command.CopySaleDocument, Resources.NotSupportedCommand, TraceEventType.Warning);
+                    return new Answer(Command.PrintCopyDocument, Resources.NotSupportedCommand, TraceEventType.Warning);
 
-                if (command is null || command.CommandText == null || command.Command != Command.CopySaleDocument)
-                    return new Answer(Command.CopySaleDocument, Resources.CommandPrintCopyDocumentFormatError);
+                if (command is null || command.CommandText == null || command.Command != Command.PrintCopyDocument)
+                    return new Answer(Command.PrintCopyDocument, Resources.CommandPrintCopyDocumentFormatError);
 
                 string file = command.CommandText;
                 string[] files = file.Split(new[] { '_' }, StringSplitOptions.RemoveEmptyEntries);
 
                 if (files.Length < 4)
-                    return new Answer(Command.CopySaleDocument, string.Format(Resources.CommandPrintCopyDocumentArgumentFormatError, file));
+                    return new Answer(Command.PrintCopyDocument, string.Format(Resources.CommandPrintCopyDocumentArgumentFormatError, file));
 
                 int docType = 0;
                 DateTime dateSale = DateTime.Now;
                 int billNo = 0;
 
                 if (!Int32.TryParse(files[2], out docType) || !DateTime.TryParse(files[3], out dateSale))
-                    return new Answer(Command.CopySaleDocument, string.Format(Resources.CommandPrintCopyDocumentArgumentFormatError, file));
+                    return new Answer(Command.PrintCopyDocument, string.Format(Resources.CommandPrintCopyDocumentArgumentFormatError, file));
 
                 if (docType == 1)
                 {
                     if (files.Length < 5)
-                        return new Answer(Command.CopySaleDocument, string.Format(Resources.CommandPrintCopyDocumentArgumentFormatError, file));
+                        return new Answer(Command.PrintCopyDocument, string.Format(Resources.CommandPrintCopyDocumentArgumentFormatError, file));
 
                     if (!Int32.TryParse(files[4], out billNo))
-                        return new Answer(Command.CopySaleDocument, string.Format(Resources.CommandPrintCopyDocumentArgumentFormatError, file));
+                        return new Answer(Command.PrintCopyDocument, string.Format(Resources.CommandPrintCopyDocumentArgumentFormatError, file));
                 }
 
                 GlobalGalviren.ShowProgress(8, GetDeviceFirstCode(), ConfigDevice.DeviceType);
@@ -1051,10 +1049,10 @@ namespace Galviren.ProcessingData
                 throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
             if (!IsFunctionAllow(Operation.CopyDocument))
-                return new Answer(Command.CopySaleDocument, Resources.NotSupportedCommand, TraceEventType.Warning);
+                return new Answer(Command.PrintCopyDocument, Resources.NotSupportedCommand, TraceEventType.Warning);
 
             if (!TestDeviceReady(false, false))
-                return new Answer(Command.CopySaleDocument, DeviceState.EventText);
+                return new Answer(Command.PrintCopyDocument, DeviceState.EventText);
 
             GetUseDevice();
 
@@ -1066,7 +1064,7 @@ namespace Galviren.ProcessingData
                 throw new MessageException(Resources.NotSupportedCommand);
 
             GlobalGalviren.ServerManager.LogAction(Resources.CommandPrintCopyDocument);
-            return new Answer(string.Empty, Command.CopySaleDocument);
+            return new Answer(string.Empty, Command.PrintCopyDocument);
         }
 
         /// <summary>
@@ -1080,14 +1078,14 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ICash))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.PrintXReport))
-                    return new Answer(Command.PrintXReport, Resources.CommandXReportNotSupported, TraceEventType.Warning);
+                if (!IsFunctionAllow(Operation.XReport))
+                    return new Answer(Command.XReport, Resources.CommandXReportNotSupported, TraceEventType.Warning);
 
                 if (!TestDeviceReady(false, false))
-                    return new Answer(Command.PrintXReport, DeviceState.EventText);
+                    return new Answer(Command.XReport, DeviceState.EventText);
 
                 if (showMessage && !GlobalGalviren.Embedded && !GlobalGalviren.GalvirenMsg.ShowQuestionBox(Resources.XReportQuestion))
-                    return new Answer(Command.PrintXReport, Resources.ActionStoppedByUser, TraceEventType.Warning);
+                    return new Answer(Command.XReport, Resources.ActionStoppedByUser, TraceEventType.Warning);
 
                 try
                 {
@@ -1107,14 +1105,14 @@ namespace Galviren.ProcessingData
                     GlobalGalviren.ServerManager.LogAction(Resources.CommandXReport);
                     GlobalGalviren.ServerManager.LogAction(ex.Message);
 
-                    return new Answer(string.Empty, Command.PrintXReport, TraceEventType.Warning, ex.Message);
+                    return new Answer(string.Empty, Command.XReport, TraceEventType.Warning, ex.Message);
                 }
-                return new Answer(string.Empty, Command.PrintXReport);
+                return new Answer(string.Empty, Command.XReport);
             }
             catch (Exception ex)
             {
                 HandleException(ex, showMessage && !GlobalGalviren.Embedded);
-                return new Answer(Command.PrintXReport, ex.Message);
+                return new Answer(Command.XReport, ex.Message);
             }
         }
 
@@ -1139,7 +1137,7 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ICash))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.SetDateTime))
+                if (!IsFunctionAllow(Operation.SetTime))
                     return new Answer(Command.SetDateTime, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 (OutputDriver as ICash).SetTime(dateTime);
@@ -1177,30 +1175,30 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is IEKasaRegisterLocation))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.EKasaRegisterSetlocation))
-                    return new Answer(Command.SetLocation, Resources.NotSupportedCommand, TraceEventType.Warning);
+                if (!IsFunctionAllow(Operation.EKasaSetLocation))
+                    return new Answer(Command.EkasaLocation, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 (OutputDriver as IEKasaRegisterLocation).EKasaRegisterLocation(location);
 
                 GlobalGalviren.ServerManager.LogAction(string.Format("Nastavenie polohy {0}", location));
-                return new Answer(string.Empty, Command.SetLocation);
+                return new Answer(string.Empty, Command.EkasaLocation);
             }
             catch (Exception ex)
             {
                 try
                 {
                     if (!TestDeviceReady(false, false))
-                        return new Answer(Command.SetLocation, DeviceState.EventText);
+                        return new Answer(Command.EkasaLocation, DeviceState.EventText);
                     else
                     {
                         HandleException(ex, false);
-                        return new Answer(Command.SetLocation, ex.Message);
+                        return new Answer(Command.EkasaLocation, ex.Message);
                     }
                 }
                 catch (Exception ex1)
                 {
                     HandleException(ex1, false);
-                    return new Answer(Command.SetLocation, ex1.Message);
+                    return new Answer(Command.EkasaLocation, ex1.Message);
                 }
             }
         }
@@ -1209,30 +1207,30 @@ namespace Galviren.ProcessingData
         {
             try
             {
-                if (!IsFunctionAllow(Operation.EETDeviceSendData))
-                    return new Answer(Command.SendEETData, Resources.NotSupportedCommand, TraceEventType.Warning);
+                if (!IsFunctionAllow(Operation.EET))
+                    return new Answer(Command.EET, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 var data = (OutputDriver as IEETDevice).SendEETData(cmd.EETData, false);
 
                 // A null or zero ErrorType counts as success and returns the EET data.
-                return data.ErrorType == null || data.ErrorType == 0 ? new Answer(string.Empty, Command.SendEETData) { EETData = data } : new Answer(Command.SendEETData, data.ErrorMessage) { };
+                return data.ErrorType == null || data.ErrorType == 0 ? new Answer(string.Empty, Command.EET) { EETData = data } : new Answer(Command.EET, data.ErrorMessage) { };
             }
             catch (Exception ex)
             {
                 try
                 {
                     if (!TestDeviceReady(false, false))
-                        return new Answer(Command.SendEETData, DeviceState.EventText);
+                        return new Answer(Command.EET, DeviceState.EventText);
                     else
                     {
                         HandleException(ex, false);
-                        return new Answer(Command.SendEETData, ex.Message);
+                        return new Answer(Command.EET, ex.Message);
                     }
                 }
                 catch (Exception ex1)
                 {
                     HandleException(ex1, false);
-                    return new Answer(Command.SendEETData, ex1.Message);
+                    return new Answer(Command.EET, ex1.Message);
                 }
             }
         }
@@ -1244,8 +1242,8 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ITerminal))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.TerminalExecutePayOperation))
-                    return new Answer(Command.PayExecute, Resources.NotSupportedCommand, TraceEventType.Warning);
+                if (!IsFunctionAllow(Operation.PAY))
+                    return new Answer(Command.PAY, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 var answer = (OutputDriver as ITerminal).PayExecute(cmd.PayData);
 
@@ -1253,11 +1251,11 @@ namespace Galviren.ProcessingData
                 // the terminal's data attached, so the till can read the details.
                 if (answer.ErrorType == TraceEventType.Information)
                 {
-                    return new Answer(string.Empty, Command.PayExecute) { PayData = answer };
+                    return new Answer(string.Empty, Command.PAY) { PayData = answer };
                 }
                 else
                 {
-                    return new Answer(Command.PayExecute, answer.ErrorMessage, answer.ErrorType) { PayData = answer };
+                    return new Answer(Command.PAY, answer.ErrorMessage, answer.ErrorType) { PayData = answer };
                 }
             }
             catch (Exception ex)
@@ -1265,17 +1263,17 @@ namespace Galviren.ProcessingData
                 try
                 {
                     if (!TestDeviceReady(false, false))
-                        return new Answer(Command.PayExecute, DeviceState.EventText);
+                        return new Answer(Command.PAY, DeviceState.EventText);
                     else
                     {
                         HandleException(ex, false);
-                        return new Answer(Command.PayExecute, ex.Message);
+                        return new Answer(Command.PAY, ex.Message);
                     }
                 }
                 catch (Exception ex1)
                 {
                     HandleException(ex1, false);
-                    return new Answer(Command.PayExecute, ex1.Message);
+                    return new Answer(Command.PAY, ex1.Message);
                 }
             }
         }
@@ -1287,7 +1285,7 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ITerminal))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.TerminalLinkTest))
+                if (!IsFunctionAllow(Operation.PayLinkTest))
                     return new Answer(Command.PayLinkTest, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 var testOk = (OutputDriver as ITerminal).PayLinkTest();
@@ -1330,7 +1328,7 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ITerminalPrintCopyLast))
                     throw new MessageException(Resources.DeviceNotSupportFunction);
 
-                if (!IsFunctionAllow(Operation.TerminalPrintCopyLast))
+                if (!IsFunctionAllow(Operation.PayPrintCopyLast))
                     return new Answer(Command.PayPrintCopyLast, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 var success = (OutputDriver as ITerminalPrintCopyLast).PayPrintCopyLast();
@@ -1374,7 +1372,7 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ITerminal))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.TerminalExecuteReport))
+                if (!IsFunctionAllow(Operation.PayDayReportTotal))
                     return new Answer(cmd, Resources.PayDayReportNotSupported, TraceEventType.Warning);
 
                 if (!TestDeviceReady(false, false))
@@ -1389,7 +1387,7 @@ namespace Galviren.ProcessingData
                 string info = string.Format(Resources.PayDayReportInfo, LocalResourceManager.GetEnumDescription(cmd));
                 try
                 {
-                    DayReportInfo reportInfo = (OutputDriver as ITerminal).PayDayReport(cmd == Command.PayPayMonthReport);
+                    DayReportInfo reportInfo = (OutputDriver as ITerminal).PayDayReport(cmd == Command.PayDayReportSubTotal);
 
                     GlobalGalviren.ServerManager.LogAction(info);
 
@@ -1463,30 +1461,30 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ICash))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.OpenDrawer))
-                    return new Answer(Command.OpenDrawerPrinter, Resources.NotSupportedCommand, TraceEventType.Warning);
+                if (!IsFunctionAllow(Operation.OpenCashDrawer))
+                    return new Answer(Command.OpenDrawer, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 (OutputDriver as ICash).OpenCashDrawer();
 
                 GlobalGalviren.ServerManager.LogAction(Resources.CommandOpenDrawer);
-                return new Answer(string.Empty, Command.OpenDrawerPrinter);
+                return new Answer(string.Empty, Command.OpenDrawer);
             }
             catch (Exception ex)
             {
                 try
                 {
                     if (!TestDeviceReady(false, false))
-                        return new Answer(Command.OpenDrawerPrinter, DeviceState.EventText);
+                        return new Answer(Command.OpenDrawer, DeviceState.EventText);
                     else
                     {
                         HandleException(ex, false);
-                        return new Answer(Command.OpenDrawerPrinter, ex.Message);
+                        return new Answer(Command.OpenDrawer, ex.Message);
                     }
                 }
                 catch (Exception ex1)
                 {
                     HandleException(ex1, false);
-                    return new Answer(Command.OpenDrawerPrinter, ex1.Message);
+                    return new Answer(Command.OpenDrawer, ex1.Message);
                 }
             }
         }
@@ -1498,18 +1496,18 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is IScaleWeight))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.ScaleWeightRequest))
-                    return new Answer(Command.ScaleExecute, Resources.NotSupportedCommand, TraceEventType.Warning);
+                if (!IsFunctionAllow(Operation.ScaleWeight))
+                    return new Answer(Command.ScaleData, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 var answer = (OutputDriver as IScaleWeight).ScaleExecute(cmd.ScaleData);
 
                 if (answer.ErrorType == TraceEventType.Information)
                 {
-                    return new Answer(string.Empty, Command.ScaleExecute) { ScaleData = answer };
+                    return new Answer(string.Empty, Command.ScaleData) { ScaleData = answer };
                 }
                 else
                 {
-                    return new Answer(Command.ScaleExecute, answer.ErrorMessage, answer.ErrorType) { ScaleData = answer };
+                    return new Answer(Command.ScaleData, answer.ErrorMessage, answer.ErrorType) { ScaleData = answer };
                 }
             }
             catch (Exception ex)
@@ -1517,17 +1515,17 @@ namespace Galviren.ProcessingData
                 try
                 {
                     if (!TestDeviceReady(false, false))
-                        return new Answer(Command.ScaleExecute, DeviceState.EventText);
+                        return new Answer(Command.ScaleData, DeviceState.EventText);
                     else
                     {
                         HandleException(ex, false);
-                        return new Answer(Command.ScaleExecute, ex.Message);
+                        return new Answer(Command.ScaleData, ex.Message);
                     }
                 }
                 catch (Exception ex1)
                 {
                     HandleException(ex1, false);
-                    return new Answer(Command.ScaleExecute, ex1.Message);
+                    return new Answer(Command.ScaleData, ex1.Message);
                 }
             }
         }
@@ -1686,7 +1684,7 @@ namespace Galviren.ProcessingData
             if (!(OutputDriver is ICash))
                 throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-            if (!IsFunctionAllow(Operation.GetLastBillNo))
+            if (!IsFunctionAllow(Operation.ReadLastBillNo))
                 return 0;
 
             if (testDevice)
@@ -1769,29 +1767,29 @@ namespace Galviren.ProcessingData
                     text = text.Replace("€", "EUR");
                 }
 
-                if (!IsFunctionAllow(Operation.DisplayText))
-                    return new Answer(Command.DisplayText, string.Empty, TraceEventType.Information);
+                if (!IsFunctionAllow(Operation.DisplayShowText))
+                    return new Answer(Command.DisplayShowText, string.Empty, TraceEventType.Information);
 
                 (OutputDriver as ICustomerDisplay).DisplayText(position, text);
 
-                return new Answer(string.Empty, Command.DisplayText);
+                return new Answer(string.Empty, Command.DisplayShowText);
             }
             catch (Exception ex)
             {
                 try
                 {
                     if (!TestDeviceReady(false, false))
-                        return new Answer(Command.DisplayText, DeviceState.EventText);
+                        return new Answer(Command.DisplayShowText, DeviceState.EventText);
                     else
                     {
                         HandleException(ex, false);
-                        return new Answer(Command.DisplayText, ex.Message);
+                        return new Answer(Command.DisplayShowText, ex.Message);
                     }
                 }
                 catch (Exception ex1)
                 {
                     HandleException(ex1, false);
-                    return new Answer(Command.DisplayText, ex1.Message);
+                    return new Answer(Command.DisplayShowText, ex1.Message);
                 }
             }
         }
@@ -1803,7 +1801,7 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ICustomerDisplay))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.DisplayTextToDisplay))
+                if (!IsFunctionAllow(Operation.DisplayData))
                     return new Answer(cmd.Command, string.Empty, TraceEventType.Information);
 
                 if(GlobalGalviren.IsDebugMSS)
@@ -1846,7 +1844,7 @@ namespace Galviren.ProcessingData
                 if (GlobalGalviren.IsDebugMSS)
                     GlobalGalviren.ServerManager.LogAction(string.Format("DisplayDoklad: {0}", cmd.ScreenData?.DisplayBill?.DocumentName));
 
-                (OutputDriver as ICustomerScreen).DisplayBill(cmd.ScreenData?.DisplayBill, cmd.ScreenData?.Operation ?? DisplayOperation.OperationClose);
+                (OutputDriver as ICustomerScreen).DisplayBill(cmd.ScreenData?.DisplayBill, cmd.ScreenData?.Operation ?? DisplayOperation.All);
 
                 return new Answer(string.Empty, cmd.Command);
             }
@@ -1890,29 +1888,29 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ICustomerDisplay))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.DisplayDemo))
-                    return new Answer(Command.DisplayShowDemo, string.Empty, TraceEventType.Information);
+                if (!IsFunctionAllow(Operation.DisplayRunDemo))
+                    return new Answer(Command.DisplayRunDemo, string.Empty, TraceEventType.Information);
 
                 (OutputDriver as ICustomerDisplay).DisplayRunDemo();
 
-                return new Answer(string.Empty, Command.DisplayShowDemo);
+                return new Answer(string.Empty, Command.DisplayRunDemo);
             }
             catch (Exception ex)
             {
                 try
                 {
                     if (!TestDeviceReady(false, false))
-                        return new Answer(Command.DisplayShowDemo, DeviceState.EventText);
+                        return new Answer(Command.DisplayRunDemo, DeviceState.EventText);
                     else
                     {
                         HandleException(ex, false);
-                        return new Answer(Command.DisplayShowDemo, ex.Message);
+                        return new Answer(Command.DisplayRunDemo, ex.Message);
                     }
                 }
                 catch (Exception ex1)
                 {
                     HandleException(ex1, false);
-                    return new Answer(Command.DisplayShowDemo, ex1.Message);
+                    return new Answer(Command.DisplayRunDemo, ex1.Message);
                 }
             }
         }
@@ -2007,7 +2005,7 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ICash))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.IsTestMode))
+                if (!IsFunctionAllow(Operation.GetTestModeState))
                     return false;
 
                 if (OutputDriver != null)
@@ -2058,7 +2056,7 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ICash))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.GetLastBillNo))
+                if (!IsFunctionAllow(Operation.ReadLastBillNo))
                     return new Answer(cmd.Command, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 if (!TestDeviceReady(false, false))
@@ -2130,7 +2128,7 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ICashEKasa))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.SendDataNow))
+                if (!IsFunctionAllow(Operation.EKasaSend))
                     return new Answer(cmd.Command, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 if (!TestDeviceReady(false, false))
@@ -2154,7 +2152,7 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ICashEKasa))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.SendDataNowX))
+                if (!IsFunctionAllow(Operation.EKasaSendX))
                     return new Answer(cmd.Command, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 if (!TestDeviceReady(false, false))
@@ -2296,22 +2294,22 @@ namespace Galviren.ProcessingData
                 if (!(OutputDriver is ICashEKasa))
                     throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
-                if (!IsFunctionAllow(Operation.GetUnprocessedRequests))
-                    return new Answer(Command.GetUnprocessedRequests, Resources.NotSupportedCommand, TraceEventType.Warning);
+                if (!IsFunctionAllow(Operation.EKasaUnprocessedRequests))
+                    return new Answer(Command.EKasaUnprocessedRequests, Resources.NotSupportedCommand, TraceEventType.Warning);
 
                 if (!TestDeviceReady(false, false))
-                    return new Answer(Command.GetUnprocessedRequests, DeviceState.EventText);
+                    return new Answer(Command.EKasaUnprocessedRequests, DeviceState.EventText);
 
                 int count = (OutputDriver as ICashEKasa).GetUnprocessedRequestsCount();
 
                 GlobalGalviren.HandleMessage(TraceEventType.Information, string.Format("Počet nespracovaných offline dokladov. {0}", count), showMsg);
 
-                return new Answer(count.ToString(), Command.GetUnprocessedRequests);
+                return new Answer(count.ToString(), Command.EKasaUnprocessedRequests);
             }
             catch (Exception ex)
             {
                 HandleException(ex, showMsg);
-                return new Answer(Command.GetUnprocessedRequests, ex.Message);
+                return new Answer(Command.EKasaUnprocessedRequests, ex.Message);
             }
         }
 
@@ -2416,7 +2414,7 @@ namespace Galviren.ProcessingData
         /// </summary>
         public bool IsPossiblePOSServerClient(Operation operation)
         {
-            if (operation == Operation.TestDevice)
+            if (operation == Operation.PortOpen)
                 return true;
 
             return IsPossibleServerDevice(operation);

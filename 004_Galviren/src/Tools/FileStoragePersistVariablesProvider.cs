@@ -1,7 +1,8 @@
 using Galviren;
 using Newtonsoft.Json;
+using System.IO;
 
-namespace Galviren.Tools;
+namespace Galviren.Storage;
 
 /// <summary>
 /// Class FileStoragePersistVariablesProvider.

@@ -3,7 +3,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 
-namespace Galviren.Tools
+namespace Galviren.Storage
 {
     public class SecurePassword
     {

@@ -88,7 +88,7 @@ internal static class LanTransportSelector
 
             // Work on a clone so the caller's config keeps its own transport settings.
             var cfg = (POSClientConfig)config.Clone();
-            cfg.ClientType = CommClientType.HTTP;
+            cfg.ClientType = CommClientType.HttpServer;
             cfg.UseHttp = true;
             cfg.UseHttps = string.Equals(scheme, SchemeHttps, StringComparison.Ordinal);
             cfg.ServerPath = HttpApiPath;
@@ -99,7 +99,7 @@ internal static class LanTransportSelector
 
             var args = new GalvirenGlobalEvents.InitClientArgs
             {
-                ClientType = CommClientType.HTTP,
+                ClientType = CommClientType.HttpServer,
                 Config = cfg,
                 Driver = driver,
                 OpenImmediate = openImmediate,

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using Tools.ConvertObjects;
 using Galviren.Devices.ServerService;
 using System.Xml.Serialization;
-using Microsoft.Extensions.Logging;
 using System.Diagnostics;
 using Tools.Exception;
 using Galviren.ProcessingData;
@@ -94,9 +93,8 @@ namespace Galviren.Devices.ServerService
 
                 // When the message holds a text framed by two "|**| " markers, only the framed
                 // part is handed to the output device, and the original exception is kept as its
-                // inner exception. If only one marker is present, Substring gets a negative length
-                // and throws out of this catch block.
-                if (exc != null && exc.Message.IndexOf("|**| ") >= 0)
+                // inner exception. A message with a single marker is kept whole.
+                if (exc != null && exc.Message.IndexOf("|**| ") >= 0 && exc.Message.IndexOf("|**| ") != exc.Message.LastIndexOf("|**| "))
                 {
                     exc = new Exception(exc.Message.Substring(exc.Message.IndexOf("|**| ") + "|**| ".Length, exc.Message.IndexOf("|**| ", exc.Message.IndexOf("|**| ") + "|**| ".Length) - exc.Message.IndexOf("|**| ") - "|**| ".Length), exc);
                 }
@@ -166,7 +164,7 @@ namespace Galviren.Devices.ServerService
                 }
                 else
                 {
-                    OutputDevice.DeviceState.SetState(Galviren.Properties.Resources.MSS_ConnectionFailed4, TraceEventType.Error, false);
+                    OutputDevice.DeviceState.SetState(Galviren.Properties.Resources.MSS_ConnectionFailed4, TraceEventType.Error, false, false);
                 }
 
                 return ret;
@@ -183,7 +181,7 @@ namespace Galviren.Devices.ServerService
             catch (Exception exc)
             {
 
-                if (exc != null && exc.Message.IndexOf("|**| ") >= 0)
+                if (exc != null && exc.Message.IndexOf("|**| ") >= 0 && exc.Message.IndexOf("|**| ") != exc.Message.LastIndexOf("|**| "))
                 {
                     exc = new Exception(exc.Message.Substring(exc.Message.IndexOf("|**| ") + "|**| ".Length, exc.Message.IndexOf("|**| ", exc.Message.IndexOf("|**| ") + "|**| ".Length) - exc.Message.IndexOf("|**| ") - "|**| ".Length), exc);
                 }
@@ -334,7 +332,7 @@ namespace Galviren.Devices.ServerService
         /// </summary>
         public static POSClient GetNewClient(bool openImmediate, POSClientConfig config, OutputDevice outputDevice, POSServerDevice driver) 
         {
-            if (config is null || config.ClientType == CommClientType.Unknown)
+            if (config is null || config.ClientType == CommClientType.None)
             {
                 throw new MessageException(Galviren.Properties.Resources.MSS_ConnectionSetupIssue);
             }
@@ -383,9 +381,9 @@ namespace Galviren.Devices.ServerService
                         config.ServerIP,
                         config.ServerPort,
                         netTcpEx.Message),
-                    trayMessage: false,
-                    sendTelegram: false,
-                    sender: "LAN");
+                    showMsg: false,
+                    showBalon: false,
+                    deviceCodeOrType: "LAN");
 
                 POSClient? httpClient = LanTransportSelector.TryCreateHttpClient(
                     openImmediate, config, outputDevice, driver, out _);
@@ -432,7 +430,7 @@ namespace Galviren.Devices.ServerService
         /// </summary>
         internal void ThrowEx(Exception ex)
         {
-            if (ex is not null && ex.Message.IndexOf("|**| ") >= 0)
+            if (ex is not null && ex.Message.IndexOf("|**| ") >= 0 && ex.Message.IndexOf("|**| ") != ex.Message.LastIndexOf("|**| "))
             {
                 ex = new Exception(ex.Message.Substring(ex.Message.IndexOf("|**| ") + "|**| ".Length, ex.Message.IndexOf("|**| ", ex.Message.IndexOf("|**| ") + "|**| ".Length) - ex.Message.IndexOf("|**| ") - "|**| ".Length), ex);
             }
@@ -452,7 +450,7 @@ namespace Galviren.Devices.ServerService
             }
             catch (Exception exc)
             {
-                if (exc != null && exc.Message.IndexOf("|**| ") >= 0)
+                if (exc != null && exc.Message.IndexOf("|**| ") >= 0 && exc.Message.IndexOf("|**| ") != exc.Message.LastIndexOf("|**| "))
                 {
                     exc = new Exception(exc.Message.Substring(exc.Message.IndexOf("|**| ") + "|**| ".Length, exc.Message.IndexOf("|**| ", exc.Message.IndexOf("|**| ") + "|**| ".Length) - exc.Message.IndexOf("|**| ") - "|**| ".Length), exc);
                 }

@@ -10,10 +10,11 @@ using Tools.ComponentModel.Design;
 using System.Xml.Serialization;
 using System.Runtime.InteropServices;
 
-using Galviren.Classes.ProcessingData;
 using Galviren.Properties;
+using Galviren.UI;
+using Newtonsoft.Json;
 
-namespace Galviren.Classes.Device.ServerService
+namespace Galviren.Devices.ServerService
 {
     [ComVisible(false)]
     public class POSClientConfig : BindableBase, IConfigDevice, ICloneable, IDynamicAttributeManager
@@ -33,15 +34,47 @@ namespace Galviren.Classes.Device.ServerService
         [OrderProperty(100)]
         [LocalizedCategory(CategoryBasicPrefix, CategoryBasic)]
         [LocalizedDescription("POSClientConfig_ServerUrlDesc")]
-        public Uri ServerUrl => new UriBuilder(Uri.UriSchemeNetTcp, ServerIP, ServerPort, "/lorviTo/POSServer").Uri;
+        [JsonIgnore]
+        public Uri ServerUrl { get => serverUrl ?? new UriBuilder(UseHttps ? Uri.UriSchemeHttps : UseHttp ? Uri.UriSchemeHttp : Uri.UriSchemeNetTcp, ServerIP, ServerPort, ServerPath ?? "/lorviTo/POSServer").Uri; set => serverUrl = value; }
+        Uri serverUrl;
 
-        POSClientType clientType = POSClientType.PomServer;
+        [LocalizedDisplayName("POSClientConfig_ServerPath")]
+        [OrderProperty(111)]
+        [LocalizedCategory(CategoryBasicPrefix, CategoryBasic)]
+        [LocalizedDescription("POSClientConfig_ServerPathDesc")]
+        [Browsable(false)]
+        public string ServerPath { get; set; }
+
+        [Browsable(false)]
+        public bool UseHttp { get; set; }
+
+        [Browsable(false)]
+        public bool UseHttps { get; set; }
+
+        [Browsable(false)]
+        public string DeviceName { get; set; }
+
+        [LocalizedDisplayName("POSClientConfig_LanTransport")]
+        [OrderProperty(112)]
+        [LocalizedCategory(CategoryBasicPrefix, CategoryBasic)]
+        [LocalizedDescription("POSClientConfig_LanTransportDesc")]
+        [Browsable(true)]
+        public POSClientLanTransport LanTransport { get; set; }
+
+        [LocalizedDisplayName("POSClientConfig_ConfigIsDebug")]
+        [OrderProperty(470)]
+        [LocalizedCategory(CategoryAdvancedPrefix, CategoryAdvanced)]
+        [LocalizedDescription("POSClientConfig_ConfigIsDebugDesc")]
+        [Browsable(true)]
+        public bool IsDebugMode { get; set; }
+
+        CommClientType clientType = CommClientType.PomServer;
         [LocalizedDisplayName("POSClientConfig_ClientType")]
         [OrderProperty(100)]
         [LocalizedCategory(CategoryBasicPrefix, CategoryBasic)]
         [LocalizedDescription("POSClientConfig_ClientType")]
         [Browsable(true)]
-        public POSClientType ClientType { get => clientType; set => clientType = value; }
+        public CommClientType ClientType { get => clientType; set => clientType = value; }
 
         string mirovikServerUrl = "";
 
@@ -203,12 +236,13 @@ namespace Galviren.Classes.Device.ServerService
         /// </summary>
         public void Refresh()
         {
-            bool isWCF = ClientType == POSClientType.WCFServer;
-            bool isMirovik = ClientType == POSClientType.MessagingServer;
+            bool isWCF = ClientType == CommClientType.WCFServer || ClientType == CommClientType.Lan;
+            bool isMirovik = ClientType == CommClientType.MessagingServer;
 
             dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, nameof(ServerIP), isWCF);
             dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, nameof(DnsBackup), isWCF);
             dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, nameof(ServerPort), isWCF);
+            dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, nameof(LanTransport), ClientType == CommClientType.Lan);
             dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, nameof(OpenTimeout2), isWCF && advancedSettings);
             dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, nameof(SendTimeout2), isWCF && advancedSettings);
             dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, nameof(ReceiveTimeout2), isWCF && advancedSettings);

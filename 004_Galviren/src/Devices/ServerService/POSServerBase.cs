@@ -136,7 +136,7 @@ namespace Galviren.Devices.ServerService
       public static CommServerAnswer[] JobCancel(GalvirenJobData jobData, bool waitAnswer = false)
       {
          // Only POSJobCancel commands are handled; a null jobData also lands here.
-         if (jobData?.Command != Command.POSJobCancel) return waitAnswer
+         if (jobData?.Command != Command.JobCancel) return waitAnswer
             ? CreateCommServerAnswer(new MessageException(Galviren.Properties.Resources.JobCancelCommandNotFound, TraceEventType.Error))
             : null; // pouze pozadavky s prikazem JOB.CANCEL
 
@@ -221,7 +221,7 @@ namespace Galviren.Devices.ServerService
          // A new bill number is sent as an extra BillNewId answer after all regular answers, only
          // when it is positive.
          if (retBill is not null && retBill.NewBillNo > 0)
-            commServerAnswers.Add(new CommServerAnswer { Command = Command.BillNewId, BillNoStr = retBill.NewBillNo.ToString() });
+            commServerAnswers.Add(new CommServerAnswer { Command = Command.GetLastBillNo, BillNoStr = retBill.NewBillNo.ToString() });
 
          return commServerAnswers.ToArray();
       }

@@ -4,12 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using Galviren.ProcessingData;
 using Galviren.Properties;
-using Galviren.Transmitting;
 using Tools;
 
 namespace Galviren.Devices.ServerService
 {
-    [ProcessingDataObjectInfo(ProcessingDataObjectGroup.OutputDeviceDriver, OutputDeviceType.POSServer)]
     public class POSServerDevice : IOutputDriver, IDisposable, ICash, ICommServerDevice
     {
         readonly object posClientInitializationLock = new object();
@@ -17,7 +15,7 @@ namespace Galviren.Devices.ServerService
         private IOutputDevice outputDevice;
         private volatile ICommClient posClient;
         System.Version serverVersion = new System.Version(2, 0, 0, 0);
-        private List<Models.POSDevices.DeviceState4> serverDevicesStates;
+        private List<DeviceState4> serverDevicesStates;
 
         public POSServerDevice(OutputDevice outputDevice)
         {
@@ -82,13 +80,13 @@ namespace Galviren.Devices.ServerService
         {
         }
 
-        public List<Models.POSDevices.DeviceState4> ServerDevicesStates
+        public List<DeviceState4> ServerDevicesStates
         {
             get
             {
                 if (serverDevicesStates == null)
                 {
-                    serverDevicesStates = new List<Models.POSDevices.DeviceState4>();
+                    serverDevicesStates = new List<DeviceState4>();
                 }
 
                 return serverDevicesStates;
@@ -101,9 +99,9 @@ namespace Galviren.Devices.ServerService
 
         #region IOutputDriver Members
 
-        public Models.POSDevices.DeviceType DeviceType
+        public DeviceType DeviceType
         {
-            get { return Models.POSDevices.DeviceType.POSServer; }
+            get { return DeviceType.POSServerClient; }
         }
 
         public bool PortOpen
@@ -126,7 +124,7 @@ namespace Galviren.Devices.ServerService
                 }
                 catch (Exception ex)
                 {
-                    this.OutputDevice.HandleException(ex);
+                    this.OutputDevice.HandleException(ex, false);
                 }
                 this.posClient = null;
             }
@@ -146,7 +144,7 @@ namespace Galviren.Devices.ServerService
 
         public bool OpenCashDrawer()
         {
-            return this.SendCommand(Command.OpenCashDrawer, false, true);
+            return this.SendCommand(Command.OpenDrawer, false, true);
         }
 
         public bool SendBill(Bill bill)
@@ -159,7 +157,7 @@ namespace Galviren.Devices.ServerService
             return this.SendCommand(Command.XReport, false, true);
         }
 
-        public Galviren.DataLayer.DayReportInfo DayReport()
+        public DayReportInfo DayReport()
         {
             CommServerAnswer[] calcAnswers = this.SendCommand(Bill.GetCmdTextIdent(Command.DayReport), false, true);
             if (calcAnswers != null && calcAnswers.Length > 0)
@@ -176,7 +174,7 @@ namespace Galviren.Devices.ServerService
             throw new MessageException(Resources.MSS_ConnectionFailed6, System.Diagnostics.TraceEventType.Error, true);
         }
 
-        public Galviren.DataLayer.MonthReportInfo MonthReport()
+        public MonthReportInfo MonthReport()
         {
             CommServerAnswer[] calcAnswers = this.SendCommand(Bill.GetCmdTextIdent(Command.MonthReport), false, true);
             if (calcAnswers != null && calcAnswers.Length > 0)
@@ -263,7 +261,7 @@ namespace Galviren.Devices.ServerService
 
         public bool CopyLastBill()
         {
-            return this.SendCommand(Command.CopyLastBill, false, true);
+            return this.SendCommand(Command.PrintCopyBill, false, true);
         }
 
         public bool SetTime(DateTime dateTime)
@@ -273,12 +271,12 @@ namespace Galviren.Devices.ServerService
 
         public bool CopyLastDayReport()
         {
-            return this.SendCommand(Command.CopyLastDayReport, false, true);
+            return this.SendCommand(Command.CopyDayReport, false, true);
         }
 
         public bool CopyLastMonthReport()
         {
-            return this.SendCommand(Command.CopyLastMonthReport, false, true);
+            return this.SendCommand(Command.CopyMonthReport, false, true);
         }
 
         public JournalStateInfo GetJournalMemoryState()
@@ -305,7 +303,7 @@ namespace Galviren.Devices.ServerService
 
         public void AffirmCurrentInspectionRequest()
         {
-            this.SendCommand(Command.AffirmCurrentInspectionRequest, false, true);
+            this.SendCommand(Command.ConfirmInspectionRequest, false, true);
         }
 
         public bool PrintFreeText(string text)
@@ -349,7 +347,7 @@ namespace Galviren.Devices.ServerService
             }
         }
 
-        public event Models.POSDevices.DeviceState4.ChangeStateHandler ChangeState;
+        public event DeviceState4.ChangeStateHandler ChangeState;
 
         public void DisplayData(DisplayData data)
         {
@@ -381,7 +379,7 @@ namespace Galviren.Devices.ServerService
         CommServerAnswer[] SendCommand(string command, bool showMessage, bool throwEx)
         {
             Bill bill = new Bill();
-            bill.Commands.Add(new CommandDef(true, Command.NoneCommand, 1, null) { CommandText = command });
+            bill.Commands.Add(new CommandDef(true, Command.None, 1, null, true) { CommandText = command });
             if (this.ServerDeviceCodes != null && this.ServerDeviceCodes.Count > 0)
             {
                 bill.DeviceInfo = new DeviceInfo();

@@ -5,15 +5,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 
-using Galviren.Classes.ProcessingData;
 
 #endregion
 
-namespace Galviren.Classes {
+namespace Galviren {
 
     [Serializable]
     [ComVisible(false)]
-    public class ListeningServerState : DeviceState4 {
+    public class CommServerState : DeviceState4 {
 
         #region Fields
 
@@ -26,7 +25,7 @@ namespace Galviren.Classes {
         /// <summary>
         /// Builds the base state with DeviceType.None and the single name "server".
         /// </summary>
-        public ListeningServerState(string message, TraceEventType type, bool serverIsRunning, ListeningServerType serverType)
+        public CommServerState(string message, TraceEventType type, bool serverIsRunning, CommServerType serverType)
             : base(DeviceType.None, new List<string> { "server" }, false, false, message, type, null) {
 
             ServerIsRunning = serverIsRunning;
@@ -39,18 +38,18 @@ namespace Galviren.Classes {
 
         public bool ServerIsRunning {
             get {
-                // Reads as running whenever GlobalGalviren.Embedded is true, whatever was last set,
+                // Reads as running whenever GlobalConfig.Embedded is true, whatever was last set,
                 // so a stopped server can still report true here.
-                return serverIsRunning || GlobalGalviren.Embedded;
+                return serverIsRunning || GlobalConfig.Embedded;
             }
             set {
                 serverIsRunning = value;
             }
         }
 
-        public ListeningServerType ServerType { get; set; }
+        public CommServerType ServerType { get; set; }
 
-        public IListeningServer Server { get; set; }
+        public ICommServer Server { get; set; }
 
         #endregion
 
@@ -73,7 +72,7 @@ namespace Galviren.Classes {
 
         public void SetStateStart() {
 
-            SetState(Properties.Resources.ServerStarted, TraceEventType.Information, true);
+            SetState(Galviren.Models.Devices.Properties.ModelsDevicesResources.ServerStarted, TraceEventType.Information, true);
         }
 
         #endregion
@@ -83,7 +82,7 @@ namespace Galviren.Classes {
         public void SetStateStop() {
 
             // A stop is recorded with Error severity, not Information.
-            SetState(Properties.Resources.ServerStopped, TraceEventType.Error, false);
+            SetState(Galviren.Models.Devices.Properties.ModelsDevicesResources.ServerStopped, TraceEventType.Error, false);
         }
 
         #endregion
@@ -99,19 +98,6 @@ namespace Galviren.Classes {
 
             base.OnChangeState();
         }
-
-        #endregion
-
-        #region HandleException
-
-        /// <summary>
-        /// Passes this state object so the central handler can associate the error with this state.
-        /// </summary>
-        public void HandleException(Exception ex, bool showMsg) =>
-            GlobalGalviren.HandleException((DeviceState4)this, ex, showMsg);
-
-        public void HandleException(Exception ex, bool showMsg, string userMessage) =>
-            GlobalGalviren.HandleException((DeviceState4)this, ex, showMsg, userMessage);
 
         #endregion
 

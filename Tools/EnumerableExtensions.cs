@@ -1,0 +1,13 @@
+namespace Tools
+{
+    /// <summary>
+    /// Collection and text helpers called as extension methods.
+    /// </summary>
+    public static class EnumerableExtensions
+    {
+        /// <summary>True when the sequence is not null and holds an item.</summary>
+        public static bool HasAny<T>(this IEnumerable<T> list) => list != null && list.Any();
+
+        public static bool IsNullOrEmpty(this string value) => string.IsNullOrEmpty(value);
+    }
+}
