@@ -12,7 +12,7 @@ public abstract class DeviceUSBSerialPort
     /// <summary>
     /// Usb串口设备
     /// </summary>
-    protected UsbSerialPort? usbSerialPort;
+    protected UsbSerialPort.UsbSerialPort? usbSerialPort;
 
     /// <inheritdoc/>
     public abstract int UsbVID
@@ -63,7 +63,7 @@ public abstract class DeviceUSBSerialPort
     /// <summary>
     /// 获取到到USB串口 
     /// </summary>
-    public virtual UsbSerialPort? UsbSerialPort
+    public virtual UsbSerialPort.UsbSerialPort? UsbSerialPort
     {
         get
         {

@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Collections.Generic;
 using Galviren.Comm;
+using UsbSerialPort = Galviren.Comm.UsbSerialPort.UsbSerialPort;
 using System.Net.Sockets;
 using System.Runtime.Serialization;
 using Tools;
@@ -285,7 +286,7 @@ namespace Galviren.Devices.Efox
           }
           catch (Exception ex)
           {
-            ex.HandleException();
+            GlobalGalviren.HandleException(ex);
           }
           finally
           {
@@ -1010,9 +1011,9 @@ namespace Galviren.Devices.Efox
     public void OpenTCP()
     {
       if (string.IsNullOrEmpty(Config.IpAddress))
-        throw new CommunicationException(Resources.FPro_CommNotIP, type: System.Diagnostics.TraceEventType.Error) { ErrorCode = 700 };
+        throw new CommunicationException(Resources.FPro_CommNotIP, eventType: System.Diagnostics.TraceEventType.Error) { ErrorCode = 700 };
       if (Config.TcpPort <= 0)
-        throw new CommunicationException(Resources.FPro_CommNotPort, type: System.Diagnostics.TraceEventType.Error) { ErrorCode = 701 };
+        throw new CommunicationException(Resources.FPro_CommNotPort, eventType: System.Diagnostics.TraceEventType.Error) { ErrorCode = 701 };
 
       // isError is set to true on success, so the check at the end throws only when no connect
       // attempt succeeded.
@@ -1033,9 +1034,9 @@ namespace Galviren.Devices.Efox
         catch (SocketException exs)
         {
           if (exs.SocketErrorCode == SocketError.HostNotFound)
-            throw new CommunicationException(string.Format(Resources.FPro_CommIPNotFound, Config.IpAddress, Config.TcpPort), type: System.Diagnostics.TraceEventType.Error) { ErrorCode = 702 };
+            throw new CommunicationException(string.Format(Resources.FPro_CommIPNotFound, Config.IpAddress, Config.TcpPort), eventType: System.Diagnostics.TraceEventType.Error) { ErrorCode = 702 };
           else if (exs.SocketErrorCode == SocketError.TimedOut)
-            throw new CommunicationException(string.Format(Resources.FPro_CommCantConnect, Config.IpAddress, Config.TcpPort), type: System.Diagnostics.TraceEventType.Error) { ErrorCode = 702 };
+            throw new CommunicationException(string.Format(Resources.FPro_CommCantConnect, Config.IpAddress, Config.TcpPort), eventType: System.Diagnostics.TraceEventType.Error) { ErrorCode = 702 };
           else if (exs.SocketErrorCode == SocketError.ConnectionRefused)
           {
             // A refused connection is treated as the device being busy. The connect is retried
@@ -1058,9 +1059,9 @@ namespace Galviren.Devices.Efox
       }
       while (start.AddSeconds(10) > DateTime.Now);
       if (isOccupied)
-        throw new CommunicationException(Resources.FPro_CommDeviceOccupiedTimeout, type: System.Diagnostics.TraceEventType.Error) { ErrorCode = 705 };
+        throw new CommunicationException(Resources.FPro_CommDeviceOccupiedTimeout, eventType: System.Diagnostics.TraceEventType.Error) { ErrorCode = 705 };
       if (!isError)
-        throw new CommunicationException(string.Format(Resources.FPro_CommCantConnect, Config.IpAddress, Config.TcpPort), type: System.Diagnostics.TraceEventType.Error) { ErrorCode = 702 };
+        throw new CommunicationException(string.Format(Resources.FPro_CommCantConnect, Config.IpAddress, Config.TcpPort), eventType: System.Diagnostics.TraceEventType.Error) { ErrorCode = 702 };
     }
     #endregion Open, Close...
     private enum FrameType : int
