@@ -1,11 +1,8 @@
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Galviren.Core;
-using Galviren.Devices.Euro.Elcom;
-using Galviren.Devices.Euro.Elcom.EKasa;
 using Galviren.Models;
 using Galviren.Models.Devices;
-using Galviren.Models.Devices.DeviceConnParams;
 using Galviren.Properties;
 using System;
 using System.Collections.Generic;
@@ -18,8 +15,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml.Serialization;
 using Tools;
-using Tools.Data;
-using Tools.IO;
 using Tools.Windows;
 using Form = System.Windows.Forms.Form;
 

@@ -561,36 +561,27 @@ namespace Galviren.Devices.Euro
             // intervalova pokladnica
             bool isIN = (int)CashType > 11000;
            
+            // the eKasa models (EuroEKasa); the others speak the binary protocol (EuroCash)
+            bool isEKasa = (int)CashType > 10000;
+
             switch (operation)
             {
-                case Operation.None: return false;
-                case Operation.Sale: return true;
-                case Operation.StornoSale: return true;
-                case Operation.PrintIn: return false;
-                case Operation.PrintOut: return false;
-                case Operation.Register: return true;
-                case Operation.CashWithdraw: return true;
-                case Operation.ClosePeriod: return true;
-                case Operation.PrintCopy: return true;
-                case Operation.PaperFeed: return true;
-                case Operation.CashInfo: return true;
-                case Operation.PrintLast: return true;
-                case Operation.OpenDrawer: return true;
-                case Operation.PrintID: return false;
-                case Operation.ReadParams: return true;
-                case Operation.StornoID: return true;
-                case Operation.Message: return true;
-                case Operation.ReadDailyCashInCashOut: return true;
-                case Operation.Debit: return true;
-                case Operation.ReadState: return true;
-                case Operation.SafeMode: return true;
+                case Operation.SaleBill: return true;
+                case Operation.DayReport: return true;
+                case Operation.MonthReport: return !isEKasa;
+                case Operation.XReport: return !isEKasa;
+                case Operation.CopyLastBill: return isEKasa;
+                case Operation.SetTime: return isEKasa;
+                case Operation.OpenCashDrawer: return true;
+                case Operation.ReadLastBillNo: return true;
+                case Operation.CashIn: return true;
+                case Operation.CashOut: return true;
+                case Operation.GetJournalMemoryState: return !isEKasa;
+                case Operation.DisplayShowText: return true;
+                case Operation.DisplayClear: return true;
+                case Operation.DisplayRunDemo: return true;
+                case Operation.DisplayData: return true;
                 case Operation.PrintIntervalReport: return isIN;
-                case Operation.Invoice: return true;
-                case Operation.CashDeposit: return true;
-                case Operation.PrintJournal: return true;
-                case Operation.PrintState: return isIN;
-                case Operation.PrintBasic: return isIN;
-                case Operation.PrintReport: return isIN;
 
                 default: return false;
             }

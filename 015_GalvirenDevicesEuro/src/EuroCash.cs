@@ -289,7 +289,7 @@ namespace Galviren.Devices.Euro
                 this.EuroPacket.EuroComm.ReloadCashInfo(false);
 
                 // ak je to typ tlače faktúry, tak je protocol verzia 40.9 a vyssia..
-                if (bill.BillType == BillType.Invoice)
+                if (bill.BillType == BillType.PaperPayment)
                 {
                     if (EuroComm.CashOptions.CashInfo.ProtocolVersion < 409)
                         throw new MessageException("Aktuálna verzia firmware registračnej pokladnice nepodporuje úhradu faktúry. Pokladnicu je potrebné aktualizovať.");
@@ -301,9 +301,9 @@ namespace Galviren.Devices.Euro
                 // AutomaticReadDph that rate must also exist on the register.
                 foreach (BillItem billItem in bill.BillItems)
                 {
-                    if (billItem.ItemType == ItemType.Total)
+                    if (billItem.ItemType == ItemType.TotalSumar)
                         break;
-                    if (billItem.ItemType == ItemType.SaleItem)
+                    if (billItem.ItemType == ItemType.Normal)
                     {
                         if (!billItem.Dph.HasValue)
                             throw new MessageException(string.Format("Položka '{0}' nemá zadanú hladinu DPH. Predaj nemôže pokračovať.", billItem.Name), TraceEventType.Error);
@@ -326,24 +326,24 @@ namespace Galviren.Devices.Euro
                         decimal sumPrice = 0;
                         foreach (BillItem item in bill.BillItems)
                         {
-                            if (item.ItemType == ItemType.Total)
+                            if (item.ItemType == ItemType.TotalSumar)
                                 break;
                             // Each line is rounded to the display price and quantity precision,
                             // then rounded again at DecimalsRoundPrice, mirroring how the register
                             // computes it. Example with 2/3/2 decimals: 1.234 × 2.0005 gives 1.23
                             // × 2.001 = 2.46123, which rounds to 2.46.
-                            if (item.ItemType == ItemType.SaleItem && item.UnitPrice != 0)
+                            if (item.ItemType == ItemType.Normal && item.UnitPrice != 0)
                             {
                                 decimal m_price = Round(item.UnitPrice ?? 0, DecimalsDispPrice);
                                 decimal m_quantity = Round(item.Quantity ?? 0, DecimalsQuantity);
                                 // On ordinary receipts the sign comes from SpecificationSale
                                 // rather than from the quantity. Invoices keep the quantity's own
                                 // sign.
-                                if (bill.BillType != BillType.Invoice)
+                                if (bill.BillType != BillType.PaperPayment)
                                 {
-                                    if (item.SpecificationSale == SaleItemTask.Sale)
+                                    if (item.SpecificationSale == SaleItemTask.Normal)
                                         m_quantity = Math.Abs(m_quantity);
-                                    else if (item.SpecificationSale == SaleItemTask.Remove || item.SpecificationSale == SaleItemTask.ReturnContainer)
+                                    else if (item.SpecificationSale == SaleItemTask.Storno || item.SpecificationSale == SaleItemTask.NegativeItem)
                                         m_quantity = -Math.Abs(m_quantity);
                                 }
                                 sumPrice += Round(m_price * m_quantity, DecimalsRoundPrice);
@@ -402,9 +402,9 @@ namespace Galviren.Devices.Euro
 
                     if (billItem != null)
                     {
-                        if (billItem.ItemType == ItemType.Total)
+                        if (billItem.ItemType == ItemType.TotalSumar)
                             break;
-                        if (billItem.ItemType == ItemType.SaleItem)
+                        if (billItem.ItemType == ItemType.Normal)
                         {
                             // položku bez názvu preskočím
                             if (string.IsNullOrEmpty(billItem.Name))
@@ -412,19 +412,19 @@ namespace Galviren.Devices.Euro
                                 continue;
                             }
 
-                            if (bill.BillType == BillType.Invoice)
+                            if (bill.BillType == BillType.PaperPayment)
                             {
                                 // invoice
                                 EuroPacket.SaleInvoice(billItem.Name, billItem.UnitPrice ?? 0, billItem.Quantity ?? 0, DecimalsDispPrice, DecimalsQuantity);
                                 sum = sum + (billItem.UnitPrice ?? (billItem.Quantity ?? 0) * 0);
                             }
                             else
-                            if (billItem.SpecificationSale == SaleItemTask.Sale)   // predaj
+                            if (billItem.SpecificationSale == SaleItemTask.Normal)   // predaj
                             {
                                 EuroPacket.SalePLU(billItem.Name, billItem.UnitText, billItem.Dpt, billItem.Dph.Value ?? 0, billItem.UnitPrice ?? 0, billItem.Quantity ?? 0, billItem.PLU ?? 0, DecimalsDispPrice, DecimalsQuantity, CommandType.SalePLU, billItem.ReturnableContainer);
                                 sum += billItem.UnitPrice ?? (billItem.Quantity ?? 0) * 0;
                             }
-                            else if (billItem.SpecificationSale == SaleItemTask.Remove || billItem.SpecificationSale == SaleItemTask.ReturnContainer) // storno
+                            else if (billItem.SpecificationSale == SaleItemTask.Storno || billItem.SpecificationSale == SaleItemTask.NegativeItem) // storno
                             {
                                 // Removals and returned containers are sent as RefundPLU with
                                 // absolute price and quantity. The direction comes from the
@@ -555,7 +555,7 @@ namespace Galviren.Devices.Euro
 
             // Payments in the primary currency use the Primary command, and any other symbol uses
             // Country.
-            EuroPacket.SendPaid(payment.MediumOfPayment, payment.PaymentValue, payment.CurrencySymbol == GlobalGalviren.PrimaryCurrencySymbol ? CurrencyCommand.Primary : CurrencyCommand.Country, bill.CreditCardNo, DecimalsShowPrice);
+            EuroPacket.SendPaid(payment.MediumOfPayment, payment.PaymentValue, payment.CurrencySymbol == GlobalGalviren.PrimaryCurrencySymbol ? CurrencyCommand.Basic : CurrencyCommand.Second, bill.CreditCardNo, DecimalsShowPrice);
 
             payed += payment.PaymentValue;
             wasSend = true;
@@ -1341,7 +1341,7 @@ namespace Galviren.Devices.Euro
         /// <returns></returns>
         public bool CopyLastBill()
         {
-            return true;
+            throw new MessageException("Funkcia nie je podporovaná.");
         }
 
         /// <summary>
@@ -1350,7 +1350,14 @@ namespace Galviren.Devices.Euro
         /// <returns></returns>
         public int GetLastBillNo()
         {
-            return 0;
+            try
+            {
+                return EuroPacket.ReadSystemFlag().LastBillNo;
+            }
+            finally
+            {
+                PortOpen = false;
+            }
         }
 
         /// <summary>
@@ -1369,12 +1376,12 @@ namespace Galviren.Devices.Euro
         /// <returns></returns>
         public bool SetTime(DateTime dateTime)
         {
-            return true;
+            throw new MessageException("Funkcia nie je podporovaná.");
         }
 
         public DeviceType DeviceType
         {
-            get { return DeviceType.EuroCash; }
+            get { return DeviceType.ElcomReg; }
         }
 
         public bool CopyLastDayReport()

@@ -13,13 +13,11 @@ using System.Xml.Serialization;
 using Newtonsoft.Json;
 using Galviren;
 using Galviren.Comm;
-using Galviren.Comm.Devices;
-using Galviren.Comm.Devices.PC;
 using Galviren.Core;
-using Galviren.Data;
 using Galviren.Models.Devices;
 using Tools;
 using Tools.ComponentModel;
+using Tools.Enums;
 using Tools.Windows.Forms;
 
 namespace Galviren.Devices.Euro
@@ -219,12 +217,12 @@ namespace Galviren.Devices.Euro
                 return;
             // The caller's list is copied first so that later changes to it cannot alter the
             // cached header.
-            header = header.CloneList();
+            header = GlobalGalviren.CloneList(header);
             // The cache check compares only the table and the column count, not the column names.
             // Two different headers of equal length for the same table are treated as identical.
             if ((this.lastHeaderTableType == table) && (this.lastHeaderList != null) && (this.lastHeaderList.Count == header.Count))
                 return;
-            var list = header.CloneList();
+            var list = GlobalGalviren.CloneList(header);
             list.Insert(0, table.ToString());
             SendCommand("SETHEAD", list.ToArray());
             ReceiveBool();
@@ -272,7 +270,7 @@ namespace Galviren.Devices.Euro
         {
             // The wire order is table, then record id, then the values. Both are inserted at
             // position zero, so the table goes in last.
-            var list = data.CloneList();
+            var list = GlobalGalviren.CloneList(data);
             list.Insert(0, recordId.ToString());
             list.Insert(0, table.ToString());
             SendCommand("SETREC", list.ToArray());
@@ -330,7 +328,7 @@ namespace Galviren.Devices.Euro
         {
             // Copies the parameters so the report type can be prepended without touching the
             // caller's array.
-            var ss = parameters.ToList().CloneList();
+            var ss = GlobalGalviren.CloneList(parameters.ToList());
 
             ss.Insert(0, reportType.ToString());
             SendCommand("MAKEREPORT", ss.Select(x => (object)x).ToArray());
@@ -355,7 +353,7 @@ namespace Galviren.Devices.Euro
             // DATE and TIME are joined before parsing. For example "241223" and "1530" become
             // "2412231530", which parses to 24.12.2023 15:30. Seconds are not stored by the
             // device.
-            return (list.GetValue("DATE") + list.GetValue("TIME")).ConvertToDateTime("ddMMyyHHmm");
+            return ToolsLocal.ConvertToDateTime(list.GetValue("DATE") + list.GetValue("TIME"), "ddMMyyHHmm");
         }
 
         void LowSetDateTime(DateTime time)
@@ -671,16 +669,16 @@ namespace Galviren.Devices.Euro
             var tmp = 'I';
             switch (customerIdType)
             {
-                case CustomerIDType.Ico:
+                case CustomerIDType.ICO:
                     tmp = 'C';
                     break;
-                case CustomerIDType.Dic:
+                case CustomerIDType.DIC:
                     tmp = 'D';
                     break;
-                case CustomerIDType.IcDPH:
+                case CustomerIDType.ICDPH:
                     tmp = 'P';
                     break;
-                case CustomerIDType.Id:
+                case CustomerIDType.Others:
                 default:
                     break;
             }
@@ -696,7 +694,7 @@ namespace Galviren.Devices.Euro
             SendCommand("MEDIUMIN", val, pokladnik, text);
             ReceiveBool();
         }
-        void LowMediumOut(decimal val, string text, string pokladnik = "", Galviren.Models.Devices.MediumOfPayment? mop = Galviren.Models.Devices.MediumOfPayment.Hotovost)
+        void LowMediumOut(decimal val, string text, string pokladnik = "", MediumOfPayment? mop = MediumOfPayment.Cash)
         {
             if (string.IsNullOrEmpty(pokladnik))
                 pokladnik = "";
@@ -704,7 +702,7 @@ namespace Galviren.Devices.Euro
             var tmp2 = 'C';
             switch (mop)
             {
-                case Galviren.Models.Devices.MediumOfPayment.Card:
+                case MediumOfPayment.CreditCard:
                     tmp2 = 'E';
                     break;
                 default:
@@ -1921,7 +1919,7 @@ namespace Galviren.Devices.Euro
             ReadPLU(min: 1, countPLU: 30);
         }
 
-        public DeviceType DeviceType => DeviceType.EC;
+        public DeviceType DeviceType => DeviceType.ElcomReg;
 
         public string MyDeviceName => Config.CashType.GetDescription();
         #endregion
@@ -1993,7 +1991,7 @@ namespace Galviren.Devices.Euro
 
             // 50 Smart and 50 Cash accept only invoice payments. Every other bill type is rejected
             // before connecting.
-            if (bill.BillType != Models.Enums.BillType.Invoice && (this.DeviceInfoData.DeviceType == CashType.EuroF50Smart || this.is50Cash))
+            if (bill.BillType != BillType.PaperPayment && (this.DeviceInfoData.DeviceType == CashType.EuroF50Smart || this.is50Cash))
                 throw new MessageException("Euro 50 Smart nepodporuje online predaj. Len úhradu faktúry.");
 
             Connect();
@@ -2009,18 +2007,18 @@ namespace Galviren.Devices.Euro
                 {
                     if (itm == null)
                         continue;
-                    if (itm.ItemType != Models.Enums.ItemType.Normal)
+                    if (itm.ItemType != ItemType.Normal)
                         continue;
-                    if (itm.SpecificationSale == Models.Enums.SaleItemTask.Online_Sale)
+                    if (itm.SpecificationSale == SaleItemTask.Normal)
                         isSale = true;
-                    if (itm.SpecificationSale == Models.Enums.SaleItemTask.Online_Return)
+                    if (itm.SpecificationSale == SaleItemTask.Storno)
                         isReturn = true;
 
                     // The first negative, non-container item that carries a cancel link supplies
                     // the original document reference for a return receipt.
                     if (itm.Quantity < 0 && String.IsNullOrEmpty(storneLinkCode) && !itm.ReturnableContainer && !String.IsNullOrEmpty(itm.CanceledLink))
                         storneLinkCode = itm.CanceledLink;
-                    if (bill.BillType == Models.Enums.BillType.Invoice && tmpBillItem == null)
+                    if (bill.BillType == BillType.PaperPayment && tmpBillItem == null)
                         tmpBillItem = itm;
                 }
 
@@ -2031,7 +2029,7 @@ namespace Galviren.Devices.Euro
 
                 if (eKasa)
                 {
-                    if (bill.BillType == Models.Enums.BillType.Invoice)
+                    if (bill.BillType == BillType.PaperPayment)
                     {
                         // On eKasa the whole invoice is registered from the first normal item
                         // only. The item loop below then sends nothing for invoice lines.
@@ -2058,8 +2056,8 @@ namespace Galviren.Devices.Euro
                     if (!string.IsNullOrEmpty(bill?.EKasaData?.email))
                         LowSetEmail(bill.EKasaData.email);
 
-                    if (!string.IsNullOrEmpty(bill?.CustomerData?.kod) && bill?.CustomerData?.typKod > Models.Enums.CustomerIDType.None)
-                        LowSetCustomer(bill?.CustomerData?.typKod ?? Models.Enums.CustomerIDType.None, bill.CustomerData.kod);
+                    if (!string.IsNullOrEmpty(bill?.CustomerData?.kod) && bill?.CustomerData?.typKod > CustomerIDType.None)
+                        LowSetCustomer(bill?.CustomerData?.typKod ?? CustomerIDType.None, bill.CustomerData.kod);
                 }
 
 
@@ -2076,10 +2074,10 @@ namespace Galviren.Devices.Euro
                     OnShowProgress(10 + (recNo * 75 / bill.BillItems.Count));
 
                     // An End item stops processing, so items after it are never sent.
-                    if (itm.ItemType == Models.Enums.ItemType.End)
+                    if (itm.ItemType == ItemType.TotalSumar)
                         break;
 
-                    if (itm.ItemType != Models.Enums.ItemType.Normal)
+                    if (itm.ItemType != ItemType.Normal)
                         continue;
 
                     var vatSend = itm.Price ?? 0;
@@ -2112,7 +2110,7 @@ namespace Galviren.Devices.Euro
                     VatEntryType? vatType = null;
                     if (itm.ReturnableContainer)
                         vatType = VatEntryType.CONTAINER;
-                    else if (bill.BillType == Models.Enums.BillType.Invoice)
+                    else if (bill.BillType == BillType.PaperPayment)
                         vatType = VatEntryType.INCOICE;
 
                     // Containers need a CONTAINER tax group and invoices an invoice group.
@@ -2122,7 +2120,7 @@ namespace Galviren.Devices.Euro
                     var name = itm.Name;
 
                     //ak ide o fakturu, tak sa tolko nepise doklad, ale len fakturovany text
-                    if (bill.BillType == Models.Enums.BillType.Invoice)
+                    if (bill.BillType == BillType.PaperPayment)
                     {
                         if (!eKasa)
                         {
@@ -2178,10 +2176,10 @@ namespace Galviren.Devices.Euro
 
                         // Medium 999, other receivables and non-positive amounts are never sent to
                         // the register.
-                        if (itm.MediumOfPayment == MediumOfPayment.Cislo999 || itm.PaymentValue <= 0)
+                        if (itm.MediumOfPayment == MediumOfPayment.None || itm.PaymentValue <= 0)
                             continue;
 
-                        if (itm.MediumOfPayment == MediumOfPayment.InaPohladavka)
+                        if (itm.MediumOfPayment == MediumOfPayment.Credit)
                             continue;
 
                         LowSendPayment(itm.PaymentValue, GetModeOfPaymentId(itm.MediumOfPayment), CurrencyType.National, "");
@@ -2213,7 +2211,7 @@ namespace Galviren.Devices.Euro
                 {
                     BillNo = bill.NewBillNo,
                     IsError = false,
-                    Command = Command.SendBill,
+                    Command = Command.Sale,
                     DeviceIsReady = true,
                     EventType = TraceEventType.Information,
                     EventTypeApp = TraceEventType.Information,
@@ -2259,7 +2257,7 @@ namespace Galviren.Devices.Euro
                     var count = bill.CountOfCopies ?? 0;
                     // Invoices without an explicit copy count fall back to the configured
                     // automatic copy count.
-                    if (count < 1 && bill.BillType == Models.Enums.BillType.Invoice && config.AutoInvoicePaperCopy > 0)
+                    if (count < 1 && bill.BillType == BillType.PaperPayment && config.AutoInvoicePaperCopy > 0)
                         count = config.AutoInvoicePaperCopy;
                     for (int i = 0; i < count; i++)
                     {
@@ -2282,16 +2280,16 @@ namespace Galviren.Devices.Euro
             {
                 // Mobile payments are sent as cash. Vouchers, cheques and SafePay are sent as
                 // checks, and any unmapped medium as cash.
-                case MediumOfPayment.MobilePayment:
-                case MediumOfPayment.Hotovost:
+                case MediumOfPayment.QRTransaction:
+                case MediumOfPayment.Cash:
                     return TenderType.Cash;
-                case MediumOfPayment.Poukazka:
-                case MediumOfPayment.Cek:
+                case MediumOfPayment.EatTicket:
+                case MediumOfPayment.Cheque:
                     return TenderType.Check;
-                case MediumOfPayment.Bezhotovostny:
-                case MediumOfPayment.Card:
+                case MediumOfPayment.BankTransaction:
+                case MediumOfPayment.CreditCard:
                     return TenderType.Card;
-                case MediumOfPayment.SafePay:
+                case MediumOfPayment.Credit:
                     return TenderType.Check;
                 default:
                     return TenderType.Cash;
@@ -2466,7 +2464,7 @@ namespace Galviren.Devices.Euro
                 result.DocumentDate = doc.Day;
                 if (eKasa)
                 {
-                    result.EKasaData = new EKasaData(EKasaSaleMode.ElektronicQueue, null, doc.UID, doc.OKP);
+                    result.EKasaData = new EKasaData(EKasaSaleMode.Send, 0, doc.UID, doc.OKP, null, null, null, null, null);
                     if (doc.ErrorCode != 0)
                     {
                         // The movement is already recorded on the device. This only reports that
@@ -2496,7 +2494,7 @@ namespace Galviren.Devices.Euro
                 result.DocumentDate = doc.Day;
                 if (eKasa)
                 {
-                    result.EKasaData = new EKasaData(EKasaSaleMode.ElektronicQueue, null, doc.UID, doc.OKP);
+                    result.EKasaData = new EKasaData(EKasaSaleMode.Send, 0, doc.UID, doc.OKP, null, null, null, null, null);
                     if (doc.ErrorCode != 0)
                     {
                         throw new MessageException(doc.ErrorMessage, TraceEventType.Error, true);

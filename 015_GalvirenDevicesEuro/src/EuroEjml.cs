@@ -19,6 +19,22 @@ namespace Galviren.Devices.Euro
         StornoPLU = 6
     }
 
+    /// <summary>
+    /// Bytes of the GSM200 test frames (EuroCash.TestSale200/TestEnd200), as in the Euro2000M frames of clsPacket:
+    /// the DPT byte of an item (0x60 + DPT 1) and the end-of-receipt byte.
+    /// </summary>
+    [ComVisible(false)]
+    public enum SaleSpecificationSale
+    {
+        Sale = 0x61
+    }
+
+    [ComVisible(false)]
+    public enum ReservedSirial999
+    {
+        Status = 3
+    }
+
     [ComVisible(false)]
     public enum CurrencyCommand
     {
@@ -339,7 +355,23 @@ namespace Galviren.Devices.Euro
 
         [Description("Euro 500 FP F")]
         [Browsable(false)]
-        EuroF500FP = 80
+        EuroF500FP = 80,
+
+        // Older names that ConfigRegElcom.CashType turns into the models above; their stored numbers are not known.
+        [Browsable(false)]
+        EuroF2100TE_UNDEF = 90,
+        [Browsable(false)]
+        EuroF2100TE_v2_55 = 91,
+        [Browsable(false)]
+        EuroF100T_FISCAL = 92,
+        [Browsable(false)]
+        EuroF200TX_FISCALOP2 = 93,
+        [Browsable(false)]
+        EuroF200TE_FISCALOP2 = 94,
+        [Browsable(false)]
+        EuroF2100TE_v2 = 95,
+        [Browsable(false)]
+        EuroF200TX_v2 = 96
     }
 
 

@@ -24,7 +24,7 @@ namespace Galviren.Devices.Euro
             if (configDevice != null)
                 return;
 
-            if (deviceType == DeviceType.CentrumEA)
+            if (deviceType == DeviceType.ElcomReg)
             {
                 configDevice = new ConfigRegElcom();
             }
@@ -46,7 +46,7 @@ namespace Galviren.Devices.Euro
             if (driver != null)
                 return;
 
-            if (deviceType == DeviceType.CentrumEA)
+            if (deviceType == DeviceType.ElcomReg)
             {
                 if (configDevice.ConfigDeviceInternal is ConfigRegElcom)
                 {

@@ -418,6 +418,7 @@ namespace Galviren.Devices.Euro
             if (CashOptions.CashInfo == null)
             {
                 CashOptions.CashInfo = ReadInfo();
+                Config.CashInfo = CashOptions.CashInfo;
             }
 		}
 

@@ -147,7 +147,7 @@ namespace Galviren.Devices.Euro
         /// <param name="currencyCommand"></param>
         /// <param name="creditCardNo"></param>
         /// <param name="showDecimalsPrice"></param>
-        internal void SendPaid(MediumOfPayment paymentMode, decimal price, CurrencyCommand currencyCommand, int creditCardNo, int showDecimalsPrice)
+        internal void SendPaid(MediumOfPayment paymentMode, decimal price, CurrencyCommand currencyCommand, string creditCardNo, int showDecimalsPrice)
         {
             this.EuroComm.CashOptions.CanCommand(Commnad.OnLine);
 
@@ -173,11 +173,11 @@ namespace Galviren.Devices.Euro
                 /*20*/priceHigh,
                 /*21*/priceLowe,
                 /*22*/priceIntMant,
-                /*23*/(paymentMode == MediumOfPayment.EC_Card || paymentMode == MediumOfPayment.DebitCard) ? 1 : ((paymentMode == MediumOfPayment.CreditCard || paymentMode == MediumOfPayment.CreditCardOnline) ? 2 : 0),
+                /*23*/(paymentMode == MediumOfPayment.BankTransaction || paymentMode == MediumOfPayment.BankTransaction) ? 1 : ((paymentMode == MediumOfPayment.CreditCard || paymentMode == MediumOfPayment.CreditCard) ? 2 : 0),
                 /*24*/(int)currencyCommand
             };
 
-            data.AddRange(GetCashText(creditCardNo.ToString(), 19));
+            data.AddRange(GetCashText(creditCardNo ?? "", 19));
 
             var length = this.GetLengthOnlinePacket();
 
@@ -608,7 +608,7 @@ namespace Galviren.Devices.Euro
         /// </summary>
         internal void SendPLUWithQuantity(PLUCollection pluCollection, int priceDispDecimals, int decimalsShowPrice)
         {
-            var commnad = this.EuroComm.CashOptions.HasQuantityStock ? Commnad.SendPLUWithQuantity : Commnad.SendPLUWithoutQuantity;
+            var commnad = this.EuroComm.CashOptions.HasQuantityStock ? Commnad.SetPLUWithQuantity : Commnad.SetPLUWithoutQuantity;
             this.EuroComm.CashOptions.CanCommand(commnad);
 
             CheckDPH(pluCollection, decimalsShowPrice);
@@ -1066,7 +1066,7 @@ namespace Galviren.Devices.Euro
             int value = (int)(val * (decimal)Math.Pow(10, decimalsShowPrice));
             data.AddRange(clsComm.GetWord(value));
 
-            clsComm.Packet packet = new clsComm.Packet(clsComm.PacketType.DataBlock, data, this.EuroComm.CashType, Commnad.OpenCashDrawer);
+            clsComm.Packet packet = new clsComm.Packet(clsComm.PacketType.DataBlock, data, this.EuroComm.CashType, Commnad.CashInOut);
             this.EuroComm.SendCommand(packet);
         }
 

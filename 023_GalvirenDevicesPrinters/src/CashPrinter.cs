@@ -1,4 +1,4 @@
-using Galviren.Helpers;
+using Galviren.Comm;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,8 +12,10 @@ using System.Text;
 using Tools;
 using Tools.Enums;
 using Tools.Text;
+using Parity = System.IO.Ports.Parity;
+using StopBits = System.IO.Ports.StopBits;
 
-namespace Galviren.Classes.Device.CashPrinter
+namespace Galviren.Devices.Printers
 {
     [ComVisible(false)]
     public class CashPrinter : DeviceUSBSerialPort, IOutputDriver, ICash, ICustomerDisplay
@@ -41,6 +43,8 @@ namespace Galviren.Classes.Device.CashPrinter
             }
             Config = config;
         }
+
+        public CashPrinter(IConfigDevice config) : this(config as CashPrinterConfig) { }
 
         public CashPrinter(CashPrinterConfig config, TcpClient tcpClient, NetworkStream stream)
         {
@@ -166,6 +170,67 @@ namespace Galviren.Classes.Device.CashPrinter
         }
 
         public void InitDriver() { }
+
+        public InfoDevice GetDeviceInfo() => null;
+
+        /// <summary>
+        /// A command sequence from the config: decimal numbers split on semicolons or commas, each
+        /// cut to its low byte.
+        /// </summary>
+        internal static List<byte> SplitToBytes(string sequence)
+        {
+            return sequence.SplitToString(";", ",").Where(x => !string.IsNullOrWhiteSpace(x)).Select(x => (byte)int.Parse(x.Trim())).ToList();
+        }
+
+        /// <summary>
+        /// Writes one print job into FileDirectory: the raw ESC/POS bytes (FileEscOutput) or the
+        /// printable text only, in the configured code page.
+        /// </summary>
+        private void SendToFile(List<byte> sbytes)
+        {
+            if (string.IsNullOrEmpty(Config.FileDirectory))
+            {
+                throw new Tools.MessageException(Properties.Resources.CashPrinter_FileDirectoryDesc, TraceEventType.Error);
+            }
+            System.IO.Directory.CreateDirectory(Config.FileDirectory);
+            var path = System.IO.Path.Combine(Config.FileDirectory, $"{DateTime.Now:yyyyMMdd_HHmmss_fff}_{Guid.NewGuid().ToString("N").Substring(0, 6)}{(Config.FileEscOutput ? ".bin" : ".txt")}");
+            System.IO.File.WriteAllBytes(path, (Config.FileEscOutput ? sbytes : EscPosToText(sbytes)).ToArray());
+        }
+
+        /// <summary>
+        /// Drops the ESC/POS commands (with their arguments) from a job and keeps the text bytes.
+        /// </summary>
+        internal static List<byte> EscPosToText(List<byte> data)
+        {
+            var text = new List<byte>();
+            for (int i = 0; i < data.Count; i++)
+            {
+                byte b = data[i];
+                if (b == ESC)
+                {
+                    byte c = i + 1 < data.Count ? data[i + 1] : (byte)0;
+                    // ESC @, E/F (bold on/off), 0/1 (font) and i/m (cut) carry no argument; ESC 30 C n and ESC p m t1 t2 more than one.
+                    i += c <= 1 || c == 64 || c == 69 || c == 70 || c == 105 || c == 109 ? 1 : c == 30 ? 3 : c == 112 ? 4 : 2;
+                }
+                else if (b == GS)
+                {
+                    byte c = i + 1 < data.Count ? data[i + 1] : (byte)0;
+                    if (c == 0x28 && i + 4 < data.Count) i += 4 + data[i + 3] + data[i + 4] * 256; // GS ( k/L pL pH ...
+                    else if (c == 0x6B) { i += 2; while (i + 1 < data.Count && data[i + 1] != 0) i++; i++; } // GS k m ... NUL
+                    else if (c == 0x56) i += data.Count > i + 2 && (data[i + 2] == 65 || data[i + 2] == 66) ? 3 : 2; // GS V m [n]
+                    else i += 2;
+                }
+                else if (b == DLE)
+                {
+                    i += 2;
+                }
+                else if (b == 0x0A || b == 0x0D || b >= 0x20)
+                {
+                    text.Add(b);
+                }
+            }
+            return text;
+        }
 
         public CashPrinterConfig Config { get; set; }
 
@@ -300,7 +365,7 @@ namespace Galviren.Classes.Device.CashPrinter
         /// <param name="val">Text.</param>
         /// <param name="textConvertType">Typ konvertovania.</param>
         /// <param name="textConvertCodePage">Kodova stranka.</param>
-        public static List<byte> ConvertToPrintText(string val, CashPrinterTextConvertType textConvertType, int? textConvertCodePage)
+        public static List<byte> ConvertToPrintText(string val, TextConvertType textConvertType, int? textConvertCodePage)
         {
             List<byte> result;
             if (string.IsNullOrEmpty(val))
@@ -310,17 +375,17 @@ namespace Galviren.Classes.Device.CashPrinter
             else
             {
 
-                if (textConvertType == CashPrinterTextConvertType.Ascii)
+                if (textConvertType == TextConvertType.Ascii)
                 {
                     // Ascii strips national characters first, so code page 1250 only encodes basic
                     // letters.
                     result = Encoding.GetEncoding(1250).GetBytes(Tools.Text.Text.ConvertNationalToBasic(val)).ToList();
                 }
-                else if (textConvertType == CashPrinterTextConvertType.Custom)
+                else if (textConvertType == TextConvertType.Custom)
                 {
                     result = Encoding.GetEncoding(textConvertCodePage ?? 1250).GetBytes(val).ToList();
                 }
-                else if (textConvertType == CashPrinterTextConvertType.Default)
+                else if (textConvertType == TextConvertType.None)
                 {
                     result = Encoding.UTF8.GetBytes(val).ToList();
                 }
@@ -444,7 +509,7 @@ namespace Galviren.Classes.Device.CashPrinter
 
             // The character table command is left out for UTF-8 output and for the FM4000
             // protocol.
-            if (Config.SendDeviceCodePage && Config.TextConvertType != CashPrinterTextConvertType.Default && !Config.PrinterProtocolFM4000)
+            if (Config.SendDeviceCodePage && Config.TextConvertType != TextConvertType.None && !Config.PrinterProtocolFM4000)
             {
                 var charSetPacket = GetCharTablePacket(Config.TextConvertType);
                 OnPreparePrinterCommandBytesAndAdd(dataToSend, charSetPacket);
@@ -454,7 +519,7 @@ namespace Galviren.Classes.Device.CashPrinter
             {
                 // Command sequences are configured as decimal numbers split on semicolons or
                 // commas; each value is cut to its low byte.
-                var toSend = GlobalGalviren.SplitToInt(Config.LogoSequence, new string[] { ";", "," }).Select(x => (byte)x).ToList();
+                var toSend = SplitToBytes(Config.LogoSequence);
                 OnPreparePrinterCommandBytesAndAdd(dataToSend, toSend);
             }
 
@@ -497,7 +562,7 @@ namespace Galviren.Classes.Device.CashPrinter
 
             if (!string.IsNullOrEmpty(Config.LogoSequence) && Config.Logo == LogoPosition.Bottom)
             {
-                var toSend = GlobalGalviren.SplitToInt(Config.LogoSequence, new string[] { ";", "," }).Select(x => (byte)x).ToList();
+                var toSend = SplitToBytes(Config.LogoSequence);
                 OnPreparePrinterCommandBytesAndAdd(dataToSend, toSend);
             }
 
@@ -520,7 +585,7 @@ namespace Galviren.Classes.Device.CashPrinter
             {
                 if (printOptions.CutPaper ?? true)
                 {
-                    var toSend = GlobalGalviren.SplitToInt(Config.CutSequence, new string[] { ";", "," }).Select(x => (byte)x).ToList();
+                    var toSend = SplitToBytes(Config.CutSequence);
                     OnPreparePrinterCommandBytesAndAdd(dataToSend, toSend);
                 }
             }
@@ -530,7 +595,7 @@ namespace Galviren.Classes.Device.CashPrinter
             {
                 if (!string.IsNullOrEmpty(Config.OpenDrawerSequence) && (printOptions.OpenCashDrawer ?? true))
                 {
-                    var toSend = GlobalGalviren.SplitToInt(Config.OpenDrawerSequence, new string[] { ";", "," }).Select(x => (byte)x).ToList();
+                    var toSend = SplitToBytes(Config.OpenDrawerSequence);
                     OnPreparePrinterCommandBytesAndAdd(dataToSend, toSend);
                 }
             }
@@ -544,7 +609,7 @@ namespace Galviren.Classes.Device.CashPrinter
 
             if (GlobalGalviren.IsDebugMode)
             {
-                GlobalGalviren.ServerManager.LogAction($"Text prepared: {dataToSend.Count()} bytes\r\n{GlobalGalviren.Join(lines.Select(x => x.Text).ToList(), "\r\n")}");
+                GlobalGalviren.ServerManager.LogAction($"Text prepared: {dataToSend.Count()} bytes\r\n{string.Join("\r\n", lines.Select(x => x.Text))}");
             }
 
             return dataToSend;
@@ -558,7 +623,7 @@ namespace Galviren.Classes.Device.CashPrinter
         {
             if (GlobalGalviren.IsDebugMode)
             {
-                GlobalGalviren.ServerManager.LogAction($"Odoslanie typ {GlobalGalviren.GetAtt<DescriptionAttribute>(commType)}: {sbytes.Count} bytes ");
+                GlobalGalviren.ServerManager.LogAction($"Odoslanie typ {GlobalGalviren.GetAtt<DescriptionAttribute>(commType, null)?.Description}: {sbytes.Count} bytes ");
             }
 
             if (commType == CashPrinterCommType.RS232 || commType == CashPrinterCommType.TCPIP || commType == CashPrinterCommType.AndroidUSB)
@@ -569,6 +634,14 @@ namespace Galviren.Classes.Device.CashPrinter
             else if (commType == CashPrinterCommType.AndroidService)
             {
                 SendPacket(sbytes);
+            }
+            else if (commType == CashPrinterCommType.ToFile)
+            {
+                SendToFile(sbytes);
+            }
+            else if (commType == CashPrinterCommType.AndroidBT || commType == CashPrinterCommType.AndroidBLE)
+            {
+                throw new NotSupportedException(GlobalGalviren.GetAtt<DescriptionAttribute>(commType, null)?.Description ?? commType.ToString());
             }
             else if (commType == CashPrinterCommType.WindowsPrinter)
             {
@@ -671,11 +744,9 @@ namespace Galviren.Classes.Device.CashPrinter
                 // Detect if client disconnected
                 if (TcpClient.Client.Poll(0, SelectMode.SelectWrite) && !TcpClient.Client.Poll(0, SelectMode.SelectError))
                 {
-                    byte[] buff = new byte[1];
-                    // A zero-byte peek means the peer closed the connection; the peek leaves any
-                    // waiting data in the buffer. With no data waiting it blocks until the receive
-                    // timeout.
-                    if (TcpClient.Client.Receive(buff, SocketFlags.Peek) == 0)
+                    // Readable with nothing to read means the peer closed the connection; the check
+                    // does not wait, so a printer that sends nothing back still counts as connected.
+                    if (TcpClient.Client.Poll(0, SelectMode.SelectRead) && TcpClient.Client.Available == 0)
                     {
                         return false; //Connection is closed
                     }
@@ -978,7 +1049,7 @@ namespace Galviren.Classes.Device.CashPrinter
 
             // The Template type means the barcode type comes from the config; types not listed
             // below, including Code128, print nothing.
-            BarCodeType codeType = (t.BarCode.CodeType == BarCodeType.Template) ? Config.BarCodeType : t.BarCode.CodeType;
+            BarCodeType codeType = (t.BarCode.CodeType == BarCodeType.None) ? Config.BarCodeType : t.BarCode.CodeType;
 
             int paramTypeNum;
             switch (codeType)
@@ -1005,7 +1076,7 @@ namespace Galviren.Classes.Device.CashPrinter
 
             // Template justification means centred. ESC a takes the enum value as its argument and
             // is skipped for Left, which is also the state the code sets back at the end.
-            BarCodeJustification justification = (t.BarCode.CodeJustification == BarCodeJustification.Template) ? BarCodeJustification.Center : t.BarCode.CodeJustification;
+            BarCodeJustification justification = (t.BarCode.CodeJustification == BarCodeJustification.None) ? BarCodeJustification.Center : t.BarCode.CodeJustification;
             if (justification != BarCodeJustification.Left)
             {
                 byte[] align = { 0x1B, 0x61, (byte)justification };
@@ -1055,7 +1126,7 @@ namespace Galviren.Classes.Device.CashPrinter
                 OnPrepareTextBytesAndAdd(dataToSend, horPoints.ToList());
                 byte[] horDpi = { 0x1D, 0x77, (byte)(t.BarCode.WidthIndex ?? Config.BarCodeWidth) };
                 OnPrepareTextBytesAndAdd(dataToSend, horDpi.ToList());
-                BarCodeStringPosition barPos = (t.BarCode.CodeStringPosition == BarCodeStringPosition.Template) ? Config.BarCodeStringPosition : t.BarCode.CodeStringPosition;
+                BarCodeStringPosition barPos = (t.BarCode.CodeStringPosition == BarCodeStringPosition.None) ? Config.BarCodeStringPosition : t.BarCode.CodeStringPosition;
                 int barPosCode;
                 switch (barPos)
                 {
@@ -1216,10 +1287,11 @@ namespace Galviren.Classes.Device.CashPrinter
             Close();
         }
 
-        public void PrintTextFormats()
+        public void PrintTextFormats(bool testDevice = false)
         {
             try
             {
+                if (testDevice) TestDevice(TestType.Online);
                 var test = GetTextFormatsTemplate();
                 this.PrintFreeText(test);
             }
@@ -1328,8 +1400,25 @@ namespace Galviren.Classes.Device.CashPrinter
 
         public bool OpenCashDrawer()
         {
-            //je v sendbill..
-            return false;
+            // An external drawer is opened through its own device; else the printer gets the pulse.
+            if (Config.DrawerConnectorType == DrawerConnectorType.ExternDevice)
+            {
+                GlobalGalviren.DoOnExternalDevice((ICashDrawer c) => c.ExtOpenCashDrawer(), Config.ExternalDrawerCodes);
+                return true;
+            }
+            if (string.IsNullOrEmpty(Config.OpenDrawerSequence))
+            {
+                return false;
+            }
+            try
+            {
+                SendToDevice(SplitToBytes(Config.OpenDrawerSequence));
+            }
+            finally
+            {
+                Disconnect();
+            }
+            return true;
         }
 
         /// <summary>
@@ -1417,6 +1506,8 @@ namespace Galviren.Classes.Device.CashPrinter
         /// After the first call only the quick path runs: fullTests turns false and only situation
         /// 1 turns it back on. With checking off or a non-Epson protocol it returns true at once.
         /// </summary>
+        public bool TestDevice(TestType testType) => TestDevice((int)testType);
+
         public bool TestDevice(int situation = 0)
         {
             if (situation == 1)
@@ -1601,7 +1692,7 @@ namespace Galviren.Classes.Device.CashPrinter
 
 
 
-        private List<byte> GetCharTablePacket(CashPrinterTextConvertType codePage)
+        private List<byte> GetCharTablePacket(TextConvertType codePage)
         {
             if (Config.PrinterProtocol == PrinterProtocol.Epson)
             {
@@ -1609,31 +1700,31 @@ namespace Galviren.Classes.Device.CashPrinter
 
                 switch (codePage)
                 {
-                    case CashPrinterTextConvertType.Windows1250:
+                    case TextConvertType.Windows1250:
                         page = 45;
                         break;
-                    case CashPrinterTextConvertType.Nordic:
+                    case TextConvertType.Nordic:
                         page = 5;
                         break;
-                    case CashPrinterTextConvertType.Latin1:
+                    case TextConvertType.Latin1:
                         page = 0;
                         break;
-                    case CashPrinterTextConvertType.Latin2:
+                    case TextConvertType.Latin2:
                         page = 18;
                         break;
-                    case CashPrinterTextConvertType.Euro:
+                    case TextConvertType.Euro:
                         page = 19;
                         break;
-                    case CashPrinterTextConvertType.Cyrillic1251:
+                    case TextConvertType.Cyrillic1251:
                         page = 46;
                         break;
-                    case CashPrinterTextConvertType.Cyrillic855:
+                    case TextConvertType.Cyrillic855:
                         page = 34;
                         break;
-                    case CashPrinterTextConvertType.Cyrillic2:
+                    case TextConvertType.Cyrillic2:
                         page = 17;
                         break;
-                    case CashPrinterTextConvertType.Ascii:
+                    case TextConvertType.Ascii:
                         page = 0;
                         break;
                 }
@@ -1832,12 +1923,12 @@ namespace Galviren.Classes.Device.CashPrinter
             }, Config.ExternDisplayCodes);
         }
 
-        public Classes.Device.Cash.CommandReturnInfo CashIn(decimal val, string text, MediumOfPayment? mop)
+        public CommandReturnInfo CashIn(decimal val, string text, MediumOfPayment? mop)
         {
             return null;
         }
 
-        public Classes.Device.Cash.CommandReturnInfo CashOut(decimal val, string text, MediumOfPayment? mop)
+        public CommandReturnInfo CashOut(decimal val, string text, MediumOfPayment? mop)
         {
             return null;
         }
@@ -1895,31 +1986,6 @@ namespace Galviren.Classes.Device.CashPrinter
 
         #endregion
 
-        #region CanUse
-        public static bool IsPossible(Classes.ProcessingData.Operation operation, CashPrinterConfig config)
-        {
-            switch (operation)
-            {
-                case Classes.ProcessingData.Operation.SaleBill:
-                    return true;
-                case Classes.ProcessingData.Operation.PortOpen:
-                    return true;
-                case Classes.ProcessingData.Operation.PrintFreeText:
-                    return true;
-                case Classes.ProcessingData.Operation.DisplayClear:
-                    return true;
-                case Classes.ProcessingData.Operation.DisplayRunDemo:
-                    return true;
-                case Classes.ProcessingData.Operation.DisplayShowText:
-                    return true;
-                case Classes.ProcessingData.Operation.DisplayData:
-                    return true;
-                default:
-                    return false;
-            }
-        }
-
-        #endregion
 
         public event ShowProgressEventHandler ShowProgress;
         private void OnShowProgress(int progress)

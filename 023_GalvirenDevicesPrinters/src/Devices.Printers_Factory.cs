@@ -19,10 +19,10 @@ namespace Galviren.Devices.Printers
             if (config == null)
                 switch (type)
                 {
-                    case DeviceType.CASH_PRINTER:
+                    case DeviceType.CashPrinter:
                         config = new CashPrinterConfig();
                         break;
-                    case DeviceType.EETONLINE:
+                    case DeviceType.EET:
                         config = new EETOnlineConfig();
                         break;
                 }
@@ -39,10 +39,10 @@ namespace Galviren.Devices.Printers
             if (device == null)
                 switch (type)
                 {
-                    case DeviceType.CASH_PRINTER:
+                    case DeviceType.CashPrinter:
                         device = new CashPrinter(config.ConfigDeviceInternal);
                         break;
-                    case DeviceType.EETONLINE:
+                    case DeviceType.EET:
                         device = new EETOnline(config.ConfigDeviceInternal);
                         break;
                 }

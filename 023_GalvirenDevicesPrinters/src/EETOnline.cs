@@ -4,14 +4,12 @@ namespace Galviren.Devices.Printers
 {
     using System;
     using System.Collections.Generic;
-    using System.Ext;
 
     using Tools.EET;
     using Tools.EET.Data;
     using Tools.EET.Response;
 
     using EETErrorType = Tools.EET.Response.EEOdpovedChyba.EETErrorType;
-    using ToolsLocal = Tools.Convert;
 
 
     [System.Runtime.InteropServices.ComVisible(false)]
@@ -41,11 +39,11 @@ namespace Galviren.Devices.Printers
                     throw new Tools.MessageException(Resources.EETOnline_EETDisabledError);
 
 				var data = bill.EETData;
-                if (data.SaleMode != EETSaleMode.EET_OfflineMode)
+                if (data.SaleMode != EETSaleMode.Print)
                 {
                     bill.EETData = SendEETData(data, true);
 
-                    if (data.SaleMode == EETSaleMode.EET_OnlineDelayedMode)
+                    if (data.SaleMode == EETSaleMode.Send)
                         return true;
                 }
                 else
@@ -66,7 +64,7 @@ namespace Galviren.Devices.Printers
             Action<Func<Answer, Answer>> onUpdateOdpoved = (onUpdateOdpoved) => {
                 bill.ReturnedAnswerCollection.Add(onUpdateOdpoved(new Answer()
                 {
-                    Command = Command.GET_INFOS,
+                    Command = Command.Sale,
                     DeviceIsReady = true,
                     EventType = System.Diagnostics.TraceEventType.Information,
                     EventTypeApp = System.Diagnostics.TraceEventType.Information,
@@ -94,7 +92,7 @@ namespace Galviren.Devices.Printers
                 onUpdateOdpoved((o) => {
                     o.Message = ex.Message;
                     o.IsError = true;
-                    o.EventType = o.EventTypeApp = forceErrorsAsWarnings ? System.Diagnostics.TraceEventType.Warning : System.Diagnostics.TraceEventType.Error;
+                    o.EventTypeApp = o.EventType = forceErrorsAsWarnings ? System.Diagnostics.TraceEventType.Warning : System.Diagnostics.TraceEventType.Error;
 
                     return o;
                 });
@@ -117,14 +115,14 @@ namespace Galviren.Devices.Printers
             {
                 GlobalGalviren.ServerManager.LogAction($"EET: Unknown error");
 
-                data = data.With(message: "Unknown error", rejectionCode: 999);
+                data = data.With(errorMessage: "Unknown error", errorType: 999);
             }
             else
             {
                 if (response.Error != null && response.Error.ErrorType != EETErrorType.NoError)
                     data = data.With(response.FIK, response.BKP, response.PKP, $"{response.Error.Text} ({response.Error.Code})", (int)response.Error.ErrorType);
                 else if(response.IsTimeout)
-                    data = data.With(response.FIK, response.BKP, response.PKP, "EET server není k dispozici.", rejectionCode: -1);
+                    data = data.With(response.FIK, response.BKP, response.PKP, "EET server není k dispozici.", errorType: -1);
                 else
                     data = data.With(response.FIK, response.BKP, response.PKP);
             }

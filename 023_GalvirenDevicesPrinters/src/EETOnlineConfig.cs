@@ -5,13 +5,11 @@ using Tools.Exception;
 namespace Galviren.Devices.Printers
 {
     using System;
-    using System.Ext;
     using System.Security.Cryptography.X509Certificates;
     using System.Xml.Serialization;
 
     using Tools.ComponentModel;
 
-    using ToolsLocal = Tools.Convert;
 
     [System.Runtime.InteropServices.ComVisible(false)]
     public class EETOnlineConfig : CashPrinterConfig, IConfigDevice
@@ -42,6 +40,7 @@ namespace Galviren.Devices.Printers
         [LocalizedCategory(EETCategoryNumber, "EETOnline_EETCategory")]
         [LocalizedDescription("EETOnlineConfig_LoadCertificateDesc")]
         [System.ComponentModel.Browsable(true)]
+        [System.ComponentModel.Editor(typeof(UISelectCertificateFileEditor), typeof(System.Drawing.Design.UITypeEditor))]
         [XmlIgnore()]
         public string Cert
         {
@@ -77,6 +76,7 @@ namespace Galviren.Devices.Printers
         }
 
         [XmlIgnore()]
+        [Newtonsoft.Json.JsonIgnore]
         [System.ComponentModel.Browsable(false)]
         public string PasswordDecrypted => password;
 
@@ -217,7 +217,7 @@ namespace Galviren.Devices.Printers
         // Methods
         public override bool IsPossible(Operation operation)
         {
-            if (operation == Galviren.Operation.EET_DATA_GET)
+            if (operation == Galviren.Operation.EET)
                 return true;
 
             return base.IsPossible(operation);

@@ -9,9 +9,6 @@ using Tools.EET;
 using Tools.ComponentModel.Design;
 
 using Galviren.Comm;
-using Galviren.Comm.Sunmi;
-using Galviren.Comm.Printers;
-using Galviren.Comm.Printers.Escpos;
 using Galviren.Comm.UsbSerialPort;
 
 using Parity = Galviren.Comm.UsbSerialPort.Parity;
@@ -19,7 +16,6 @@ using StopBits = Galviren.Comm.UsbSerialPort.StopBits;
 using Galviren.Models.Devices;
 using Galviren;
 using Galviren.Models;
-using Galviren.Models.Models;
 using Galviren.UI;
 
 
@@ -163,13 +159,13 @@ namespace Galviren.Devices.Printers
 		[DefaultValue(3)]
 		public int BtMaxTryConnect { get { return btMaxTryConnect; } set { btMaxTryConnect = value; } }
 
-		UsbDriverType usbDriverType = UsbDriverType.FTDI;
+		UsbDriverType usbDriverType = UsbDriverType.Ftdi;
 		[LocalizedDisplayName("CashPrinter_UsbDriverType")]
 		[OrderProperty(260)]
 		[LocalizedCategory(BasicCategoryNumber, "CashPrinter_BasicCategory")]
 		[LocalizedDescription("CashPrinter_UsbDriverTypeDesc")]
 		[Browsable(true)]
-		[DefaultValue(UsbDriverType.FTDI)]
+		[DefaultValue(UsbDriverType.Ftdi)]
 		public UsbDriverType UsbDriverType { get { return usbDriverType; } set { usbDriverType = value; } }
 
 		int usbVID = 0;
@@ -243,6 +239,7 @@ namespace Galviren.Devices.Printers
 		[LocalizedCategory(BasicCategoryNumber, "CashPrinter_BasicCategory")]
 		[LocalizedDescription("CashPrinter_PrinterNameDesc")]
 		[Browsable(true)]
+		[Editor(typeof(UICashPrinterSelectEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public string PrinterName { get { return printerName; } set { printerName = value; } }
 
 		[LocalizedDisplayName("CashPrinter_Speed")]
@@ -264,12 +261,12 @@ namespace Galviren.Devices.Printers
 		[DefaultValue(1)]
 		public int Port { get { return port; } set { if (value >= 1 && value <= 255) port = value; } }
 
-		Comm.UsbSerialPort.Parity parity = Comm.UsbSerialPort.Parity.NONE;
+		Comm.UsbSerialPort.Parity parity = Comm.UsbSerialPort.Parity.None;
 		[LocalizedDisplayName("CashPrinter_Parity")]
 		[OrderProperty(150)]
 		[LocalizedCategory(BasicCategoryNumber, "CashPrinter_BasicCategory")]
 		[Browsable(true)]
-		[DefaultValue(Comm.UsbSerialPort.Parity.NONE)]
+		[DefaultValue(Comm.UsbSerialPort.Parity.None)]
 		public Comm.UsbSerialPort.Parity Parity { get { return parity; } set { parity = value; } }
 
 		int dataBits = 8;
@@ -320,7 +317,7 @@ namespace Galviren.Devices.Printers
 		[LocalizedCategory(PrintCategoryNumber, "CashPrinter_PrintCategory")]
 		[LocalizedDescription("CashPrinter_PrinterTypeDesc")]
 		[Browsable(true)]
-		[DefaultValue(CashPrinterType.FM_01)]
+		[DefaultValue(CashPrinterType.None)]
 		public CashPrinterType CashPrinterType
 		{
 			get { return cashPrinterType; }
@@ -338,8 +335,8 @@ namespace Galviren.Devices.Printers
 					// These two lines reverse what the previous type imposed: FM4000 turned
 					// formatting off, and VCI turned state control off. Without this, those forced
 					// values would stay on the new type.
-					if (prev == CashPrinterType.Generic_FM4000) DisableFormating = false;
-					if (prev_type != null && prev_type.PrinterProtocol == PrinterProtocol.VCI) ControlPrinterState = true;
+					if (prev == CashPrinterType.NoSet) DisableFormating = false;
+					if (prev_type != null && prev_type.PrinterProtocol == PrinterProtocol.Star) ControlPrinterState = true;
 
 					// With no attribute on the new type, every dependent setting keeps its current
 					// value.
@@ -358,16 +355,10 @@ namespace Galviren.Devices.Printers
 						PrinterProtocol = att.PrinterProtocol;
 						// VCI forces state control off. Refresh also makes the option read-only
 						// while the protocol is VCI.
-						if (PrinterProtocol == PrinterProtocol.VCI) ControlPrinterState = false;
-						if (value == CashPrinterType.Generic_FM4000) DisableFormating = true;
+						if (PrinterProtocol == PrinterProtocol.Star) ControlPrinterState = false;
+						if (value == CashPrinterType.NoSet) DisableFormating = true;
 					}
 
-					switch (value)
-					{
-						case CashPrinterType.FM_01: break;
-						case CashPrinterType.ZJ_5870_80: break;
-						case CashPrinterType.GP_5890: break;
-					}
 					// Refresh runs before the event, so handlers see the new visibility already
 					// applied.
 					Refresh();
@@ -379,13 +370,13 @@ namespace Galviren.Devices.Printers
 		public delegate void PrinterTypeChangedEventHandler(CashPrinterConfig sender, EventArgs e);
 		public event PrinterTypeChangedEventHandler PrinterTypedChanged;
 
-		PrinterProtocol printerProtocol = PrinterProtocol.ESC_P;
+		PrinterProtocol printerProtocol = PrinterProtocol.Epson;
 		[LocalizedDisplayName(" └", "CashPrinter_PrinterProtocol")]
 		[OrderProperty(206)]
 		[LocalizedCategory(PrintCategoryNumber, "CashPrinter_PrintCategory")]
 		[LocalizedDescription("CashPrinter_PrinterProtocolDesc")]
 		[Browsable(true)]
-		[DefaultValue(PrinterProtocol.ESC_P)]
+		[DefaultValue(PrinterProtocol.Epson)]
 		public PrinterProtocol PrinterProtocol { get { return printerProtocol; } set { printerProtocol = value; } }
 
 		bool controlPrinterState = true;
@@ -459,13 +450,13 @@ namespace Galviren.Devices.Printers
 		[Browsable(true)]
 		public bool OpenDrawerAfterPrint { get { return openDrawerAfterPrint; } set { openDrawerAfterPrint = value; } }
 
-		private DrawerConnectorType drawerConnectorType = DrawerConnectorType.RJ45_Pin42;
+		private DrawerConnectorType drawerConnectorType = DrawerConnectorType.Pin42;
 		[LocalizedDisplayName(" └", "CashPrinter_DrawerConnectorType")]
 		[OrderProperty(256)]
 		[LocalizedCategory(PrintCategoryNumber, "CashPrinter_PrintCategory")]
 		[LocalizedDescription("CashPrinter_DrawerConnectorTypeDesc")]
 		[Browsable(true)]
-		[DefaultValue(DrawerConnectorType.RJ45_Pin42)]
+		[DefaultValue(DrawerConnectorType.Pin42)]
 		public DrawerConnectorType DrawerConnectorType
 		{
 			get { return drawerConnectorType; }
@@ -486,10 +477,10 @@ namespace Galviren.Devices.Printers
 							// at the previous value.
 							OpenDrawerSequence = "";
 							break;
-						case DrawerConnectorType.RJ45_Pin42:
+						case DrawerConnectorType.Pin42:
 							OpenDrawerSequence = att != null ? att.OpenDrawerSequencePin42 : "27, 112, 0, 20, 150";
 							break;
-						case DrawerConnectorType.RJ45_Pin45:
+						case DrawerConnectorType.Pin45:
 							OpenDrawerSequence = att != null ? att.OpenDrawerSequencePin45 : "27, 112, 1, 20, 150";
 							break;
 						// Any other connector, including Externado, also clears the sequence. The
@@ -520,13 +511,13 @@ namespace Galviren.Devices.Printers
 		public virtual string ExternalDrawerCodes { get; set; } = "";
 
 
-		TextConvertType textConvertType = TextConvertType.CP852;
+		TextConvertType textConvertType = TextConvertType.Latin2;
 		[LocalizedDisplayName("CashPrinter_ConvertType")]
 		[OrderProperty(260)]
 		[LocalizedCategory(PrintCategoryNumber, "CashPrinter_PrintCategory")]
 		[LocalizedDescription("CashPrinter_ConvertTypeDesc")]
 		[Browsable(true)]
-		[DefaultValue(TextConvertType.CP852)]
+		[DefaultValue(TextConvertType.Latin2)]
 		public TextConvertType TextConvertType { get { return textConvertType; } set { textConvertType = value; } }
 
 		int textConvertCodePage = 0;
@@ -668,13 +659,13 @@ namespace Galviren.Devices.Printers
 		[DefaultValue(true)]
 		public bool BarCodePrint { get { return barCodePrint; } set { barCodePrint = value; } }
 
-		BarCodeType barCodeType = BarCodeType.CODE39_GS;
+		BarCodeType barCodeType = BarCodeType.Code39;
 		[LocalizedDisplayName(" └", "CashPrinter_BarCodeType")]
 		[OrderProperty(610)]
 		[LocalizedCategory(BarCodeCategoryNumber, "CashPrinter_BarCodeCategory")]
 		[LocalizedDescription("CashPrinter_BarCodeTypeDesc")]
 		[Browsable(true)]
-		[DefaultValue(BarCodeType.CODE39_GS)]
+		[DefaultValue(BarCodeType.Code39)]
 		public BarCodeType BarCodeType { get { return barCodeType; } set { barCodeType = value; } }
 
 
@@ -688,13 +679,13 @@ namespace Galviren.Devices.Printers
 		public int BarCodeHeight { get { return barCodeHeight; } set { barCodeHeight = value < 1 ? 1 : value > 255 ? 255 : value; } }
 
 
-		BarCodeStringPosition barCodeStringPosition = BarCodeStringPosition.Down;
+		BarCodeStringPosition barCodeStringPosition = BarCodeStringPosition.BelowCode;
 		[LocalizedDisplayName(" └", "CashPrinter_BarCodeTextPosition")]
 		[OrderProperty(630)]
 		[LocalizedCategory(BarCodeCategoryNumber, "CashPrinter_BarCodeCategory")]
 		[LocalizedDescription("CashPrinter_BarCodeTextPositionDesc")]
 		[Browsable(true)]
-		[DefaultValue(BarCodeStringPosition.Down)]
+		[DefaultValue(BarCodeStringPosition.BelowCode)]
 		public BarCodeStringPosition BarCodeStringPosition { get { return barCodeStringPosition; } set { barCodeStringPosition = value; } }
 
 
@@ -809,7 +800,7 @@ namespace Galviren.Devices.Printers
 				AdvancedSettings);
 
 			dynamicAttributeManager.SetAttribute(DynamicAttributeType.VisibleProperty, this, "TextConvertCodePage",
-				TextConvertType == TextConvertType.CodePage);
+				TextConvertType == TextConvertType.Custom);
 
 			dynamicAttributeManager.SetAttribute(DynamicAttributeType.VisibleProperty, this, "ControlPrinterState",
 				CommType == CashPrinterCommType.RS232 && AdvancedSettings);
@@ -820,14 +811,14 @@ namespace Galviren.Devices.Printers
 			// OpenDrawerSequence and ExternalDrawerCodes are mutually exclusive on Externado, so
 			// only one drawer code field shows at a time.
 			dynamicAttributeManager.SetAttribute(DynamicAttributeType.VisibleProperty, this, "OpenDrawerSequence",
-				OpenDrawerAfterPrint && AdvancedSettings && this.DrawerConnectorType != DrawerConnectorType.Externado);
+				OpenDrawerAfterPrint && AdvancedSettings && this.DrawerConnectorType != DrawerConnectorType.ExternDevice);
 
 			dynamicAttributeManager.SetAttribute(DynamicAttributeType.VisibleProperty, this, "ExternalDrawerCodes",
-				OpenDrawerAfterPrint && AdvancedSettings && this.DrawerConnectorType == DrawerConnectorType.Externado);
+				OpenDrawerAfterPrint && AdvancedSettings && this.DrawerConnectorType == DrawerConnectorType.ExternDevice);
 
 			// Read-only under VCI, because selecting a VCI printer type forces this value off.
 			dynamicAttributeManager.SetAttribute(DynamicAttributeType.ReadOnlyProperty, this, "ControlPrinterState",
-				this.PrinterProtocol == PrinterProtocol.VCI);
+				this.PrinterProtocol == PrinterProtocol.Star);
 
 			dynamicAttributeManager.SetAttribute(DynamicAttributeType.VisibleProperty, this, "FileDirectory",
 				CommType == CashPrinterCommType.ToFile);
@@ -889,8 +880,8 @@ namespace Galviren.Devices.Printers
 		}
 
 		/// <summary>
-		/// Basic drawer, delete, copy and cut operations are always allowed. Every external-device
-		/// operation needs a non-empty ExternDisplayCodes. ExternalDevices is not consulted here.
+		/// Opening the drawer is always allowed. Every display operation needs a non-empty
+		/// ExternDisplayCodes. ExternalDevices is not consulted here.
 		/// Any operation not listed returns false.
 		/// </summary>
 		public virtual bool IsPossible(Operation operation)
@@ -898,29 +889,14 @@ namespace Galviren.Devices.Printers
 			var config = this;
 			switch (operation)
 			{
-				case Operation.DrawerOpen:
+				case Operation.OpenCashDrawer:
 					return true;
 
-				case Operation.Delete:
-					return true;
-				case Operation.Copy:
-					return true;
-				case Operation.Cut:
-					return true;
-
-
-				case Operation.ExternalDevices_Init:
+				case Operation.DisplayShowText:
+				case Operation.DisplayData:
+				case Operation.DisplayClear:
 					return !string.IsNullOrEmpty(config.ExternDisplayCodes);
-				case Operation.ExternalDevices_DrawerOpen:
-					return !string.IsNullOrEmpty(config.ExternDisplayCodes);
-
-				case Operation.ExternalDevices_Status:
-					return !string.IsNullOrEmpty(config.ExternDisplayCodes);
-				case Operation.ExternalDevices_DisplayTime:
-					return !string.IsNullOrEmpty(config.ExternDisplayCodes);
-				case Operation.ExternalDevices_Display:
-					return !string.IsNullOrEmpty(config.ExternDisplayCodes);
-				case Operation.ExternalDevices_DisplayHello:
+				case Operation.DisplayRunDemo:
 					return !string.IsNullOrEmpty(config.ExternDisplayCodes);
 			}
 			return false;
@@ -938,7 +914,7 @@ namespace Galviren.Devices.Printers
         bool setConfigDefaults = false;
         public void SetConfigurationMode()
         {
-			setConfigDefaults = true;
+			SetConfigDefaults = true;
         }
 
         #endregion

@@ -48,16 +48,17 @@ namespace Galviren.Devices.Printers
                 // OpenExistingOnly makes Open throw for a store that does not exist instead of
                 // creating it; the exception reaches the catch below.
                 store.Open(OpenFlags.OpenExistingOnly);
+                X509Certificate2Collection certificates;
                 try
                 {
-                    store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, false);
+                    certificates = store.Certificates.Find(X509FindType.FindByTimeValid, DateTime.Now, false);
                 }
                 finally
                 {
                     // Closing in finally releases the store handle even when the search throws.
                     store.Close();
                 }
-                return null;
+                return SelectFromList(certificates, title, message);
             }
             catch (Exception ex)
             {
@@ -65,6 +66,26 @@ namespace Galviren.Devices.Printers
                 // and yields null instead of propagating.
                 GlobalGalviren.HandleException(ex);
                 return null;
+            }
+        }
+
+        /// <summary>
+        /// Lets the user pick one of the certificates in a list; null when cancelled or empty.
+        /// </summary>
+        private static X509Certificate2 SelectFromList(X509Certificate2Collection certificates, string title, string message)
+        {
+            using (var form = new System.Windows.Forms.Form { Text = title, Width = 520, Height = 320, StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen })
+            {
+                var list = new System.Windows.Forms.ListBox { Dock = System.Windows.Forms.DockStyle.Fill };
+                var ok = new System.Windows.Forms.Button { Text = "OK", Dock = System.Windows.Forms.DockStyle.Bottom, DialogResult = System.Windows.Forms.DialogResult.OK };
+                foreach (X509Certificate2 c in certificates)
+                    list.Items.Add($"{c.GetNameInfo(X509NameType.SimpleName, false)} ({c.NotAfter:d}, {c.Thumbprint})");
+                form.Controls.Add(list);
+                form.Controls.Add(ok);
+                form.Controls.Add(new System.Windows.Forms.Label { Text = message, Dock = System.Windows.Forms.DockStyle.Top });
+                form.AcceptButton = ok;
+                list.DoubleClick += (s, e) => form.DialogResult = System.Windows.Forms.DialogResult.OK;
+                return form.ShowDialog() == System.Windows.Forms.DialogResult.OK && list.SelectedIndex >= 0 ? certificates[list.SelectedIndex] : null;
             }
         }
 

@@ -354,8 +354,8 @@ public class Bill
         // EET receipt codes: FIK and BKP once registered, else BKP and PKP (sale without a FIK).
         if (EETData != null && !string.IsNullOrEmpty(EETData.FIK ?? EETData.PKP))
         {
-            AddText(lines, "BKP: " + EETData.BKP, EETData.Font, settings);
-            AddText(lines, string.IsNullOrEmpty(EETData.FIK) ? "PKP: " + EETData.PKP : "FIK: " + EETData.FIK, EETData.Font, settings);
+            AddText(lines, "BKP:\n" + EETData.BKP, EETData.Font, settings);
+            AddText(lines, string.IsNullOrEmpty(EETData.FIK) ? "PKP:\n" + EETData.PKP : "FIK:\n" + EETData.FIK, EETData.Font, settings);
         }
         if (BarCode != null && !string.IsNullOrEmpty(BarCode.Code))
             lines.Add(new TextItem(BarCode.Code, null) { BarCode = BarCode });

@@ -189,5 +189,14 @@ namespace Galviren
         [Command("JOB_CANCEL")]
         [LocalizedDescription("CommandJobCancel")]
         JobCancel = 901,
+        /// <summary>
+        /// Device controller commands (no token): the HTTP client (006) sends them without waiting
+        /// for the answer when the job is async.
+        /// </summary>
+        DC_BUZZER_ON = 150,
+        DC_BUZZER_OFF = 151,
+        DC_RELEASEALL = 152,
+        DC_POWERON = 153,
+        DC_POWEROFF = 154,
     }
 }
