@@ -3,7 +3,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 
-namespace Galviren.Classes.Device.Elfp
+namespace Galviren.Devices.Efox
 {
     /// <summary>
     /// Marked serializable so the exception can cross application domain or remoting boundaries;

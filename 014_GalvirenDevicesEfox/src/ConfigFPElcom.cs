@@ -813,7 +813,7 @@ namespace Galviren.Devices.Efox
 			// This clamps into 1..255. For example, 0 becomes 1 and 300 becomes 255.
 			set { this.barCodeHeight = value < 1 ? 1 : value > 255 ? 255 : value; }
 		}
-        private BarCodeStringPosition barCodeStringPosition = BarCodeStringPosition.Below;
+        private BarCodeStringPosition barCodeStringPosition = BarCodeStringPosition.BelowCode;
 		[DisplayName(" └Pozícia textového kódu"), OrderProperty(630), Category(CategoryBarCode), Description("Či sa bude zobrazovať kód čiarového kódu a kde sa bude zobrazovať."), Browsable(true)]
 		public BarCodeStringPosition BarCodeStringPosition
 		{
@@ -965,59 +965,60 @@ namespace Galviren.Devices.Efox
 		{
 			switch (operation)
 			{
-				case Operation.ReceiptCorrection:
+				case Operation.CopyDocument:
 					return false;
-				case Operation.CommunicationTest:
+				case Operation.PortOpen:
 					return true;
-				case Operation.CashDrawerOpen:
+				case Operation.OpenCashDrawer:
 					return true;
-				case Operation.DisplayConfiguration:
+				case Operation.DisplayBill:
 					return false;
-				case Operation.PrinterReset:
+				case Operation.DisplayHtml:
 					return false;
-				case Operation.ReceiptClosed:
+				case Operation.SaleBill:
 					return true;
-				case Operation.ReceiptNoSalable:
+				case Operation.ReadLastBillNo:
 					return true;
-				case Operation.Withdrawal:
+				case Operation.CashOut:
 					return true;
-				case Operation.Income:
+				case Operation.CashIn:
 					return true;
-				case Operation.DailyClosure:
+				case Operation.DayReport:
 					return true;
-				case Operation.IntradayReadings:
+				case Operation.XReport:
 					return true;
-				case Operation.CashMovement:
+				case Operation.ReadLastBillDate:
 					return true;
-				case Operation.DailyClosureRead:
+				case Operation.CopyDayReport:
 					return false;
-				case Operation.PrintLastReceipt:
+				case Operation.CopyLastBill:
 					return true;
-				case Operation.DisplayRolling:
+				case Operation.DisplayRunDemo:
 					return true;
-				case Operation.PeriodicClosure:
+				case Operation.PrintIntervalReport:
 					return true;
-				case Operation.PrintReport:
+				case Operation.GetJournalMemoryState:
 					return true;
-				case Operation.ItemRegistration:
+				case Operation.SetTime:
 					return true;
-				// Switching the printer is allowed only when the device is not in eKasa mode.
-				case Operation.TogglePrinter:
+				// The journal goes to the memory card only outside eKasa mode.
+				case Operation.ExportJournalToExternDevice:
 					return !this.EKasa;
-				case Operation.CheckStatus:
+				case Operation.IsDrawerOpened:
 					return true;
-				case Operation.DutyModeOn:
+				case Operation.DisplayShowText:
 					return true;
-				case Operation.DutyModeOff:
+				case Operation.DisplayClear:
 					return true;
-				case Operation.PrintFreeHeader:
+				case Operation.DisplayData:
 					return true;
-				case Operation.PrintFreeFooter:
+				case Operation.ConfirmInspectionRequest:
 					return true;
-				case Operation.PrintFreeTextOut:
+				case Operation.GetTestModeState:
 					return true;
-				// Printing the journal is available only for eKasa devices.
-				case Operation.EKasaPrintJournal:
+				// Location and unsent requests are eKasa matters.
+				case Operation.EKasaSetLocation:
+				case Operation.EKasaUnprocessedRequests:
 					return this.EKasa;
 				default:
 					return false;

@@ -166,13 +166,13 @@ namespace Galviren.Devices.Efox
 			{
 				switch (ekasaLocation.Type)
 				{
-					case EKasaLocationType.Unknown:
+					case EKasaLocationType.GPS:
 						throw new MessageException((string)$"Zariadenie nepodporuje {ekasaLocation.Type} typ polohy");
-					case EKasaLocationType.Premises:
+					case EKasaLocationType.Adress:
 						// Premises location sends address fields and an empty description;
 						// Unspecified below sends only the description.
 						SendCommand("rL",
-							((int)EKasaLocationType.Premises),
+							((int)EKasaLocationType.Adress),
 							ekasaLocation.StreetName,
 							ekasaLocation.BuildingNumber,
 							ekasaLocation.PropertyRegNumber,
@@ -181,9 +181,9 @@ namespace Galviren.Devices.Efox
 							"");
 						ReceiveBool();
 						break;
-					case EKasaLocationType.Unspecified:
+					case EKasaLocationType.Other:
 						SendCommand("rL",
-							((int)EKasaLocationType.Unspecified),
+							((int)EKasaLocationType.Other),
 							"",
 							"",
 							"",
@@ -280,7 +280,7 @@ namespace Galviren.Devices.Efox
 				unitPrice = Math.Abs(Round(unitPrice.Value, 3));
 			unitName = ConvertToFMChar(unitName);
 			description = ConvertToFMChar(description);
-			SetFontAttribute(isBillReturn ? FontAttributeGroup.FP_FAG_ITEM_REC : FontAttributeGroup.FP_FAG_ITEM, fontAtt);
+			SetFontAttribute(isBillReturn ? FontAttributeGroup.FP_FAG_REFUND : FontAttributeGroup.FP_FAG_ITEM, fontAtt);
 			if (IsEKasa == false)
 			{
 				SendCommand(command,
@@ -378,7 +378,7 @@ namespace Galviren.Devices.Efox
 
 		private void LowPrintRecItemAdjustment(AdjustmentType type, string description, decimal amount, int vatId, string preLine, string postLine, FontAttribute fontAtt, BillItem item, FiscalReceiptType receiptType)
 		{
-			if (type == AdjustmentType.Unknown)
+			if (type == AdjustmentType.None)
 			{
 				return;
 			}
@@ -430,7 +430,7 @@ namespace Galviren.Devices.Efox
 
 		private void LowPrintRecPackageAdjustment(AdjustmentType type, string description, List<PackageAdjustmentDef> adjustmentPackages, string preLine, string postLine, FontAttribute fontAtt)
 		{
-			if (type == AdjustmentType.Unknown)
+			if (type == AdjustmentType.None)
 			{
 				return;
 			}
@@ -464,7 +464,7 @@ namespace Galviren.Devices.Efox
 		}
 		private void LowPrintMessage(MessageType type, string message)
 		{
-			if (type == MessageType.Unknown)
+			if (type == MessageType.None)
 			{
 				return;
 			}
@@ -570,7 +570,7 @@ namespace Galviren.Devices.Efox
 			busDayInfo.BusinessDayID = (int)(parms[4].ConvertType(typeof(int), 0));
 			// Field 3 holds the business day date as ddMMyyyy; field 4 is the day ID, read before
 			// the date so it can appear in the error.
-			DateTime? dt = parms[3].ConvertToDateTime("ddMMyyyy");
+			DateTime? dt = ToolsLocal.ConvertToDateTime(parms[3], "ddMMyyyy");
 			if (dt == null)
 			{
 				throw new MessageException(string.Format("Konverzia dátumu obchodného dňa '{1}' číslo '{0}' sa nepodarila - nesprávny formát. Prijaté dáta: {2}.", busDayInfo.BusinessDayID, parms[3], string.Join(", ", parms)), System.Diagnostics.TraceEventType.Warning);
@@ -592,8 +592,8 @@ namespace Galviren.Devices.Efox
 		/// </summary>
 		private void Connect(bool allowTraining)
 		{
-			// With allowTraining false the command is refused unless the sale mode is train.
-			if (!allowTraining && Config.SaleMode != SaleMode.train)
+			// With allowTraining false the command is refused in any sale mode other than Fiscal.
+			if (!allowTraining && Config.SaleMode != SaleMode.Fiscal)
 				throw new MessageException("Príkaz nie je v tréningovom režime povolený.", TraceEventType.Warning);
 			if (Connected)
 				return;

@@ -1,10 +1,4 @@
-using Custom;
-using Galviren.Models.Behaviour;
 using Galviren.Models.Devices;
-using Galviren.Models.Devices.Args;
-using Galviren.Models.Devices.Events;
-using Galviren.Models.Models;
-using Galviren.SerializationModels.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -1239,7 +1233,7 @@ namespace Galviren.Devices.Efox
             // CustomData always has three strings. Params joins items with commas and no escaping,
             // so items {"1","2.50"} become "Params = 1,2.50", and an item that contains a comma
             // cannot be told apart from two items.
-            throw new FPException(err) { FPErrorCode = code, FPErrorIdent = ident, CustomData = new List<object> { $"Code = {code}", $"Ident = {ident}", $"Params = {string.Join(",", items)}" } };
+            throw new FPException(err) { FPErrorCode = code, FPErrorIdent = ident, CustomData = new object[] { $"Code = {code}", $"Ident = {ident}", $"Params = {string.Join(",", items)}" } };
         }
     }
 }

@@ -5,13 +5,9 @@ using System.Runtime.CompilerServices;
 using Galviren;
 using Galviren.Models;
 using Galviren.Models.Devices;
-using Galviren.Models.DocumentVariables;
 using Galviren.Comm;
 using Tools;
-using Tools.Jsons;
 using Tools.ConvertObjects;
-using Galviren.Comm.SerialPort;
-using Tools.Collections;
 using Tools.ComponentModel;
 using System.IO.Ports;
 using System.ComponentModel.Design;
@@ -50,7 +46,7 @@ namespace Galviren.Devices.Efox {
         /// <summary>
         /// Musí byt definovane pre vsetky FC zariadenia.
         /// </summary>
-        public DeviceType DeviceType => DeviceType.FCIdeal;
+        public DeviceType DeviceType => DeviceType.ElcomFP;
         /// <summary>
         /// Musí byt definovane pre vsetky FC zariadenia.
         /// </summary>

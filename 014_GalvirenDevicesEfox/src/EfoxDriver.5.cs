@@ -37,7 +37,7 @@ namespace Galviren.Devices.Efox
                 var messageType = MessageType.FREE_TEXT2;
                 // A bare dash separator with no name, code or text below is printed as the
                 // printer's own dash line instead of formatted text.
-                if (item.SeparatorChar == "-" && item.ItemType == ItemType.SEPARATOR && string.IsNullOrEmpty(item.Name) && string.IsNullOrEmpty(item.Code) && string.IsNullOrEmpty(item.TextUnderItem))
+                if (item.SeparatorChar == "-" && item.ItemType == ItemType.SeparatorItem && string.IsNullOrEmpty(item.Name) && string.IsNullOrEmpty(item.Code) && string.IsNullOrEmpty(item.TextUnderItem))
                 {
                     messageType = MessageType.DASH_LINE; //ak sa jedna o separator z naše viac oddelovače spôsopbia že ostáva len dashline
                 }
@@ -59,23 +59,23 @@ namespace Galviren.Devices.Efox
             {
                 return;
             }
-            BarCodeType barCodeType = (barCode.CodeType == BarCodeType.NoCode) ? Config.BarCodeType : barCode.CodeType;
+            BarCodeType barCodeType = (barCode.CodeType == BarCodeType.None) ? Config.BarCodeType : barCode.CodeType;
             // Non-QR codes longer than 32 characters are refused with a warning and the sale goes
             // on without them.
-            if (barCode.Code.Length > 32 && barCodeType != BarCodeType.QRCODE)
+            if (barCode.Code.Length > 32 && barCodeType != BarCodeType.QR)
             {
                 GlobalGalviren.HandleMessage(TraceEventType.Warning, string.Format("Čiarový kód '{0}' má viac ako 15 znakov, preto ho nie je možné vytlačiť.", barCode.Code), false);
                 return;
             }
             // Only QR, Code128, EAN8, EAN13 and Code39 reach the printer; NoCode can only appear
             // here if the config default is NoCode.
-            if (barCodeType != BarCodeType.QRCODE && barCodeType != BarCodeType.CODE_128 && barCodeType != BarCodeType.EAN8 && barCodeType != BarCodeType.EAN13 && barCodeType != BarCodeType.CODE_39 && barCodeType != BarCodeType.NoCode)
+            if (barCodeType != BarCodeType.QR && barCodeType != BarCodeType.Code128 && barCodeType != BarCodeType.EAN8 && barCodeType != BarCodeType.EAN13 && barCodeType != BarCodeType.Code39 && barCodeType != BarCodeType.None)
             {
                 GlobalGalviren.HandleMessage(TraceEventType.Warning, string.Format("Zariadenie E-Fox nevie vytlačiť čiarový kód '{0}' typu '{1}'. Typ môže byť len EAN8, EAN13, Code39, Code128.", barCode.Code, barCodeType.ToString()), false);
                 return;
             }
 
-            SendText((nonFiscal ? MessageType.NonFiscal : MessageType.FISCAL), barCode.TextBefore, false);
+            SendText((nonFiscal ? MessageType.NonFiscal : MessageType.FREE_TEXT1), barCode.TextBefore, false);
 
 
             int iBarCodeHeight = Config.BarCodeHeight;
@@ -91,14 +91,14 @@ namespace Galviren.Devices.Efox
 
             // Printer type codes: Code128 is 2, EAN8 is 1, and everything else, including EAN13
             // and Code39, is sent as 3.
-            int iBarCodeType = (barCodeType == BarCodeType.CODE_128 ? 2 : (barCodeType == BarCodeType.EAN8 ? 1 : 3));
+            int iBarCodeType = (barCodeType == BarCodeType.Code128 ? 2 : (barCodeType == BarCodeType.EAN8 ? 1 : 3));
 
-            int iBarCodeWidthIndex = (barCodeType == BarCodeType.CODE_128 || barCodeType == BarCodeType.EAN8 ? 1 : 5);
+            int iBarCodeWidthIndex = (barCodeType == BarCodeType.Code128 || barCodeType == BarCodeType.EAN8 ? 1 : 5);
             if (barCode.WidthIndex is int)
             {
                 iBarCodeWidthIndex = (int)barCode.WidthIndex;
             }
-            else if (Config.BarCodeWidthType != BarCodeWidthType.NoWidth)
+            else if (Config.BarCodeWidthType != BarCodeWidthType.None)
             {
                 iBarCodeWidthIndex = (int)Config.BarCodeWidthType;
             }
@@ -143,13 +143,13 @@ namespace Galviren.Devices.Efox
             // HRI position 2 prints the text under the code, 1 over it, and 3 leaves it to the
             // printer's global setting.
             int iBarCodeHRIPosition = 2;
-            BarCodeStringPosition barCodeHRIPosition = (barCode.CodeStringPosition == BarCodeStringPosition.NoPosition ? Config.BarCodeStringPosition : barCode.CodeStringPosition);
+            BarCodeStringPosition barCodeHRIPosition = (barCode.CodeStringPosition == BarCodeStringPosition.None ? Config.BarCodeStringPosition : barCode.CodeStringPosition);
             //ELFP_BARCODEHRIPOSITION_PARM    205 // 1=pismo nad ciarovym kodom, 2=pod ciarovym     1-2
-            if (barCodeHRIPosition == BarCodeStringPosition.UP)
+            if (barCodeHRIPosition == BarCodeStringPosition.AboveCode)
             {
                 iBarCodeHRIPosition = 1;
             }
-            else if (barCodeHRIPosition != BarCodeStringPosition.DOWN)
+            else if (barCodeHRIPosition != BarCodeStringPosition.BelowCode)
             {
                 iBarCodeHRIPosition = 3; //nastavanie sa bude riadit globalnou hodnotou
             }
@@ -158,7 +158,7 @@ namespace Galviren.Devices.Efox
             // TextAfter is still printed.
             try
             {
-                if (barCodeType == BarCodeType.QRCODE)
+                if (barCodeType == BarCodeType.QR)
                 {
                     LowPrintQRCode(barCode.Code);
                 }
@@ -172,7 +172,7 @@ namespace Galviren.Devices.Efox
                 GlobalGalviren.HandleException(ex, false, string.Format("Nepodarila sa tlač čiarového kódú '{1}'. Predaj bude pokračovať. Dôvod zlyhania: {0}", ex.Message, barCode.Code));
             }
 
-            SendText((nonFiscal ? MessageType.NonFiscal : MessageType.FISCAL), barCode.TextAfter, false);
+            SendText((nonFiscal ? MessageType.NonFiscal : MessageType.FREE_TEXT1), barCode.TextAfter, false);
         }
 
         public void PrintTextFormats()
@@ -299,7 +299,7 @@ namespace Galviren.Devices.Efox
 
             // A summary item decides the total font even when it has none; TotalInfo is used only
             // when the bill has no summary item.
-            BillItem totalItem = bill.BillItems.Where(x => x.ItemType == ItemType.SUMMARIZE).FirstOrDefault();
+            BillItem totalItem = bill.BillItems.Where(x => x.ItemType == ItemType.TotalSumar).FirstOrDefault();
             if (totalItem != null)
             {
                 if (totalItem.FontAtt != null && totalItem.FontAtt.FontAttDefNo > 0)
@@ -320,9 +320,9 @@ namespace Galviren.Devices.Efox
             {
                 // A change font applies only to a non-zero change payment with a font number, so
                 // the change caption prints.
-                if (bill.Payments.Any(x => x.MediumOfPayment == MediumOfPayment.Change && x.PaymentValue != 0 && x.FontAtt > 0)) //aby sa tlacil popis
+                if (bill.Payments.Any(x => x.MediumOfPayment == MediumOfPayment.CashBack && x.PaymentValue != 0 && x.FontAtt > 0)) //aby sa tlacil popis
                 {
-                    Bill.Payment change = bill.Payments.Where(x => x.MediumOfPayment == MediumOfPayment.Change && x.PaymentValue != 0 && x.FontAtt > 0)
+                    Bill.Payment change = bill.Payments.Where(x => x.MediumOfPayment == MediumOfPayment.CashBack && x.PaymentValue != 0 && x.FontAtt > 0)
                         .FirstOrDefault();
                     if (change != null)
                     {
@@ -412,17 +412,17 @@ namespace Galviren.Devices.Efox
             // Ak su obe cisla podobne da ich nastavit nato aby pismo bolo normalne
             if (NormalFontLineLength != PropFontALineLength)
             {
-                val = Tools.ConvertObjects.FontAttribute.SetBit(val, 0, !fontAttribute.AlternativeFontType);
+                val = FontAttribute.SetBit(val, 0, !fontAttribute.AlternativeFontType);
             }
             else
             {
-                val = Tools.ConvertObjects.FontAttribute.SetBit(val, 0, fontAttribute.AlternativeFontType);
+                val = FontAttribute.SetBit(val, 0, fontAttribute.AlternativeFontType);
             }
-            val = Tools.ConvertObjects.FontAttribute.SetBit(val, 1, fontAttribute.DoubleWidth);
-            val = Tools.ConvertObjects.FontAttribute.SetBit(val, 2, fontAttribute.DoubleHeight);
-            val = Tools.ConvertObjects.FontAttribute.SetBit(val, 3, fontAttribute.Bold);
-            val = Tools.ConvertObjects.FontAttribute.SetBit(val, 4, fontAttribute.Underline);
-            val = Tools.ConvertObjects.FontAttribute.SetBit(val, 5, fontAttribute.AlternativeColor);
+            val = FontAttribute.SetBit(val, 1, fontAttribute.DoubleWidth);
+            val = FontAttribute.SetBit(val, 2, fontAttribute.DoubleHeight);
+            val = FontAttribute.SetBit(val, 3, fontAttribute.Bold);
+            val = FontAttribute.SetBit(val, 4, fontAttribute.Underline);
+            val = FontAttribute.SetBit(val, 5, fontAttribute.AlternativeColor);
 
             // The printer is updated before the cache, so a failing send leaves the cache without
             // the new entry and the next call retries it.
@@ -486,12 +486,12 @@ namespace Galviren.Devices.Efox
                 LowPrintMessage(messageType, "");
                 return;
             }                        
-            SetFontAttribute(fa, (messageType == MessageType.NonFiscal ? EfoxDriver.FontAttributeGroup.FP_FAG_NONFISCAL_LINE : EfoxDriver.FontAttributeGroup.FP_FAG_FISCAL_LINE));
+            SetFontAttribute(fa, (messageType == MessageType.NonFiscal ? EfoxDriver.FontAttributeGroup.FP_FAG_NONFISCAL_LINE : EfoxDriver.FontAttributeGroup.FP_FAG_MESSAGE));
 
             List<string> textSpllited = new List<string>();
             // Whitespace-only text is dropped unless printIfEmpty is set; otherwise it prints as
             // one space per line.
-            if (string.IsNullOrEmpty(Tools.ConvertObjects.ToolsLocal.TrimOrDefault(textToPrint)))
+            if (string.IsNullOrEmpty(ToolsLocal.TrimOrDefault(textToPrint)))
             {
                 if (printIfEmpty == false)
                 {
@@ -558,7 +558,7 @@ namespace Galviren.Devices.Efox
                         // restored so the next line prints as requested.
                         SetFontAttribute(PaperNotValidFontAttribute, EfoxDriver.FontAttributeGroup.FP_FAG_NONFISCAL_LINE);                        
                         LowPrintMessage(messageType, PaperNotValidText);
-                        SetFontAttribute(fa, (messageType == MessageType.NonFiscal ? EfoxDriver.FontAttributeGroup.FP_FAG_NONFISCAL_LINE : EfoxDriver.FontAttributeGroup.FP_FAG_FISCAL_LINE));
+                        SetFontAttribute(fa, (messageType == MessageType.NonFiscal ? EfoxDriver.FontAttributeGroup.FP_FAG_NONFISCAL_LINE : EfoxDriver.FontAttributeGroup.FP_FAG_MESSAGE));
                     }
                 }
             }
@@ -580,9 +580,9 @@ namespace Galviren.Devices.Efox
                     return "Šek";
                 case MediumOfPayment.Credit:
                     return "Kredit";
-                case MediumOfPayment.MealCoupon:
+                case MediumOfPayment.EatTicket:
                     return "Stravné lístky";
-                case MediumOfPayment.Instalment:
+                case MediumOfPayment.Partial:
                     return "Splátky";
                 case MediumOfPayment.CreditCard:
                     return "Platba";
@@ -608,9 +608,9 @@ namespace Galviren.Devices.Efox
                     return 2;
                 case MediumOfPayment.Credit:
                     return 3;
-                case MediumOfPayment.MealCoupon:
+                case MediumOfPayment.EatTicket:
                     return 4;
-                case MediumOfPayment.Instalment:
+                case MediumOfPayment.Partial:
                     return 5;
                 case MediumOfPayment.CreditCard:
                     // Card payments share printer id 2 with cheques as non-cash payments; unknown
@@ -886,7 +886,7 @@ namespace Galviren.Devices.Efox
             {
 
                 // All warnings are joined into one answer, one per line.
-                return new Answer(Command.Warning, string.Join("\n", warnings), TraceEventType.Warning);
+                return new Answer(Command.CheckState, string.Join("\n", warnings), TraceEventType.Warning);
 
             }
             return null;

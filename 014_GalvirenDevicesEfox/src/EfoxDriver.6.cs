@@ -18,7 +18,7 @@ namespace Galviren.Devices.Efox
                 // Change is money handed back, so it counts negative; summing over all payments
                 // gives the net amount the customer paid. Example: cash 20.00 plus change 3.50
                 // gives 16.50.
-                return (x.MediumOfPayment == MediumOfPayment.Change ? -1 : 1) * x.PaymentValue;
+                return (x.MediumOfPayment == MediumOfPayment.CashBack ? -1 : 1) * x.PaymentValue;
             }
 
             /// <summary>
@@ -26,7 +26,7 @@ namespace Galviren.Devices.Efox
             /// </summary>
             internal bool IsPaymentNotType2(Bill.Payment x)
             {
-                return x.MediumOfPayment != MediumOfPayment.Card;
+                return x.MediumOfPayment != MediumOfPayment.CreditCard;
             }
 
             internal decimal GetDiscountCash(DiscountItem x)
@@ -38,12 +38,12 @@ namespace Galviren.Devices.Efox
             {
                 // Rounding and change rows are left out, as are zero and negative values, so only
                 // money the customer actually tendered passes this filter.
-                return x.MediumOfPayment != MediumOfPayment.Rounding && x.PaymentValue > 0m && x.MediumOfPayment != MediumOfPayment.Change;
+                return x.MediumOfPayment != MediumOfPayment.Rounding && x.PaymentValue > 0m && x.MediumOfPayment != MediumOfPayment.CashBack;
             }
 
             internal bool IsSpecialItem(BillItem x)
             {
-                return x.ItemType == ItemType.Special;
+                return x.ItemType == ItemType.TotalSumar;
             }
 
             /// <summary>
@@ -52,7 +52,7 @@ namespace Galviren.Devices.Efox
             /// </summary>
             internal bool IsRegularItem(BillItem x)
             {
-                return x.ItemType != ItemType.Special;
+                return x.ItemType != ItemType.TotalSumar;
             }
         }
 

@@ -6,20 +6,14 @@ using System.Data;
 using System.Diagnostics;
 using System.IO.Ports;
 using System.Linq;
-using System.Net.Http;
 using System.Text.RegularExpressions;
 using Tools;
-using Tools.EET;
-using Tools.EET.Ekasa;
 using Tools.Enums;
-using Tools.Serial;
-using Tools.Text;
-using static Galviren.Classes.Device.Elfp.Elfp;
-using static Galviren.cGlobal;
+using Galviren.Comm;
 
-namespace Galviren.Classes.Device.Elfp
+namespace Galviren.Devices.Efox
 {
-    public partial class Elfp : DeviceUSBSerialPort, IOutputDriver, ICash, ICustomerDisplay, ICashEKasa, IEKasaRegisterLocation
+    public partial class EfoxDriver : DeviceUSBSerialPort, IOutputDriver, ICash, ICustomerDisplay, ICashEKasa, IEKasaRegisterLocation
     {
         /// <summary>
         /// Sends one bill to the printer. It returns true when the document was handled, and false
@@ -65,7 +59,7 @@ namespace Galviren.Classes.Device.Elfp
                                 {
                                     item.ItemType = ItemType.TextItem;
 
-                                    int width = item.FontAtt.GetLineLength(NormalFontLineLength, AltFontLineLength, false);
+                                    int width = FontAttribute.GetLineLength(item.FontAtt, NormalFontLineLength, AltFontLineLength, false);
                                     // This leaves room on the line for the printer's own
                                     // right-hand text. In the compressed profile the quantity
                                     // string is padded to this width.
@@ -282,7 +276,7 @@ namespace Galviren.Classes.Device.Elfp
                             }
                             else
                             {
-                                SendText(Elfp.MessageType.NonFiscal, text.Text, true, text.TextFontAtt, timeInvoice);
+                                SendText(MessageType.NonFiscal, text.Text, true, text.TextFontAtt, timeInvoice);
                             }
                         }
                         ShowProgressMethod(90);
@@ -317,16 +311,16 @@ namespace Galviren.Classes.Device.Elfp
                     if (bill.BillType == BillType.PaperPayment)
                     {
                         receiptType = FiscalReceiptType.FP_RT_SIMPLE_INVOICE;
-                        paragonType = invoice ? FiscalParagonType.FP_PAR_INVOICE_TEMPLATE : FiscalParagonType.FP_PAR_SIMPLE_INVOICE;
+                        paragonType = FiscalParagonType.FP_PAR_INVOICE;
                     }
                     else
                     {
-                        receiptType = invoice ? FiscalReceiptType.FP_RT_INVOICE : (discountAsCoupon ? FiscalReceiptType.FP_RT_VOUCHER : FiscalReceiptType.FP_RT_SALES);
+                        receiptType = discountAsCoupon ? FiscalReceiptType.FP_RT_SINGLE_PURPOSE_VOUCHER : FiscalReceiptType.FP_RT_SALES;
                         paragonType = invoice ? FiscalParagonType.FP_PAR_INVOICE : FiscalParagonType.FP_PAR_SALE;
                     }
 
                     // eKasa - je vstup na aby documenty pri neodoslaní mohli sa opakovať tesne za sebou (wifi delay)?
-                    string billGuid = GlobalGalviren.TrimOrDefault(bill.Guid)?.Replace("-", "");
+                    string billGuid = ToolsLocal.TrimOrDefault(bill.Guid)?.Replace("-", "");
                     if (string.IsNullOrEmpty(billGuid))
                     {
                         billGuid = null;
@@ -414,18 +408,18 @@ namespace Galviren.Classes.Device.Elfp
                         {
                             foreach (TextItem textPrint in bill.BannerLines)
                             {
-                                SendText(Elfp.MessageType.FREE_TEXT2, textPrint.Text, false, textPrint.TextFontAtt);
+                                SendText(MessageType.FREE_TEXT2, textPrint.Text, false, textPrint.TextFontAtt);
                             }
                             // The dash line after the banner is printed at most once: either here
                             // or just below, depending on PrintDashLineAtTop.
                             if (!config.PrintDashLineAtTop)
                             {
-                                LowPrintMessage(Elfp.MessageType.DASH_LINE, "");
+                                LowPrintMessage(MessageType.DASH_LINE, "");
                             }
                         }
                         if (config.PrintDashLineAtTop)
                         {
-                            LowPrintMessage(Elfp.MessageType.DASH_LINE, "");
+                            LowPrintMessage(MessageType.DASH_LINE, "");
                         }
 
                         List<DiscountItem> discounts = new List<DiscountItem>();
@@ -461,7 +455,7 @@ namespace Galviren.Classes.Device.Elfp
 
                                     if (item.SeparateItemFromNextItem)
                                     {
-                                        dash = string.IsNullOrEmpty(item.SeparatorChar) ? GlobalGalviren.PadLeft("", width, "-") : GlobalGalviren.PadLeft("", width, item.SeparatorChar);
+                                        dash = "".PadLeft(width, string.IsNullOrEmpty(item.SeparatorChar) ? '-' : item.SeparatorChar[0]);
                                     }
                                     decimal itemPrice = item.Price ?? 0m;
                                     decimal baseItemPrice = item.Price ?? 0m;
@@ -505,8 +499,8 @@ namespace Galviren.Classes.Device.Elfp
                                     VatEntry vatId = GetVatId(item.Dph.Value ?? 0, vatEntryType);
 
 
-                                    // invoice is always false here, so this sign flip and the
-                                    // FP_RT_INVOICE branches never run.
+                                    // invoice is always false here, so this sign flip never
+                                    // runs.
                                     if (invoice)
                                     {
                                         item.Quantity = item.Quantity * deleteForNegativeQuantity;
@@ -519,7 +513,7 @@ namespace Galviren.Classes.Device.Elfp
                                     {
                                         if (Config.PrintCodeAlone)
                                         {
-                                            SendText(Elfp.MessageType.FREE_TEXT2, item.Code, false, item.CodeFontAtt);
+                                            SendText(MessageType.FREE_TEXT2, item.Code, false, item.CodeFontAtt);
                                         }
                                         else
                                         {
@@ -555,7 +549,7 @@ namespace Galviren.Classes.Device.Elfp
                                     {
                                         if (!item.ItemIsCoupon)
                                         {
-                                            LowPrintRecItemAdjustment(item.ItemIsSurcharge ? AdjustmentType.SURCHARGE : AdjustmentType.DISCOUNT, nazovPoloziky, unitPrice, vatId.VatId, null, null, item.FontAtt, item);
+                                            LowPrintRecItemAdjustment(item.ItemIsSurcharge ? AdjustmentType.SURCHARGE : AdjustmentType.DISCOUNT, nazovPoloziky, unitPrice, vatId.VatId, null, null, item.FontAtt, item, receiptType);
                                             adjustment = true;
                                         }
                                     }
@@ -601,11 +595,11 @@ namespace Galviren.Classes.Device.Elfp
                                                     price -= discountCash;
                                                     if (!Config.DiscountPrintAtEnd || IsEKasa)
                                                     {
-                                                        LowPrintRecItemAdjustment(AdjustmentType.DISCOUNT, nazov, discountCash, GetVatId(item.DiscountItem.dph.Value ?? 0).VatId, null, null, item.DiscountItemFontAtt, item);
+                                                        LowPrintRecItemAdjustment(AdjustmentType.DISCOUNT, nazov, discountCash, GetVatId(item.DiscountItem.dph.Value ?? 0, null).VatId, null, null, item.DiscountItemFontAtt, item, receiptType);
                                                     }
                                                     else
                                                     {
-                                                        VatEntry vat = GetVatId(item.DiscountItem.dph.Value ?? 0);
+                                                        VatEntry vat = GetVatId(item.DiscountItem.dph.Value ?? 0, null);
                                                         // When discounts are printed at the end, one
                                                         // accumulated entry is kept for each VAT id, so each
                                                         // rate gets a single adjustment line after the
@@ -649,9 +643,9 @@ namespace Galviren.Classes.Device.Elfp
                                             }
                                         }
                                     }
-                                    SendText(Elfp.MessageType.FREE_TEXT2, item.TextUnderItem, false, item.TextUnderItemFontAtt);
+                                    SendText(MessageType.FREE_TEXT2, item.TextUnderItem, false, item.TextUnderItemFontAtt);
                                     SendBarCode(item.BarCode, false);
-                                    SendText(Elfp.MessageType.FREE_TEXT2, dash, false, fontDash);
+                                    SendText(MessageType.FREE_TEXT2, dash, false, fontDash);
                                     price += itemPrice;
                                 }
                             }
@@ -676,7 +670,7 @@ namespace Galviren.Classes.Device.Elfp
                                         string show2 = "";
                                         string show3 = $"{(Config.DiscountShowPercentage ? $" {show:0.00}%" : "")}";
                                         show2 = $"{show2}{show3}";
-                                        LowPrintRecItemAdjustment(AdjustmentType.DISCOUNT, show2, discount.DiscountCash, discount.DiscountDph.VatId, null, null, bill.EndDiscountFontAtt, null);
+                                        LowPrintRecItemAdjustment(AdjustmentType.DISCOUNT, show2, discount.DiscountCash, discount.DiscountDph.VatId, null, null, bill.EndDiscountFontAtt, null, receiptType);
                                     }
                                     else
                                     {
@@ -703,7 +697,7 @@ namespace Galviren.Classes.Device.Elfp
                                 if (PropPrinterVariant != PrinterMechanicType.TermoPrinter && counter >= config.DotSleepBeforeTotalItemsOverCount && config.DotSleepBeforeTotalTimeoutForItem > 0)
                                 {
                                     int toSleep = (counter - config.DotSleepBeforeTotalItemsOverCount) * config.DotSleepBeforeTotalTimeoutForItem;
-                                    GlobalGalviren.HandleMessage(TraceEventType.Information, $"Čakanie na dotlač {counter - config.DotSleepBeforeTotalItemsOverCount} položiek bude trvať {Math.Ceiling((decimal)toSleep / 1000)} sekúnd", false, true);
+                                    GlobalGalviren.HandleMessage(TraceEventType.Information, $"Čakanie na dotlač {counter - config.DotSleepBeforeTotalItemsOverCount} položiek bude trvať {Math.Ceiling((decimal)toSleep / 1000)} sekúnd", false, true, null);
                                     System.Threading.Thread.Sleep(toSleep);
                                 }
 
@@ -765,7 +759,7 @@ namespace Galviren.Classes.Device.Elfp
                             {
                                 foreach (TextItem textPrint in bill.FooterLines)
                                 {
-                                    SendText(Elfp.MessageType.FREE_TEXT2, textPrint.Text, false, textPrint.TextFontAtt);
+                                    SendText(MessageType.FREE_TEXT2, textPrint.Text, false, textPrint.TextFontAtt);
                                 }
                             }
 
@@ -834,7 +828,7 @@ namespace Galviren.Classes.Device.Elfp
                     DocInfo invoiceNoAfterPrint = LowGetLastBill();
                     bill.NewBillNo = invoiceNoAfterPrint.No;
                     bill.NewBillSaleDate = invoiceNoAfterPrint.Day;
-                    var ans = new Galviren.Classes.ProcessingData.odpoved()
+                    var ans = new Answer()
                     {
                         BillNo = bill.NewBillNo,
                         IsError = false,
@@ -847,7 +841,7 @@ namespace Galviren.Classes.Device.Elfp
                     };
                     if (bill.ReturnedAnswerCollection == null)
                     {
-                        bill.ReturnedAnswerCollection = new Galviren.Classes.ProcessingData.AnswerCollection();
+                        bill.ReturnedAnswerCollection = new AnswerCollection();
                     }
                     bill.ReturnedAnswerCollection.Add(ans);
 
@@ -860,7 +854,7 @@ namespace Galviren.Classes.Device.Elfp
                             if (invoiceNoAfterPrint.UID == null)
                             {
                                 ans.EventType = TraceEventType.Warning;
-                                ans.Message = Properties.Resources.EKasa_DocumentNotSent;
+                                ans.Message = Galviren.Properties.Resources.EKasa_DocumentNotSent;
                             }
                             bill.EKasaData = (bill.EKasaData ?? EKasaData.Empty)
                                 .With(invoiceNoAfterPrint.UID,

@@ -8,114 +8,16 @@ using System.IO.Ports;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using ElfpConn;
 using Tools;
-using Galviren.Classes.ProcessingData;
+using Galviren.Comm;
+using UsbSerialPort = Galviren.Comm.UsbSerialPort.UsbSerialPort;
 
 #endregion
 
-namespace Galviren.Classes.Device.Elfp
+namespace Galviren.Devices.Efox
 {
-    public partial class Elfp : DeviceUSBSerialPort, IOutputDriver, ICash, ICustomerDisplay, ICashEKasa,IEKasaRegisterLocation
+    public partial class EfoxDriver : DeviceUSBSerialPort, IOutputDriver, ICash, ICustomerDisplay, ICashEKasa,IEKasaRegisterLocation
     {
-        public enum AuthRegistStatus
-        {
-            [Description("Zlá návatová hodnota od zariadenia")]
-            FP_NONE = 0,
-
-            [Description("Doklad bol úspešne zaregistrovaný do systému eKasa")]
-            FP_TARS_REGISTERED = 1,
-
-            [Description("Registrácia dokladu v systéme eKasa nebola začatá.")]
-            FP_TARS_REG_NOT_STARTED = 2,
-
-            [Description("Process registrácie dokladu v systéme eKasa alebo tlač údajov z tejto registrácie nebola dokončená")]
-            FP_TARS_REG_IN_PROGRESS = 3,
-
-            [Description("Doklad bol odpamätaný v ChDÚ a do eKasa bude zaregistrovaný dodatočne. Dôvod odloženia - FP nie je pripojený do internetu")]
-            FP_TARS_SUSP_OFFLINE = 4,
-
-            [Description("Doklad bol odpamätaný v ChDÚ a do eKasa bude zaregistrovaný dodatočne. Dôvod odloženia - komunikácia so serverom eKasa zlyhala")]
-            FP_TARS_SUSP_NO_ACCESS = 5,
-
-            [Description("Doklad bol odpamätaný v ChDÚ a do eKasa bude zaregistrovaný dodatočne. Dôvod odloženia - počas komunikácie bola prekročená medzná doba odozvy")]
-            FP_TARS_SUSP_TIMEOUT = 6,
-
-            [Description("Doklad bol zamietnutý serverom eKasa, dôvod zamietnutia je uvedený v parametroch eKasaErrorCode a eKasaErrorText")]
-            FP_TARS_REJECTED = 7,
-
-            [Description("Stav registrácie dokladu na serveri eKasa nie je známy kvôli chybe komunikácie s ChDÚ, pre zistenie stavu registrácie a dokončenie celého procesu je nutné zavolať príkaz endFiscalReceipt znova")]
-            FP_TARS_UNKNOWN = 8,
-
-            [Description("Počas komunikácie s ChDÚ došlo k neočakávanej chybe, doklad je nutné zrušiť volaním príkazu resetPrinter")]
-            FP_TARS_INTERNAL_ERROR = 9
-        }
-
-        public enum FPFormatProfile
-        {
-            [Browsable(true)]
-            [Description("Jednoriadkový")]
-            FP_FP_Compressed = 1,
-
-            [Browsable(true)]
-            [Description("Dvojriadkový")]
-            FP_FP_Expanded = 2,
-
-            [Browsable(true)]
-            [Description("Riadky podľa potreby")]
-            FP_FP_Optimized = 3,
-
-            [Browsable(true)]
-            [Description("Riadky podľa potreby (bez jedn. cien)")]
-            FP_FP_Reduced = 4
-        }
-
-        [System.Runtime.InteropServices.ComVisible(false)]
-        private enum AdjustmentType
-        {
-            None = 0,
-            DISCOUNT = 1,
-            SURCHARGE = 2
-        }
-
-        [System.Runtime.InteropServices.ComVisible(false)]
-        public enum DateType
-        {
-            None = 0,
-            FP_DT_CONF = 1,
-            FP_DT_EOD = 2,
-            FP_DT_RESET = 3,
-            FP_DT_RTC = 4,
-            FP_DT_VAT = 5,
-            FP_DT_START = 6,
-            FP_DT_RECEIPT = 7,
-            FP_DT_FM_FIRST = 8,
-            FP_DT_FM_LAST = 9,
-            FP_DT_SETTING_LIMIT = 10
-        }
-
-        [System.Runtime.InteropServices.ComVisible(false)]
-        public enum BarCodeWidthType
-        {
-            [Description("Automaticky")]
-            None = 0,
-
-            [Description("Element 0,282mm (Code39 max. 15 znakov)")]
-            FC_BC_282 = 1,
-
-            [Description("Element 0,423mm (Code39 max. 9 znakov)")]
-            FC_BC_423 = 2,
-
-            [Description("Element 0,564mm (Code39 max. 6 znakov)")]
-            FC_BC_564 = 3,
-
-            [Description("Element 0,706mm (Code39 max. 4 znakov)")]
-            FC_BC_706 = 4,
-
-            [Description("Element 0,847mm (Code39 max. 3 znakov)")]
-            FC_BC_847 = 5
-        }
-
         [System.Runtime.InteropServices.ComVisible(false)]
         private class InspectionRequest
         {
@@ -581,7 +483,7 @@ namespace Galviren.Classes.Device.Elfp
                 // cleared. The confirmation is the SHA-1 of all exported lines joined without
                 // separators, as 40 upper-case hex digits. GetHash returns null for an empty
                 // journal.
-                string hash = Elfp.ToHex(GetHash(String.Join("", allExportLines.ToArray())), false).PadLeft(40, '0');
+                string hash = ToHex(GetHash(String.Join("", allExportLines.ToArray())), false).PadLeft(40, '0');
 
                 LowConfirmJournalStorageContent(JournalType.Text, hash);
                 LowClearJournal(JournalType.Text);
@@ -835,7 +737,7 @@ namespace Galviren.Classes.Device.Elfp
                         ret.EKasaData = new EKasaData(EKasaSaleMode.Print,
                             null,
                             docInfo.UID,
-                            docInfo.OKP);
+                            docInfo.OKP, null, null, null, null, null);
 
                         // The document is already printed and numbered when this throws. A nonzero
                         // eKasa error code is reported as an error after the receipt is closed.
@@ -895,7 +797,7 @@ namespace Galviren.Classes.Device.Elfp
                         ret.EKasaData = new EKasaData(EKasaSaleMode.Print,
                             null,
                             docInfo.UID,
-                            docInfo.OKP);
+                            docInfo.OKP, null, null, null, null, null);
                         if (docInfo.ErrorCode != 0)
                             throw new MessageException(docInfo.ErrorMessage, TraceEventType.Error, true);
                     }

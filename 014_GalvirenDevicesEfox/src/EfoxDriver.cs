@@ -188,7 +188,7 @@ namespace Galviren.Devices.Efox
 			{
 				// The printer variant is queried once. A reply of 1 means thermal, and any other
 				// value means dot matrix.
-				if (propPrinterVariant == PrinterMechanicType.Undefined)
+				if (propPrinterVariant == PrinterMechanicType.None)
 				{
 					if ((int)LowGetProperty(PropertyConst.PrinterVariant, typeof(int), 0) == 1)
 					{
@@ -635,7 +635,7 @@ namespace Galviren.Devices.Efox
 		{
 			get
 			{
-				if (Config.PrinterMechanicType2 == PrinterMechanicType.Undefined)
+				if (Config.PrinterMechanicType2 == PrinterMechanicType.None)
 				{
 					if (PropPrinterVariant == PrinterMechanicType.DotPrinter)
 					{
@@ -657,7 +657,7 @@ namespace Galviren.Devices.Efox
 		{
 			get
 			{
-				if (Config.PrinterMechanicType2 == PrinterMechanicType.Undefined)
+				if (Config.PrinterMechanicType2 == PrinterMechanicType.None)
 				{
 					if (PropPrinterVariant == PrinterMechanicType.DotPrinter)
 					{
@@ -679,7 +679,7 @@ namespace Galviren.Devices.Efox
 		{
 			get
 			{
-				if (Config.PrinterMechanicType2 == PrinterMechanicType.Undefined)
+				if (Config.PrinterMechanicType2 == PrinterMechanicType.None)
 				{
 					if (PropPrinterVariant == PrinterMechanicType.DotPrinter)
 					{

@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using System.ComponentModel;
 
-namespace Galviren.Classes.Device.Elfp {
+namespace Galviren.Devices.Efox {
     /// <summary>
     /// Numbering matches CashPrinterCommType only for TCPIP and AndroidUSB; here RS232 is 2, not 1.
     /// </summary>

@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using System.ComponentModel;
 
-namespace Galviren.Classes.Device.Elfp {
+namespace Galviren.Devices.Efox {
     /// <summary>
     /// None means the mechanism is detected automatically, which is also the default for 0.
     /// </summary>
