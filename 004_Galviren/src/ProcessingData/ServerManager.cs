@@ -322,6 +322,8 @@ namespace Galviren.ProcessingData
 
         void SetServerState(GalvirenGlobalEvents.StateChange.State state)
         {
+            if (serverState.NewState == state)
+                return;
             serverState.NewState = state;
             GlobalGalviren.GalvirenEvents.OnServerStateChanged(this, serverState);
         }

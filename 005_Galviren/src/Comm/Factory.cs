@@ -1,7 +1,4 @@
 using Galviren.Devices.ServerService;
-using Galviren.Enum;
-using Galviren.Interfaces;
-using Galviren.Interfaces.Device;
 
 namespace Galviren.Comm
 {
@@ -31,7 +28,7 @@ namespace Galviren.Comm
                 return;
             switch (e.DeviceType)
             {
-                case DeviceType.POSClient:
+                case DeviceType.POSServerClient:
                     configDevice = new Devices.ServerService.POSClientConfig();
                     break;
                 // Other device types are left for other handlers; the args stay unchanged.
@@ -52,16 +49,14 @@ namespace Galviren.Comm
                 return;
             switch (clientType)
             {
-                case CommClientType.WCF:
+                case CommClientType.WCFServer:
                     commClientCommunicator = WCFClient.GetNewClient(e.OpenImmediate, e.Config, e.OutputDevice, e.Driver);
                     break;
-                case CommClientType.Messaging:
+#if MESSAGING // the cloud relay joins in issue 6
+                case CommClientType.MessagingServer:
                     commClientCommunicator = MessagingClient.GetNewClient(e.OpenImmediate, e.Config, e.OutputDevice, e.Driver);
                     break;
-                case CommClientType.POM:
-                    commClientCommunicator = Galviren.Devices.ServerService.PomClient.GetNewClient(e.OpenImmediate,
-                                                                                e.Config, e.OutputDevice, e.Driver);
-                    break;
+#endif
                 // Unknown client types leave e.Client null so the caller can tell nothing was
                 // built.
                 default:
@@ -82,13 +77,15 @@ namespace Galviren.Comm
                 return;
             switch (serverType)
             {
-                case CommClientType.WCF:
+                case CommClientType.WCFServer:
                     commServer = new WCFServer();
                     break;
-                case CommClientType.Messaging:
+#if MESSAGING
+                case CommClientType.MessagingServer:
                     commServer = new MessagingServer();
                     break;
-                case CommClientType.File:
+#endif
+                case CommClientType.FileServer:
                     commServer = new FileServer();
                     break;
                 // Only WCF, Messaging and File are served here; POM has a client but no server.

@@ -249,7 +249,7 @@ namespace Galviren.Devices.ServerService
 
          if (jobData is not null)
          {
-            bill = Bill.BillFromXml(jobData.XmlData, null);
+            bill = jobData.Bill;
             if (bill is not null && bill.DeviceInfo is not null)
                deviceCode = bill.DeviceInfo.Code;
          }

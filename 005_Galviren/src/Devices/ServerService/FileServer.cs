@@ -6,14 +6,14 @@ using System.Threading;
 using System.ComponentModel;
 using System.Collections.Generic;
 using Tools;
-using Galviren.Classes;
 using System.Runtime.InteropServices;
-using Galviren.Classes.ProcessingData;
+using Galviren.ProcessingData;
+using System.Threading.Tasks;
 
-namespace Galviren.Classes.Device.ServerService
+namespace Galviren.Devices.ServerService
 {
     [ComVisible(false)]
-    public class FileServer : IListeningServer
+    public class FileServer : ICommServer
     {
         private bool watchWorkingDirStarted = false;
 
@@ -23,7 +23,7 @@ namespace Galviren.Classes.Device.ServerService
 
         private int watcherChangesCount = 0;
 
-        private ListeningServerState serverState;
+        private CommServerState serverState;
 
         private bool fileWatcherIsRaised = false;
 
@@ -72,12 +72,12 @@ namespace Galviren.Classes.Device.ServerService
             set { watcherChangesCount = value; }
         }
 
-        public ListeningServerState ServerState
+        public CommServerState ServerState
         {
             get {
                 if (serverState == null)
                 {
-                    serverState = new ListeningServerState("Server je zastavený", System.Diagnostics.TraceEventType.Error, false, ListeningServerType.FileServer);
+                    serverState = new CommServerState("Server je zastavený", System.Diagnostics.TraceEventType.Error, false, CommServerType.FileServer);
                     serverState.ChangeState += serverState_ChangeState;
                 }
 
@@ -86,9 +86,9 @@ namespace Galviren.Classes.Device.ServerService
             set { serverState = value; }
         }
 
-        private static void serverState_ChangeState(Galviren.Classes.ProcessingData.OutputDevice sender, DeviceState4 state)
+        private static void serverState_ChangeState(IOutputDevice sender, DeviceState4 state)
         {
-            GlobalGalviren.ServerStateChange(sender, state);
+            GlobalGalviren.GalvirenEvents.ServerStateChange(sender, state);
         }
 
         #region fw events
@@ -369,7 +369,7 @@ namespace Galviren.Classes.Device.ServerService
 
                 // Captured before the device call so that the catch block knows whether the client
                 // expects an answer, even if bill fields are unreachable later.
-                rerutnAnswer = bill.RerutnAnswer;
+                rerutnAnswer = bill.ReturnAnswer;
 
                 GlobalGalviren.ServerManager.OnStartSale(bill);
                 // Runs only after bill was already dereferenced above, so a null bill has already
@@ -388,12 +388,12 @@ namespace Galviren.Classes.Device.ServerService
                 {
                     // For items, the device reports success through executed; for commands alone,
                     // success is assumed once ExecuteCommands returns without throwing.
-                    device.SendBill(bill, out executed, ListeningServerType.FileServer);
+                    device.SendBill(bill, out executed, CommServerType.FileServer);
                 }
                 else
                 if (bill.Commands != null && bill.Commands.Count > 0)
                 {
-                    device.ExecuteCommands(bill, false, false, ListeningServerType.FileServer);
+                    device.ExecuteCommands(bill, false, false, CommServerType.FileServer);
                     executed = true;
                 }
                 time.Stop();
@@ -419,7 +419,7 @@ namespace Galviren.Classes.Device.ServerService
 
                     // The failure path writes an error answer here, and CheckWorkingFolder then
                     // moves the file to the failed folder.
-                    if (bill.RerutnAnswer)
+                    if (bill.ReturnAnswer)
                         CreateReturnFileError(fileFullName, device.DeviceState.EventText, bill);
                 }
                 GlobalGalviren.ShowProgress(100);
@@ -460,7 +460,7 @@ namespace Galviren.Classes.Device.ServerService
         {
             if (bill == null) return;
             if (bill.FileInfo == null) return;
-            if (GlobalGalviren.Config.BillType == GalvirenBillType.GermanBill)
+            if (GlobalGalviren.Config.BillType == GalvirenBillType.GermanBilZenrolia)
             {
                 if (!GlobalGalviren.Config.CreateOutputFile)
                     return;
@@ -479,7 +479,7 @@ namespace Galviren.Classes.Device.ServerService
             }
             else
             {
-                if (!bill.RerutnAnswer)
+                if (!bill.ReturnAnswer)
                     return;
 
                 string pathXmlIn = GlobalGalviren.ServerManager.WorkingFolder + "//" + bill.FileInfo.Name.Replace(bill.FileInfo.Extension, ".xin");
@@ -490,7 +490,7 @@ namespace Galviren.Classes.Device.ServerService
         private void CreateReturnFileError(string fileFullName, string error, Bill bill)
         {
             System.IO.FileInfo sourceFile = new System.IO.FileInfo(fileFullName);
-            if (GlobalGalviren.Config.BillType == GalvirenBillType.GermanBill)
+            if (GlobalGalviren.Config.BillType == GalvirenBillType.GermanBilZenrolia)
             {
                 if (!GlobalGalviren.Config.CreateOutputFile)
                     return;
@@ -504,14 +504,14 @@ namespace Galviren.Classes.Device.ServerService
                 swOut.Close();
             }
             else
-            if (GlobalGalviren.Config.BillType == GalvirenBillType.GalvirenBill)
+            if (GlobalGalviren.Config.BillType == GalvirenBillType.Default)
             {
                 DateTime saleTime = DateTime.Now;
                 AnswerCollection answerCollection =  bill != null ? bill.ReturnedAnswerCollection : new AnswerCollection();
                 // An answer that is already partly filled is kept; the error entry is added only
                 // when nothing was answered.
                 if (answerCollection.Count == 0)
-                    answerCollection.Add(new odpoved(Command.setErrorState, saleTime, error));
+                    answerCollection.Add(new Answer(Command.Sale, saleTime, error));
 
                 string pathXmlIn = GlobalGalviren.ServerManager.WorkingFolder + "//" + sourceFile.Name.Replace(sourceFile.Extension, ".xin");
                 answerCollection.Save(pathXmlIn, bill);
@@ -533,7 +533,7 @@ namespace Galviren.Classes.Device.ServerService
                 dirDestination.Create();
             }
             // Monthly subfolder: a move in January 2024 goes to "...\2024-01".
-            dirDestination = new System.IO.DirectoryInfo(dirDestination.FullName + @"\" + DateTime.Now.ToString("yyyy-MM"));
+            dirDestination = new System.IO.DirectoryInfo(Path.Combine(dirDestination.FullName, DateTime.Now.ToString("yyyy-MM")));
             if (!dirDestination.Exists)
             {
                 dirDestination.Create();
@@ -544,7 +544,7 @@ namespace Galviren.Classes.Device.ServerService
 
             foreach (System.IO.FileInfo fi in dirWorking.GetFiles())
             {
-                if (GlobalGalviren.ToLowerOrDefault(fi.Extension) == this.BillExtension)
+                if (ToolsLocal.ToLowerOrDefault(fi.Extension) == this.BillExtension)
                 {
                     // Matches on the name without extension, ignoring case. The "." comparison
                     // uses the lower-cased extension against BillExtension, so an upper-case
@@ -594,7 +594,7 @@ namespace Galviren.Classes.Device.ServerService
             get
             {
                 // ".out" for GermanBill and any other non-Galviren type.
-                if (GlobalGalviren.Config.BillType != GalvirenBillType.GalvirenBill)
+                if (GlobalGalviren.Config.BillType != GalvirenBillType.Default)
                     return ".out";
                 else
                     return ".xout";
@@ -633,7 +633,7 @@ namespace Galviren.Classes.Device.ServerService
                 repeatCount++;
                 try
                 {
-                    if (GlobalGalviren.Config.BillType == GalvirenBillType.GalvirenBill)
+                    if (GlobalGalviren.Config.BillType == GalvirenBillType.Default)
                     {
                         srFisRead = new FileStreamServices().GetStreamReader(fileFullName, System.Text.Encoding.GetEncoding(1250), 1000);
                         try
@@ -666,7 +666,7 @@ namespace Galviren.Classes.Device.ServerService
                 }
                 break;
             }
-            if (GlobalGalviren.Config.BillType == GalvirenBillType.GalvirenBill)
+            if (GlobalGalviren.Config.BillType == GalvirenBillType.Default)
             {
                 bill = Bill.BillFromXml(readToEnd, fileFullName);
             }
@@ -734,7 +734,7 @@ namespace Galviren.Classes.Device.ServerService
                                 // answer instead of being run.
                                 if (ServerState.ServerIsRunning)
                                 {
-                                    device.ExecuteCommands(billCommand, false, false, ListeningServerType.FileServer);
+                                    device.ExecuteCommands(billCommand, false, false, CommServerType.FileServer);
                                 }
                                 else
                                 {
@@ -747,60 +747,60 @@ namespace Galviren.Classes.Device.ServerService
                                         {
                                             switch (command.Command)
                                             {
-                                                case Command.printLastBill:
+                                                case Command.PrintCopyBill:
                                                     {
-                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, ListeningServerType.FileServer), command.Answer);
+                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, CommServerType.FileServer), command.Answer);
                                                         continue;
                                                     }
-                                                case Command.checkFiscalPrinter:
+                                                case Command.CheckState:
                                                     {
-                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, ListeningServerType.FileServer), command.Answer);
+                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, CommServerType.FileServer), command.Answer);
                                                         continue;
                                                     }
-                                                case Command.info:
+                                                case Command.GetVersion:
                                                     {
-                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, ListeningServerType.FileServer), command.Answer);
+                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, CommServerType.FileServer), command.Answer);
                                                         continue;
                                                     }
-                                                case Command.getNewBillNumber:
+                                                case Command.CheckState2:
                                                     {
-                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, ListeningServerType.FileServer), command.Answer);
+                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, CommServerType.FileServer), command.Answer);
                                                         continue;
                                                     }
-                                                case Command.getLastBillNumber:
+                                                case Command.GetLastBillNo:
                                                     {
-                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, ListeningServerType.FileServer), command.Answer);
+                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, CommServerType.FileServer), command.Answer);
                                                         continue;
                                                     }
-                                                case Command.nonFiscalLine:
+                                                case Command.None:
                                                     {
-                                                        // nonFiscalLine only adds an empty answer so that
-                                                        // the answer list stays in step with the commands.
-                                                        billCommand.ReturnedAnswerCollection.Add(new odpoved("", Command.nonFiscalLine));
+                                                        // A line with no known command only adds an empty
+                                                        // answer so that the answer list stays in step.
+                                                        billCommand.ReturnedAnswerCollection.Add(new Answer("", Command.None));
                                                         continue;
                                                     }
-                                                case Command.getReport:
+                                                case Command.XReport:
                                                     {
-                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, ListeningServerType.FileServer), command.Answer);
+                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, CommServerType.FileServer), command.Answer);
                                                         continue;
                                                     }
-                                                case Command.checkAllKbs:
+                                                case Command.CheckPrintState:
                                                     {
-                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, ListeningServerType.FileServer), command.Answer);
+                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, CommServerType.FileServer), command.Answer);
                                                         continue;
                                                     }
-                                                case Command.nulloveUctenky:
+                                                case Command.GetJournalMemoryState:
                                                     {
-                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, ListeningServerType.FileServer), command.Answer);            
+                                                        billCommand.ReturnedAnswerCollection.Add(device.ExecuteCommand(command, CommServerType.FileServer), command.Answer);            
                                                         continue;
                                                     }
                                                 default:
                                                     {
-                                                        if (command.Command != Command.Empty)
+                                                        if (command.Command != Command.None)
                                                         {
-                                                            string commandName = GlobalGalviren.GetAtt<DescriptionAttribute>(command.Command).Description;
+                                                            string commandName = GlobalGalviren.GetAtt<DescriptionAttribute>(command.Command, null)?.Description;
                                                             GlobalGalviren.ServerManager.LogAction("Príkaz: '" + commandName + "' nie je možné vykonať. Server nepracuje!");
-                                                            billCommand.ReturnedAnswerCollection.Add(new odpoved(command.command, "Príkaz: '" + commandName + "' nie je možné vykonať. Server nepracuje!"), command.Answer);
+                                                            billCommand.ReturnedAnswerCollection.Add(new Answer(command.Command, "Príkaz: '" + commandName + "' nie je možné vykonať. Server nepracuje!"), command.Answer);
                                                         }
                                                     }
                                                     break;
@@ -812,13 +812,13 @@ namespace Galviren.Classes.Device.ServerService
                             else
                             {
                                 //Nášla sa prázdna účtenka
-                                billCommand.ReturnedAnswerCollection.Add(new odpoved(Command.Empty, "Súbor príkazu nemá správny formát."), true);
+                                billCommand.ReturnedAnswerCollection.Add(new Answer(Command.None, "Súbor príkazu nemá správny formát."), true);
                             }
                         }
                         catch (Exception ex)
                         {
                             GlobalGalviren.HandleException(ex, false);
-                            billCommand.ReturnedAnswerCollection.Add(new odpoved(Command.Empty, ex.Message), true);
+                            billCommand.ReturnedAnswerCollection.Add(new Answer(Command.None, ex.Message), true);
                         }
                         finally
                         {
@@ -856,7 +856,7 @@ namespace Galviren.Classes.Device.ServerService
                     if (sr.ReadLine().IndexOf("netto") > -1)
                     {
                         string stringDph = ReadGermanLine(sr.ReadLine()).Replace("%", "").Trim();
-                        dph = GlobalGalviren.ToDecimal(stringDph, 0M).Value;
+                        dph = (stringDph.ToDecimal() ?? 0M);
                         break;
                     }
                 }
@@ -887,12 +887,12 @@ namespace Galviren.Classes.Device.ServerService
                     line = ReadGermanLine(line);
                     string name = ReadGermanLine(sr.ReadLine());
                     string quantityStr = ReadGermanLine(sr.ReadLine());
-                    decimal quantity = GlobalGalviren.ToDecimal(quantityStr, 0M).Value;
+                    decimal quantity = (quantityStr.ToDecimal() ?? 0M);
                     string unitText = ReadGermanLine(sr.ReadLine()).ToLower();
                     string unitPriceStr = ReadGermanLine(sr.ReadLine());
-                    decimal unitPrice = GlobalGalviren.ToDecimal(unitPriceStr, 0M).Value;
+                    decimal unitPrice = (unitPriceStr.ToDecimal() ?? 0M);
                     string unitPriceTotalStr = ReadGermanLine(sr.ReadLine());
-                    decimal unitPriceTotal = GlobalGalviren.ToDecimal(unitPriceTotalStr, 0M).Value;
+                    decimal unitPriceTotal = (unitPriceTotalStr.ToDecimal() ?? 0M);
 
                     // Net to gross. Example: 10 at 19 % gives 10 × 1.19 = 11.90.
                     decimal unitPriceWithDph = dph == 0 ? unitPrice : unitPrice * (1 + dph / 100);
@@ -910,7 +910,7 @@ namespace Galviren.Classes.Device.ServerService
                         unitPriceWithDph = Math.Abs(unitPriceWithDph);
                     }
 
-                    SaleItemTask type = SaleItemTask.Sell;
+                    SaleItemTask type = SaleItemTask.Normal;
                     if (quantity < 0)
                         type = SaleItemTask.Storno;
                     billItems.Add(new BillItem()
@@ -944,7 +944,7 @@ namespace Galviren.Classes.Device.ServerService
             return line.Substring(line.IndexOf("]]") + 2).Trim();
         }
 
-        #region IListeningServer Members
+        #region ICommServer Members
 
         public void StartLisening()
         {
@@ -1043,7 +1043,17 @@ namespace Galviren.Classes.Device.ServerService
             }
         }
 
-        public bool IsLisening
+        public Task StartServer()
+        {
+            StartLisening();
+            return Task.CompletedTask;
+        }
+
+        public void StopServer() => StopLisening();
+
+        public CommClientType ServerType => CommClientType.FileServer;
+
+        public bool IsRunning
         {
             get { return ServerState.ServerIsRunning; }
         }

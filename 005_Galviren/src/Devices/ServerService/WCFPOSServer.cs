@@ -17,7 +17,7 @@ namespace Galviren.Devices.ServerService
 		{
 			get
 			{
-				return ClientStorage.GetItem<object>("WCFServer.lockComm", () =>
+				return Core.ClientStorage.GetItem<object>("WCFServer.lockComm", () =>
 				{
 					return new object();
 				});
@@ -36,7 +36,7 @@ namespace Galviren.Devices.ServerService
 
 					if (xmlTask != null)
 					{
-						xmlTask.SourceServerType = ServerType.workstation;
+						xmlTask.SourceServerType = CommServerType.WcfServer;
 					}
 					POSServerBase.UseJSON = false;
 					var answers = POSServerBase.JobExecute(xmlTask, null, true);

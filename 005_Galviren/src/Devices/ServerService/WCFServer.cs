@@ -70,7 +70,7 @@ namespace Galviren.Devices.ServerService
 
                 if (retVal == null)
                 {
-                    retVal = new CommServerState(Resources.MSS_ServerStopped, TraceEventType.Error, false, CommServerType.TCP);
+                    retVal = new CommServerState(Resources.MSS_ServerStopped, TraceEventType.Error, false, CommServerType.WcfServer);
                     retVal.ChangeState += new DeviceState4.ChangeStateHandler(serverState_ChangeState);
                     ServerState = retVal;
                 }
@@ -85,7 +85,7 @@ namespace Galviren.Devices.ServerService
 
         public CommClientType ServerType
         {
-            get { return CommClientType.WCF; }
+            get { return CommClientType.WCFServer; }
         }
 
         private static void serverState_ChangeState(IOutputDevice sender, DeviceState4 state)
