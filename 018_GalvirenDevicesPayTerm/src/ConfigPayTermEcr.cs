@@ -359,8 +359,8 @@ public class ConfigPayTermEcr : BindableBase, IConfigDevice, ICloneable, IDynami
 	}
 
 	/// <summary>
-	/// The base link supports only admin, link test and status reads. Every other operation,
-	/// including payment, is reported as unsupported.
+	/// Answers the operations OutputDevice asks of a terminal: payment, link test and day report.
+	/// Every other operation is reported as unsupported.
 	/// </summary>
 	public virtual bool IsPossible(Operation operation)
 	{
@@ -368,18 +368,18 @@ public class ConfigPayTermEcr : BindableBase, IConfigDevice, ICloneable, IDynami
 		{
 		default:
 			return false;
-		case Operation.AdminFunction:
-		case Operation.TestLink:
-		case Operation.ReadStatus:
+		case Operation.PayDayReportTotal:
+		case Operation.PayLinkTest:
+		case Operation.PAY:
 			return true;
 		}
 	}
 
 	public string GetVersion()
 	{
-		// This reports the entry assembly version, not the Version property. GetEntryAssembly can
-		// return null when the code is hosted from unmanaged code.
-		return Assembly.GetEntryAssembly().GetName().Version.ToString();
+		// This reports the entry assembly version, not the Version property; a host without one
+		// (unmanaged code, a test runner) reports this assembly's.
+		return (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).GetName().Version.ToString();
 	}
 
 	public void SetConfigurationMode()

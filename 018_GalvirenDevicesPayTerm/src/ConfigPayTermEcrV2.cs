@@ -224,7 +224,7 @@ public class ConfigPayTermEcrv2 : ConfigPayTermEcr
 	}
 
 	/// <summary>
-	/// Extends the base set with Payment. This list replaces the base list rather than adding to
+	/// Payment, day report and link test. This list replaces the base list rather than adding to
 	/// it, so any operation added to the base must also be added here.
 	/// </summary>
 	public override bool IsPossible(Operation operation)
@@ -233,10 +233,9 @@ public class ConfigPayTermEcrv2 : ConfigPayTermEcr
 		{
 		default:
 			return false;
-		case Operation.AdminFunction:
-		case Operation.Payment:
-		case Operation.ReadStatus:
-		case Operation.TestLink:
+		case Operation.PayDayReportTotal:
+		case Operation.PAY:
+		case Operation.PayLinkTest:
 			return true;
 		}
 	}

@@ -1,10 +1,8 @@
 using Newtonsoft.Json;
 using RestSharp;
-using Galviren.Bills;
-using Galviren.Devices.DeviceModels;
 using Galviren.Devices.PayTerm;
 using Galviren.Devices.PayTerm.Nexo;
-using Galviren.Devices.PayTerm.Nexo.NexoModels;
+using static Galviren.Devices.PayTerm.Nexo.NexoModels;
 using Galviren.Devices.PayTerm.Properties;
 using Galviren.Models;
 using Galviren.Models.Devices;
@@ -215,7 +213,7 @@ namespace Galviren.Devices.PayTerm
             try
             {
                 // Reservations are rejected before any connection is made.
-                if (payData.PayMode == PayMode.pmRezervacia) throw new MessageException(PayResources.PayTermReservationNotSupported, TraceEventType.Error);
+                if (payData.PayMode == PayMode.Reserve) throw new MessageException(PayResources.PayTermReservationNotSupported, TraceEventType.Error);
                 Connect();
 
                 // Every transaction is preceded by a health check. Any result other than Success,
@@ -229,12 +227,12 @@ namespace Galviren.Devices.PayTerm
 
                 // A cancel must name the original terminal transaction (uid). A status check must
                 // name the sale task (taskid) it polls.
-                if (payData.uid.IsNullOrEmpty() && payData.PayMode == PayMode.pmStorno) throw new MessageException(PayResources.PayTermNoTransactioID, TraceEventType.Error);
-                if (payData.taskid.IsNullOrEmpty() && payData.PayMode == PayMode.pmPriebezneStatus) throw new MessageException(PayResources.PayTermNoTransactioID, TraceEventType.Error);
+                if (payData.uid.IsNullOrEmpty() && payData.PayMode == PayMode.Cancel) throw new MessageException(PayResources.PayTermNoTransactioID, TraceEventType.Error);
+                if (payData.taskid.IsNullOrEmpty() && payData.PayMode == PayMode.State) throw new MessageException(PayResources.PayTermNoTransactioID, TraceEventType.Error);
                 // A status check returns here. Its own finally disconnects and prints, and then
                 // this method's finally disconnects and prints again, which has no effect on the
                 // now empty queues.
-                if (payData.PayMode == PayMode.pmPriebezneStatus) return LowGetTransactionStatusFromDevice(payData);
+                if (payData.PayMode == PayMode.State) return LowGetTransactionStatusFromDevice(payData);
 
                 String headerSaleID = null;
                 // The generated taskid is written back into payData so the caller can later ask
@@ -244,7 +242,7 @@ namespace Galviren.Devices.PayTerm
                 headerSaleID = saleID;
                 // serviceID is passed as saleID, so the header uses SaleID == ServiceID == taskid.
                 // Status polls depend on this pairing to find the transaction.
-                var header = LowGetNewMessageHeader(saleID, payData.PayMode == PayMode.pmStorno ? MessageCategory.Reversal : MessageCategory.Payment, headerSaleID);
+                var header = LowGetNewMessageHeader(saleID, payData.PayMode == PayMode.Cancel ? MessageCategory.Reversal : MessageCategory.Payment, headerSaleID);
                 // header.ServiceID equals saleID here because a non-null serviceID was passed.
                 headerSaleID = header.ServiceID;
 
@@ -261,13 +259,13 @@ namespace Galviren.Devices.PayTerm
                     PaymentResponse payTran = null;
                     try
                     {
-                        if (payData.PayMode == PayMode.pmStorno)
+                        if (payData.PayMode == PayMode.Cancel)
                             payTran = LowDoCancel(saleID, payData, header);
                         else payTran = LowDoPayment(saleID, payData, header);
                     }
                     catch (NexoException ex1)
                     {
-                        payData.odpoved = PayResult.chyba;
+                        payData.odpoved = PayResult.DeclineLocal;
                         if (payData.ErrorType == TraceEventType.Information) payData.ErrorType = TraceEventType.Error;
                         payData.ErrorNo = 450;
                         payData.ErrorMessage = ex1.Message ?? PayResources.PayTermComunicationUnknowError;
@@ -300,7 +298,7 @@ namespace Galviren.Devices.PayTerm
                                 // The status request uses its own SaleID (taskid + "-state") in
                                 // its header. The transaction being asked about is named in
                                 // MessageReference by taskid for both SaleID and ServiceID.
-                                retStatus = LowGetTransactionStatus(saleID, headerSaleID, saleID + "-state", payData.PayMode == PayMode.pmStorno ? MessageCategory.Reversal : MessageCategory.Payment);
+                                retStatus = LowGetTransactionStatus(saleID, headerSaleID, saleID + "-state", payData.PayMode == PayMode.Cancel ? MessageCategory.Reversal : MessageCategory.Payment);
                             }
                             catch (NexoException ex)
                             {
@@ -387,7 +385,7 @@ namespace Galviren.Devices.PayTerm
                                 }
                                 else if (errCond != ErrorCondition.Busy)
                                 {
-                                    if (errCond == ErrorCondition.None || errCond == ErrorCondition.NotAllowed)
+                                    if (errCond == ErrorCondition.Unknow || errCond == ErrorCondition.NotAllowed)
                                     {
                                         if (observerCycle > 0)
                                         {
@@ -432,9 +430,9 @@ namespace Galviren.Devices.PayTerm
                                             // In Send mode the customer receipt is printed only
                                             // for a failed result, a cancel or a prepaid payment.
                                             // Otherwise it is not queued at all.
-                                            if (payData.odpoved != PayResult.ok ||
+                                            if (payData.odpoved != PayResult.Approved ||
                                             (Config.PrintCustomer == PtcPrintCustomer.Send &&
-                                            (payData.PayMode == PayMode.pmStorno || payData.PayMode == PayMode.pmPredplatene)
+                                            (payData.PayMode == PayMode.Cancel || payData.PayMode == PayMode.Refund)
                                             ))
                                             {
                                                 doPrint = true;
@@ -479,7 +477,7 @@ namespace Galviren.Devices.PayTerm
                 // MessageException covers the refusals raised in this method, the health check and
                 // the timeout. An error number set earlier (700, 450) is kept; 500 is only the
                 // fallback.
-                payData.odpoved = PayResult.odmietnuta_transakcia;
+                payData.odpoved = PayResult.DeclineLocal;
                 if (payData.ErrorType == TraceEventType.Information) payData.ErrorType = TraceEventType.Error;
                 payData.ErrorNo = payData.ErrorNo ?? 500;
                 payData.ErrorMessage = string.IsNullOrEmpty(ex.Message) ? PayResources.PayTermComunicationUnknowError : ex.Message;
@@ -502,13 +500,14 @@ namespace Galviren.Devices.PayTerm
         /// </summary>
         private void LowFillPayDataFromResponse(PayData payData, PaymentResponse payTran)
         {
-            payData.odpoved = payTran.Response.Result;
+            payData.odpoved = (PayResult)payTran.Response.Result;
             payData.uid = payTran.POIData?.POITransactionID?.TransactionID;
             if (payTran.PaymentResult is null)
             {
                 LowFillPayDataFromResponseCancel(payData, payTran);
                 return;
             }
+            payTran.PaymentResult.ProprietaryTags ??= new ProprietaryTags();
             // The terminal's receipt date is used when given; otherwise the local time at this
             // point.
             payData.dat_vykonane = payTran.PaymentResult.ProprietaryTags.ReceiptDate ?? DateTime.Now;
@@ -535,7 +534,7 @@ namespace Galviren.Devices.PayTerm
             // one was returned.
             if (!payTran.PaymentResult.ProprietaryTags.VariableSymbol.IsNullOrEmpty()) payData.referencia = payTran.PaymentResult.ProprietaryTags.VariableSymbol;
 
-            if (payData.odpoved == PayResult.ok)
+            if (payData.odpoved == PayResult.Approved)
             {
                 // Card details are only filled for an approved Normal payment, not for refunds.
                 if ((payTran.PaymentResult?.PaymentType ?? PaymentType.Normal) == PaymentType.Normal)
@@ -548,7 +547,7 @@ namespace Galviren.Devices.PayTerm
                     if (!payData.podpis_kontrola.HasValue) payData.podpis_kontrola = payTran.PaymentResult.ProprietaryTags.SignatureRequired;
                 }
             }
-            if (payData.odpoved != PayResult.ok)
+            if (payData.odpoved != PayResult.Approved)
             {
                 payData.ErrorType = TraceEventType.Error;
                 // The numeric PayResult value is used as the error number for declines.
@@ -571,19 +570,19 @@ namespace Galviren.Devices.PayTerm
 
         private void LowFillPayDataFromResponseCancel(PayData payData, PaymentResponse payTran)
         {
-            payData.odpoved = payTran.Response.Result;
+            payData.odpoved = (PayResult)payTran.Response.Result;
             // A timestamp missing or equal to DateTime.MinValue is replaced by the local time.
             payData.dat_vykonane = (payTran.POIData?.POITransactionID?.TimeStamp ?? DateTime.MinValue) > DateTime.MinValue ? (payTran.POIData?.POITransactionID?.TimeStamp ?? DateTime.Now) : DateTime.Now;
             payData.uid = payTran.POIData?.POITransactionID?.TransactionID;
 
-            if (payData.odpoved == PayResult.ok)
+            if (payData.odpoved == PayResult.Approved)
                 if (!payData.podpis_kontrola.HasValue)
                 {
                     // For a reversal the signature need comes from the receipt flags. With no
                     // receipts it stays null.
                     payData.podpis_kontrola = payTran.PaymentReceipt?.HasAny(e => e.requiredSignatureFlag);
                 }
-            if (payData.odpoved != PayResult.ok)
+            if (payData.odpoved != PayResult.Approved)
             {
                 payData.ErrorType = TraceEventType.Error;
                 payData.ErrorNo = (int)payData.odpoved;
@@ -713,7 +712,7 @@ namespace Galviren.Devices.PayTerm
                 tocmenew.SaleToPOIRequest.PaymentRequest.PaymentTransaction.AmountsReq.RequestedAmount = payData.suma;
             }
 
-            if (payData.PayMode == PayMode.pmPredaj)
+            if (payData.PayMode == PayMode.Debit)
             {
                 // The terminal asks for a tip only on a sale with no tip already given, and only
                 // when AskForTip is set.
@@ -724,7 +723,7 @@ namespace Galviren.Devices.PayTerm
 
             // Refund and prepaid payments are linked to the original transaction only when a uid
             // is known; otherwise they are sent unlinked.
-            if (payData.PayMode == PayMode.pmStorno || payData.PayMode == PayMode.pmPredplatene)
+            if (payData.PayMode == PayMode.Cancel || payData.PayMode == PayMode.Refund)
             {
                 if (!payData.uid.IsNullOrEmpty())
                 {
@@ -757,7 +756,7 @@ namespace Galviren.Devices.PayTerm
 
             // A body returned with a non-success envelope is still used, because the terminal
             // reports declines inside the body.
-            if (respPacka.Response.GetResultCode() != ResultCode.SUCCESS && response is null)
+            if (respPacka.Response.GetResultCode() != ResultCode.OK && response is null)
             {
                 throw new NexoException(respPacka.Response.GetResultMessage(), TraceEventType.Error, respPacka.Response.GetResultCode());
             }
@@ -813,7 +812,7 @@ namespace Galviren.Devices.PayTerm
 
             PaymentResponse response = respPacka.Response.SaleToPOIResponse?.ReversalResponse;
 
-            if (respPacka.Response.GetResultCode() != ResultCode.SUCCESS && response is null)
+            if (respPacka.Response.GetResultCode() != ResultCode.OK && response is null)
             {
                 throw new NexoException(respPacka.Response.GetResultMessage(), TraceEventType.Error, respPacka.Response.GetResultCode());
             }
@@ -892,7 +891,7 @@ namespace Galviren.Devices.PayTerm
                     if (errCond == ErrorCondition.NotFound)
                     {
                         // NotFound after both queries is returned as warning 600, not thrown.
-                        payData.odpoved = PayResult.odmietnuta_transakcia;
+                        payData.odpoved = PayResult.DeclineLocal;
                         payData.ErrorType = TraceEventType.Warning;
                         payData.ErrorNo = 600;
                         payData.ErrorMessage = PayResources.PayTermTaskNotFound;
@@ -913,7 +912,7 @@ namespace Galviren.Devices.PayTerm
                     {
                         throw new MessageException(PayResources.PayTermTaskBusy);
                     }
-                    else if (errCond == ErrorCondition.None || errCond == ErrorCondition.NotAllowed)
+                    else if (errCond == ErrorCondition.Unknow || errCond == ErrorCondition.NotAllowed)
                     {
                         payTran = retStatus.RepeatedMessageResponse?.RepeatedResponseMessageBody?.PaymentResponse
                             ?? retStatus.RepeatedMessageResponse?.RepeatedResponseMessageBody?.ReversalResponse;
@@ -935,12 +934,12 @@ namespace Galviren.Devices.PayTerm
                             if (Config.PrintMerchant) printBillMerchant.Add(payMessage);
                         }
                         else if (Config.PrintCustomer == PtcPrintCustomer.Device ||
-                            (Config.PrintCustomer == PtcPrintCustomer.Send && payData.odpoved != PayResult.ok))
+                            (Config.PrintCustomer == PtcPrintCustomer.Send && payData.odpoved != PayResult.Approved))
                         {
                             // doPrint is set only for failed results. In Device mode
                             // PrintMessagesCustomer prints anyway, while in Send mode only
                             // failures reach this point.
-                            doPrint = payData.odpoved != PayResult.ok;
+                            doPrint = payData.odpoved != PayResult.Approved;
                             printBillCustomer.Add(payMessage);
                         }
                     }
@@ -948,7 +947,7 @@ namespace Galviren.Devices.PayTerm
             }
             catch (MessageException ex)
             {
-                payData.odpoved = PayResult.odmietnuta_transakcia;
+                payData.odpoved = PayResult.DeclineLocal;
                 if (payData.ErrorType == TraceEventType.Information) payData.ErrorType = TraceEventType.Error;
                 payData.ErrorNo = payData.ErrorNo ?? 500;
                 payData.ErrorMessage = string.IsNullOrEmpty(ex.Message) ? PayResources.PayTermComunicationUnknowError : ex.Message;
@@ -981,7 +980,7 @@ namespace Galviren.Devices.PayTerm
             var respDiagnosis = this.Comm.GetDiagnosisStatus(reqNexo);
             DiagnosisResponse response = respDiagnosis.Response.SaleToPOIResponse?.DiagnosisResponse;
 
-            if (respDiagnosis.Response.GetResultCode() != ResultCode.SUCCESS && response is null)
+            if (respDiagnosis.Response.GetResultCode() != ResultCode.OK && response is null)
             {
                 string message = respDiagnosis.Response.GetResultMessage();
                 var resultCode = respDiagnosis.Response.GetResultCode();
@@ -1030,7 +1029,7 @@ namespace Galviren.Devices.PayTerm
             var respStatus = this.Comm.GetTransactionStatus(reqNexo);
             TransactionStatusResponse response = respStatus.Response.SaleToPOIResponse?.TransactionStatusResponse;
 
-            if (respStatus.Response.GetResultCode() != ResultCode.SUCCESS && response is null)
+            if (respStatus.Response.GetResultCode() != ResultCode.OK && response is null)
             {
                 throw new NexoException(respStatus.Response.GetResultMessage(), TraceEventType.Error, respStatus.Response.GetResultCode());
             }
@@ -1051,7 +1050,7 @@ namespace Galviren.Devices.PayTerm
         /// </summary>
         private PaymentType GetPaymentType(PayMode payMode)
         {
-            if (payMode == PayMode.pmPredaj) return PaymentType.Normal;
+            if (payMode == PayMode.Debit) return PaymentType.Normal;
             return PaymentType.Refund;
         }
 
@@ -1062,7 +1061,7 @@ namespace Galviren.Devices.PayTerm
         private Bill LowFillPayDataTextFromReceipt(PaymentReceipt receipt, string receiptName = null, PayData payData = null)
         {
             Bill bill = null;
-            if (receipt.OutputContent.OutputFormat == OutputFormat.JSON)
+            if (receipt.OutputContent.OutputFormat == OutputFormat.Dotypay)
             {
                 bill = LowFillBillFromDotypayData(receipt.OutputContent.DotypayData, receiptName);
             }
@@ -1091,7 +1090,7 @@ namespace Galviren.Devices.PayTerm
             bill.AutoOpenDrawer = false;
             // Receipts are built as non-fiscal bills that do not open the drawer, each with a new
             // Guid so the printer treats it as a separate document.
-            bill.BillCutMode = BillCutMode.commandAndAutomat;
+            bill.BillCutMode = BillCutMode.CutAndRolled;
             bill.TotalInfo = new TotalDesc(false, null, "", "", new FontAttribute(), null, null);
             bill.Guid = Guid.NewGuid().ToString();
             bill.NonFiscal = true;
@@ -1104,7 +1103,7 @@ namespace Galviren.Devices.PayTerm
                 if (!string.IsNullOrEmpty(txt.Text))
                 {
                     BillItem bi = new BillItem();
-                    bi.ItemType = ItemType.letter;
+                    bi.ItemType = ItemType.TextItem;
                     // With centring on, multi-line text is split into one centred item per line.
                     // Text with no lines at all is dropped.
                     if (Config.PrintAlignCenter)
@@ -1121,7 +1120,7 @@ namespace Galviren.Devices.PayTerm
                         {
                             foreach (var line in lines)
                             {
-                                bill.BillItems.Add(new BillItem() { ItemType = ItemType.letter, NameCenter = true, Name = line, FontAtt = fa });
+                                bill.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameCenter = true, Name = line, FontAtt = fa });
                             }
                             bi = null;
                         }
@@ -1149,7 +1148,7 @@ namespace Galviren.Devices.PayTerm
             Bill bill = new Bill();
             bill.IsCopy = false;
             bill.AutoOpenDrawer = false;
-            bill.BillCutMode = BillCutMode.commandAndAutomat;
+            bill.BillCutMode = BillCutMode.CutAndRolled;
             bill.TotalInfo = new TotalDesc(false, null, "", "", new FontAttribute(), null, null);
             bill.Guid = Guid.NewGuid().ToString();
             bill.NonFiscal = true;
@@ -1157,7 +1156,7 @@ namespace Galviren.Devices.PayTerm
             foreach (var txt in receipt)
             {
                 BillItem bi = new BillItem();
-                bi.ItemType = ItemType.letter;
+                bi.ItemType = ItemType.TextItem;
                 switch (txt.type)
                 {
                     // Images in the receipt are not printed.
@@ -1165,9 +1164,9 @@ namespace Galviren.Devices.PayTerm
                         bi = null;
                         break;
                     case PrintType.division:
-                        bi.ItemType = ItemType.line;
+                        bi.ItemType = ItemType.SeparatorItem;
                         break;
-                    case PrintType.table:
+                    case PrintType.twocolumns:
                         // Table rows put the left text and the right text on one line. Only the
                         // left cell's format sets the font.
                         bi.NameRight = txt.right.text;
@@ -1197,7 +1196,7 @@ namespace Galviren.Devices.PayTerm
                             {
                                 foreach (var line in lines)
                                 {
-                                    bill.BillItems.Add(new BillItem() { ItemType = ItemType.letter, NameCenter = true, Name = line, FontAtt = FormatToFontAttribute(txt?.format) });
+                                    bill.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameCenter = true, Name = line, FontAtt = FormatToFontAttribute(txt?.format) });
                                 }
                                 bi = null;
                             }
@@ -1286,7 +1285,7 @@ namespace Galviren.Devices.PayTerm
                         status = LowGetDeviceStatus(fullTest);
                         // Only P3Pay with a None condition counts as a service not yet running.
                         // Any other answer ends the wait and is judged below.
-                        if (Config.BankCommType == PtcBankCommType.P3Pay && !status.IsSuccess && status.ErrorConditionFull == ErrorCondition.None)
+                        if (Config.BankCommType == PtcBankCommType.P3Pay && !status.IsSuccess && status.ErrorConditionFull == ErrorCondition.Unknow)
                         {
                             OnLogDevice(string.Format(PayResources.PayTermNoServiceAvailable, (int)status.ErrorConditionFull, status.ErrorConditionFull, attempt), TraceEventType.Warning);
                             // The local service start is requested once, on the first attempt
@@ -1295,7 +1294,7 @@ namespace Galviren.Devices.PayTerm
                             {
                                 GlobalGalviren.GalvirenEvents.OnStartServiceForDevice(this, new GalvirenGlobalEvents.StartServiceForDeviceArgs()
                                 {
-                                    DeviceType = DeviceType.PayTermNexo,
+                                    DeviceType = DeviceType.PayP3Pay,
                                     ServiceName = "com.talsaren.sunmip2smartpad.sia.ipos"
                                 });
                             }
@@ -1309,6 +1308,7 @@ namespace Galviren.Devices.PayTerm
                         // Stops at the deadline or when Dispose cancels the token.
                         if (!(waitUntil > DateTime.Now) || token.IsCancellationRequested) break;
                     } while (!_cts.IsCancellationRequested);
+                    firstInit = false;
                 }
                 else status = LowGetDeviceStatus(fullTest);
 
@@ -1318,6 +1318,7 @@ namespace Galviren.Devices.PayTerm
                 }
                 OnLogDevice(string.Format(PayResources.PayTermDeviceStatus, status.ToString()), TraceEventType.Information);
                 // After a passed test, later tests are basic until the next forced full test.
+                if (fullTest) lastFullTest = DateTime.Now;
                 fullTest = false;
                 return true;
             }
@@ -1497,14 +1498,14 @@ namespace Galviren.Devices.PayTerm
                 reqNexo.SaleToPOIRequest.ReconciliationRequest = new ReconciliationRequest();
                 // A subtotal reads the totals without closing the day; otherwise the day is
                 // closed.
-                reqNexo.SaleToPOIRequest.ReconciliationRequest.ReconciliationType = subTotal ? ReconciliationType.Total_Not_Closing : ReconciliationType.Total_and_Closing;
+                reqNexo.SaleToPOIRequest.ReconciliationRequest.ReconciliationType = subTotal ? ReconciliationType.SaleReconciliation : ReconciliationType.AcquirerSynchronisation;
                 // The terminal is asked for print data only when merchant receipts are printed
                 // here.
                 reqNexo.SaleToPOIRequest.ReconciliationRequest.ProprietaryTags.ECRPrint = Config.PrintMerchant;
                 reqNexo.SaleToPOIRequest.ReconciliationRequest.ProprietaryTags.Note = subTotal ? PayResources.PayTermReportXTitle : PayResources.PayTermReportZTitle;
 
                 var respReport = this.Comm.DoReconciliation(reqNexo);
-                if (respReport.Response.GetResultCode() != ResultCode.SUCCESS)
+                if (respReport.Response.GetResultCode() != ResultCode.OK)
                 {
                     throw new NexoException(respReport.Response.GetResultMessage(), TraceEventType.Error, respReport.Response.GetResultCode());
                 }
@@ -1548,7 +1549,7 @@ namespace Galviren.Devices.PayTerm
             {
                 // The report bill is titled from the reconciliation type that came back, not the
                 // type that was asked for.
-                bill = LowFillBillFromDotypayData(retVal?.ProprietaryTags?.ReceiptData, retVal.ReconciliationType == ReconciliationType.Total_Not_Closing ? PayResources.PayTermReportXTitle : PayResources.PayTermReportZTitle);
+                bill = LowFillBillFromDotypayData(retVal?.ProprietaryTags?.ReceiptData, retVal.ReconciliationType == ReconciliationType.SaleReconciliation ? PayResources.PayTermReportXTitle : PayResources.PayTermReportZTitle);
                 if (bill is not null)
                     printBillMerchant.Add(bill);
             }

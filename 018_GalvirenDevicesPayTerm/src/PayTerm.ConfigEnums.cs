@@ -158,6 +158,13 @@ public enum PtcBankCommType
     TBv5 = 3,
 
     /// <summary>
+    /// Legacy protocol through an ECR link (waits before reading the result).
+    /// </summary>
+    [Browsable(false)]
+    [Description("ECR")]
+    ECR = 4,
+
+    /// <summary>
     /// Dotypay NEXO terminál
     /// </summary>
     [Description("Dotypay NEXO")]

@@ -572,6 +572,16 @@ namespace Galviren.Devices.PayTerm
             SerialPort.Write(data, offset, count);
         }
 
+        /// <summary>
+        /// A socket read timeout, direct or wrapped (IOException); Mono reports it as WouldBlock,
+        /// .NET as TimedOut.
+        /// </summary>
+        internal static bool IsTimeOut(Exception e)
+        {
+            var code = ((e as SocketException) ?? (e?.InnerException as SocketException))?.SocketErrorCode;
+            return code == SocketError.TimedOut || code == SocketError.WouldBlock;
+        }
+
         internal static byte GetCRC(string b)
         {
             return GetCRC(System.Text.ASCIIEncoding.ASCII.GetBytes(b), b.Length);
@@ -850,7 +860,7 @@ namespace Galviren.Devices.PayTerm
                 if (string.IsNullOrEmpty(data) || data.Length < 52)
                     return;
 
-                if (data.Substring(0, 4) == "PRTC" || data.Substring(0, 4) == "POST")
+                if (data.Substring(0, 4) == "PRTC" || data.Substring(0, 4) == "POST" || data.Substring(0, 4) == "ECR3")
                 {
                     this.PacketID = data.Substring(45, 4).ToInt() ?? 0;
 
@@ -1214,7 +1224,7 @@ namespace Galviren.Devices.PayTerm
 
         public void Open()
         {
-            if (commType == PtcCommType.COM)
+            if (commType == PtcCommType.RS232)
                 SerialPort.OpenPort();
 
             if (commType == PtcCommType.TCPIP)

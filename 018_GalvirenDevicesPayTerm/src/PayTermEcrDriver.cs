@@ -193,7 +193,7 @@ namespace Galviren.Devices.PayTerm
 
                 this.ShowProgressMethod(90);
 
-                if (payData.odpoved != PayResult.OK)
+                if (payData.odpoved != PayResult.Approved)
                 {
                     payData.ErrorType = TraceEventType.Error;
                     payData.ErrorNo = (Int32)payData.odpoved;
@@ -249,7 +249,7 @@ namespace Galviren.Devices.PayTerm
             {
                 // Any MessageException, including a not-ready status or a missing answer, marks
                 // the payment as Error. ErrorNo defaults to 500 only when nothing set it earlier.
-                payData.odpoved = PayResult.Error;
+                payData.odpoved = PayResult.DeclineLocal;
 
                 if (payData.ErrorType == TraceEventType.Information)
                 {
@@ -375,7 +375,7 @@ namespace Galviren.Devices.PayTerm
 
             switch (payData.PayMode)
             {
-                case PayMode.Sale:
+                case PayMode.Debit:
                     data.Add("S");
 
                     // Amounts are sent as whole hundredths: 12.34 becomes 1234. The cast to Int32
@@ -413,13 +413,13 @@ namespace Galviren.Devices.PayTerm
                         }
                     }
                     break;
-                case PayMode.Return:
+                case PayMode.Refund:
                     data.Add("R");
                     data.Add((Int32)((Decimal)(payData.suma * 100)));
                     break;
-                case PayMode.Reservation:
+                case PayMode.Reserve:
                     throw new MessageException(Properties.PayResources.PayTermEcrReservationNotSupportedByDevice);
-                case PayMode.ReservationDone:
+                case PayMode.Cancel:
 
                     // In TB mode a completion with a valid uid is sent as "C" with the amount and
                     // the original reference. Without a valid uid, and always outside TB mode, it
@@ -516,7 +516,7 @@ namespace Galviren.Devices.PayTerm
                 try
                 {
                     sendrecvRetry++;
-                    this.Comm.SendData(ENQ);
+                    this.Comm.SendByte(ENQ);
                     // If the send or read throws, answer keeps its previous value. It stays 0 if
                     // nothing was ever read, which is reported below as no answer.
                     answer = this.Comm.ReadByte(); //0x15  NAK - Zaneprazdneny
@@ -619,6 +619,7 @@ namespace Galviren.Devices.PayTerm
 
         private void Connect()
         {
+            this.Comm.Open();
         }
 
         private void Disconnect()
@@ -799,7 +800,7 @@ namespace Galviren.Devices.PayTerm
 
         public Boolean PayLinkTest()
         {
-            return this.TestDevice(PayTest.TestLinkOnly);
+            return this.TestDevice(1);
         }
 
         public event ShowProgressEventHandler ShowProgress;

@@ -12,6 +12,8 @@ using static Galviren.Devices.PayTerm.PayTermEcrComm;
 
 namespace Galviren.Devices.PayTerm
 {
+    using Packet = PayTermEcrComm.Packet;
+
     public class PayTermEcrv2Driver : IOutputDriver, IDisposable, ITerminal, IOutputDriverLog
     {
 
@@ -86,7 +88,7 @@ namespace Galviren.Devices.PayTerm
 
                 PacketID = 0;
 
-                if (payData.PayMode == PayMode.payDepot)
+                if (payData.PayMode == PayMode.Reserve)
                     throw new MessageException(PayResources.PayTermReservationNotSupported, TraceEventType.Error);
 
                 DeviceStatus deviceSt = LowGetDeviceStatus();
@@ -95,13 +97,13 @@ namespace Galviren.Devices.PayTerm
                     throw new MessageException($"{deviceSt.Info1} - {deviceSt.Code}", TraceEventType.Warning);
                 }
 
-                if (payData.uid.IsNullOrEmpty() && payData.PayMode == PayMode.payStorno)
+                if (payData.uid.IsNullOrEmpty() && payData.PayMode == PayMode.Cancel)
                     throw new MessageException(PayResources.PayTermNoTransactioID, TraceEventType.Error);
 
-                if (payData.taskid.IsNullOrEmpty() && payData.PayMode == PayMode.payCheckTransact)
+                if (payData.taskid.IsNullOrEmpty() && payData.PayMode == PayMode.State)
                     throw new MessageException(PayResources.PayTermNoTransactioID, TraceEventType.Error);
 
-                if (payData.PayMode == PayMode.payCheckTransact && Config.BankCommType != PtcBankCommType.GPECRv3)
+                if (payData.PayMode == PayMode.State && Config.BankCommType != PtcBankCommType.GPECRv3)
                     throw new MessageException(PayResources.PayTermStateNotSupported, TraceEventType.Error);
 
                 ShowProgressMethod(10);
@@ -161,13 +163,13 @@ namespace Galviren.Devices.PayTerm
                                 // For a status check, a non-zero response code is marked as
                                 // warning 600 before the error is thrown. The catch at the end
                                 // keeps warnings, returns the data and does not rethrow.
-                                if (payData.PayMode == PayMode.payCheckTransact && payTran.ResponseCode != 0)
+                                if (payData.PayMode == PayMode.State && payTran.ResponseCode != 0)
                                 {
                                     payData.ErrorType = TraceEventType.Warning;
                                     payData.ErrorNo = 600;
                                 }
                                 var newErrTxt = $"{payTran.ResponseMessage} - {payTran.ResponseCode}";
-                                if (payTran.ResponseCode > 0 && payTran.ResponseCode == 1501 && payData.PayMode == PayMode.payStorno)
+                                if (payTran.ResponseCode > 0 && payTran.ResponseCode == 1501 && payData.PayMode == PayMode.Cancel)
                                 {
                                     newErrTxt = $"{PayResources.PayTermErrMsg1599}\n{newErrTxt}";
                                 }
@@ -190,7 +192,7 @@ namespace Galviren.Devices.PayTerm
                             // A timeout is taken from either a SocketException itself or one
                             // wrapped as the inner exception. Only socket timeouts count, so a
                             // serial-port timeout goes through the bad-packet path.
-                            var isTimeOut = e?.InnerException is SocketException ? (e.InnerException as SocketException).SocketErrorCode == SocketError.TimedOut : (e as SocketException)?.SocketErrorCode == SocketError.TimedOut;
+                            var isTimeOut = PayTermEcrComm.IsTimeOut(e);
                             toLong = waitTransact < DateTime.Now;
 
                             if (isTimeOut)
@@ -297,7 +299,7 @@ namespace Galviren.Devices.PayTerm
                 // Errors from the terminal or this driver leave the result unknown. Warnings are
                 // returned to the caller, while Error and Critical are rethrown after payData is
                 // filled in.
-                payData.odpoved = PayResult.unknown;
+                payData.odpoved = PayResult.DeclineLocal;
                 if (payData.ErrorType == TraceEventType.Information)
                     payData.ErrorType = TraceEventType.Error;
                 // An error number set earlier, such as 600, is kept. Otherwise 500 marks a general
@@ -368,7 +370,7 @@ namespace Galviren.Devices.PayTerm
                     }
                     catch (Exception ec)
                     {
-                        var isTimeOut = ec?.InnerException is SocketException ? (ec.InnerException as SocketException).SocketErrorCode == SocketError.TimedOut : (ec as SocketException)?.SocketErrorCode == SocketError.TimedOut;
+                        var isTimeOut = PayTermEcrComm.IsTimeOut(ec);
                         if (isTimeOut)
                             continue;
                         else
@@ -415,7 +417,7 @@ namespace Galviren.Devices.PayTerm
             payData.terminal = payTran.Head.SourceID.Trim();
             payData.autorizacny_kod = payTran.PayAuthCode;
 
-            if (payData.odpoved == PayResult.accept)
+            if (payData.odpoved == PayResult.Approved)
             {
                 if (payTran.SubCommand.Value != PayTermEcrComm.SubCommand.CC.Value)
                 {
@@ -430,13 +432,13 @@ namespace Galviren.Devices.PayTerm
                 }
             }
 
-            if (payData.odpoved != PayResult.accept)
+            if (payData.odpoved != PayResult.Approved)
             {
                 payData.ErrorType = TraceEventType.Error;
                 // For results that are not accepted, the error number is the PayResult value
                 // itself, for example 1 for a decline.
                 payData.ErrorNo = (int)payData.odpoved;
-                if (payData.odpoved == PayResult.decline)
+                if (payData.odpoved == PayResult.Decline)
                     payData.ErrorMessage = string.IsNullOrWhiteSpace(payTran.ResponseMessage) ? PayResources.PayTermEcrDeclineAutorizeCenter : payTran.ResponseMessage;
                 else
                     payData.ErrorMessage = string.IsNullOrWhiteSpace(payTran.DisplayMessage) ? PayResources.PayTermEcrUnknowStateDevice : payTran.DisplayMessage;
@@ -521,7 +523,7 @@ namespace Galviren.Devices.PayTerm
         {
             var data = new ListData();
             var payMode = PayTermEcrComm.SubCommand.CP;
-            if (payData.PayMode == PayMode.payCheckTransact)
+            if (payData.PayMode == PayMode.State)
             {
                 payMode = PayTermEcrComm.SubCommand.RR;
                 // A status check refers to the earlier task by the caller's task ID ("i"). Its own
@@ -543,16 +545,16 @@ namespace Galviren.Devices.PayTerm
                 data.AddData("I", taskID);
                 if (!payData.referencia.IsNullOrEmpty())
                     data.AddData("S", payData.referencia.Length > 20 ? payData.referencia.Substring(0, 16) : payData.referencia.Trim());
-                if (payData.PayMode == PayMode.payNormal)
+                if (payData.PayMode == PayMode.Debit)
                     payMode = PayTermEcrComm.SubCommand.CP;
-                else if (payData.PayMode == PayMode.payReturn)
+                else if (payData.PayMode == PayMode.Refund)
                     payMode = PayTermEcrComm.SubCommand.CR;
-                else if (payData.PayMode == PayMode.payStorno)
+                else if (payData.PayMode == PayMode.Cancel)
                 {
                     payMode = PayTermEcrComm.SubCommand.CC;
                     data.AddData("F", payData.uid);
                 }
-                else if (payData.PayMode == PayMode.payDepot)
+                else if (payData.PayMode == PayMode.Reserve)
                 {
                     throw new MessageException(PayResources.PayTermEcrReservationNotSupportedByDevice);
                 }
@@ -564,7 +566,7 @@ namespace Galviren.Devices.PayTerm
                     PayTermEcrv2Driver.OperationOptions optionVal = (PayTermEcrv2Driver.OperationOptions.SignatureCheck);
                     // When the customer print mode is No, the terminal is asked to print the
                     // receipt itself.
-                    if (Config.PrintCustomer == PtcPrintCustomer.No)
+                    if (Config.PrintCustomer == PtcPrintCustomer.None)
                         optionVal = optionVal | PayTermEcrv2Driver.OperationOptions.PrintReceiptEcr;
                     if (Config.AskForTip)
                         optionVal = optionVal | PayTermEcrv2Driver.OperationOptions.AskForTip;
@@ -608,6 +610,7 @@ namespace Galviren.Devices.PayTerm
                 }
                 if (fullTest && Config.CheckLine > 0)
                     PayLinkTest(true);
+                if (fullTest) lastFullTest = DateTime.Now;
                 fullTest = false;
 
                 return true;
@@ -761,7 +764,7 @@ namespace Galviren.Devices.PayTerm
                         }
                         catch (Exception e)
                         {
-                            var isTimeOut = e?.InnerException is SocketException ? (e.InnerException as SocketException).SocketErrorCode == SocketError.TimedOut : (e as SocketException)?.SocketErrorCode == SocketError.TimedOut;
+                            var isTimeOut = PayTermEcrComm.IsTimeOut(e);
                             if (isTimeOut)
                                 continue;
                             else
@@ -873,7 +876,7 @@ namespace Galviren.Devices.PayTerm
         }
         private bool PrintMessagesCustomer(bool doPrint = false)
         {
-            if (printMessages?.Count == 0 || Config.PrintCustomer == PtcPrintCustomer.No)
+            if (printMessages?.Count == 0 || Config.PrintCustomer == PtcPrintCustomer.None)
                 return false;
             // `|` binds tighter than `&&`, so this reads (Device or doPrint) && codes present &&
             // printed.
@@ -925,7 +928,7 @@ namespace Galviren.Devices.PayTerm
                         var bill = new Bill();
                         bill.IsCopy = false;
                         bill.AutoOpenDrawer = false;
-                        bill.BillCutMode = BillCutMode.FullCut;
+                        bill.BillCutMode = BillCutMode.Cut;
                         bill.TotalInfo = new TotalDesc(false, null, string.Empty, string.Empty, new FontAttribute(), null, null);
                         bill.Guid = Guid.NewGuid().ToString();
                         bill.NonFiscal = true;
@@ -985,7 +988,7 @@ namespace Galviren.Devices.PayTerm
                 }
                 catch (Exception e)
                 {
-                    var isTimeOut = e?.InnerException is SocketException ? (e.InnerException as SocketException).SocketErrorCode == SocketError.TimedOut : (e as SocketException)?.SocketErrorCode == SocketError.TimedOut;
+                    var isTimeOut = PayTermEcrComm.IsTimeOut(e);
                     if (isTimeOut)
                         continue;
                     else

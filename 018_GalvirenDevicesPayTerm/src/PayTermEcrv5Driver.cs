@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Collections.Generic;
-using Galviren.DevicesConfig;
 using System.IO.Ports;
 using System.Threading;
 using System.Runtime.CompilerServices;
@@ -63,7 +62,7 @@ namespace Galviren.Devices.PayTerm {
 
             public CommandTB5 Command = CommandTB5.SALE;
 
-            public PayResult PayResult { get; set; } = PayResult.Error;
+            public PayResult PayResult { get; set; } = PayResult.DeclineLocal;
 
             public PacketTB5(CommandTB5 command, PayTermEcrComm.ListData data = null) {
                 this.Command = command;
@@ -467,10 +466,10 @@ namespace Galviren.Devices.PayTerm {
             PacketTB5 receivePacket;
             PacketTB5 finalPacket = null;
             try {
-                if (payData.PayMode == PayMode.pay_mode_reservation) {
+                if (payData.PayMode == PayMode.Reserve) {
                     throw new MessageException(PayResources.PayTermReservationNotSupported, TraceEventType.Error);
                 }
-                if (payData.PayMode == PayMode.pay_mode_status) {
+                if (payData.PayMode == PayMode.State) {
                     throw new MessageException(Galviren.Devices.PayTerm.Properties.PayResources.PayTermStateNotSupported, TraceEventType.Error);
                 }
                 Connect();
@@ -488,7 +487,7 @@ namespace Galviren.Devices.PayTerm {
                     payData.taskid = payData.taskid.Substring(payData.taskid.Length - 9, 9);
                 }
                 taskId = payData.taskid.ToInt().GetValueOrDefault();
-                if (payData.PayMode == PayMode.pay_mode_status) {
+                if (payData.PayMode == PayMode.State) {
                     return LowGetTransactionStatusFromDevice(payData);
                 } else {
                     receivePacket = null;
@@ -510,7 +509,7 @@ namespace Galviren.Devices.PayTerm {
                                 throw new MessageException(string.Format("{0} - {1}", receivePacket.ResponseMessage, receivePacket.ResponseCode), TraceEventType.Warning);
                             }
                         } catch (Exception ex) {
-                            if (ex?.InnerException is SocketException e ? e.SocketErrorCode == SocketError.TimedOut : ex is SocketException se && se.SocketErrorCode == SocketError.TimedOut) {
+                            if (PayTermEcrComm.IsTimeOut(ex)) {
                                 continue;
                             }
                             if (receivePacket?.IsError == true) {
@@ -533,11 +532,11 @@ namespace Galviren.Devices.PayTerm {
                     } while (timeout > DateTime.Now);
                     if (finalPacket != null) {
                         PacketTB5 payTran = finalPacket;
-                        if (!ToolsLocal.InList((int)payTran.PayResult, new int[] { (int)PayResult.Ok, (int)PayResult.Declined, (int)PayResult.Prepared, (int)PayResult.Partial, (int)PayResult.Error })) {
+                        if (!ToolsLocal.InList((int)payTran.PayResult, new int[] { (int)PayResult.Approved, (int)PayResult.Decline, (int)PayResult.MismatchApproved, (int)PayResult.PartiallyApproved, (int)PayResult.DeclineLocal })) {
                             OnLogDevice(string.Format(PayResources.PayTermEcrTxtUnknowPacket, payTran.ToString()), TraceEventType.Error);
                             throw new MessageException(PayResources.PayTermEcrUnknowAnswer);
                         }
-                        doPrintMerchant = (payTran.PayResult == PayResult.Declined);
+                        doPrintMerchant = (payTran.PayResult == PayResult.Decline);
                         LowFillPayDataFromPacket(payTran, payData);
                         ShowProgressMethod(90);
                         OnLogDevice(PayResources.PayTermPaymentExecuted + " " + payData.ToString(), TraceEventType.Information);
@@ -546,7 +545,7 @@ namespace Galviren.Devices.PayTerm {
                 }
 
             } catch (MessageException ex) {
-                payData.odpoved = PayResult.Error;
+                payData.odpoved = PayResult.DeclineLocal;
                 if (payData.ErrorType == TraceEventType.Information) {
                     payData.ErrorType = TraceEventType.Error;
                 }
@@ -572,7 +571,7 @@ namespace Galviren.Devices.PayTerm {
             if (payTran != null) {
                 LowFillPayDataFromPacket(payTran, payData);
             } else {
-                payData.odpoved = PayResult.Error;
+                payData.odpoved = PayResult.DeclineLocal;
                 payData.ErrorNo = 600;
                 payData.ErrorType = TraceEventType.Warning;
                 payData.ErrorMessage = PayResources.PayTermTaskNotFound;
@@ -589,7 +588,7 @@ namespace Galviren.Devices.PayTerm {
             if (!payTran.PayVariableSymbol.IsNullOrEmpty()) {
                 payData.referencia = payTran.PayVariableSymbol;
             }
-            if (payData.odpoved == PayResult.Ok && payTran.Command != CommandTB5.SALE_CASHBACK) {
+            if (payData.odpoved == PayResult.Approved && payTran.Command != CommandTB5.SALE_CASHBACK) {
                 payData.pin = payTran.PayPIN;
                 payData.karta_cislo = payTran.PayCardNo;
                 payData.karta_exp = "";
@@ -599,10 +598,10 @@ namespace Galviren.Devices.PayTerm {
                 }
             }
             LowPacketInfoDataRetrieved(payTran, payData);
-            if (payData.odpoved != PayResult.Ok) {
+            if (payData.odpoved != PayResult.Approved) {
                 payData.ErrorType = TraceEventType.Error;
                 payData.ErrorNo = (int)payData.odpoved;
-                if (payData.odpoved == PayResult.Declined) {
+                if (payData.odpoved == PayResult.Decline) {
                     payData.ErrorMessage = string.IsNullOrWhiteSpace(payTran.ResponseMessage) ? Galviren.Devices.PayTerm.Properties.PayResources.PayTermEcrDeclineAutorizeCenter : payTran.ResponseMessage;
                 } else {
                     payData.ErrorMessage = string.IsNullOrWhiteSpace(payTran.DisplayMessage) ? Galviren.Devices.PayTerm.Properties.PayResources.PayTermEcrUnknowStateDevice : payTran.DisplayMessage;
@@ -645,15 +644,15 @@ namespace Galviren.Devices.PayTerm {
 
         private PayTermEcrv5Driver.CommandTB5 LowGetCommandTB5(PayMode payMode) {
             switch (payMode) {
-                case PayMode.pay_mode_sale:
+                case PayMode.Debit:
                     return PayTermEcrv5Driver.CommandTB5.SALE;
-                case PayMode.pay_mode_refund:
+                case PayMode.Refund:
                     return PayTermEcrv5Driver.CommandTB5.REFUND;
-                case PayMode.pay_mode_cancellation:
+                case PayMode.Cancel:
                     return PayTermEcrv5Driver.CommandTB5.CANCELLATION;
-                case PayMode.pay_mode_reservation:
+                case PayMode.Reserve:
                     throw new MessageException(PayResources.PayTermEcrReservationNotSupportedByDevice, TraceEventType.Error);
-                case PayMode.pay_mode_status:
+                case PayMode.State:
                     throw new MessageException(PayResources.PayTermStateNotSupported, TraceEventType.Error);
             }
             throw new MessageException(PayResources.PayTermEcrUnknowPayMode, TraceEventType.Error);
@@ -669,20 +668,20 @@ namespace Galviren.Devices.PayTerm {
             }
             PayTermEcrv5Driver.CommandTB5 command = LowGetCommandTB5(payData.PayMode);
             switch (payData.PayMode) {
-                case PayMode.pay_mode_cancellation:
+                case PayMode.Cancel:
                     if (!string.IsNullOrEmpty(payData.autorizacny_kod)) {
                         data.AddData("A", payData.autorizacny_kod);
                     }
-                    goto case PayMode.pay_mode_sale;
-                case PayMode.pay_mode_sale:
-                case PayMode.pay_mode_refund:
+                    goto case PayMode.Debit;
+                case PayMode.Debit:
+                case PayMode.Refund:
                     if (Config.PrintCustomer != PtcPrintCustomer.None) {
                         data.AddData("w", 1);
                         data.AddData("x", 0);//ekrcek nejde pocitadlo
                     }
                     LowSendPacket(command, data);
                     break;
-                case PayMode.pay_mode_reservation:
+                case PayMode.Reserve:
                     throw new MessageException(PayResources.PayTermEcrReservationNotSupportedByDevice);
                 default:
                     throw new MessageException(PayResources.PayTermEcrUnknowPayMode);
@@ -709,6 +708,9 @@ namespace Galviren.Devices.PayTerm {
                 }
                 if (fullTest && Config.CheckLine > 0) {
                     PayLinkTest();
+                }
+                if (fullTest) {
+                    lastFullTest = DateTime.Now;
                 }
                 fullTest = false;
 
@@ -829,7 +831,7 @@ namespace Galviren.Devices.PayTerm {
                                 OnLogDevice(string.Format(PayResources.PayTermEcrDebugReceived, "pay", msg), TraceEventType.Verbose);
                             }
                             receivePacket = new PacketTB5(msg, CommandTB5.HANDSHAKE);
-                            if (receivePacket.PayResult == PayResult.Error) {
+                            if (receivePacket.PayResult == PayResult.DeclineLocal) {
                                 string txt = receivePacket.Data.GetDataValue<string>("m");
                                 if (string.IsNullOrEmpty(txt) || txt.Equals("Error")) {
                                     receivePacket.Data.AddData("m", string.Format(PayResources.PayTermEcrNoBankConnection, receivePacket.ResponseCode));
@@ -844,7 +846,7 @@ namespace Galviren.Devices.PayTerm {
                                 throw new MessageException(string.Format("{0} - {1}", receivePacket.ResponseMessage, receivePacket.ResponseCode), TraceEventType.Warning);
                             }
                         } catch (Exception ex) {
-                            if (ex?.InnerException is SocketException e ? e.SocketErrorCode == SocketError.TimedOut : ex is SocketException se && se.SocketErrorCode == SocketError.TimedOut) {
+                            if (PayTermEcrComm.IsTimeOut(ex)) {
                                 continue;
                             }
                             if (receivePacket?.IsError == true) {
@@ -867,7 +869,7 @@ namespace Galviren.Devices.PayTerm {
                     } while (timeout > DateTime.Now);
 
                     if (finalPacket != null) {
-                        if (finalPacket != null && finalPacket.PayResult == PayResult.Ok) {
+                        if (finalPacket != null && finalPacket.PayResult == PayResult.Approved) {
                             return true;
                         }
                         throw new MessageException(string.Format("{0} - {1}", finalPacket.ResponseMessage, finalPacket.ResponseCode), TraceEventType.Error);
@@ -985,7 +987,7 @@ namespace Galviren.Devices.PayTerm {
                 var doc = new Bill();
                 doc.IsCopy = false;
                 doc.AutoOpenDrawer = false;
-                doc.BillCutMode = Models.Devices.BillCutMode.Partial;
+                doc.BillCutMode = BillCutMode.Cut;
                 doc.TotalInfo = new TotalDesc(false, null, "", "", new FontAttribute(), null, null);
                 doc.Guid = Guid.NewGuid().ToString();
                 doc.NonFiscal = true;
@@ -1037,7 +1039,7 @@ namespace Galviren.Devices.PayTerm {
                         throw new MessageException(string.Format("{0} - {1}", receivePacket.ResponseMessage, receivePacket.ResponseCode), TraceEventType.Warning);
                     }
                 } catch (Exception ex) {
-                    if (ex?.InnerException is SocketException e ? e.SocketErrorCode == SocketError.TimedOut : ex is SocketException se && se.SocketErrorCode == SocketError.TimedOut) {
+                    if (PayTermEcrComm.IsTimeOut(ex)) {
                         continue;
                     }
                     if (receivePacket?.IsError == true) {

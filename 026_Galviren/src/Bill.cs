@@ -425,6 +425,8 @@ public class Bill
                         left = left.PadLeft((length + left.Length) / 2);
                     if (string.IsNullOrEmpty(item.NameRight))
                         AddText(lines, left, item.FontAtt, settings);
+                    else if (left.Contains("{0"))
+                        AddText(lines, string.Format(left, item.NameRight), item.FontAtt, settings); // a caption that places its value ("TID: {0}")
                     else
                         AddLine(lines, left, item.NameRight, item.FontAtt, settings);
                     if (!string.IsNullOrEmpty(item.TextUnderItem))
