@@ -146,7 +146,7 @@ namespace Galviren.Devices.ServerService
                             waitForAnswer = false;
                             answers = new CommServerAnswer[] {
                                     new CommServerAnswer {
-                                        Command = xmlTask.Command,
+                                        Command = xmlTask.Command.Value,
                                         DeviceIsReady = true,
                                         EventType = TraceEventType.Information,
                                         ServerIsOn = true,
@@ -184,7 +184,7 @@ namespace Galviren.Devices.ServerService
             ServerState? serverState;
             try
             {
-                var jobDataTest = new GalvirenJobData { Guid = Guid.NewGuid().ToString(), Command = Command.DC_READSTATE, IsAsync = false };
+                var jobDataTest = new GalvirenJobData { Guid = Guid.NewGuid().ToString(), Command = Command.CheckState, IsAsync = false };
                 HttpResponse<GalvirenJob?> httpResponse = this.Comm.DoTestServer(jobDataTest, jobDataTest.Guid);
                 // Any non-success status or a missing state yields a synthetic warning state
                 // rather than an exception, so callers always get a non-null state unless a
@@ -198,7 +198,7 @@ namespace Galviren.Devices.ServerService
                     var _ = httpResponse.Response;
                     var deviceState = new DeviceState4();
                     deviceState.SetState("Nie je spojenie", TraceEventType.Warning);
-                    serverState = new ServerState(GlobalGalviren.GalvirenShortVersion) { DeviceType = DeviceType.MultiFunctional, DeviceState = deviceState };
+                    serverState = new ServerState(GlobalGalviren.GalvirenShortVersion) { DeviceType = DeviceType.POSServerClient, DeviceState = deviceState };
                 }
             }
             catch (TimeoutException ex)
@@ -253,14 +253,14 @@ namespace Galviren.Devices.ServerService
                 var ff = r.Response;
                 var deviceStateOk = new DeviceState4();
                 deviceStateOk.SetStateOk();
-                return new ServerState(GlobalGalviren.GalvirenShortVersion) { DeviceType = DeviceType.MultiFunctional, DeviceState = deviceStateOk };
+                return new ServerState(GlobalGalviren.GalvirenShortVersion) { DeviceType = DeviceType.POSServerClient, DeviceState = deviceStateOk };
             }
             else
             {
                 var ff = r.Response;
                 var deviceState = new DeviceState4();
                 deviceState.SetState("Nie je spojenie", TraceEventType.Warning);
-                return new ServerState(GlobalGalviren.GalvirenShortVersion) { DeviceType = DeviceType.MultiFunctional, DeviceState = deviceState };
+                return new ServerState(GlobalGalviren.GalvirenShortVersion) { DeviceType = DeviceType.POSServerClient, DeviceState = deviceState };
             }
         }
 
@@ -338,7 +338,7 @@ namespace Galviren.Devices.ServerService
                     // job and answer and then rethrown as a message.
                     if (task.Exception != null)
                     {
-                        GlobalGalviren.HandleMessage(task.Exception.EventType, task.Exception.Message, false, false, DeviceCode: DeviceCode, other: new Object[] { task.Job, task.Exception, task.Answer });
+                        GlobalGalviren.HandleMessage(task.Exception.EventType, task.Exception.Message, false, false, DeviceCode, new Object[] { task.Job, task.Exception, task.Answer });
                         throw new MessageException(task.Exception.Message, task.Exception.EventType);
                     }
                 }
@@ -363,7 +363,7 @@ namespace Galviren.Devices.ServerService
                 // Data type or bad content falls into the catch and is only logged.
                 var serverState = GalvirenJob.DeserializeFromBase64(((Dictionary<String, Object>)packet.Data)["status"].ToString(), null).ServerState;
                 this.Driver.POSClient.SetDevicesSates(serverState);
-                Int32[]? serverDeviceCodes = this.Driver.ServerDeviceCodes;
+                var serverDeviceCodes = this.Driver.ServerDeviceCodes;
             }
             catch (Exception ex)
             {
@@ -465,7 +465,8 @@ namespace Galviren.Devices.ServerService
 
         private String GetUrlPath()
         {
-            return this.Config.ServerUrl.ToString();
+            // mDNS gives the endpoint and the API path apart.
+            return this.Config.ServerUrl.GetLeftPart(UriPartial.Authority) + this.Config.ServerPath;
         }
 
         /// <summary>

@@ -106,7 +106,7 @@ namespace Galviren.Comm.HttpServer
         public bool IsRunning => _localhostServer != null || _lanServer != null;
         public bool IsActive => GlobalGalviren.Config.HttpServer;
 
-        public CommClientType ServerType => CommClientType.Http;
+        public CommClientType ServerType => CommClientType.HttpServer;
 
         // -------------------------------
         // DISPOSE
@@ -349,7 +349,7 @@ namespace Galviren.Comm.HttpServer
             try
             {
                 taskData = GalvirenJobData.FromJSON(ctx.Request.DataAsString);
-                if (taskData != null && string.IsNullOrEmpty(taskData.Guid))
+                if (taskData != null && string.IsNullOrEmpty((string)JObject.Parse(ctx.Request.DataAsString)["guid"])) // the Guid getter makes up an id when the job has none
                 {
                     taskData.Guid = tag;
                 }
@@ -399,7 +399,7 @@ namespace Galviren.Comm.HttpServer
             try
             {
                 taskData = GalvirenJobData.FromJSON(ctx.Request.DataAsString);
-                if (taskData != null && string.IsNullOrEmpty(taskData.Guid))
+                if (taskData != null && string.IsNullOrEmpty((string)JObject.Parse(ctx.Request.DataAsString)["guid"]))
                 {
                     taskData.Guid = tag;
                 }
@@ -449,7 +449,7 @@ namespace Galviren.Comm.HttpServer
             try
             {
                 taskData = GalvirenJobData.FromJSON(ctx.Request.DataAsString);
-                if (taskData != null && string.IsNullOrEmpty(taskData.Guid))
+                if (taskData != null && string.IsNullOrEmpty((string)JObject.Parse(ctx.Request.DataAsString)["guid"]))
                 {
                     taskData.Guid = tag;
                 }
@@ -620,7 +620,7 @@ namespace Galviren.Comm.HttpServer
         private static readonly object _certLock = new();
         private static X509KeyStorageFlags? _certFlags;
 
-        private static X509KeyStorageFlags[] CertFlagsOrder => OperatingSystem.IsWindows()
+        private static X509KeyStorageFlags[] CertFlagsOrder => Environment.OSVersion.Platform == PlatformID.Win32NT
             ? new[] { X509KeyStorageFlags.UserKeySet, X509KeyStorageFlags.MachineKeySet, X509KeyStorageFlags.DefaultKeySet }
             : new[] { X509KeyStorageFlags.DefaultKeySet, X509KeyStorageFlags.UserKeySet };
 
@@ -666,7 +666,7 @@ namespace Galviren.Comm.HttpServer
                 {
                     try
                     {
-                        return X509CertificateLoader.LoadPkcs12(raw, certKey, _certFlags.Value);
+                        return new X509Certificate2(raw, certKey, _certFlags.Value);
                     }
                     catch (Exception exc)
                     {
@@ -683,7 +683,7 @@ namespace Galviren.Comm.HttpServer
                     X509Certificate2 cert;
                     try
                     {
-                        cert = X509CertificateLoader.LoadPkcs12(raw, certKey, flags);
+                        cert = new X509Certificate2(raw, certKey, flags);
                     }
                     catch (Exception exc)
                     {
@@ -850,7 +850,7 @@ namespace Galviren.Comm.HttpServer
 
             ServerServiceProfile profile = new ServerServiceProfile()
             {
-                ServiceType = CommClientType.Http,
+                ServiceType = CommClientType.HttpServer,
                 ServiceName = "_galviren._tcp",
                 ServiceInstaneceName = serviceInstanceName,
                 AppIdent = appIdent,
