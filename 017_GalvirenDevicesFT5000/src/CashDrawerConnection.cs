@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using System.ComponentModel;
 
-namespace Galviren.Classes.Device.FT5000 {
+namespace Galviren.Devices.FT5000 {
     // enum pre pripojenie pokladnicnej zasuvky pre FT5000
     [ComVisible(false)]
     public enum CashDrawerConnection {

@@ -10,7 +10,6 @@ using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Xml.Serialization;
 using Tools.ComponentModel.Design;
-using Galviren.UC;
 using System.Runtime.InteropServices;
 using Galviren.Devices.FT5000;
 namespace Galviren.Devices.FT5000
@@ -568,7 +567,7 @@ namespace Galviren.Devices.FT5000
                 this.printMode = value;
             }
         }
-        private PrintMode printMode = PrintMode.Simple;
+        private PrintMode printMode = PrintMode.OneLine;
         [DisplayName("Zapojenie pokladničnej zásuvky")]
         [OrderProperty(680)]
         [Category("2. Rozšírené")]
@@ -806,9 +805,11 @@ namespace Galviren.Devices.FT5000
 					this.printerConfig = new CashPrinterConfig
 					{
 						AdvancedSettings = true,
-						CommType = CashPrinterCommType.LocalPort,
+						CommType = CashPrinterCommType.RS232,
 						CashPrinterType = (CashPrinterType)999999,
-						DrawerConnectorType = DrawerConnectorType.CashDrawerVCC,
+						DrawerConnectorType = DrawerConnectorType.Pin45,
+						// the module's code page; 0 would take the OS default (UTF-8 on Mono)
+						TextConvertCodePage = 1250,
 						FontBLineLength = this.PrinterLineLenght,
                         FontALineLength = this.PrinterLineLenght
                     };
@@ -915,32 +916,32 @@ namespace Galviren.Devices.FT5000
 			Operation operation2 = operation;
 			switch (operation2)
 			{
-				case Operation.sendOpenBillOut:
-				case Operation.sendOpenBillRecviced:
-				case Operation.sendOpenBillTrainingOut:
-				case Operation.sendOpenBillTrainingReceived:
-				case Operation.sendOpenBillSimpleOut:
-				case Operation.sendOpenBillSimpleReceived:
-				case Operation.sendOpenBillSimpleOutT:
-				case Operation.sendOpenBillSimpleReceivedT:
-				case Operation.sendBillItemOut:
-				case Operation.sendBillItemReceived:
-				case Operation.sendBillItemTrainingOut:
-				case Operation.sendBillItemTrainingReceived:
-				case Operation.sendCloseBillOut:
-				case Operation.sendCloseBillReceived:
-				case Operation.sendCloseBillR103Out:
-				case Operation.sendCloseBillR103Received:
-				case Operation.sendCloseBillTrainingOut:
-				case Operation.sendCloseBillTrainingReceived:
-				case Operation.sendItemRefundOut:
-				case Operation.sendItemRefundReceived:
-				case Operation.sendOpenInvoiceRefundOut:
-				case Operation.sendOpenInvoiceRefundReceived:
-				case Operation.printBlindCloseBillOut:
-				case Operation.getRegistrationDataOut:
-				case Operation.getRegistrationDataReceived:
-				case Operation.printBlindCloseBillReceived:
+				case Operation.SaleBill:
+				case Operation.ReadLastBillNo:
+				case Operation.ReadLastBillDate:
+				case Operation.GetTestModeState:
+				case Operation.PrintFreeText:
+				case Operation.PortOpen:
+				case Operation.DayReport:
+				case Operation.XReport:
+				case Operation.MonthReport:
+				case Operation.CopyDayReport:
+				case Operation.CopyMonthReport:
+				case Operation.CopyLastBill:
+				case Operation.CopyDocument:
+				case Operation.SetTime:
+				case Operation.OpenCashDrawer:
+				case Operation.CashIn:
+				case Operation.CashOut:
+				case Operation.DisplayShowText:
+				case Operation.DisplayClear:
+				case Operation.DisplayRunDemo:
+				case Operation.DisplayData:
+				case Operation.PrintIntervalReport:
+				case Operation.EKasa:
+				case Operation.EKasaSend:
+				case Operation.EKasaSendX:
+				case Operation.EKasaUnprocessedRequests:
 					return true;
 			}
 			return false;

@@ -1,6 +1,6 @@
 using System.Runtime.InteropServices;
 
-namespace Galviren.Classes.Device.FT5000
+namespace Galviren.Devices.FT5000
 {
     /// <summary>
     /// Plain holder for status details read from the fiscal memory module; it does no parsing or

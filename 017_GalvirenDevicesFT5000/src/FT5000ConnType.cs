@@ -1,7 +1,7 @@
 using System.Runtime.InteropServices;
 using System.ComponentModel;
 
-namespace Galviren.Classes.Device.FT5000 {
+namespace Galviren.Devices.FT5000 {
     /// <summary>
     /// There is no value 2, so the numbers match ElfpConnType for USB and TCPIP.
     /// </summary>

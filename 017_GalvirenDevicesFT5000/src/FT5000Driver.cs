@@ -6,22 +6,17 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
-using Galviren.Classes;
 using Galviren.Properties;
 using Tools;
-using Galviren.Classes.Device.CashPrinter;
-using Galviren.Dialogs;
-using Galviren.Classes.ProcessingData;
-using Bill = Galviren.Classes.Bill;
-using Galviren.Classes.Device;
+using CashPrinter = Galviren.Devices.Printers;
 
-namespace Galviren.Classes.Device.FT5000
+namespace Galviren.Devices.FT5000
 {
     /// <summary>
     /// Ovladac fiskalneho modulu FT5000
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(false)]
-    public class FT5000Driver : IOutputDriver, ICash, ICustomerDisplay, ICashEKasa
+    public class FT5000Driver : IOutputDriver, ICash, ICustomerDisplay, ICashEKasa, ICashCopyPrinter
     {
         private FT5000Comm comm = null;
 
@@ -37,6 +32,10 @@ namespace Galviren.Classes.Device.FT5000
         public FT5000Driver(ConfigFT5000 config)
         {
             this.config = config;
+        }
+
+        public FT5000Driver(IConfigDevice config) : this((ConfigFT5000)config)
+        {
         }
 
         internal FT5000Comm Comm
@@ -410,7 +409,7 @@ namespace Galviren.Classes.Device.FT5000
                         { // doklad odlaceny bez chyby
                             bill.NewBillNo = ik.billNo;
                             bill.NewBillSaleDate = ik.dateTime;
-                            odpoved y = new odpoved()
+                            Answer y = new Answer()
                             {
                                 BillNo = bill.NewBillNo,
                                 IsError = false,
@@ -494,7 +493,7 @@ namespace Galviren.Classes.Device.FT5000
         public string ConvertDph(decimal dphValue, SaleItemTask task, Bill bill, BillItem billItem)
         {
             int dphIndex = 0;
-            if (task == SaleItemTask.Sale)
+            if (task == SaleItemTask.Normal)
             {
                 // ak je bill.BillType rovne PaperPayment tak to znamena ze je to zalohova faktura
                 if (bill.BillType == BillType.PaperPayment) dphIndex = 0;
@@ -552,7 +551,7 @@ namespace Galviren.Classes.Device.FT5000
             {
                 // druhý parameter je znak pre storno operáciu, A pre „vrátenie“, B pre „zľava“, C pre „odpočítaná záloha“, D pre „výmena poukazu“
                 string secondParameter = AddCharForCanceled();
-                if (task != SaleItemTask.Sale && (billItem.ItemIsDiscount || billItem.ItemIsSurcharge ||
+                if (task != SaleItemTask.Normal && (billItem.ItemIsDiscount || billItem.ItemIsSurcharge ||
                     (billItem.DiscountItem?.discount != null && billItem.DiscountItem.specificationSale == SaleItemTask.Discount)))
                 {
                     secondParameter = "B";
@@ -847,10 +846,10 @@ namespace Galviren.Classes.Device.FT5000
                     incProgres += 1; 
                     this.OnShowProgress(start + (incRange * incProgres));
 
-                    if (item.ItemType == Classes.ItemType.TotalSumar) break;
+                    if (item.ItemType == ItemType.TotalSumar) break;
 
 
-                    if (item.ItemType != Classes.ItemType.Normal)
+                    if (item.ItemType != ItemType.Normal)
                     {
                         this.SendBillTextItem(bill, item);
                         continue;
@@ -949,7 +948,7 @@ namespace Galviren.Classes.Device.FT5000
                         }
                     }
                     FontAttribute fontAtt = item.FontAtt;
-                    FontAttribute variableFont = item.FontAtt.Clone();
+                    FontAttribute variableFont = (FontAttribute)item.FontAtt.Clone();
                     bool underLineLastLine = false;
                     bool underLineDiscountLine = false;
 
@@ -974,7 +973,7 @@ namespace Galviren.Classes.Device.FT5000
                     {
                         SendItem(textCode, name, amount1, -qenatity, unit, dphIndex, amount1, currencySymbol, false, discountText, lineUnderItem, bill.BillType, PrintMode.OneLine, item, fontAtt, underLineLastLine);
                     }
-                    else if (item.SpecificationSale == SaleItemTask.Sale)
+                    else if (item.SpecificationSale == SaleItemTask.Normal)
                     {
                         SendItem(textCode, name, cost1, qenatity, unit, dphIndex, amount1, currencySymbol, false, discountText, lineUnderItem, bill.BillType, Config.PrintMode, item, fontAtt, underLineLastLine);
                     }
@@ -1008,7 +1007,7 @@ namespace Galviren.Classes.Device.FT5000
                     if (!string.IsNullOrEmpty(item.SeparatorChar))
                     {
                         int length1 = FontAttribute.GetLineLength(item.FontAtt, NormalFontLineLength, AlternativeFontLineLength, Config.PrinterConfig.DisableFormating);
-                        string txt = GlobalGalviren.PadLeft("", length1, item.SeparatorChar);
+                        string txt = "".PadLeft(length1, item.SeparatorChar[0]);
                         SendText(txt, item.FontAtt, false);
                     }
                 }
@@ -1103,7 +1102,7 @@ namespace Galviren.Classes.Device.FT5000
             {
                 name = code + " " + name;
             }
-            if (name.Length > 120) name = GlobalGalviren.SubString(name, 120);
+            if (name.Length > 120) name = name.Substring(0, 120);
             Comm.SendBytes("^D" + name + "^k\r\n");
             Comm.SendBytes("^Q" + amount + "^k");
             Comm.SendBytes("^M" + unit + "^k");
@@ -1288,7 +1287,7 @@ namespace Galviren.Classes.Device.FT5000
             try
             {
                 Comm.SendBytes(27, (int)'m', 27, (int)'e');
-                return null;
+                return new MonthReportInfo() { ReportPrinted = true };
             }
             finally
             {
@@ -1482,9 +1481,9 @@ namespace Galviren.Classes.Device.FT5000
 
         private void OpenCashDrawerPrinter()
         {
-            if (string.IsNullOrEmpty(GlobalGalviren.TrimOrDefault(this.Config.PrinterConfig.OpenDrawerSequence))) return;
+            if (string.IsNullOrEmpty(ToolsLocal.TrimOrDefault(this.Config.PrinterConfig.OpenDrawerSequence))) return;
 
-            List<int> openDrawerSequence = GlobalGalviren.SplitToInt(this.Config.PrinterConfig.OpenDrawerSequence);
+            List<int> openDrawerSequence = ToolsLocal.SplitToString(this.Config.PrinterConfig.OpenDrawerSequence, ";", ",").Select(x => (int)x.ToInt(0)).ToList();
             openDrawerSequence.Insert(0, (int)'F');
             openDrawerSequence.Insert(0, 27);
             openDrawerSequence.Add(3);
@@ -1525,15 +1524,15 @@ namespace Galviren.Classes.Device.FT5000
                     string fFWV = this.lowGetFirmwareInfo();
                     if (fFWV.IndexOf("TM5000") >= 0)
                     {
-                        ProtocolVersion = GlobalGalviren.ToInt(fFWV.Remove(0, 6), 1);
+                        ProtocolVersion = ToolsLocal.ToInt(fFWV.Remove(0, 6), 1);
                     }
                     else if (fFWV.IndexOf("FT5000") >= 0)
                     {
-                        ProtocolVersion = GlobalGalviren.ToInt(fFWV.Remove(0, 6));
+                        ProtocolVersion = ToolsLocal.ToInt(fFWV.Remove(0, 6));
                     }
                     else if (fFWV.IndexOf("eFT5000") >= 0)
                     {
-                        ProtocolVersion = GlobalGalviren.ToInt(fFWV.Remove(0, 7));
+                        ProtocolVersion = ToolsLocal.ToInt(fFWV.Remove(0, 7));
                     }
                 }
                 this.SetDphLevelAutomatic(false);
@@ -1719,7 +1718,7 @@ namespace Galviren.Classes.Device.FT5000
                 List<byte> textToDisplay = new List<byte>();
                 textToDisplay.Add(27);
                 textToDisplay.Add((byte)'>');
-                textToDisplay.AddRange(CashPrinter.CashPrinter.ConvertToPrintText(text, CashPrinterTextConvertType.Ascii).Select(x => (byte)x));
+                textToDisplay.AddRange(CashPrinter.CashPrinter.ConvertToPrintText(text, TextConvertType.Ascii, null).Select(x => (byte)x));
                 textToDisplay.Add(3);
                 textToDisplay.Add(27);
                 textToDisplay.Add((byte)'e');
@@ -1760,8 +1759,8 @@ namespace Galviren.Classes.Device.FT5000
                 List<byte> textSend = new List<byte>();
                 textSend.Add(27);
                 textSend.Add((byte)'>');
-                textSend.AddRange(CashPrinter.CashPrinter.ConvertToPrintText(textOutLine1, CashPrinterTextConvertType.Ascii).Select(x => (byte)x));
-                textSend.AddRange(CashPrinter.CashPrinter.ConvertToPrintText(textOutLine2, CashPrinterTextConvertType.Ascii).Select(x => (byte)x));
+                textSend.AddRange(CashPrinter.CashPrinter.ConvertToPrintText(textOutLine1, TextConvertType.Ascii, null).Select(x => (byte)x));
+                textSend.AddRange(CashPrinter.CashPrinter.ConvertToPrintText(textOutLine2, TextConvertType.Ascii, null).Select(x => (byte)x));
                 textSend.Add((byte)3);
                 textSend.Add((byte)27);
                 textSend.Add((byte)'e');
@@ -1860,11 +1859,11 @@ namespace Galviren.Classes.Device.FT5000
             try
             {
                 string[] parameters = System.Text.Encoding.Default.GetString(ret).Split(new string[] { CRLF }, StringSplitOptions.RemoveEmptyEntries);
-                dph[0] = (int)GlobalGalviren.ConvertType(parameters[0], typeof(int), 0);
-                dph[1] = (int)GlobalGalviren.ConvertType(parameters[1], typeof(int), 0);
-                dph[2] = (int)GlobalGalviren.ConvertType(parameters[2], typeof(int), 0);
-                dph[3] = (int)GlobalGalviren.ConvertType(parameters[3], typeof(int), 0);
-                dph[4] = (int)GlobalGalviren.ConvertType(parameters[4], typeof(int), 0);
+                dph[0] = (int)ToolsLocal.ConvertType(parameters[0], typeof(int), 0);
+                dph[1] = (int)ToolsLocal.ConvertType(parameters[1], typeof(int), 0);
+                dph[2] = (int)ToolsLocal.ConvertType(parameters[2], typeof(int), 0);
+                dph[3] = (int)ToolsLocal.ConvertType(parameters[3], typeof(int), 0);
+                dph[4] = (int)ToolsLocal.ConvertType(parameters[4], typeof(int), 0);
             }
             catch (Exception ex)
             {
@@ -2121,7 +2120,7 @@ namespace Galviren.Classes.Device.FT5000
 
             public override string ToString()
             {
-                return GlobalGalviren.Join(new string[]
+                return ToolsLocal.Join(new string[]
                    {
                             GetTextIfSet("prebieha predaj",this.BillOpen)
                           , GetTextIfSet("odpojená tlačiareň",this.PrinterDisconnected)
@@ -2251,7 +2250,7 @@ namespace Galviren.Classes.Device.FT5000
             InfoFile ik = null;
             try
             {
-                string[] parameters = System.Text.Encoding.Default.GetString(ret).Split(new string[] { CRLF }, StringSplitOptions.RemoveEmptyEntries);
+                string[] parameters = System.Text.Encoding.GetEncoding(1250).GetString(ret).Split(new string[] { CRLF }, StringSplitOptions.RemoveEmptyEntries);
 
                 if (parameters.Length < 1)
                 {
@@ -2261,27 +2260,27 @@ namespace Galviren.Classes.Device.FT5000
                     };
                 }
 
-                int status = (int)GlobalGalviren.ConvertType(parameters[0], typeof(int), 0);
+                int status = (int)ToolsLocal.ConvertType(parameters[0], typeof(int), 0);
                 if ((status == 1) || (status == -1))
                 {
-                    string uid = (string)GlobalGalviren.ConvertType(parameters[1], typeof(string), "");
-                    string okp = (string)GlobalGalviren.ConvertType(parameters[2], typeof(string), "");
-                    string billStr = (string)GlobalGalviren.ConvertType(parameters[3], typeof(string), "");
-                    int billNo = (int)GlobalGalviren.ConvertType(parameters[4], typeof(int), 0);
+                    string uid = (string)ToolsLocal.ConvertType(parameters[1], typeof(string), "");
+                    string okp = (string)ToolsLocal.ConvertType(parameters[2], typeof(string), "");
+                    string billStr = (string)ToolsLocal.ConvertType(parameters[3], typeof(string), "");
+                    int billNo = (int)ToolsLocal.ConvertType(parameters[4], typeof(int), 0);
 
-                    decimal xInDPH1 = (decimal)GlobalGalviren.ConvertType(parameters[5], typeof(decimal), 0);
-                    decimal xInDPH2 = (decimal)GlobalGalviren.ConvertType(parameters[6], typeof(decimal), 0);
-                    decimal xInDPH3 = (decimal)GlobalGalviren.ConvertType(parameters[7], typeof(decimal), 0);
-                    decimal xInDPH4 = (decimal)GlobalGalviren.ConvertType(parameters[8], typeof(decimal), 0);
-                    decimal xInDPH5 = (decimal)GlobalGalviren.ConvertType(parameters[9], typeof(decimal), 0);
-                    decimal xDPH1 = (decimal)GlobalGalviren.ConvertType(parameters[10], typeof(decimal), 0);
-                    decimal xDPH2 = (decimal)GlobalGalviren.ConvertType(parameters[11], typeof(decimal), 0);
-                    decimal tRPlus = (decimal)GlobalGalviren.ConvertType(parameters[12], typeof(decimal), 0);
-                    decimal tRMinus = (decimal)GlobalGalviren.ConvertType(parameters[13], typeof(decimal), 0);
+                    decimal xInDPH1 = (decimal)ToolsLocal.ConvertType(parameters[5], typeof(decimal), 0);
+                    decimal xInDPH2 = (decimal)ToolsLocal.ConvertType(parameters[6], typeof(decimal), 0);
+                    decimal xInDPH3 = (decimal)ToolsLocal.ConvertType(parameters[7], typeof(decimal), 0);
+                    decimal xInDPH4 = (decimal)ToolsLocal.ConvertType(parameters[8], typeof(decimal), 0);
+                    decimal xInDPH5 = (decimal)ToolsLocal.ConvertType(parameters[9], typeof(decimal), 0);
+                    decimal xDPH1 = (decimal)ToolsLocal.ConvertType(parameters[10], typeof(decimal), 0);
+                    decimal xDPH2 = (decimal)ToolsLocal.ConvertType(parameters[11], typeof(decimal), 0);
+                    decimal tRPlus = (decimal)ToolsLocal.ConvertType(parameters[12], typeof(decimal), 0);
+                    decimal tRMinus = (decimal)ToolsLocal.ConvertType(parameters[13], typeof(decimal), 0);
 
                     string d1 = parameters[14];
                     string d2 = parameters[15] + ":00";
-                    DateTime dateTime = Convert.ToDateTime(d1 + " " + d2);
+                    DateTime dateTime = DateTime.ParseExact(d1 + " " + d2, "d.M.yyyy H:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
 
                     decimal dph1 = -1, dph2 = -1, dph3 = -1, dph4 = -1, dph5 = -1;
                     if (automaticDphIsSet == false)
@@ -2422,15 +2421,15 @@ namespace Galviren.Classes.Device.FT5000
             {
                 if (messageType == MessageType.DashLine)
                 {
-                    textToPrint = GlobalGalviren.PadLeft("", lineLength, "-");
+                    textToPrint = "".PadLeft(lineLength, '-');
                 }
                 else if (messageType == MessageType.DotLine)
                 {
-                    textToPrint = GlobalGalviren.PadLeft("", lineLength, ".");
+                    textToPrint = "".PadLeft(lineLength, '.');
                 }
                 else if (messageType == MessageType.EmptyLine)
                 {
-                    textToPrint = GlobalGalviren.PadLeft("", lineLength, " ");
+                    textToPrint = "".PadLeft(lineLength, ' ');
                 }
                 if (fa != null)
                 {
@@ -2440,7 +2439,7 @@ namespace Galviren.Classes.Device.FT5000
                     fa.Underline = false;
                 }
             }
-            if (string.IsNullOrEmpty(GlobalGalviren.TrimOrDefault(textToPrint)) && !printIfEmpty)
+            if (string.IsNullOrEmpty(ToolsLocal.TrimOrDefault(textToPrint)) && !printIfEmpty)
             {
                 return;
             }
@@ -2739,6 +2738,38 @@ namespace Galviren.Classes.Device.FT5000
         public int GetUnprocessedRequestsCount()
         {
             return 0;
+        }
+
+        private string firmwareInfo;
+
+        private string FirmwareInfo
+        {
+            get
+            {
+                if (firmwareInfo == null)
+                {
+                    Connect();
+                    try
+                    {
+                        firmwareInfo = lowGetFirmwareInfo();
+                    }
+                    finally
+                    {
+                        Disconnect();
+                    }
+                }
+                return firmwareInfo;
+            }
+        }
+
+        public InfoDevice GetDeviceInfo()
+        {
+            return new InfoDevice(typeof(FT5000Driver).Assembly.GetName().Version.ToString(), "", FirmwareInfo, Config.CommType.ToString());
+        }
+
+        public InfoEKasa GetInfoEKasa()
+        {
+            return new InfoEKasa(FirmwareInfo, "", MyDeviceName);
         }
     }
 

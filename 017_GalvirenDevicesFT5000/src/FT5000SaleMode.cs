@@ -1,6 +1,6 @@
 using System.ComponentModel;
 using System.Runtime.InteropServices;
-namespace Galviren.Classes.Device.FT5000 {
+namespace Galviren.Devices.FT5000 {
     // enum pre rezim predaja FM Ekasa
     [ComVisible(false)]
     public enum FT5000SaleMode {

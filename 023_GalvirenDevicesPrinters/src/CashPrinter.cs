@@ -336,7 +336,7 @@ namespace Galviren.Devices.Printers
         /// </summary>
         /// <param name="fa"></param>
         /// <returns></returns>
-        internal static int GetPrintModeNo(FontAttribute fa)
+        public static int GetPrintModeNo(FontAttribute fa)
         {
             if (fa == null)
             {
@@ -1442,6 +1442,11 @@ namespace Galviren.Devices.Printers
                 for (int i = 0; i < (bill.CountOfCopies ?? 0) + 1; i++)
                 {
                     this.SendToDevice(billAsBytes);
+                }
+                // A drawer on another device (external drawer codes) opens once the bill is printed.
+                if (Config.OpenDrawerAfterPrint && bill.AutoOpenDrawer && Config.DrawerConnectorType == DrawerConnectorType.ExternDevice)
+                {
+                    this.OpenCashDrawer();
                 }
 
                 if (GlobalGalviren.IsDebugMode)
