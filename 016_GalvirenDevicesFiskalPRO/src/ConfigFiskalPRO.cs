@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 using Galviren.Core;
-using Galviren.Models.Devices.Attributes;
 using Galviren.UI;
 using Tools.Text;
 using Tools.ComponentModel.Design;
@@ -657,12 +656,12 @@ namespace Galviren.Devices.FiskalPRO
             dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, "TimeAutoCorrection", CheckDateTime);
             dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, "PrintCodeAlone", PrintCodeGoods);            
             // AppMode is offered only when the current country is Slovakia.
-            dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, "AppMode", Country.CurrentCountry == CountryCode.Slovakia);
+            dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, "AppMode", Country.CurrentCountry == CountryCode.SK);
             // Only the ECR and FP modes show the receipt, drawer, display and report options; in
             // any other mode those properties are hidden.
             bool configFpOrEkr = AppMode == FiskalPROMode.ECR || AppMode == FiskalPROMode.FP;            
             dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, "RefundCreditCardPaymentAsCash", configFpOrEkr && usePayTerminal);
-            dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, "NoEKasaNeeded", configFpOrEkr && Country.CurrentCountry == CountryCode.Slovakia);
+            dynamicAttributeManager.SetAttribute(DynamicAttributeType.Browsable, this, "NoEKasaNeeded", configFpOrEkr && Country.CurrentCountry == CountryCode.SK);
 
             // These calls run after the earlier calls for the same discount properties, so the
             // mode decides their visibility and overrides the SendDiscountItem based values set
@@ -717,100 +716,43 @@ namespace Galviren.Devices.FiskalPRO
             bool isFPOrUnknown = config?.AppMode == FiskalPROMode.FP || config?.AppMode == FiskalPROMode.Unknow;
             switch (operation)
             {
-                case Operation.ZReport:
-                    return isFPOrUnknown;
-
-                case Operation.ExtraData:
-                    return isFPOrUnknown;
-
-                case Operation.DisplayPrintText:
-                    return isFPOrUnknown;
-
-                // Opening the drawer and certificate file data are allowed in every mode.
-                case Operation.OpenDrawer:
-                    return true;
-
+                case Operation.DayReport:
+                case Operation.XReport:
+                case Operation.ReadLastBillNo:
+                case Operation.ReadLastBillDate:
                 case Operation.CashOut:
-                    return isFPOrUnknown;
-
                 case Operation.CashIn:
+                case Operation.SaleBill:
+                case Operation.CopyLastBill:
+                case Operation.PrintFreeText:
+                case Operation.SetTime:
+                case Operation.GetTestModeState:
                     return isFPOrUnknown;
 
-                case Operation.Sell:
-                    return isFPOrUnknown;
-
-                case Operation.Pay:
-                    return isFPOrUnknown;
-                case Operation.DepRecItem:
-                    return isFPOrUnknown;
-                case Operation.DepRecClear:
-                    return isFPOrUnknown;
-
-                case Operation.PositionConfig:
-                    // Display operations are allowed with an external display even outside FP
-                    // mode. DisplayOn depends only on the external display and DisplayOff only on
-                    // the mode.
-                    return config.ExternalDislay || isFPOrUnknown;
-
-                case Operation.PrintDisplayPlu:
-                    return config.ExternalDislay || isFPOrUnknown;
-
-                case Operation.PrintDisplayKod:
-                    return config.ExternalDislay || isFPOrUnknown;
-
-                case Operation.PrintDisplayPic:
-                    return config.ExternalDislay || isFPOrUnknown;
-
-                case Operation.ClearDisplay:
-                    return config.ExternalDislay || isFPOrUnknown;
-
-                case Operation.DisplayOn:
-                    return config.ExternalDislay;
-
-                case Operation.DisplayOff:
-                    return isFPOrUnknown;
-
-                case Operation.DisplayPreText:
-                    return isFPOrUnknown;
-
-                case Operation.Logo:
-                    return isFPOrUnknown;
-
-                case Operation.FullTests:
-                    return isFPOrUnknown;
-
-                case Operation.CertificateExtFileData:
+                // Opening the drawer and reading its state are allowed in every mode.
+                case Operation.OpenCashDrawer:
+                case Operation.IsDrawerOpened:
                     return true;
 
-                case Operation.PayCard:
-                    // Card operations need either the pay terminal option or the PT mode, whatever
-                    // the fiscal state.
+                // Display operations are allowed with an external display even outside FP mode.
+                case Operation.DisplayShowText:
+                case Operation.DisplayData:
+                case Operation.DisplayClear:
+                case Operation.DisplayRunDemo:
+                    return config.ExternalDislay || isFPOrUnknown;
+
+                // Card operations need either the pay terminal option or the PT mode, whatever
+                // the fiscal state.
+                case Operation.PAY:
+                case Operation.PayLinkTest:
+                case Operation.PayDayReportTotal:
+                case Operation.PayDayReportSubTotal:
                     return config.UsePayTerminal || config.AppMode == FiskalPROMode.PT;
 
-                case Operation.PayCardRefund:
-                    return config.UsePayTerminal || config.AppMode == FiskalPROMode.PT;
-                case Operation.PayCardLastTransact:
-                    return config.UsePayTerminal || config.AppMode == FiskalPROMode.PT;
-
-                case Operation.PayCardTransactEnd:
-                    return config.UsePayTerminal || config.AppMode == FiskalPROMode.PT;
-                case Operation.PayCardTest:
-                    return config.UsePayTerminal || config.AppMode == FiskalPROMode.PT;
-
-                case Operation.DocMove:
-                    // Document operations need both the eKasa protocol and FP or Unknow mode.
-                    return config.EKasa && isFPOrUnknown;
-
-                case Operation.DocStorno:
-                    return config.EKasa && isFPOrUnknown;
-
-                case Operation.DocWork:
-                    return config.EKasa && isFPOrUnknown;
-
-                case Operation.DocMoveRecover:
-                    return config.EKasa && isFPOrUnknown;
-
-                case Operation.DocSendAgain:
+                // Document operations need both the eKasa protocol and FP or Unknow mode.
+                case Operation.EKasaSend:
+                case Operation.EKasaUnprocessedRequests:
+                case Operation.EKasaSetLocation:
                     return config.EKasa && isFPOrUnknown;
 
                 default:

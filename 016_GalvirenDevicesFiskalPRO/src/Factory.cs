@@ -24,14 +24,14 @@ public class Factory
 
         switch (deviceType)
         {
-            case DeviceType.DeviceFiskalPRO:
+            case DeviceType.FiskalPRO:
                 configDevice = new ConfigFiskalPRO();
                 break;
-            case DeviceType.DeviceFiskalPRO_PT:
+            case DeviceType.PayFiskalPRO:
                 configDevice = new ConfigFiskalPRO();
                 (configDevice as ConfigFiskalPRO).AppMode = FiskalPROMode.PT;
                 break;
-            case DeviceType.DeviceFiskalPRO_OnlyPapel: configDevice = new ConfigFiskalPRO(); break;
+            case DeviceType.eFiskalPRO: configDevice = new ConfigFiskalPRO(); break;
             // Unknown device types return without touching the event args, so another subscriber
             // can handle them.
             default: return;
@@ -53,9 +53,9 @@ public class Factory
 
         switch (deviceType)
         {
-            case DeviceType.DeviceFiskalPRO: outputDriver = new FiskalPRODriver(configDevice.ConfigDeviceInternal); break;
-            case DeviceType.DeviceFiskalPRO_PT: outputDriver = new FiskalPRODriver(configDevice.ConfigDeviceInternal); break;
-            case DeviceType.DeviceFiskalPRO_OnlyPapel: outputDriver = new FiskalPRODriver(configDevice.ConfigDeviceInternal); break;
+            case DeviceType.FiskalPRO: outputDriver = new FiskalPRODriver(configDevice.ConfigDeviceInternal); break;
+            case DeviceType.PayFiskalPRO: outputDriver = new FiskalPRODriver(configDevice.ConfigDeviceInternal); break;
+            case DeviceType.eFiskalPRO: outputDriver = new FiskalPRODriver(configDevice.ConfigDeviceInternal); break;
             default: return;
         }
 

@@ -12,7 +12,7 @@ using Tools.Text;
 using Galviren.Models;
 
 using static Tools.ConvertObjects.ValueConverter;
-using static Galviren.Models.Devices.Bill;
+using static Galviren.Bill;
 
 namespace Galviren.Devices.FiskalPRO
 {
@@ -46,7 +46,7 @@ namespace Galviren.Devices.FiskalPRO
             FontAttribute fa2 = fa.Clone() as FontAttribute;
             fa2.DoubleHeight = false;
             fa2.AlternativeFontType = false;
-            return FontAttribute.GetLineLength(fa2, this.driver.NormalLineLength - (this.isFiscalMode ? 0 : 0), this.driver.NormalLineLength - (this.isFiscalMode ? 0 : 0));
+            return FontAttribute.GetLineLength(fa2, this.driver.NormalLineLength - (this.isFiscalMode ? 0 : 0), this.driver.NormalLineLength - (this.isFiscalMode ? 0 : 0), false);
         }
 
         public bool SendDiscount => driver.Config.SendDiscountItem;

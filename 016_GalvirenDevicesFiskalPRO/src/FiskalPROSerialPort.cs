@@ -199,14 +199,15 @@ namespace Galviren.Devices.FiskalPRO
         {
             // If there are fewer fields than expected and the reply has only one field, its first
             // character is taken as a device error code. Otherwise the mismatch is reported with
-            // the raw fields.
-            string[] result = ReceiveParamsString(readESC).Split(new char[] { separator });
+            // the raw fields. The code is the raw byte: CP1250 text of codes from 0x80 up is another character.
+            byte[] answer = ReceiveParams(readESC);
+            string[] result = encoding.GetString(answer).Split(new char[] { separator });
 
             if (result.Length < count)
             {
                 if (result.Length == 1)
                 {
-                    byte exVal = (byte)result.First().FirstOrDefault();
+                    byte exVal = answer.First();
                     ThrowEx(exVal);
                 }
                 else
@@ -609,7 +610,7 @@ namespace Galviren.Devices.FiskalPRO
         }
         public void Open()
         {
-            if (commType == CommunicationType.COM)
+            if (commType == CommunicationType.RS232)
                 SerialPort.OpenPort();
         }
 
