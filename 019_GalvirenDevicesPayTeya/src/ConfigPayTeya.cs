@@ -1,8 +1,8 @@
+using PtcPrintCustomer = Galviren.Devices.PayTerm.PtcPrintCustomer;
 using Newtonsoft.Json;
 using Galviren.Core;
 using Galviren.Devices.PayTeya.Properties;
 using Galviren.Models.Devices;
-using Galviren.Services.Terminals.Model;
 using Galviren.UI;
 using System;
 using System.ComponentModel;
@@ -251,8 +251,8 @@ namespace Galviren.Devices.PayTeya
         }
 
         /// <summary>
-        /// The credentials and URLs have no setter and are excluded from JSON and XML, so a saved
-        /// config never carries or overrides them.
+        /// The credentials have no setter and are excluded from JSON and XML, so a saved config
+        /// never carries or overrides them. The URLs are kept like the other settings.
         /// </summary>
         [JsonIgnore]
         [XmlIgnore]
@@ -280,8 +280,6 @@ namespace Galviren.Devices.PayTeya
             get { return clientSecret; }
         }
 
-        [JsonIgnore]
-        [XmlIgnore]
         [LocalizedDisplayName("PayTermConfigAPIURL", typeof(PayTeyaResources))]
         [OrderProperty(62)]
         [LocalizedCategory(BasicCategoryNumber, "PayTermConfigBasicCategory", typeof(PayTeyaResources))]
@@ -291,10 +289,9 @@ namespace Galviren.Devices.PayTeya
         public string APIUrl
         {
             get { return apiUrl; }
+            set { apiUrl = value; }
         }
 
-        [JsonIgnore]
-        [XmlIgnore]
         [LocalizedDisplayName("PayTermConfigAuthUrl", typeof(PayTeyaResources))]
         [OrderProperty(63)]
         [LocalizedCategory(BasicCategoryNumber, "PayTermConfigBasicCategory", typeof(PayTeyaResources))]
@@ -304,6 +301,7 @@ namespace Galviren.Devices.PayTeya
         public string AuthUrl
         {
             get { return authUrl; }
+            set { authUrl = value; }
         }
 
         [JsonIgnore]
@@ -587,23 +585,17 @@ namespace Galviren.Devices.PayTeya
         }
 
         /// <summary>
-        /// Only authorization, end-of-logon, reversal and payment are supported. Every other
-        /// operation, including any added later, reports false.
+        /// Payment, link test, copy of the last receipt and job cancel are supported. Every other
+        /// operation (the day report too: the driver has none), including any added later, reports false.
         /// </summary>
         public bool IsPossible(Operation operation)
         {
             switch (operation)
             {
-                case Operation.Authorization:
-                    return true;
-                case Operation.Logon_End:
-                    return true;
-                case Operation.Logon_PartlyBatch:
-                    return false;
-                case Operation.Logon_Start:
-                    return false;
-                case Operation.Reversal:
-                case Operation.Payment:
+                case Operation.PAY:
+                case Operation.PayLinkTest:
+                case Operation.PayPrintCopyLast:
+                case Operation.JobCancel:
                     return true;
                 default:
                     return false;

@@ -1,3 +1,4 @@
+using PtcPrintCustomer = Galviren.Devices.PayTerm.PtcPrintCustomer;
 using Galviren.Devices.PayTeya.Models;
 using Galviren.Models;
 using System;
@@ -94,10 +95,10 @@ namespace Galviren.Devices.PayTeya
             {
                 // Verification and BlockRefund are rejected before any call to the service. They
                 // end up in the MessageException handler at the bottom as UnknowError.
-                if (payData.PayMode == PayMode.Verification)
+                if (payData.PayMode == PayMode.Reserve)
                     throw new MessageException(Properties.PayTeyaResources.PayTeyaReservationNotSupported, TraceEventType.Error);
 
-                if (payData.PayMode == PayMode.BlockRefund)
+                if (payData.PayMode == PayMode.Refund)
                     throw new MessageException(Properties.PayTeyaResources.PayTeyaReservationNotRefund, TraceEventType.Error);
 
                 Connect();
@@ -114,12 +115,12 @@ namespace Galviren.Devices.PayTeya
                 if ((payData.uid.IsNullOrEmpty() && payData.PayMode == PayMode.Cancel))
                     throw new MessageException(Properties.PayTeyaResources.PayTeyaTransactionNoTranId, TraceEventType.Error);
 
-                if (payData.taskid.IsNullOrEmpty() && payData.PayMode == PayMode.GetState)
+                if (payData.taskid.IsNullOrEmpty() && payData.PayMode == PayMode.State)
                     throw new MessageException(Properties.PayTeyaResources.PayTeyaTransactionNoTranId, TraceEventType.Error);
 
                 // A status query returns straight away. It does not poll, and the outer finally
                 // still runs and prints any receipts it queued.
-                if (payData.PayMode == PayMode.GetState)
+                if (payData.PayMode == PayMode.State)
                     return LowGetTransactionStatusFromService(payData);
 
                 // A generated task id has second resolution and a 12-hour clock ("hh"). Two
@@ -150,7 +151,7 @@ namespace Galviren.Devices.PayTeya
                     }
                     catch (Exception e)
                     {
-                        payData.odpoved = PayResult.Error;
+                        payData.odpoved = PayResult.Decline;
                         if (payData.ErrorType == TraceEventType.Information)
                             payData.ErrorType = TraceEventType.Error;
 
@@ -216,7 +217,7 @@ namespace Galviren.Devices.PayTeya
                                 catch (MessageException e)
                                 {
                                     if (IsDebug)
-                                        OnLogDevice(string.Format(Properties.PayTeyaResources.PayTeyaTransactionCheckState, e.CodeNumber, e.Message), TraceEventType.Verbose);
+                                        OnLogDevice(string.Format(Properties.PayTeyaResources.PayTeyaTransactionCheckState, e.ErrorCode, e.Message), TraceEventType.Verbose);
                                     continue;
                                 }
                                 catch (Exception be)
@@ -279,19 +280,19 @@ namespace Galviren.Devices.PayTeya
                                             }
                                             else
                                                 tryTestWorking = 0; //Ak mi je jedno, tak rušim okamžite
-                                            waiting.AddMilliseconds(1000);
+                                            waiting = waiting.AddMilliseconds(1000);
                                         }
                                         else
                                         {
                                             Thread.Sleep(500); //Čakám na dokončenie
-                                            waiting.AddMilliseconds(500);
+                                            waiting = waiting.AddMilliseconds(500);
                                         }
                                     }
                                     else if (endStatus == TeyaBase.Status.InProgress || endStatus == TeyaBase.Status.Cancelling)
                                     {
                                         tryTestWorking = 0; //A moze trvat stale dlho, takže skúšam 30 sekúnd pri predovšetkym pri storne
                                         Thread.Sleep(2000); //Cele pokusanie o storno trva 10 sekúnd
-                                        waiting.AddMilliseconds(Config.ReadTimeout);
+                                        waiting = waiting.AddMilliseconds(Config.ReadTimeout);
                                     }
                                     else if (endStatus == 0 || endStatus == TeyaBase.Status.Failed || endStatus == TeyaBase.Status.Successful)//Platba je dokoncena, mozem skoncit, odpoved je v result
                                     {
@@ -383,7 +384,7 @@ namespace Galviren.Devices.PayTeya
             {
                 // Every MessageException ends as UnknowError. ErrorNo is kept when a step above
                 // already set it, otherwise it defaults to 500.
-                payData.odpoved = PayResult.UnknowError;
+                payData.odpoved = PayResult.DeclineLocal;
                 if (payData.ErrorType == TraceEventType.Information)
                     payData.ErrorType = TraceEventType.Error;
 
@@ -441,7 +442,7 @@ namespace Galviren.Devices.PayTeya
             bool isCancelPayment = payData.PayMode == PayMode.Cancel;
             if (paymentData == null)
             {
-                payData.odpoved = PayResult.UnknowError;
+                payData.odpoved = PayResult.DeclineLocal;
                 payData.ErrorType = TraceEventType.Error;
                 payData.ErrorNo = payData.ErrorNo ?? 500;
                 payData.ErrorMessage = Properties.PayTeyaResources.PayTeyaTransactionNoData;
@@ -449,7 +450,7 @@ namespace Galviren.Devices.PayTeya
             }
 
             //Translate status to odpoved
-            payData.odpoved = paymentData.Status == TeyaBase.Status.Successful ? PayResult.Fiscalized : PayResult.Error;
+            payData.odpoved = paymentData.Status == TeyaBase.Status.Successful ? PayResult.Approved : PayResult.Decline;
             payData.dat_vykonane = paymentData.CreatedAt.ToDateTime(DateTime.Now) ?? DateTime.Now;
             payData.terminal = paymentData.TerminalId;
             decimal pCoalescedAmountGiven;
@@ -515,7 +516,7 @@ namespace Galviren.Devices.PayTeya
                 else
                     payData.tip = 0;
 
-                if (payData.PayMode != PayMode.GetState) //Pri overovaní stavu sa spravcova suma nemusi zhodovať
+                if (payData.PayMode != PayMode.State) //Pri overovaní stavu sa spravcova suma nemusi zhodovať
                 {
                     var pCoalescedPaidAmount = (decimal)paymentData.RequestedAmount.Amount - (decimal)paymentData.RequestedAmount.Tip.GetValueOrDefault();
                     if (paymentData.Status == TeyaBase.Status.Successful && pCoalescedAmountGiven != pCoalescedPaidAmount)
@@ -596,7 +597,7 @@ namespace Galviren.Devices.PayTeya
                 // In Device mode it is queued for every result.
                 if (Config.PrintCustomer == PtcPrintCustomer.Send)
                 {
-                    if (payData.odpoved != PayResult.Fiscalized || (Config.PrintCustomer == PtcPrintCustomer.Send && (payData.PayMode == PayMode.Cancel || payData.PayMode == PayMode.BlockRefund)))
+                    if (payData.odpoved != PayResult.Approved || (Config.PrintCustomer == PtcPrintCustomer.Send && (payData.PayMode == PayMode.Cancel || payData.PayMode == PayMode.Refund)))
                         printBillCustomer.Add(pr);
                 }
                 if (Config.PrintCustomer == PtcPrintCustomer.Device)
@@ -611,7 +612,7 @@ namespace Galviren.Devices.PayTeya
                     printBillMerchant.Add(pr);
             }
 
-            if (payData.odpoved != PayResult.Fiscalized)
+            if (payData.odpoved != PayResult.Approved)
             {
                 if (payData.ErrorType == TraceEventType.Information)
                     payData.ErrorType = TraceEventType.Error;
@@ -670,7 +671,7 @@ namespace Galviren.Devices.PayTeya
             Bill pr = new Bill();
             pr.IsCopy = false;
             pr.AutoOpenDrawer = false;
-            pr.BillCutMode = BillCutMode.No;
+            pr.BillCutMode = BillCutMode.NoAction;
             pr.TotalInfo = new TotalDesc(false, null, "", "", new FontAttribute(), null, null);
             pr.Guid = Guid.NewGuid().ToString();
             pr.NonFiscal = true;
@@ -679,21 +680,21 @@ namespace Galviren.Devices.PayTeya
             var fFont = new FontAttribute(0);
             var fFontB = new FontAttribute(0) { Bold = true };
             var fFontBBigH = new FontAttribute(0) { Bold = true, DoubleHeight = true, DoubleWidth = true };
-            var billHead = new BillItem() { ItemType = ItemType.Normal, NameCenter = false, Name = "", FontAtt = fFont };
-            var billLine = new BillItem() { ItemType = ItemType.DashedLine, Name = "", NameCenter = true, FontAtt = fFont };
+            var billHead = new BillItem() { ItemType = ItemType.TextItem, NameCenter = false, Name = "", FontAtt = fFont };
+            var billLine = new BillItem() { ItemType = ItemType.SeparatorItem, Name = "", NameCenter = true, FontAtt = fFont };
 
             string s = string.Empty;
             if (addStoreInfo)
             {
                 s = Config.StoreName;
                 if (!string.IsNullOrEmpty(s))
-                    pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameCenter = true, Name = s, FontAtt = fFont });
+                    pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameCenter = true, Name = s, FontAtt = fFont });
                 s = Config.StoreAddress;
                 if (!string.IsNullOrEmpty(s))
-                    pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameCenter = true, Name = s, FontAtt = fFont });
+                    pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameCenter = true, Name = s, FontAtt = fFont });
                 s = Config.StoreCity;
                 if (!string.IsNullOrEmpty(s))
-                    pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameCenter = true, Name = s, FontAtt = fFont });
+                    pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameCenter = true, Name = s, FontAtt = fFont });
             }
             pr.BillItems.Add(billHead);
 
@@ -701,39 +702,39 @@ namespace Galviren.Devices.PayTeya
             if (!string.IsNullOrEmpty(s))
             {
                 s = (isCancel ? Properties.PayTeyaResources.PayTeyaPrintCancel : Properties.PayTeyaResources.PayTeyaPrintPayment) + " " + s;
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameCenter = true, Name = s, FontAtt = fFontBBigH });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameCenter = true, Name = s, FontAtt = fFontBBigH });
             }
             if (paymentData.StatusReason != null)
             {
                 s = paymentData.GetStatusReasonText();
                 if (!string.IsNullOrEmpty(s))
-                    pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameCenter = true, Name = s, FontAtt = fFontB });
+                    pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameCenter = true, Name = s, FontAtt = fFontB });
             }
 
             // For example, 1234.5 is formatted as "1,234.50" followed by the currency sign,
             // grouped according to the current culture.
             s = amount.ToString("###,###,##0.00") + " " + LowGetMenaChar(mena);
-            pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameCenter = true, Name = s, FontAtt = fFontBBigH });
+            pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameCenter = true, Name = s, FontAtt = fFontBBigH });
             pr.BillItems.Add(billLine);
 
             s = (paymentData.CreatedAt.ToDateTime(DateTime.Now) ?? DateTime.Now).ToString("dd.MM.yyyy HH:mm:ss");
             if (!string.IsNullOrEmpty(s))
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = isCustomer ? Properties.PayTeyaResources.PayTeyaPrintTitleCustomer : Properties.PayTeyaResources.PayTeyaPrintTitleMerchant, FontAtt = fFontB });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = isCustomer ? Properties.PayTeyaResources.PayTeyaPrintTitleCustomer : Properties.PayTeyaResources.PayTeyaPrintTitleMerchant, FontAtt = fFontB });
 
             s = paymentData.TerminalId;
             if (!string.IsNullOrEmpty(s))
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintTID, FontAtt = fFont });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintTID, FontAtt = fFont });
 
             //instance poskytnuta pri volani API
             s = paymentData.EposInstanceId;
             // The EPOS instance line is printed only when it differs from both the device code and
             // the terminal id, so it does not repeat those values.
             if (!string.IsNullOrEmpty(s) && !s.Equals(Config.DeviceCode) && !s.Equals(paymentData.TerminalId))
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintEPOS, FontAtt = fFont });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintEPOS, FontAtt = fFont });
 
             s = paymentData.Metadata?.PaymentMethodDetails?.AuthorisationCode;
             if (!string.IsNullOrEmpty(s))
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintApproveCode, FontAtt = fFont });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintApproveCode, FontAtt = fFont });
 
             s = paymentData.Metadata?.PaymentMethodDetails?.ResponseCode;
             if (!string.IsNullOrEmpty(s))
@@ -742,7 +743,7 @@ namespace Galviren.Devices.PayTeya
                 // void for a refund.
                 if (s == "00")
                     s = s + ", " + (isCancel ? Properties.PayTeyaResources.PayTeyaPrintTypeAnswerVoid : Properties.PayTeyaResources.PayTeyaPrintTypeAnswerApproved);
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintAnswerCode, FontAtt = fFont });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintAnswerCode, FontAtt = fFont });
             }
 
             s = paymentData.Metadata?.PaymentMethodDetails?.Card?.Last4;
@@ -751,15 +752,14 @@ namespace Galviren.Devices.PayTeya
                 s = $"****{s}";
                 if (!string.IsNullOrEmpty(paymentData.Metadata?.PaymentMethodDetails?.Card?.Bin))
                     s = $"{paymentData.Metadata?.PaymentMethodDetails?.Card?.Bin}{s}";
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintCard, FontAtt = fFont });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintCard, FontAtt = fFont });
             }
             s = paymentData.Metadata?.PaymentMethodDetails?.Apn;
             if (!string.IsNullOrEmpty(s))
             {
-                s = s + " " + (paymentData.Metadata?.PaymentMethodDetails?.Apn ?? string.Empty);
                 if (!isCancel)
                     s = s + " " + paymentData.Metadata?.PaymentMethodDetails?.GetEntryModeText();
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = string.Empty, FontAtt = fFont });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = string.Empty, FontAtt = fFont });
             }
             else
             {
@@ -769,18 +769,18 @@ namespace Galviren.Devices.PayTeya
                     s = s + " " + (paymentData.Metadata?.PaymentMethodDetails?.Card?.Type ?? string.Empty);
                     if (!isCancel)
                         s = s + " " + paymentData.Metadata?.PaymentMethodDetails?.GetEntryModeText();
-                    pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = string.Empty, FontAtt = fFont });
+                    pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = string.Empty, FontAtt = fFont });
                 }
             }
             s = paymentData.Metadata?.PaymentMethodDetails?.AuthorisationCode;
             if (!string.IsNullOrEmpty(s))
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintAID, FontAtt = fFont });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintAID, FontAtt = fFont });
 
             s = paymentData.Metadata?.PaymentMethodDetails?.VerificationMethod.ToString();
             if (!string.IsNullOrEmpty(s) && !isCancel)
             {
                 s = paymentData.Metadata?.PaymentMethodDetails?.GetVerificationMethodText();
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintVerification, FontAtt = fFont });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintVerification, FontAtt = fFont });
             }
 
             if (tip > 0)
@@ -789,11 +789,11 @@ namespace Galviren.Devices.PayTeya
                 // With a tip the receipt shows the base amount, the tip and the total. For
                 // example, amount 22.00 and tip 2.00 print as 20.00, 2.00 and 22.00.
                 s = (amount - tip).ToString("###,###,##0.00") + " " + LowGetMenaChar(mena);
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintAmount, FontAtt = fFont });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintAmount, FontAtt = fFont });
                 s = (tip).ToString("###,###,##0.00") + " " + LowGetMenaChar(mena);
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintTip, FontAtt = fFont });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintTip, FontAtt = fFont });
                 s = (amount).ToString("###,###,##0.00") + " " + LowGetMenaChar(mena);
-                pr.BillItems.Add(new BillItem() { ItemType = ItemType.Normal, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintTotalAmount, FontAtt = fFont });
+                pr.BillItems.Add(new BillItem() { ItemType = ItemType.TextItem, NameRight = s, Name = Properties.PayTeyaResources.PayTeyaPrintTotalAmount, FontAtt = fFont });
             }
             pr.BillItems.Add(billHead);
 
@@ -833,7 +833,7 @@ namespace Galviren.Devices.PayTeya
         {
             if (printBillCustomer.Count == 0)
                 return false;
-            if ((Config.PrintCustomer == PtcPrintCustomer.No) || string.IsNullOrEmpty(Config.PrintCustomerCodes))
+            if ((Config.PrintCustomer == PtcPrintCustomer.None) || string.IsNullOrEmpty(Config.PrintCustomerCodes))
                 return false;
             return PrintMessageToDevice(printBillCustomer, Config.PrintCustomerCodes);
         }
@@ -953,7 +953,7 @@ namespace Galviren.Devices.PayTeya
             //Not found
             if (payResponse?.IsError == true && payResponse.IsNotFound)
             {
-                payData.odpoved = PayResult.UnknowError;
+                payData.odpoved = PayResult.DeclineLocal;
                 payData.ErrorType = TraceEventType.Warning;
                 payData.ErrorNo = 600; // neznámy interný stav
                 payData.ErrorMessage = payResponse.ToString();
@@ -961,7 +961,7 @@ namespace Galviren.Devices.PayTeya
             }
             if (payResponse?.IsError == true && payResponse.IsBadUUID)
             {
-                payData.odpoved = PayResult.UnknowError;
+                payData.odpoved = PayResult.DeclineLocal;
                 payData.ErrorType = TraceEventType.Warning;
                 payData.ErrorNo = 600; // neznámy interný stav
                 payData.ErrorMessage = Properties.PayTeyaResources.PayTeyaTransactionStateUnknowDoManualCheck;

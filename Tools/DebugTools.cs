@@ -1,0 +1,5 @@
+namespace Tools
+{
+    /// <summary>Imported by 008 mDNSService (using static); no member is called.</summary>
+    public static class DebugTools { }
+}
