@@ -50,13 +50,12 @@ namespace Galviren.Comm
             switch (clientType)
             {
                 case CommClientType.WCFServer:
+                case CommClientType.Lan:
                     commClientCommunicator = WCFClient.GetNewClient(e.OpenImmediate, e.Config, e.OutputDevice, e.Driver);
                     break;
-#if MESSAGING // the cloud relay joins in issue 6
                 case CommClientType.MessagingServer:
                     commClientCommunicator = MessagingClient.GetNewClient(e.OpenImmediate, e.Config, e.OutputDevice, e.Driver);
                     break;
-#endif
                 // Unknown client types leave e.Client null so the caller can tell nothing was
                 // built.
                 default:
@@ -80,11 +79,9 @@ namespace Galviren.Comm
                 case CommClientType.WCFServer:
                     commServer = new WCFServer();
                     break;
-#if MESSAGING
                 case CommClientType.MessagingServer:
                     commServer = new MessagingServer();
                     break;
-#endif
                 case CommClientType.FileServer:
                     commServer = new FileServer();
                     break;

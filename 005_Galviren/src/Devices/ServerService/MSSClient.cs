@@ -15,13 +15,8 @@ using System.ServiceModel.Channels;
 
 using Galviren;
 using Galviren.Core;
-using Galviren.MessagingCommands;
 using Galviren.Models;
 using Galviren.Properties;
-
-using Devices.MessagingServerService.Messaging.Models;
-using Devices.MessagingServerService.Messaging.Extensions;
-using Devices.MessagingServerService.Messaging.Interfaces;
 
 namespace Galviren.Devices.ServerService
 {

@@ -163,11 +163,11 @@ namespace Galviren.Devices.ServerService
                 if (xmlTask.IsAsync && xmlTask.Command.HasValue)
                 {
                     Command command = xmlTask.Command.Value;
-                    if (command == Command.Visibility ||
-                        command == Command.ChangeContent ||
-                        command == Command.KioskEvent ||
-                        command == Command.Display ||
-                        command == Command.DisableDisplay)
+                    if (command == Command.DisplaySaleItem ||
+                        command == Command.DisplayBill ||
+                        command == Command.DisplayTotal ||
+                        command == Command.DisplayShowText ||
+                        command == Command.DisplayClear)
                     {
                         WaitForAnswer = false;
                         //asynchronna odozva
@@ -249,7 +249,7 @@ namespace Galviren.Devices.ServerService
                         {
                             // Any known state other than Connected ends the wait early; the reason
                             // is turned into a specific exception after the task finishes.
-                            if (MessagingHub.POSServerState != ClientState.Connected && MessagingHub.POSServerState != ClientState.Unknown)
+                            if (MessagingHub.POSServerState != ClientState.Online && MessagingHub.POSServerState != ClientState.None)
                             {
                                 if (GlobalGalviren.IsDebugParams("MSSWaitingLogs"))
                                 {
@@ -365,19 +365,19 @@ namespace Galviren.Devices.ServerService
                     {
                         throw new MessageException(Resources.MSS_ConnectionFailed, TraceEventType.Warning);
                     }
-                    else if (MessagingHub.POSServerState == ClientState.Rejected)
+                    else if (MessagingHub.POSServerState == ClientState.Offline)
                     {
                         throw new MessageException(Resources.MSS_ConnectionRefused, TraceEventType.Warning);
                     }
-                    else if (MessagingHub.POSServerState == ClientState.Blocked)
+                    else if (MessagingHub.POSServerState == ClientState.Block)
                     {
                         throw new MessageException(Resources.MSS_ConnectionBlocked, TraceEventType.Warning);
                     }
-                    else if (MessagingHub.POSServerState == ClientState.Disabled)
+                    else if (MessagingHub.POSServerState == ClientState.Deaktive)
                     {
                         throw new MessageException(Resources.MSS_ConnectionFailedClientInactive, TraceEventType.Warning);
                     }
-                    else if (MessagingHub.POSServerState == ClientState.Registering)
+                    else if (MessagingHub.POSServerState == ClientState.NotFound)
                     {
                         throw new MessageException(Resources.MSS_ConnectionFailedClientNotRegistered, TraceEventType.Warning);
                     }
@@ -504,6 +504,22 @@ namespace Galviren.Devices.ServerService
             }
             catch (Exception) { }
             throw ex;
+        }
+
+        /// <summary>
+        /// Sends the cancel job to the server group and waits for its answer; false when it fails
+        /// and throwEx is off.
+        /// </summary>
+        public bool CancelJob(GalvirenJobData jobData, bool throwEx)
+        {
+            try
+            {
+                return SendJob(new GalvirenJob() { CommandName = "JobCancel", JobData = jobData }, true) != null;
+            }
+            catch (Exception) when (!throwEx)
+            {
+                return false;
+            }
         }
 
         public void ReconnectAllClients(int milisecondToReconnect)

@@ -135,7 +135,7 @@ namespace Galviren.Devices.ServerService
                 // later state change to the application events.
                 if (serverState == null)
                 {
-                    serverState = new CommServerState(Resources.MSS_ServerStopped, TraceEventType.Error, false, CommServerType.Messaging);
+                    serverState = new CommServerState(Resources.MSS_ServerStopped, TraceEventType.Error, false, CommServerType.MirovikServer);
                     serverState.ChangeState += serverState_ChangeState;
                 }
                 return serverState;
@@ -145,7 +145,7 @@ namespace Galviren.Devices.ServerService
 
         public CommClientType ServerType
         {
-            get { return CommClientType.Messaging; }
+            get { return CommClientType.MessagingServer; }
         }
 
         private static void serverState_ChangeState(IOutputDevice sender, DeviceState4 state)

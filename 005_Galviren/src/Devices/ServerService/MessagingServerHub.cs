@@ -4,9 +4,8 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Galviren.Classes;
 
-namespace Galviren.Classes.Device.ServerService
+namespace Galviren.Devices.ServerService
 {
     [System.Runtime.InteropServices.ComVisible(false)]
     public class MessagingServerHub
@@ -26,7 +25,7 @@ namespace Galviren.Classes.Device.ServerService
 
         private List<string> interestGroups = null;
 
-        private Classes.ClientState lastState = Classes.ClientState.Unknown;
+        private ClientState lastState = Galviren.ClientState.None;
 
         public List<Action<Packet>> UnknownJobReceiveHandler = new List<Action<Packet>>();
 
@@ -60,7 +59,7 @@ namespace Galviren.Classes.Device.ServerService
                         return this.ClientState.DestinationGroupsState[this.POSServerDestinationGroup];
                 }
 
-                return Classes.ClientState.Unknown;
+                return Galviren.ClientState.None;
             }
         }
 
@@ -310,7 +309,7 @@ namespace Galviren.Classes.Device.ServerService
             return TransportProvider.SendPacket(packet);
         }
 
-        public delegate void ReceiveAnswerEventHandler(Packet packet, GalvirenJob job, GalvirenMirovikException ex);
+        public delegate void ReceiveAnswerEventHandler(Packet packet, GalvirenJob job, GalvirenException ex);
 
         public event ReceiveAnswerEventHandler ReceiveAnswerEvent;
 
@@ -321,7 +320,7 @@ namespace Galviren.Classes.Device.ServerService
                 if (!packet.DestinationGroups.Contains(this.ClientKey) && !packet.DestinationGroups.Contains(GlobalGalviren.Config.MirovikDestinationGroup))
                 {
                     if (GlobalGalviren.IsDebugMSS)
-                        GlobalGalviren.HandleMessage(TraceEventType.Information, "Receive job not for client but for: " + GlobalGalviren.Join(packet.DestinationGroups, ","), false);
+                        GlobalGalviren.HandleMessage(TraceEventType.Information, "Receive job not for client but for: " + ToolsLocal.Join(packet.DestinationGroups, ","), false);
 
                     return;
                 }
@@ -344,18 +343,18 @@ namespace Galviren.Classes.Device.ServerService
                 if (!packet.DestinationGroups.Contains(this.ClientKey) && !packet.DestinationGroups.Contains(GlobalGalviren.Config.MirovikDestinationGroup))
                 {
                     if (GlobalGalviren.IsDebugMSS)
-                        GlobalGalviren.HandleMessage(TraceEventType.Information, "Receive job not for client but for: " + GlobalGalviren.Join(packet.DestinationGroups, ","), false);
+                        GlobalGalviren.HandleMessage(TraceEventType.Information, "Receive job not for client but for: " + ToolsLocal.Join(packet.DestinationGroups, ","), false);
                     return;
                 }
 
-                MessagingSystemException mssException = ((Dictionary<string, Object>)packet.Data)["mss-exception"] as MessagingSystemException;
+                MessagingSystemException mssException = (packet.Data.TryGetValue("mss-exception", out object mss) ? mss : null) as MessagingSystemException;
                 GalvirenJob job2 = GalvirenJob.DeserializeFromBase64(((Dictionary<string, Object>)packet.Data)["job"].ToStringOrDefault(), System.Text.Encoding.Default);
 
-                GalvirenMirovikException ex = GalvirenMirovikException.DeserializeFromBase64(((Dictionary<string, Object>)packet.Data)["galviren-exception"].ToStringOrDefault(), System.Text.Encoding.Default);
+                GalvirenException ex = GalvirenException.DeserializeFromBase64(((Dictionary<string, Object>)packet.Data)["galviren-exception"].ToStringOrDefault(), System.Text.Encoding.Default);
 
                 if (mssException != null && ex == null)
                 {
-                    ex = new GalvirenMirovikException
+                    ex = new GalvirenException
                     {
                         EventType = mssException.EventType,
                         Message = mssException.Message
@@ -363,7 +362,7 @@ namespace Galviren.Classes.Device.ServerService
                 }
 
                 if (job2 == null && string.IsNullOrEmpty(ex.TaskGuid))
-                    GlobalGalviren.HandleMessage(ex.EventType, ex.Message, false, false, packet);
+                    GlobalGalviren.HandleMessage(ex.EventType, ex.Message, false, false, MessagingServer.DeviceCode, packet);
                 else if (ReceiveAnswerEvent != null)
                     ReceiveAnswerEvent(packet, job2, ex);
             }
@@ -379,7 +378,7 @@ namespace Galviren.Classes.Device.ServerService
             {
                 if (!packet.DestinationGroups.Contains(this.ClientKey) && !packet.DestinationGroups.Contains(GlobalGalviren.Config.MirovikDestinationGroup))
                 {
-                    GlobalGalviren.HandleMessage(TraceEventType.Information, "Receive job not for client but for: " + GlobalGalviren.Join(packet.DestinationGroups, ","), false);
+                    GlobalGalviren.HandleMessage(TraceEventType.Information, "Receive job not for client but for: " + ToolsLocal.Join(packet.DestinationGroups, ","), false);
 
                     return;
                 }
@@ -413,21 +412,21 @@ namespace Galviren.Classes.Device.ServerService
 
                         if (job.CommandName == "SendXml")
                         {
-                            if(job.XmlTask != null)
+                            if(job.JobData != null)
                             {
-                                job.XmlTask.SourceServerType = Classes.ProcessingData.ListeningServerType.Embedded;
+                                job.JobData.SourceServerType = CommServerType.MirovikServer;
 
-                                if (job.XmlTask.IsAsync)
+                                if (job.JobData.IsAsync)
                                 {
-                                    if (job.XmlTask.Command.HasValue)
+                                    if (job.JobData.Command.HasValue)
                                     {
-                                        switch (job.XmlTask.Command.Value)
+                                        switch (job.JobData.Command.Value)
                                         {
-                                            case Command.SALECUSTOMER_DISPLAY:
-                                            case Command.CANCELCUSTOMER_DISPLAY:
-                                            case Command.STARTCASHIER_DISPLAY:
-                                            case Command.ENDCASHIER_DISPLAY:
-                                            case Command.INVOICE_PRM_ASYNC:
+                                            case Command.DisplaySaleItem:
+                                            case Command.DisplayClear:
+                                            case Command.DisplayShowText:
+                                            case Command.DisplayTotal:
+                                            case Command.DisplayBill:
                                                 serverAnswerRequired = false;
                                                 break;
                                         }
@@ -435,20 +434,24 @@ namespace Galviren.Classes.Device.ServerService
                                 }
                             }
 
-                            jobAnswer.ServerAnswer = POSServerBase.SendXml(job.XmlTask, null);
+                            jobAnswer.ServerAnswer = POSServerBase.JobExecute(job.JobData, null, true);
+                        }
+                        else if (job.CommandName == "JobCancel")
+                        {
+                            jobAnswer.ServerAnswer = POSServerBase.JobCancel(job.JobData, true);
                         }
                         else if (job.CommandName == "TestServer")
                         {
-                            if (job.XmlTask != null)
-                                job.XmlTask.SourceServerType = Classes.ProcessingData.ListeningServerType.Embedded;
+                            if (job.JobData != null)
+                                job.JobData.SourceServerType = CommServerType.MirovikServer;
 
-                            jobAnswer.ServerState = POSServerBase.TestServerDevice(job.XmlTask, true);
+                            jobAnswer.ServerState = POSServerBase.TestServerDevice(job.JobData, true);
                         }
                         else if (job.CommandName == "GetServerAppVersion")
                         {
                             jobAnswer.ServerState = new ServerState
                             {
-                                DeviceType = DeviceType.MessagingServer,
+                                DeviceType = DeviceType.None,
                                 ServerVersion = GlobalGalviren.GalvirenVersion
                             };
                         }
@@ -459,7 +462,7 @@ namespace Galviren.Classes.Device.ServerService
                     {
                         GlobalGalviren.HandleException(e, false, packet);
 
-                        SendException(packet.SourceClientKey, job, new GalvirenMirovikException
+                        SendException(packet.SourceClientKey, job, new GalvirenException
                         {
                             EventType = TraceEventType.Error,
                             Message = e.Message,
@@ -509,7 +512,7 @@ namespace Galviren.Classes.Device.ServerService
                 CommandText = "",
                 CreationTime = DateTime.Now,
                 SourceClientKey = ClientKey.TrimOrDefault(),
-                ClientAppType = ApplicationTypes.GalvirenServerWindowsApp,
+                ClientAppType = 11000,
                 ClientVersion = GlobalGalviren.GalvirenVersion
             };
 
@@ -517,7 +520,7 @@ namespace Galviren.Classes.Device.ServerService
                 packet.Data.Add("KelpDBGuid", GlobalGalviren.KelpDBGuid);
 
             if (InterestGroups != null && InterestGroups.Count > 0)
-                packet.Data.Add("InterestGroups", GlobalGalviren.Join(InterestGroups, ";"));
+                packet.Data.Add("InterestGroups", ToolsLocal.Join(InterestGroups, ";"));
 
             if (!string.IsNullOrEmpty(GlobalGalviren.Config.PomServerUrl))
                 packet.Data.Add("PomServerUrl", GlobalGalviren.Config.PomServerUrl);
@@ -525,7 +528,7 @@ namespace Galviren.Classes.Device.ServerService
             if (this.IsServer)
             {
                 packet.Data.Add("SubscribedGroups", GlobalGalviren.Config.MirovikDestinationGroup.TrimOrDefault());
-                packet.StateValues.Add("EnqueuedJobs", GlobalGalviren.Join(GlobalGalviren.ServerManager.JobQueue.EnqueuedGuids, ";"));
+                packet.StateValues.Add("EnqueuedJobs", ToolsLocal.Join(GlobalGalviren.ServerManager.JobQueue.EnqueuedGuids, ";"));
             }
 
             return packet;
@@ -561,13 +564,13 @@ namespace Galviren.Classes.Device.ServerService
             InvokeSendPacket(packet);
         }
 
-        public void SendException(string destinationClientKey, GalvirenJob job, GalvirenMirovikException ex)
+        public void SendException(string destinationClientKey, GalvirenJob job, GalvirenException ex)
         {
             Packet packet = NewPacket(destinationClientKey);
 
             packet.CommandText = "galviren-exception";
             packet.Data.Add("job", job.SerializeToBase64(System.Text.Encoding.Default));
-            packet.Data.Add("exception", ex.SerializeToBase64(System.Text.Encoding.Default));
+            packet.Data.Add("galviren-exception", ex.SerializeToBase64(System.Text.Encoding.Default));
 
             InvokeSendPacket(packet);
         }

@@ -85,7 +85,8 @@ namespace Galviren.Devices.ServerService
 			try
 			{
 				var prop = System.ServiceModel.OperationContext.Current.IncomingMessageProperties[System.ServiceModel.Channels.RemoteEndpointMessageProperty.Name] as System.ServiceModel.Channels.RemoteEndpointMessageProperty;
-				string msg = $"{prop.Address}:{prop.Port}";
+				// Mono's net.tcp gives no remote endpoint property.
+				string msg = prop == null ? "" : $"{prop.Address}:{prop.Port}";
 				return msg;
 			}
 			catch (Exception ex)
