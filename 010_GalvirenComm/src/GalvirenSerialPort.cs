@@ -74,6 +74,11 @@ public class GalvirenSerialPort
 
     public bool IsOpen => pty >= 0 || SerialPort.IsOpen;
 
+    /// <summary>
+    /// A pty has no DSR line: there the device counts as on.
+    /// </summary>
+    public bool DsrHolding => pty >= 0 || SerialPort.DsrHolding;
+
     public int BytesToRead
     {
         get

@@ -5,14 +5,7 @@ using System.Runtime.InteropServices;
 using System.Xml.Serialization;
 
 using Newtonsoft.Json;
-using Galviren.DataModelHelpers;
-using Galviren.DataModelHelpers.Attributes;
-using Galviren.DataModelHelpers.Designer;
-using Galviren.DataModelHelpers.Designer.Serialization;
-using Galviren.DataModelHelpers.Processors;
-using Galviren.DataModelHelpers.Text;
 using Galviren.Models;
-using Galviren.Models.Common;
 using Galviren.Models.Devices;
 using Galviren.UI;
 using Tools.ComponentModel;
@@ -621,65 +614,65 @@ namespace Galviren.Devices.Pegas
         {
             switch (operation)
             {
-                case Operation.InvoicePaid:
+                case Operation.CopyDocument:
                     return false;
-                case Operation.Payment:
+                case Operation.SaleBill:
                     return true;
-                case Operation.TestPrint:
+                case Operation.PortOpen:
                     return true;
-                case Operation.CanClean:
+                case Operation.CopyDayReport:
                     return false;
-                case Operation.CashBox:
+                case Operation.CopyMonthReport:
                     return false;
-                case Operation.Clean:
+                case Operation.ReadLastBillNo:
                     return true;
-                case Operation.PrintDayReports:
+                case Operation.DayReport:
                     return true;
-                case Operation.OwnerReceiptManualPrinting:
+                case Operation.XReport:
                     return true;
-                case Operation.WebReceiptManualPrinting:
+                case Operation.MonthReport:
                     return true;
-                case Operation.AuditFiscalMemory:
+                case Operation.ReadLastBillDate:
                     return true;
-                case Operation.PrintDiscount:
+                case Operation.ExportJournalToExternDevice:
                     return false;
-                case Operation.Buy:
+                case Operation.CopyLastBill:
                     return true;
-                case Operation.PrintActualDayReport:
+                case Operation.PrintIntervalReport:
                     return false;
-                case Operation.InvoiceIn:
+                case Operation.CashIn:
                     return true;
-                case Operation.InvoiceOut:
+                case Operation.CashOut:
                     return true;
-                case Operation.OpenDrawer:
+                case Operation.OpenCashDrawer:
                     return true;
-                case Operation.ReprintOneDayReport:
+                case Operation.IsDrawerOpened:
                     return true;
-                case Operation.SaleNote:
+                case Operation.PrintFreeText:
                     return true;
-                case Operation.ReprintDayReport:
+                case Operation.ConfirmInspectionRequest:
                     return false;
-                case Operation.OwnerReceipt:
+                case Operation.SetTime:
                     return true;
-                case Operation.InitializeDevice:
+                case Operation.GetTestModeState:
                     return true;
-                case Operation.ExternalDisplay:
+                case Operation.DisplayShowText:
                     return true;
-                case Operation.IncreaseMoney:
+                case Operation.DisplayBill:
                     return false;
-                case Operation.ExternalDisplayByCode:
+                case Operation.DisplayClear:
                     return true;
-                case Operation.WebSale:
+                case Operation.DisplayRunDemo:
                     return true;
-                case Operation.WebPayment:
+                case Operation.DisplayData:
                     return true;
-                case Operation.WebSaleKDS:
+                case Operation.EKasaSend:
                     return true;
-                case Operation.DecreaseMoney:
+                case Operation.DisplayHtml:
                     return false;
-                case Operation.WebOwnerReceipt:
+                case Operation.EKasaUnprocessedRequests:
                     return true;
-                case Operation.WebCancelReceipt:
+                case Operation.EKasa:
                     return true;
                 default:
                     return false;

@@ -30,11 +30,11 @@ namespace Galviren.Devices.Pegas
             switch (deviceType)
             {
                 // Both register models use the same configuration type.
-                case DeviceType.PegasEKasaJunior:
+                case DeviceType.PegasEKasa:
                     config = new ConfigPegasEKasa();
                     break;
                 
-                case DeviceType.PegasEKasaSenior:
+                case DeviceType.AegasEKasa:
                     config = new ConfigPegasEKasa();
                     break;
             }
@@ -54,10 +54,10 @@ namespace Galviren.Devices.Pegas
             {
                 // Both models get the same driver class. Only the config passed in tells them
                 // apart.
-                case DeviceType.PegasEKasaJunior:
+                case DeviceType.PegasEKasa:
                     outputDriver = new PegasEKasa(config.ConfigDeviceInternal);
                     break;
-                case DeviceType.PegasEKasaSenior:
+                case DeviceType.AegasEKasa:
                     outputDriver = new PegasEKasa(config.ConfigDeviceInternal);
                     break;
             }

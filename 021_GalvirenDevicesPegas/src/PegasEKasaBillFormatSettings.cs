@@ -1,6 +1,5 @@
-using Galviren.DataModelHelpers.Processors.Bill;
+using static Galviren.Bill;
 using Galviren.Models;
-using Galviren.Tools.Enum;
 
 namespace Galviren.Devices.Pegas
 {
@@ -23,11 +22,11 @@ namespace Galviren.Devices.Pegas
         }
 
         /// <summary>
-        /// A null font is treated as FontAttribute.Normal.
+        /// A null font is treated as the plain font (0).
         /// </summary>
         public int GetLineLength(FontAttribute fa)
         {
-            if (fa == null) fa = FontAttribute.Normal;
+            if (fa == null) fa = 0;
 
             // Works on a clone so that clearing the flags below does not change the caller's
             // FontAttribute.

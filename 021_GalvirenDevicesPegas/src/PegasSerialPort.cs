@@ -1,20 +1,30 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.IO.Ports;
+using System.Net.Sockets;
 using System.Linq;
 using System.Text;
 using Tools;
 using System.Runtime.InteropServices;
+using Galviren.Comm;
 
-namespace Galviren.Classes.Device.Pegas
+namespace Galviren.Devices.Pegas
 {
+    /// <summary>
+    /// The framed link to the register: over TCP to the register's service (CommunicationType.TCPIP), else over the
+    /// serial port "COM" + Config.Port.
+    /// </summary>
     [ComVisible(false)]
     class PegasSerialPort
     {
         private GalvirenSerialPort serialPort;
         private int? serialPortNumber;
-        private ConfigPegasFM06 config;
+        private ConfigPegasEKasa config;
+        private TcpClient tcpClient;
+        private NetworkStream stream;
+        private int readTimeout;
 
         const int ACK = 0x06;
         const int NAK = 0x15;
@@ -24,9 +34,10 @@ namespace Galviren.Classes.Device.Pegas
         const int CR = 0x0D;
         const int ETB = 0x17;
 
-        public PegasSerialPort(ConfigPegasFM06 config)
+        public PegasSerialPort(ConfigPegasEKasa config)
         {
             Config = config;
+            readTimeout = config.ReadTimeout;
         }
 
         private GalvirenSerialPort SerialPort
@@ -78,6 +89,32 @@ namespace Galviren.Classes.Device.Pegas
         public int SerialPortNumber { get { return Config.Port; } set { serialPortNumber = value; } }
 
 
+        private bool IsTcp => Config.CommunicationType == CommunicationType.TCPIP;
+
+        public Encoding Encoding { get; } = Encoding.GetEncoding(852);
+
+        private int BytesToRead => IsTcp ? tcpClient.Available : SerialPort.BytesToRead;
+
+        /// <summary>
+        /// A socket read that times out is a <see cref="TimeoutException"/> as on the serial port; a closed link is an IOException.
+        /// </summary>
+        private int ReadByte()
+        {
+            if (!IsTcp)
+                return SerialPort.ReadByte();
+            try
+            {
+                int b = stream.ReadByte();
+                return b >= 0 ? b : throw new IOException("Spojenie so zariadením bolo ukončené.");
+            }
+            catch (IOException ex) when (ex.InnerException is SocketException se && (se.SocketErrorCode == SocketError.TimedOut || se.SocketErrorCode == SocketError.WouldBlock))
+            {
+                throw new TimeoutException(ex.Message, ex);
+            }
+        }
+
+        private List<int> ReadBytes(int count) => IsTcp ? Enumerable.Range(0, count).Select(x => ReadByte()).ToList() : SerialPort.ReadBytes(count);
+
         private void ComClearButffer()
         {
             SerialPort.OpenPort();
@@ -85,7 +122,7 @@ namespace Galviren.Classes.Device.Pegas
             SerialPort.ClosePort();
         }
 
-        public ConfigPegasFM06 Config { get { return config; } set { config = value; } }
+        public ConfigPegasEKasa Config { get { return config; } set { config = value; } }
 
         /// <summary>
         /// An ACK byte means success; anything else is taken as the start of an error reply whose
@@ -93,12 +130,12 @@ namespace Galviren.Classes.Device.Pegas
         /// </summary>
         public bool ReadBool()
         {
-            if (SerialPort.ReadByte() == ACK)
+            if (ReadByte() == ACK)
             {
                 return true;
             }
 
-            int code = SerialPort.ReadByte();
+            int code = ReadByte();
 
             ThrowEx(code);
 
@@ -197,7 +234,7 @@ namespace Galviren.Classes.Device.Pegas
 
                     try
                     {
-                        data.Add(SerialPort.ReadByte());
+                        data.Add(ReadByte());
 
                         if (data[0] != 0x3A)
                         {
@@ -209,7 +246,7 @@ namespace Galviren.Classes.Device.Pegas
                             }
                             if (data[0] == NAK)
                             {
-                                int errorNumber = SerialPort.ReadByte();
+                                int errorNumber = ReadByte();
 
                                 // ThrowEx always throws, so a NAK reply never returns null.
                                 ThrowEx(errorNumber);
@@ -218,15 +255,15 @@ namespace Galviren.Classes.Device.Pegas
 
                             // Whatever else is waiting is read only to clear it before the attempt
                             // is abandoned with an exception.
-                            data.AddRange(SerialPort.ReadBytes(SerialPort.BytesToRead));
+                            data.AddRange(ReadBytes(BytesToRead));
 
                             throw new Exception("Nepodarilo sa nadviazať spojenie so zariadením. Zariadenie neodpovedalo správne.");
                         }
 
-                        data.Add(SerialPort.ReadByte());
+                        data.Add(ReadByte());
                         // This reads the payload plus its two trailing bytes; for n = 5 it reads 8
                         // bytes, making a 10-byte frame.
-                        data.AddRange(SerialPort.ReadBytes(data[1] + 2 + 1));
+                        data.AddRange(ReadBytes(data[1] + 2 + 1));
 
 
                     }
@@ -260,7 +297,7 @@ namespace Galviren.Classes.Device.Pegas
 
                 // Drops the two header bytes and the last two bytes to leave only the payload,
                 // e.g. a 10-byte frame gives 6 bytes.
-                string stringData = SerialPort.Encoding.GetString(data.GetRange(2, data.Count - 4).Select(x => (byte)x).ToArray());
+                string stringData = Encoding.GetString(data.GetRange(2, data.Count - 4).Select(x => (byte)x).ToArray());
 
                 if (GlobalGalviren.IsDebugPegas)
                 {
@@ -269,7 +306,7 @@ namespace Galviren.Classes.Device.Pegas
 
                 // Fields are separated by ';' and trimmed, so an empty payload gives one empty
                 // field.
-                return stringData.Split(';').Select(x => GlobalGalviren.TrimOrEmpty(x)).ToArray();
+                return stringData.Split(';').Select(x => ToolsLocal.TrimOrEmpty(x)).ToArray();
             }
             catch (TimeoutException ex)
             {
@@ -290,7 +327,7 @@ namespace Galviren.Classes.Device.Pegas
             }
 
             List<byte> paramData = new List<byte>();
-            Encoding encoding = SerialPort.Encoding;
+            Encoding encoding = Encoding;
 
 
             paramData.Add((byte)commandCode);
@@ -340,15 +377,15 @@ namespace Galviren.Classes.Device.Pegas
         {
             // Frame: 0x1C, device number (32 if none is configured), the command and its
             // parameters, 0x04, then an XOR checksum over every byte before it.
-            List<byte> finalPacket = new List<byte>() { 0x1C, (byte)(Config.DeviceDN ?? 32) };
+            List<byte> finalPacket = new List<byte>() { 0x1C, (byte)Config.DeviceDN };
             finalPacket.AddRange(paramData);
             finalPacket.Add(0x04);
             finalPacket.Add((byte)GetCRC(finalPacket.Select(x => (int)x).ToList()));
 
-            SerialPort.OpenPort();
+            OpenPort();
 
             // Old input is cleared so that the next read only sees the answer to this packet.
-            SerialPort.DiscardInBuffer();
+            DiscardInBuffer();
             WriteBytes(finalPacket.ToArray(), 0, finalPacket.Count);
         }
 
@@ -356,12 +393,15 @@ namespace Galviren.Classes.Device.Pegas
         {
             // A dropped DSR line is reported as the device being off or unplugged, and nothing is
             // written.
-            if (!SerialPort.DsrHolding)
+            if (IsTcp)
+                stream.Write(data, offset, count);
+            else if (!SerialPort.DsrHolding)
             {
                 throw new MessageException("Nepodarilo sa nadviazať spojenie so zariadením. Zariadenie je vypnuté alebo odpojené.", TraceEventType.Error);
             }
 
-            SerialPort.Write(data, offset, count);
+            else
+                SerialPort.Write(data, offset, count);
         }
         /// <summary>
         /// Needs at least one element; an empty list throws because data[0] is read first.
@@ -385,23 +425,57 @@ namespace Galviren.Classes.Device.Pegas
         /// </summary>
         public void DiscardInBuffer()
         {
+            if (IsTcp)
+            {
+                if (stream != null) ReadBytes(BytesToRead);
+                return;
+            }
             if (serialPort == null) return;
             SerialPort.DiscardInBuffer();
         }
 
         public void OpenPort()
         {
+            if (IsTcp)
+            {
+                if (tcpClient?.Connected == true) return;
+                tcpClient = new TcpClient();
+                try
+                {
+                    tcpClient.Connect(Config.IpAddress, Config.TcpPort);
+                }
+                catch (SocketException ex)
+                {
+                    tcpClient = null;
+                    throw new MessageException($"Nepodarilo sa pripojiť k službe zariadenia {Config.IpAddress}:{Config.TcpPort}.", TraceEventType.Error, ex);
+                }
+                stream = tcpClient.GetStream();
+                stream.ReadTimeout = readTimeout;
+                return;
+            }
             SerialPort.OpenPort();
         }
 
         public void ClosePort()
         {
+            if (IsTcp)
+            {
+                tcpClient?.Close();
+                tcpClient = null;
+                stream = null;
+                return;
+            }
             if (serialPort == null) return;
             SerialPort.ClosePort();
         }
 
         public void ClosePort(bool controlKeepOpenSettings)
         {
+            if (IsTcp)
+            {
+                ClosePort();
+                return;
+            }
             if (serialPort == null) return;
             SerialPort.ClosePort(controlKeepOpenSettings);
         }
@@ -410,14 +484,20 @@ namespace Galviren.Classes.Device.Pegas
         {
             get
             {
-                return serialPort == null ? false : SerialPort.IsOpen;
+                return IsTcp ? tcpClient?.Connected == true : serialPort == null ? false : SerialPort.IsOpen;
             }
         }
         public int ReadTimeout
         {
             set
             {
-                SerialPort.ReadTimeout = value;
+                readTimeout = value;
+                if (IsTcp)
+                {
+                    if (stream != null) stream.ReadTimeout = value;
+                }
+                else
+                    SerialPort.ReadTimeout = value;
             }
         }
 

@@ -1,3 +1,4 @@
+using PtcPrintCustomer = Galviren.Devices.PayTerm.PtcPrintCustomer;
 using System.Net;
 using System.Resources;
 using System.Threading;
