@@ -25,7 +25,7 @@ public class Factory
             return;
         }
 
-        if (commClientType == DeviceType.PointOfSale)
+        if (commClientType == DeviceType.POSServerClient)
         {
             config = new Devices.ServerService.POSClientConfig();
         }
@@ -52,7 +52,7 @@ public class Factory
             return;
         }
 
-        if (commClientType == CommClientType.PointOfSale)
+        if (commClientType == CommClientType.PomServer)
         {
             iserver = new PomServer();
         }

@@ -2,7 +2,6 @@ namespace Galviren.Comm.SignalR
 {
     using System;
     using System.Threading.Tasks;
-    using Galviren.Classes;
 
     /// <summary>
     /// Contract for a hub transport; callers pass the registration packet as a callback, so it is

@@ -195,7 +195,7 @@ namespace Galviren.Comm.SignalR
         }
         catch (Exception ex)
         {
-          GlobalGalviren.HandleException(CommClientType.POMS_Hub, ex, false, packetData);
+          GlobalGalviren.HandleException(CommClientType.PomServer, ex, false, packetData);
           return;
         }
       });
@@ -243,7 +243,7 @@ namespace Galviren.Comm.SignalR
       }
       catch (Exception ex)
       {
-        GlobalGalviren.HandleException(CommClientType.POMS_Hub, ex, false, packet);
+        GlobalGalviren.HandleException(CommClientType.PomServer, ex, false, packet);
         return;
       }
     }
@@ -330,7 +330,7 @@ namespace Galviren.Comm.SignalR
       }
       catch (Exception ex)
       {
-        GlobalGalviren.HandleException(CommClientType.POMS_Hub, ex, false, packet);
+        GlobalGalviren.HandleException(CommClientType.PomServer, ex, false, packet);
       }
     }
 
@@ -383,7 +383,7 @@ namespace Galviren.Comm.SignalR
             }
             catch (Exception ex)
             {
-              GlobalGalviren.HandleException(CommClientType.POMS_Hub, ex);
+              GlobalGalviren.HandleException(CommClientType.PomServer, ex, false);
             }
           });
         }
@@ -392,7 +392,7 @@ namespace Galviren.Comm.SignalR
       }
       catch (Exception ex)
       {
-        GlobalGalviren.HandleException(CommClientType.POMS_Hub, ex, false, packet);
+        GlobalGalviren.HandleException(CommClientType.PomServer, ex, false, packet);
       }
     }
 
@@ -426,7 +426,7 @@ namespace Galviren.Comm.SignalR
       }
       catch (Exception ex)
       {
-        GlobalGalviren.HandleException(CommClientType.POMS_Hub, ex, false, packet);
+        GlobalGalviren.HandleException(CommClientType.PomServer, ex, false, packet);
       }
     }
 
@@ -454,7 +454,7 @@ namespace Galviren.Comm.SignalR
       }
       catch (Exception ex)
       {
-        GlobalGalviren.HandleException(CommClientType.POMS_Hub, ex, false, packet);
+        GlobalGalviren.HandleException(CommClientType.PomServer, ex, false, packet);
       }
     }
 
@@ -484,11 +484,11 @@ namespace Galviren.Comm.SignalR
               {
                 // Marks the job as coming over SignalR, so execution and answers take the SignalR
                 // path.
-                kelpTask.SourceServerType = (byte)IOPOSServerTypeEnum.ComSignalR;
+                kelpTask.SourceServerType = CommServerType.PomServer;
 
                 // For these async print and configuration commands the final result comes later
                 // through SendTaskStatus, so no immediate answer is sent.
-                if (kelpTask.IsAsync && (kelpTask.Command != null) && ((kelpTask.Command == Command.InvokePrintScript) || (kelpTask.Command == Command.StartPrint) || (kelpTask.Command == Command.PrintCopy) || (kelpTask.Command == Command.FiscalPrintCopy) || (kelpTask.Command == Command.SetConfigurationDefaultsCommand)))
+                if (kelpTask.IsAsync && (kelpTask.Command != null) && ((kelpTask.Command == Command.Sale) || (kelpTask.Command == Command.PrintCopyBill) || (kelpTask.Command == Command.PrintCopyDocument)))
                   canShowAnswer = false;
               }
 
@@ -507,7 +507,7 @@ namespace Galviren.Comm.SignalR
               var kelpTask = serverGalvirenJob.JobData;
               if (kelpTask != null)
               {
-                kelpTask.SourceServerType = (byte)IOPOSServerTypeEnum.ComSignalR;
+                kelpTask.SourceServerType = CommServerType.PomServer;
               }
 
               localGalvirenJob.ServerAnswer = POSServerBase.JobCancel(kelpTask);
@@ -518,7 +518,7 @@ namespace Galviren.Comm.SignalR
               var kelpTask = serverGalvirenJob.JobData;
               if (kelpTask != null)
               {
-                kelpTask.SourceServerType = (byte)IOPOSServerTypeEnum.ComSignalR;
+                kelpTask.SourceServerType = CommServerType.PomServer;
               }
 
               // Test and version answers set ServerState and leave canShowAnswer true, so they are
@@ -529,7 +529,7 @@ namespace Galviren.Comm.SignalR
             {
               localGalvirenJob.ServerState = new ServerState(GlobalGalviren.GalvirenShortVersion)
               {
-                DeviceType = DeviceType.NONE,
+                DeviceType = DeviceType.None,
                 ServerVersion = GlobalGalviren.GalvirenVersion
               };
             }
@@ -538,7 +538,7 @@ namespace Galviren.Comm.SignalR
           }
           catch (Exception ex)
           {
-            GlobalGalviren.HandleException(CommClientType.POMS_Hub, ex, false, packet);
+            GlobalGalviren.HandleException(CommClientType.PomServer, ex, false, packet);
             // The sender gets an error tied to the job's TaskGuid, so it can match the failure to
             // its request. No answer follows.
             SendException(packet.SourceClientKey, serverGalvirenJob, new GalvirenException { EventType = TraceEventType.Error, Message = ex.Message, TaskGuid = serverGalvirenJob.TaskGuid });
@@ -556,7 +556,7 @@ namespace Galviren.Comm.SignalR
       }
       catch (Exception ex)
       {
-        GlobalGalviren.HandleException(CommClientType.POMS_Hub, ex, false, packet);
+        GlobalGalviren.HandleException(CommClientType.PomServer, ex, false, packet);
       }
     }
 
@@ -628,14 +628,14 @@ namespace Galviren.Comm.SignalR
           }
 
           string deviceTypeStr = GlobalGalviren.GetAtt<DescriptionAttribute>(state.DeviceType, new DescriptionAttribute("")).Description;
-          DeviceTypeSystem deviceTypeSystem = GlobalGalviren.GetAtt<DeviceSystemTypeAttribute>(state.DeviceType, new DeviceSystemTypeAttribute(DeviceTypeSystem.UNKNOWN)).DeviceSystemType;
+          DeviceTypeSystem deviceTypeSystem = GlobalGalviren.GetAtt<DeviceSystemTypeAttribute>(state.DeviceType, new DeviceSystemTypeAttribute(DeviceTypeSystem.Others)).DeviceSystemType;
 
           strSend += state.EventType != TraceEventType.Information ? state.EventType.ToString() + " " + state.EventText + ": " : string.Empty;
 
           if (!state.DeviceConnected)
             strSend += Resources.PomServerStateNotConnected + ", ";
 
-          if ( (deviceTypeSystem == DeviceTypeSystem.EUrl) && (!state.DeviceReadyToSale) )
+          if ( (deviceTypeSystem == DeviceTypeSystem.Bill) && (!state.DeviceReadyToSale) )
             strSend += Resources.PomServerStateNotReadyToSale + ", ";
 
           // Produces "code: [Type text: ][not connected, ][not ready, ] description". The code may
@@ -671,7 +671,7 @@ namespace Galviren.Comm.SignalR
       {
         // An empty code selects the default output device. With no device, or no device state, no
         // status is sent.
-        OutputDevice ow = GlobalGalviren.GetOutputDeviceByCode(string.Empty);
+        OutputDevice ow = GlobalGalviren.GetOutputDeviceByCode(string.Empty, false);
         ServerState serverState = new ServerState(GlobalGalviren.GalvirenShortVersion);
         DeviceState4 ds4 = ow?.DeviceState.Copy();
 
@@ -704,7 +704,7 @@ namespace Galviren.Comm.SignalR
       }
       catch (Exception ex)
       {
-        GlobalGalviren.HandleException(CommClientType.POMS_Hub, ex);
+        GlobalGalviren.HandleException(CommClientType.PomServer, ex, false);
       }
     }
 
@@ -788,7 +788,7 @@ namespace Galviren.Comm.SignalR
       packet.CommandText = "galviren-exception";
 
       ((Dictionary<string, object>)packet.Data).Add("job", job.SerializeToBase64());
-      ((Dictionary<string, object>)packet.Data).Add("exception", ex.SerializeToBase64());
+      ((Dictionary<string, object>)packet.Data).Add("galviren-exception", ex.SerializeToBase64());
 
       InvokeSendPacket(packet);
     }

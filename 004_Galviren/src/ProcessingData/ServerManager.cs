@@ -59,6 +59,11 @@ namespace Galviren.ProcessingData
             LogAction(new LogDeviceArgs(text));
         }
 
+        public void LogAction(string text, string deviceCode)
+        {
+            LogAction(new LogDeviceArgs(text) { DeviceCode = deviceCode });
+        }
+
         public void LogAction(LogDeviceArgs args)
         {
             DateTime time = DateTime.Now;
