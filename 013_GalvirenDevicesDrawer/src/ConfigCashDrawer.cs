@@ -235,7 +235,7 @@ public class ConfigCashDrawer : Galviren.UI.BindableBase, IConfigDevice, IClonea
   [LocalizedCategory(CategoryBasic)]
   [LocalizedDescription("CashPrinter_UsbDriverTypeDesc")]
   [System.ComponentModel.Browsable(true)]
-  [System.ComponentModel.DefaultValue(UsbDriverType.Unknown)]
+  [System.ComponentModel.DefaultValue(UsbDriverType.None)]
   public UsbDriverType UsbDriverType
   {
     get => usbDriverType;
@@ -462,11 +462,12 @@ public class ConfigCashDrawer : Galviren.UI.BindableBase, IConfigDevice, IClonea
   /// </returns>
   public bool IsPossible(Operation operation)
   {
-    // Reset and OpenDrawer are the only supported operations; every other operation reports false.
+    // Reset, opening the drawer and reading its state are the only supported operations; every other operation reports false.
     switch (operation)
     {
       case Operation.Reset:
-      case Operation.OpenDrawer:
+      case Operation.OpenCashDrawer:
+      case Operation.IsDrawerOpened:
         return true;
       default:
         return false;

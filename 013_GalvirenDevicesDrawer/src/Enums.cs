@@ -68,4 +68,21 @@ namespace Galviren.Devices.Drawer
         [LocalizedDescription("CashPrinterCommTypeAndroidService")]
         AndroidService = 5
     }
+
+    /// <summary>
+    /// Connector of the drawer cable; the sequence the config fills in follows it (RJ11: ESC p 0, 25-pin: ESC p 1).
+    /// </summary>
+    [ComVisible(false)]
+    public enum DrawerConnectorType
+    {
+        [Browsable(true)]
+        [LocalizedDescription("DrawerConnectorTypePin42")]
+        RJ11 = 1,
+        [Browsable(true)]
+        [LocalizedDescription("DrawerConnectorTypePin45")]
+        In25pOC = 2,
+        [Browsable(true)]
+        [LocalizedDescription("DrawerConnectorTypePin47")]
+        In9pCV = 3
+    }
 }

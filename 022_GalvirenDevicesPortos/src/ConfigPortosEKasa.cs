@@ -39,7 +39,7 @@ namespace Galviren.Devices.Portos
 
     private int speed = 9600;
 
-    private DrawerConnectorType drawerConnectorType = DrawerConnectorType.ESCCode;
+    private DrawerConnectorType drawerConnectorType = DrawerConnectorType.Pin42;
 
     private bool setConfigDefaults = false;
 
@@ -51,7 +51,7 @@ namespace Galviren.Devices.Portos
 
     private int fontBLineLength = 56;
 
-    private TextConvertType textConvertType = TextConvertType.CP852;
+    private TextConvertType textConvertType = TextConvertType.Latin2;
 
     private bool openDrawerAfterPrint = false;
 
@@ -94,7 +94,7 @@ namespace Galviren.Devices.Portos
     [XmlIgnore]
     public bool DeniedTotalPriceWithPaymentsDiff2 = true;
 
-    private SaleMode saleMode = SaleMode.Consequently;
+    private SaleMode saleMode = SaleMode.Fiscal;
 
     private string ekasaRegisterCode = "";
 
@@ -227,7 +227,7 @@ namespace Galviren.Devices.Portos
           GlobalGalviren.GetAtt<CashPrinterTypeAttribute>((Enum) cashPrinterType, (CashPrinterTypeAttribute) null);
           // Leaving the Other type turns formatting back on, since Other is the only type that
           // turns it off below.
-          if (cashPrinterType == CashPrinterType.Other)
+          if (cashPrinterType == CashPrinterType.None)
             this.DisableFormating = false;
           // The new type's attribute supplies its line widths. If the type carries no attribute,
           // the widths, drawer setting and formatting flag stay as they were.
@@ -240,7 +240,7 @@ namespace Galviren.Devices.Portos
             this.DrawerConnectorType = this.DrawerConnectorType;
             // Other sets formatting off only when Other itself carries an attribute; otherwise
             // this branch is not reached.
-            if (value == CashPrinterType.Other)
+            if (value == CashPrinterType.None)
               this.DisableFormating = true;
           }
           // Refresh comes after the dependent fields are set, so listeners on AfterRefresh and the
@@ -718,11 +718,11 @@ public event ConfigPortosEKasa.PrinterTypeChangedEventHandler PrinterTypedChange
     {
       get
       {
-        return Galviren.SecurePassword.Encrypt(this.ekasaCertHeslo, (PasswordDeriveBytes) null);
+        return SecurePassword.Encrypt(this.ekasaCertHeslo, (PasswordDeriveBytes) null);
       }
       set
       {
-        this.ekasaCertHeslo = Galviren.SecurePassword.Decrypt(value, (PasswordDeriveBytes) null);
+        this.ekasaCertHeslo = SecurePassword.Decrypt(value, (PasswordDeriveBytes) null);
       }
     }
 
@@ -865,11 +865,11 @@ public event ConfigPortosEKasa.PrinterTypeChangedEventHandler PrinterTypedChange
     {
       get
       {
-        return Galviren.SecurePassword.Encrypt(this.emailUserName, (PasswordDeriveBytes) null);
+        return SecurePassword.Encrypt(this.emailUserName, (PasswordDeriveBytes) null);
       }
       set
       {
-        this.emailUserName = Galviren.SecurePassword.Decrypt(value, (PasswordDeriveBytes) null);
+        this.emailUserName = SecurePassword.Decrypt(value, (PasswordDeriveBytes) null);
       }
     }
 
@@ -915,11 +915,11 @@ public event ConfigPortosEKasa.PrinterTypeChangedEventHandler PrinterTypedChange
     {
       get
       {
-        return Galviren.SecurePassword.Encrypt(this.emailPassword, (PasswordDeriveBytes) null);
+        return SecurePassword.Encrypt(this.emailPassword, (PasswordDeriveBytes) null);
       }
       set
       {
-        this.emailPassword = Galviren.SecurePassword.Decrypt(value, (PasswordDeriveBytes) null);
+        this.emailPassword = SecurePassword.Decrypt(value, (PasswordDeriveBytes) null);
       }
     }
 
@@ -1025,6 +1025,11 @@ public event ConfigPortosEKasa.PrinterTypeChangedEventHandler PrinterTypedChange
         return;
       this.AfterRefresh((object) this, System.EventArgs.Empty);
     }
+
+    /// <summary>
+    /// Its driver (PortosEKasa) is not here, so no operation is offered.
+    /// </summary>
+    public bool IsPossible(Operation operation) => false;
 
     public void SetConfigurationMode()
     {

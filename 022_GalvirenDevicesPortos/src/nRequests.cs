@@ -1,4 +1,3 @@
-using NineDigit.eKasa.Configuration;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

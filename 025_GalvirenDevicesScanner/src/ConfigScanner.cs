@@ -8,7 +8,6 @@ using Tools;
 using Tools.ComponentModel;
 using Tools.ComponentModel.Design;
 using Tools.Exception;
-using Tools.Serialize;
 using System;
 using System.ComponentModel;
 using System.Reflection;
@@ -436,7 +435,7 @@ namespace Galviren.Devices.Scanner
 		[LocalizedDisplayName("CashPrinter_UsbDriverType")]
 		[LocalizedCategory("Display_BasicCategory")]
 		[LocalizedDescription("CashPrinter_UsbDriverTypeDesc")]
-		[DefaultValue(UsbDriverType.SerialPort)]
+		[DefaultValue(UsbDriverType.None)]
 		[OrderProperty(101)]
 		[Browsable(true)]
 		public UsbDriverType UsbDriverType
@@ -644,15 +643,7 @@ namespace Galviren.Devices.Scanner
 		{
 			switch (operation)
 			{
-			case Operation.ReadData:
-				return true;
-			case Operation.GetStatus:
-				return true;
-			case Operation.GetConfigObject:
-				return true;
-			case Operation.GetCustomSettingsObject:
-				return true;
-			case Operation.Init:
+			case Operation.PortOpen:
 				return true;
 			default:
 				return false;
