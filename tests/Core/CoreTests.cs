@@ -16,6 +16,7 @@ namespace Galviren.Tests.Core
         [Fact]
         public void Config_saved_and_loaded_keeps_its_devices()
         {
+            GlobalGalviren.Embedded = false; // other test classes leave the embedded mode on
             string path = TempFile("config.json");
             var config = new ConfigDriver
             {
