@@ -170,6 +170,8 @@ namespace Galviren.Devices.ServerService
             {
                 var exx = new MessageException(Resources.MSS_TaskTimeoutException, ex, "Task: " + xmlTask.Guid);
                 GlobalGalviren.RefreshFunction(false);
+                // An mDNS-found peer that does not answer is marked and checked again by discovery.
+                GlobalGalviren.ReportLanDeviceUnreachable(outputDevice as ProcessingData.OutputDevice, ex);
                 // ThrowEx always throws, so the return below is reached only on success.
                 this.ThrowEx(exx, true);
             }

@@ -76,7 +76,7 @@ namespace Galviren.Comm.mDNS
 
     public bool IsActive => GlobalGalviren.Config.DiscoveryServer;
 
-    public CommClientType ServerType => CommClientType.Discoverry;
+    public CommClientType ServerType => CommClientType.DiscoveryServer;
 
 
     public CommServerState ServerState
@@ -95,7 +95,7 @@ namespace Galviren.Comm.mDNS
       set => serverState = value;
     }
 
-    private void serverState_ChangeState(IOutputDevice sender, Models.Devices.DeviceState4 state)
+    private void serverState_ChangeState(IOutputDevice sender, DeviceState4 state)
     {
       GlobalGalviren.GalvirenEvents.ServerStateChange(sender, state);
     }

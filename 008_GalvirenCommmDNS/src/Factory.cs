@@ -16,7 +16,7 @@ namespace Galviren.Comm.mDNS
       if (server != null) return;
 
       // Only the discovery server type is handled; other types go to other factories.
-      if (serverType == CommClientType.Discoverry)
+      if (serverType == CommClientType.DiscoveryServer)
         server = new DiscoveryServer();
       else
         return;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Tools;
 using Makaretu.Dns;
-using Makaretu.Dns.Multicast.New;
 using static Tools.DebugTools;
 using Galviren.Comm.mDNS.Internal;
 namespace Galviren.Comm.mDNS

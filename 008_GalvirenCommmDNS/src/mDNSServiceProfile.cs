@@ -152,7 +152,7 @@ namespace Galviren.Comm.mDNS
       {
         ServiceName = galvirenServiceProfile.ServiceName,
         ServiceInstaneceName = galvirenServiceProfile.InstanceID,
-        ServiceType = CommClientType.mDNSClient,
+        ServiceType = CommClientType.DiscoveryServer,
         CodeDevices = galvirenServiceProfile.GetTXTValues("devices"),
         Version = galvirenServiceProfile.GetTXTValue("version"),
         Path = galvirenServiceProfile.GetTXTValue("path"),

@@ -1,4 +1,4 @@
-using Galviren.Desktop;
+using Wrap.Desktop;
 using Galviren.Core;
 using System;
 

@@ -1,4 +1,4 @@
-using Galviren.Application;
+using Wrap.Desktop;
 using Galviren.Core;
 using System;
 using System.Windows.Forms;

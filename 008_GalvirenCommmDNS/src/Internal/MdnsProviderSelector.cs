@@ -46,7 +46,7 @@ namespace Galviren.Comm.mDNS.Internal
     }
 
     /// <summary>
-    /// Creates Makaretu.Dns.Multicast.New based provider.
+    /// Creates the Makaretu.Dns.Multicast based provider.
     /// </summary>
     private static IMdnsProvider CreateMulticastProvider(string localInstanceID, Func<string> getAppIdentFnc, IMulticastLockHolder multicastLockHolder)
     {

@@ -163,7 +163,7 @@ namespace Galviren.Comm.mDNS.Internal
                         // Each pass sends one announcement, and the loop repeats it
                         // AnnounceRepeatCount (5) times. Up to five announcements can go out in
                         // total, unless the check above ends the loop early.
-                        serviceDiscoverySnapshot.Announce(serviceProfileSnapshot, 1);
+                        serviceDiscoverySnapshot.Announce(serviceProfileSnapshot);
                     }
                 }
                 catch (Exception exAnnounce)
@@ -361,11 +361,13 @@ namespace Galviren.Comm.mDNS.Internal
             queryServicePTRtype?.Start();
         }
 
+        static readonly Random random = new Random();
+
         private static TimeSpan NextKeepAliveInterval()
         {
             // Perióda KeepAliveIntervalSeconds (60 s) s ±jitterom — zariadenia sa tak
             // nemajú na sieti odpoveďami synchronizovať (thundering herd).
-            var jitter = (Random.Shared.NextDouble() * 2 - 1) * KeepAliveJitterRatio;
+            var jitter = (random.NextDouble() * 2 - 1) * KeepAliveJitterRatio;
             return TimeSpan.FromSeconds(KeepAliveIntervalSeconds * (1 + jitter));
         }
 

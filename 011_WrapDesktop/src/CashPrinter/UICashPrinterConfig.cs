@@ -20,7 +20,7 @@ namespace Wrap.Desktop.CashPrinter
 
         private Button btnTest;
 
-        private Tools.Windows.Forms.PropertyGrid prgProperties;
+        private global::Tools.Windows.Forms.PropertyGrid prgProperties;
 
         private Button btnTextTemplatePrint;
 
@@ -79,15 +79,15 @@ namespace Wrap.Desktop.CashPrinter
             // and its type matches the config (a cash printer with a non-EET config, or an EET
             // printer with an EETOnlineConfig); inactive or mismatched devices are saved without
             // checks.
-            if (device == null || (device.Active && device.DeviceType == DeviceType.CashPrinter && !(val is EETOnlineConfig)) || (device.Active && device.DeviceType == DeviceType.EETPrinter && val is EETOnlineConfig))
+            if (device == null || (device.Active && device.DeviceType == DeviceType.CashPrinter && !(val is EETOnlineConfig)) || (device.Active && device.DeviceType == DeviceType.EET && val is EETOnlineConfig))
             {
-                if (val.CashPrinterType == CashPrinterType.Undefined)
+                if (val.CashPrinterType == CashPrinterType.None)
                 {
                     throw new MessageException(Resources.NoPrinterTypePleaseSetIt, TraceEventType.Information, Array.Empty<object>());
                 }
                 // A printer name is only required for the Windows communication type; other types
                 // save with an empty name.
-                if (val.CommType == CashPrinterCommType.Windows && string.IsNullOrWhiteSpace(val.PrinterName))
+                if (val.CommType == CashPrinterCommType.WindowsPrinter && string.IsNullOrWhiteSpace(val.PrinterName))
                 {
                     throw new MessageException(Resources.NoPrinterNamePleaseSetIt, TraceEventType.Information, Array.Empty<object>());
                 }
@@ -291,7 +291,7 @@ namespace Wrap.Desktop.CashPrinter
         {
             this.components = new System.ComponentModel.Container();
             this.btnTest = new System.Windows.Forms.Button();
-            this.prgProperties = new Tools.Windows.Forms.PropertyGrid();
+            this.prgProperties = new global::Tools.Windows.Forms.PropertyGrid();
             this.btnTextTemplatePrint = new System.Windows.Forms.Button();
             this.toolTip1 = new System.Windows.Forms.ToolTip(this.components);
             this.SuspendLayout();
