@@ -2,7 +2,8 @@
 //   mono stubs/bin/Debug/net48/Galviren.Stubs.exe NAME [PORT]
 // It prints where the stand-in listens (a TCP port, a URL, or for serial devices the pty that
 // GALVIREN_COMn must name), then reads commands: "show" prints the stand-in's state as JSON,
-// "scan CODE" (scanner) and "weight KG" (scale) act on a device, "quit" ends it. Without a
+// "scan CODE" (scanner), "weight KG" (scale) and "paper-end on|off" (escpos) act on a device, "text" prints
+// each escpos job's text and commands, "quit" ends it. Without a
 // console (started in the background) it runs until it is killed.
 using System.Net;
 using Newtonsoft.Json;
@@ -52,6 +53,9 @@ namespace Galviren.Stubs
                 var words = line.Split(new[] { ' ' }, 2);
                 if (words[0] == "scan" && stub is Scanner.ScannerStub scanner) scanner.Scan(words[1]);
                 else if (words[0] == "weight" && stub is Scale.CasScaleStub scale) scale.Weight = decimal.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture);
+                else if (words[0] == "paper-end" && stub is EscPosPrinter.EscPosPrinterStub paper) paper.PaperEnd = words[1] == "on";
+                else if (words[0] == "text" && stub is EscPosPrinter.EscPosPrinterStub printed)
+                    printed.Jobs.ForEach(j => Console.WriteLine($"{j}[{string.Join(", ", j.Events)}]"));
                 else if (words[0] == "show")
                     Console.WriteLine(JsonConvert.SerializeObject(stub, Formatting.Indented, new JsonSerializerSettings
                     {

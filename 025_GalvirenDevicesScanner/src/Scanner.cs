@@ -79,7 +79,8 @@ namespace Galviren.Devices.Scanner
 		{
 			if (Config.CommType == ScannerCommType.ExtDevice)
 			{
-				return GlobalGalviren.DoOnExternalDevice((IExtBarCodeScanner s) => s.ExtScannerRead(), Config.ExternScannerCodes);
+				return GlobalGalviren.DoOnExternalDevice((IExtBarCodeScanner s) => s.ExtScannerRead(), Config.ExternScannerCodes)
+					?? throw new MessageException(Properties.Resources.ScannerCommNotAnswer, TraceEventType.Warning);
 			}
 			lock (sync)
 			{

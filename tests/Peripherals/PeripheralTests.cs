@@ -1,5 +1,4 @@
 using System.Resources;
-using System.Text;
 using System.Threading;
 using Galviren.Devices.Drawer;
 using Galviren.Devices.Printers;
@@ -130,16 +129,18 @@ namespace Galviren.Tests.Peripherals
         {
             var scanner = new ScannerStub();
             OnPort(scanner, 74, scanner.SlavePath);
-            Start(Device("scan", DeviceType.Scanner, new ConfigScanner { Port = 74 }),
+            Start(Device("scan", DeviceType.Scanner, new ConfigScanner { Port = 74, ReadTimeout = 300 }),
                 Device("pos", DeviceType.Scanner, new ConfigScanner { CommType = ScannerCommType.ExtDevice, ExternScannerCodes = "scan" }));
             var events = new List<string>();
             ((IBarCodeScanner)GlobalGalviren.GetOutputDeviceByCode("scan", true).OutputDriver).ScannerData += (s, e) => events.Add(e.Data);
 
             scanner.Scan("8594001234567");
-            byte[] code = ((IBarCodeScanner)GlobalGalviren.GetOutputDeviceByCode("pos", true).OutputDriver).ScannerRead();
+            Answer answer = Command("pos", Cmd(Galviren.Command.ScennerData));
 
-            Assert.Equal("8594001234567", Encoding.ASCII.GetString(code));
+            Assert.Equal("8594001234567", answer.Data);
             Assert.Equal(new[] { "8594001234567" }, events);
+            // Nothing more scanned: the read ends in the scanner's error.
+            Assert.True(Command("pos", Cmd(Galviren.Command.ScennerData)).IsError);
         }
 
         [Fact]

@@ -607,6 +607,11 @@ namespace Galviren.ProcessingData
 
                     case Command.ScaleData:
                         return ScaleExecute(cmd);
+
+                    case Command.ScennerData:
+                        if (!(OutputDriver is IBarCodeScanner scanner))
+                            throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
+                        return new Answer(System.Text.Encoding.ASCII.GetString(scanner.ScannerRead()), eCommand);
                         
                     case Command.JobCancel:
                         return JobCancel(cmd);
