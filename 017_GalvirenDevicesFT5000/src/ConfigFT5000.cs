@@ -116,6 +116,7 @@ namespace Galviren.Devices.FT5000
 		[Category("2. Rozšírené")]
 		[LocalizedDescription("FPro_DisplayExtDesc")]
 		[Browsable(true)]
+		[DefaultValue(true)]
 		public bool ExternalDislay
 		{
 			get

@@ -38,7 +38,7 @@ namespace Galviren;
         public void Save(string fileName, Bill bill)
         {
             string xml = GetString(bill); 
-            File.WriteAllText(fileName, xml);
+            File.WriteAllText(fileName, xml, System.Text.Encoding.GetEncoding(1250));
         }
 
         public string GetString(Bill bill)
@@ -119,8 +119,8 @@ namespace Galviren;
                 xmlContent.Add(node);
             }
 
-            // The encoding in the declaration is fixed text prepended to the output; the file
-            // writer does not set it.
+            // The encoding in the declaration is fixed text prepended to the output; Save writes
+            // the file in that code page.
             return "<?xml version=\"1.0\" encoding=\"windows-1250\"?>\r\n" + xmlContent.ToString();
         }
     }

@@ -217,7 +217,10 @@ public class Bill
     public static Bill BillFromXml(string xml, string fileFullName = null)
     {
         var root = XDocument.Parse(xml).Root;
-        var bill = ((FromXml(root, typeof(Bill), xmlOwnForms) as JObject) ?? new JObject()).ToObject<Bill>(Serializer);
+        // A value the XML holds is read even when it equals its DefaultValue (an item's dpt 1).
+        var serializer = Serializer;
+        serializer.DefaultValueHandling = DefaultValueHandling.Include;
+        var bill = ((FromXml(root, typeof(Bill), xmlOwnForms) as JObject) ?? new JObject()).ToObject<Bill>(serializer);
         bill.OriginalXml = xml;
         bill.FileInfo = fileFullName == null ? null : new FileInfo(fileFullName);
         bill.CustomerData = Read(root, "odberatel", CustomerData.Get);

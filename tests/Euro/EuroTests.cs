@@ -80,6 +80,15 @@ namespace Galviren.Tests.Euro
         }
 
         [Fact]
+        public void Ecr_sale_job_file_with_department_1_registers()
+        {
+            Bill bill = Run(Bill.BillFromXml("<uctenka><zariadenie><kod>ecr</kod></zariadenie><polozky><nazov>Chlieb</nazov><polCena>2.50</polCena><mnozstvo>2</mnozstvo>"
+                + "<jednCena>1.25</jednCena><dpt>1</dpt><dph><hodnota>20</hodnota></dph></polozky><platidla><hotovost mena=\"EUR\">2.50</hotovost></platidla></uctenka>"));
+
+            Assert.True(ecr.LastBillNo == 1, Errors(bill));
+        }
+
+        [Fact]
         public void Ecr_bill_the_register_refuses_answers_the_AckCode_message()
         {
             ecr.DayOpened = DateTime.Today.AddDays(-1);

@@ -22,14 +22,10 @@ namespace Galviren.Tests.FT5000
             }
             // Embedded in a till: a sale does not wait for an intake server to run.
             GlobalGalviren.Embedded = true;
-            var config = new ConfigFT5000 { CommType = FT5000ConnType.TCPIP, IpAddress = "127.0.0.1", TcpPort = printer.Port, ExternalDislay = false };
-            GlobalGalviren.Config = new ConfigDriver
-            {
-                ConfigDevices = new List<ConfigDevice>
-                {
-                    new ConfigDevice { Active = true, DeviceType = DeviceType.FT5000, Codes = new List<string> { "ft" }, ConfigDeviceInternal = config }
-                }
-            };
+            // The device config as the program reads it from its config file.
+            var device = new ConfigDevice { Active = true, Codes = new List<string> { "ft" } };
+            device.LoadConfigDeviceInternal(DeviceType.FT5000, $"{{\"CommType\":3,\"IpAddress\":\"127.0.0.1\",\"TcpPort\":{printer.Port},\"ExternalDislay\":false}}");
+            GlobalGalviren.Config = new ConfigDriver { ConfigDevices = new List<ConfigDevice> { device } };
             GlobalGalviren.CreateOutputDevices();
         }
 
