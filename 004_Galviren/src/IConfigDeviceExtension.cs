@@ -142,13 +142,9 @@ namespace Galviren
                 }
                 else if (property.PropertyType == typeof(Boolean))
                 {
-                    if (property.DefaultValue == null) property.ShouldSerialize = delegate (object inst)
-                    {
-                        // Only true is written; false is omitted and falls back to the member's
-                        // default on read.
-                        var value = (bool)property.ValueProvider.GetValue(inst);
-                        return value;
-                    };
+                    // Written and read both ways, so that false is kept even where the member
+                    // starts as true.
+                    if (property.DefaultValue == null) property.DefaultValueHandling = DefaultValueHandling.Include;
                 }
                 else if (property.PropertyType == typeof(Int32))
                 {

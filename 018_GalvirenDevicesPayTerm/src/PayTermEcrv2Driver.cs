@@ -956,9 +956,8 @@ namespace Galviren.Devices.PayTerm
 
         private string ClearTextFromMessage(string msg)
         {
-            // The report text turns line and receipt breaks into the pair of control characters 19
-            // and 16.
-            return msg.Replace("\\b", string.Empty).Replace("\\h", string.Empty).Replace("\\c", string.Empty).Replace("\\n", $"{(char)19}{(char)16}").Replace("\\e", $"{(char)19}{(char)16}");
+            // The report text turns line and receipt breaks into new lines.
+            return msg.Replace("\\b", string.Empty).Replace("\\h", string.Empty).Replace("\\c", string.Empty).Replace("\\n", "\r\n").Replace("\\e", "\r\n");
         }
 
         private DayReportInfo LowDoReportSumary(int sessionID, string taskID, bool subTotal = false)

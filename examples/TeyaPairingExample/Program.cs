@@ -10,6 +10,8 @@ using Galviren;
 using Galviren.Core;
 using Galviren.Devices.PayTeya;
 using Galviren.Stubs.Teya;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 static class Program
 {
@@ -18,6 +20,8 @@ static class Program
         int port = args.Select(a => int.TryParse(a, out int p) ? p : 0).FirstOrDefault(p => p > 0);
         Country.SetCurrentCountry(CountryCode.SK);
         Factory.Init();
+        // The other parts are not loaded here: their devices' settings are kept as read, else saving would drop them.
+        GlobalGalviren.GalvirenEvents.InitializeDeviceConfig += (s, e) => e.ConfigDevice ??= new KeptConfig();
         GlobalGalviren.Config = ConfigDriver.Load();
         var device = GlobalGalviren.Config.ConfigDevices.FirstOrDefault(d => d.DeviceType == DeviceType.PayTeya);
         if (device == null)
@@ -54,5 +58,14 @@ static class Program
             }
         }
         return 0;
+    }
+
+    /// <summary>The stored settings of a device of another part, written back unchanged.</summary>
+    class KeptConfig : IConfigDevice
+    {
+        [JsonExtensionData] public Dictionary<string, JToken> Stored = new Dictionary<string, JToken>();
+        public bool IsPossible(Operation operation) => false;
+        public string GetVersion() => "";
+        public void SetConfigurationMode() { }
     }
 }

@@ -40,6 +40,16 @@ namespace Galviren.Tests.Core
         }
 
         [Fact]
+        public void Device_setting_turned_off_stays_off_after_save_and_load()
+        {
+            var config = new Galviren.Devices.PayTeya.ConfigPayTeya { PrintMerchant = false };
+
+            var loaded = (Galviren.Devices.PayTeya.ConfigPayTeya)config.Deserialize(config.Serialize());
+
+            Assert.False(loaded.PrintMerchant); // the member starts as true
+        }
+
+        [Fact]
         public void Unknown_device_code_raises_the_configuration_error()
         {
             var ex = Assert.Throws<MessageException>(() => GlobalGalviren.GetOutputDeviceByCode("nosuchdevice", true));

@@ -166,6 +166,7 @@ namespace Galviren.Tests.PayTerm
             foreach (var answer in new[] { subtotal, closing })
             {
                 Assert.False(answer.IsError, answer.Message);
+                System.Xml.XmlConvert.VerifyXmlChars(answer.Message ?? ""); // the text goes into the XML answer file
                 var items = JsonConvert.DeserializeObject<DayReportInfo>(answer.Data).Items;
                 Assert.Equal(2, items.Where(i => i.InCome == true).Sum(i => i.Count));
                 Assert.Equal(19.50m, items.Where(i => i.InCome == true).Sum(i => i.Amount));
