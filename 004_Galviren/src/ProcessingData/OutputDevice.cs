@@ -1331,7 +1331,7 @@ namespace Galviren.ProcessingData
             try
             {
                 if (!(OutputDriver is ITerminalPrintCopyLast))
-                    throw new MessageException(Resources.DeviceNotSupportFunction);
+                    throw new MessageException(string.Format(Resources.DeviceNotSupportFunction, GetDeviceFirstCode()));
 
                 if (!IsFunctionAllow(Operation.PayPrintCopyLast))
                     return new Answer(Command.PayPrintCopyLast, Resources.NotSupportedCommand, TraceEventType.Warning);
