@@ -1,4 +1,7 @@
 using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Xml.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -126,6 +129,40 @@ namespace Galviren.Tests.ServerService
         }
 
         [Fact]
+        public void Bill_file_for_a_device_of_the_other_till_is_relayed_over_the_LAN()
+        {
+            AppDomain domain = AppDomain.CreateDomain("till2", null, AppDomain.CurrentDomain.SetupInformation);
+            string working = Path.Combine(Path.GetTempPath(), "galviren-ss-" + Guid.NewGuid().ToString("N"));
+            try
+            {
+                int remotePort = FreePort();
+                var till = (RemoteTill)domain.CreateInstanceAndUnwrap(typeof(RemoteTill).Assembly.FullName, typeof(RemoteTill).FullName, false, 0, null, new object[] { remotePort }, null, null);
+                Directory.CreateDirectory(working);
+                Start(c => { c.FileServer = true; c.WorkingFolderPath = working; c.SuccessfulFolderPath = working + "-ok"; c.FailedFolderPath = working + "-failed"; },
+                    ("pos1", new { ClientType = "Lan", LanTransport = "NetTcp", ServerIP = "127.0.0.1", ServerPort = remotePort }));
+
+                Bill bill = SaleJob().Bill;
+                bill.DeviceInfo.Code = "kasa2";
+                File.WriteAllText(Path.Combine(working, "blocek[1].xout"), bill.BillToXml(), Encoding.GetEncoding(1250));
+                string answer = Path.Combine(working, "blocek[1].xin");
+                for (int i = 0; i < 200 && !File.Exists(answer); i++)
+                    Thread.Sleep(100);
+                Thread.Sleep(200);
+
+                Assert.Equal("false", XDocument.Parse(File.ReadAllText(answer, Encoding.GetEncoding(1250))).Root.Element("odpoved").Element("chyba").Value);
+                Assert.Contains("Rožok", till.Printed);
+                till.Dispose();
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+                foreach (string dir in new[] { working, working + "-ok", working + "-failed" })
+                    if (Directory.Exists(dir))
+                        Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void Job_sent_through_the_relay_to_a_served_group_is_run_and_answered()
         {
             StartRelay(("cloud1", "shop1"));
@@ -160,6 +197,35 @@ namespace Galviren.Tests.ServerService
 
             var ex = Assert.Throws<MessageException>(() => Relay("cloud3"));
             Assert.Equal(Res.ResourceManager.GetString(message), ex.Message);
+        }
+    }
+
+    /// <summary>
+    /// The other till, in its own application domain: its net.tcp POS server and its receipt printer "kasa2".
+    /// </summary>
+    public class RemoteTill : MarshalByRefObject, IDisposable
+    {
+        readonly EscPosPrinterStub printer = new EscPosPrinterStub();
+
+        public RemoteTill(int port)
+        {
+            Galviren.Comm.Factory.Init();
+            Galviren.Devices.Printers.Factory.Init();
+            var kasa = new ConfigDevice { Active = true, DeviceType = DeviceType.CashPrinter, Codes = new List<string> { "kasa2" } };
+            kasa.ConfigDeviceInternal = new CashPrinterConfig { CashPrinterType = CashPrinterType.EpsonTM88, CommType = CashPrinterCommType.TCPIP, IpAddress = "127.0.0.1", TcpPort = printer.Port };
+            GlobalGalviren.Embedded = false;
+            GlobalGalviren.Config = new ConfigDriver { POSServer = true, POSServerIP = "127.0.0.1", POSServerPort = port, ConfigDevices = new List<ConfigDevice> { kasa } };
+            GlobalGalviren.CreateOutputDevices();
+            GlobalGalviren.ServerManager.StartServer(true);
+        }
+
+        public string Printed => string.Join("\n", printer.Jobs);
+
+        public void Dispose()
+        {
+            GlobalGalviren.ServerManager.StopServer(true);
+            GlobalGalviren.DisposeOutputDevices();
+            printer.Dispose();
         }
     }
 }

@@ -384,7 +384,14 @@ namespace Galviren.Devices.ServerService
                 System.Diagnostics.Stopwatch time = System.Diagnostics.Stopwatch.StartNew();
                 // A bill without items and without commands leaves executed false and is treated
                 // as failed.
-                if (bill.BillItems.Count > 0)
+                if (bill.BillItems.Count > 0 && device.OutputDriver is POSServerDevice)
+                {
+                    // A server client device's driver prints nothing: the whole bill is relayed, as ServerManager does.
+                    foreach (CommServerAnswer answer in device.POSClient.SendXml(new GalvirenJobData { Bill = bill }, false, true) ?? new CommServerAnswer[0])
+                        bill.ReturnedAnswerCollection.Add(answer.ToOdpoved());
+                    executed = !bill.ReturnedAnswerCollection.Any(x => x.IsError);
+                }
+                else if (bill.BillItems.Count > 0)
                 {
                     // For items, the device reports success through executed; for commands alone,
                     // success is assumed once ExecuteCommands returns without throwing.
