@@ -76,6 +76,9 @@ namespace Galviren.Tests.SignalR
             GalvirenJob answer = GalvirenJob.Deserialize(hub.RunJob(Token, JobXml("JobExecute"), TimeSpan.FromSeconds(30)));
 
             Assert.Equal(Command.CheckState, Assert.Single(answer.ServerAnswer).Command);
+            System.Threading.Thread.Sleep(1000); // a job answered at once is not answered again by the queue
+            Assert.Single(hub.Received.ToList(), p => (string)p["CommandText"] == "answer"
+                && System.Text.Encoding.UTF8.GetString(Convert.FromBase64String((string)p["Data"]["answer"])).Contains(answer.TaskGuid));
             Assert.True(GlobalGalviren.GetOutputDeviceByCode("kasa1", true).DeviceState.DeviceConnected);
 
             // The state request names the device type; the hub's ping reaches the POS.

@@ -116,7 +116,12 @@ namespace Galviren.ProcessingData
         {
             Bill bill = jobData.Bill ?? throw new MessageException(Resources.NullableBill);
             if (waitAnswer || !jobData.IsAsync)
+            {
+                // Answered here: the status callback reports only the jobs run in the background.
+                if (JobQueue.GetEnqueue(jobData.Guid) is QueuedItem<GalvirenJobData> queued)
+                    queued.JobStatusAction = null;
                 return RunJob(jobData, bill);
+            }
             Task.Run(() => RunJob(jobData, bill)).ContinueWith(t => GlobalGalviren.HandleException(t.Exception.GetBaseException(), false), TaskContinuationOptions.OnlyOnFaulted);
             return null;
         }
