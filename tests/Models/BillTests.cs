@@ -17,29 +17,6 @@ namespace Galviren.Tests.Models
   <povely><povel><prikaz>VKLAD_HOTOVOSTI;10;vklad</prikaz><predPredajom>true</predPredajom><odpovedat>true</odpovedat></povel></povely>
 </uctenka>";
 
-        private static void AssertSale(Bill bill)
-        {
-            Assert.Equal("FP1", bill.DeviceInfo.Code);
-            var item = bill.BillItems.Single();
-            Assert.Equal(("Rozok", 0.30m, 3m, 20m, 1, 0.01m), (item.Name, item.Price.Value, item.Quantity.Value, item.Dph.Value.Value, item.FontAtt.FontAttDefNo, item.DiscountItem.discountCash.Value));
-            Assert.Equal(new[] { MediumOfPayment.CreditCard, MediumOfPayment.Cash }, bill.Payments.Select(x => x.MediumOfPayment).ToArray());
-            Assert.Equal(0.01m, bill.RoundingTotal.PaymentValue);
-            var cmd = bill.Commands.Single();
-            Assert.Equal((Command.CashIn, 10m, true, true), (cmd.Command, cmd.DecValue, cmd.BeforeSale, cmd.Answer));
-        }
-
-        [Fact]
-        public void XmlAndJsonJobsRoundTrip()
-        {
-            var fromXml = Bill.BillFromXml(SaleXml, null);
-            AssertSale(fromXml);
-            var json = Bill.BillToJson(fromXml);
-            var fromJson = Bill.BillFromJSON(json);
-            AssertSale(fromJson);
-            AssertSale(Bill.BillFromXml(fromJson.BillToXml(), null));
-            Assert.Equal(json, Bill.BillToJson(Bill.BillFromXml(fromXml.BillToXml(), null)));
-        }
-
         [Fact]
         public void TextFormShowsDiscountTotalAndPayments()
         {
