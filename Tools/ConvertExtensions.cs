@@ -1,5 +1,3 @@
-using System.Globalization;
-
 namespace Tools
 {
     /// <summary>
@@ -7,12 +5,6 @@ namespace Tools
     /// </summary>
     public static class ConvertExtensions
     {
-        public static int? ToInt(this object value, int? defaultValue = null)
-        {
-            try { return value == null ? defaultValue : Convert.ToInt32(value, CultureInfo.InvariantCulture); }
-            catch (System.Exception) { return defaultValue; }
-        }
-
         /// <summary>A DateTimeOffset gives its local time; text is read in the current culture.</summary>
         public static DateTime? ToDateTime(this object value, DateTime? defaultValue = null)
         {

@@ -1518,6 +1518,11 @@ namespace Galviren
             return attributes != null && attributes.Length > 0 ? (T)attributes[0] : defaultIfNull;
         }
 
+        /// <summary>
+        /// Numbers of a list such as a command sequence ("27, 112, 0"); items that are no number are dropped.
+        /// </summary>
+        public static List<int> SplitToInt(string val, params string[] separators) => val.SplitToString(separators).Select(x => x.ToInt()).Where(x => x.HasValue).Select(x => x.Value).ToList();
+
         static readonly object handleExceptionLock = new object();
 
         public static void HandleException(DeviceState4 deviceState, Exception ex, bool showMsg) { HandleException(ex, showMsg, null, null, null, deviceState); }

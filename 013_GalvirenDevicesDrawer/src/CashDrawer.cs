@@ -53,7 +53,7 @@ public class CashDrawer : IOutputDriver, ICash, ICashDrawer
 
   public bool ExtOpenCashDrawer()
   {
-    var sequence = (Config.OpenDrawerSequence ?? "").SplitToString(",", ";").Where(x => !string.IsNullOrWhiteSpace(x)).Select(x => (byte)int.Parse(x.Trim())).ToArray();
+    var sequence = GlobalGalviren.SplitToInt(Config.OpenDrawerSequence, ",", ";").Select(x => (byte)x).ToArray();
     if (sequence.Length == 0)
       return false;
     Port().Write(sequence, 0, sequence.Length);

@@ -33,7 +33,7 @@ namespace Galviren.Devices.PayTerm
         /// <summary>
         /// Milliseconds one HTTP answer may take.
         /// </summary>
-        internal int Timeout { get; set; } = 30000;
+        private const int Timeout = 30000;
 
         public PayTermNexoComm(Uri uri, string token, bool dbg, string cloudKey, PtcCommType commType, PtcBankCommType bankCommType, string cloudUrl, string cloudId)
             : this(commType == PtcCommType.Cloud ? new Uri($"{cloudUrl?.TrimEnd('/')}/{cloudId}/") : uri, cloudKey, commType)

@@ -375,7 +375,7 @@ namespace Galviren.Devices.Pegas
 
         public void SendPacket(List<byte> paramData)
         {
-            // Frame: 0x1C, device number (32 if none is configured), the command and its
+            // Frame: 0x1C, device number, the command and its
             // parameters, 0x04, then an XOR checksum over every byte before it.
             List<byte> finalPacket = new List<byte>() { 0x1C, (byte)Config.DeviceDN };
             finalPacket.AddRange(paramData);
@@ -391,17 +391,19 @@ namespace Galviren.Devices.Pegas
 
         private void WriteBytes(byte[] data, int offset, int count)
         {
+            if (IsTcp)
+            {
+                stream.Write(data, offset, count);
+                return;
+            }
             // A dropped DSR line is reported as the device being off or unplugged, and nothing is
             // written.
-            if (IsTcp)
-                stream.Write(data, offset, count);
-            else if (!SerialPort.DsrHolding)
+            if (!SerialPort.DsrHolding)
             {
                 throw new MessageException("Nepodarilo sa nadviazať spojenie so zariadením. Zariadenie je vypnuté alebo odpojené.", TraceEventType.Error);
             }
 
-            else
-                SerialPort.Write(data, offset, count);
+            SerialPort.Write(data, offset, count);
         }
         /// <summary>
         /// Needs at least one element; an empty list throws because data[0] is read first.

@@ -174,15 +174,6 @@ namespace Galviren.Devices.Printers
         public InfoDevice GetDeviceInfo() => null;
 
         /// <summary>
-        /// A command sequence from the config: decimal numbers split on semicolons or commas, each
-        /// cut to its low byte.
-        /// </summary>
-        internal static List<byte> SplitToBytes(string sequence)
-        {
-            return sequence.SplitToString(";", ",").Where(x => !string.IsNullOrWhiteSpace(x)).Select(x => (byte)int.Parse(x.Trim())).ToList();
-        }
-
-        /// <summary>
         /// Writes one print job into FileDirectory: the raw ESC/POS bytes (FileEscOutput) or the
         /// printable text only, in the configured code page.
         /// </summary>
@@ -519,7 +510,7 @@ namespace Galviren.Devices.Printers
             {
                 // Command sequences are configured as decimal numbers split on semicolons or
                 // commas; each value is cut to its low byte.
-                var toSend = SplitToBytes(Config.LogoSequence);
+                var toSend = GlobalGalviren.SplitToInt(Config.LogoSequence, new string[] { ";", "," }).Select(x => (byte)x).ToList();
                 OnPreparePrinterCommandBytesAndAdd(dataToSend, toSend);
             }
 
@@ -562,7 +553,7 @@ namespace Galviren.Devices.Printers
 
             if (!string.IsNullOrEmpty(Config.LogoSequence) && Config.Logo == LogoPosition.Bottom)
             {
-                var toSend = SplitToBytes(Config.LogoSequence);
+                var toSend = GlobalGalviren.SplitToInt(Config.LogoSequence, new string[] { ";", "," }).Select(x => (byte)x).ToList();
                 OnPreparePrinterCommandBytesAndAdd(dataToSend, toSend);
             }
 
@@ -585,7 +576,7 @@ namespace Galviren.Devices.Printers
             {
                 if (printOptions.CutPaper ?? true)
                 {
-                    var toSend = SplitToBytes(Config.CutSequence);
+                    var toSend = GlobalGalviren.SplitToInt(Config.CutSequence, new string[] { ";", "," }).Select(x => (byte)x).ToList();
                     OnPreparePrinterCommandBytesAndAdd(dataToSend, toSend);
                 }
             }
@@ -595,7 +586,7 @@ namespace Galviren.Devices.Printers
             {
                 if (!string.IsNullOrEmpty(Config.OpenDrawerSequence) && (printOptions.OpenCashDrawer ?? true))
                 {
-                    var toSend = SplitToBytes(Config.OpenDrawerSequence);
+                    var toSend = GlobalGalviren.SplitToInt(Config.OpenDrawerSequence, new string[] { ";", "," }).Select(x => (byte)x).ToList();
                     OnPreparePrinterCommandBytesAndAdd(dataToSend, toSend);
                 }
             }
@@ -1412,7 +1403,7 @@ namespace Galviren.Devices.Printers
             }
             try
             {
-                SendToDevice(SplitToBytes(Config.OpenDrawerSequence));
+                SendToDevice(GlobalGalviren.SplitToInt(Config.OpenDrawerSequence, ";", ",").Select(x => (byte)x).ToList());
             }
             finally
             {

@@ -26,7 +26,7 @@ namespace WatsonWebserver.Core
         {
             public bool Enable { get; set; }
             public X509Certificate2 SslCertificate { get; set; }
-            public bool AcceptInvalidAcertificates { get; set; } = true;
+            public bool AcceptInvalidAcertificates { get; set; }
         }
     }
 

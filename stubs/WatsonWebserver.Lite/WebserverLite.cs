@@ -24,8 +24,6 @@ namespace WatsonWebserver.Lite
 
         public WebserverRoutes Routes { get; }
 
-        public bool IsListening => listener != null;
-
         public void Start()
         {
             listener = new TcpListener(IPAddress.Parse(settings.Hostname), settings.Port);

@@ -1,9 +1,9 @@
 using System.Net;
-using System.Net.Sockets;
 using System.Threading.Tasks;
 using Callisto.Api.Core;
 using Galviren.Stubs.CallistoApi;
 using Xunit;
+using static Galviren.Tests.ServerService.ServerServiceTests;
 
 namespace Galviren.Tests.CallistoApi
 {
@@ -23,15 +23,6 @@ namespace Galviren.Tests.CallistoApi
         }
 
         public void Dispose() => _server.Dispose();
-
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
 
         string Token() => _api.GetAccessToken("anna", "s3cret").Response.AccessToken;
 

@@ -135,7 +135,7 @@ namespace Galviren.Tests.Euro
         }
 
         [Fact]
-        public void Ecr_copy_and_clock_are_refused_as_not_possible()
+        public void Ecr_copy_is_refused_as_not_possible()
         {
             Answer copy = Command("ecr", Galviren.Command.PrintCopyBill);
 

@@ -43,7 +43,7 @@ namespace Galviren.Tests.ServerService
             printer.Dispose();
         }
 
-        static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

@@ -56,6 +56,12 @@ namespace Galviren.Comm
                 case CommClientType.MessagingServer:
                     commClientCommunicator = MessagingClient.GetNewClient(e.OpenImmediate, e.Config, e.OutputDevice, e.Driver);
                     break;
+#if POM_CLIENT // PomClient is out of the build (README)
+                case CommClientType.POM:
+                    commClientCommunicator = Galviren.Devices.ServerService.PomClient.GetNewClient(e.OpenImmediate,
+                                                                                e.Config, e.OutputDevice, e.Driver);
+                    break;
+#endif
                 // Unknown client types leave e.Client null so the caller can tell nothing was
                 // built.
                 default:
