@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Callisto.Api.Core;
 using Galviren.Stubs.CallistoApi;
 using Xunit;
-using static Galviren.Tests.ServerService.ServerServiceTests;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.CallistoApi
 {

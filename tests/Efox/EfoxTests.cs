@@ -3,6 +3,7 @@ using Galviren.ProcessingData;
 using Galviren.Stubs.Efox;
 using Galviren.Stubs.Pty;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.Efox
 {
@@ -22,45 +23,10 @@ namespace Galviren.Tests.Efox
         readonly ElfpPrinter printer = new ElfpPrinter();
         readonly List<OutputDevice> devices = new List<OutputDevice>();
 
-        OutputDevice Device(string config = null)
-        {
-            var configDevice = new ConfigDevice { DeviceType = DeviceType.ElcomFP, Active = true, Codes = new List<string> { "efox" } };
-            configDevice.LoadConfigDeviceInternal(DeviceType.ElcomFP, config ?? $"{{\"CommType\":3,\"IpAddress\":\"127.0.0.1\",\"TcpPort\":{printer.Port},\"EkasaProtocol\":true}}");
-            var device = new OutputDevice(configDevice);
-            Assert.True(device.CreateDevice());
-            Assert.IsType<EfoxDriver>(device.OutputDriver);
-            devices.Add(device);
-            return device;
-        }
+        OutputDevice Device(string config = null) =>
+            CreateDevice<EfoxDriver>(DeviceType.ElcomFP, "efox", config ?? $"{{\"CommType\":3,\"IpAddress\":\"127.0.0.1\",\"TcpPort\":{printer.Port},\"EkasaProtocol\":true}}", devices);
 
-        static Answer Run(OutputDevice device, Command command, Action<CommandDef> set = null)
-        {
-            var cmd = new CommandDef { Command = command };
-            set?.Invoke(cmd);
-            var answer = device.ExecuteCommand(cmd, CommServerType.FileServer);
-            Assert.NotNull(answer);
-            return answer;
-        }
-
-        static Bill SaleBill(decimal vat2 = 19m)
-        {
-            var bill = new Bill { Guid = Guid.NewGuid().ToString(), EKasaData = EKasaData.Empty };
-            bill.BillItems.Add(new BillItem { Name = "Rožok", Quantity = 2, UnitPrice = 0.15m, Price = 0.30m, Dph = new Dph(23m) });
-            bill.BillItems.Add(new BillItem
-            {
-                Name = "Mlieko", Quantity = 1, UnitPrice = 1.00m, Price = 1.00m, Dph = new Dph(vat2),
-                DiscountItem = new Bill.Discount("Zľava", 20m, 0.25m, new Dph(vat2), SaleItemTask.Discount)
-            });
-            bill.Payments.Add(new Bill.Payment { MediumOfPayment = MediumOfPayment.Cash, PaymentValue = 1.00m });
-            bill.Payments.Add(new Bill.Payment { MediumOfPayment = MediumOfPayment.CreditCard, PaymentValue = 0.30m });
-            return bill;
-        }
-
-        static void Sell(OutputDevice device, Bill bill)
-        {
-            device.SendBill(bill, out var ok, CommServerType.FileServer);
-            Assert.True(ok, string.Join("; ", bill.ReturnedAnswerCollection.Select(a => a.Message)));
-        }
+        static Bill SaleBill(decimal vat2 = 19m) => EKasaSale(0.25m, 0.30m, vat2);
 
         [Fact]
         public void SaleBillIsRegisteredAndAnswersBillNumberAndEKasaData()
@@ -235,11 +201,6 @@ namespace Galviren.Tests.Efox
             Assert.Equal(0, printer.FramesRejected);
         }
 
-        public void Dispose()
-        {
-            foreach (var device in devices)
-                device.OutputDriver?.Dispose();
-            printer.Dispose();
-        }
+        public void Dispose() => DisposeDevices(devices, printer);
     }
 }

@@ -3,6 +3,7 @@ using Galviren.Stubs.Euro;
 using Galviren.Stubs.Pty;
 using Tools;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.Euro
 {
@@ -31,8 +32,8 @@ namespace Galviren.Tests.Euro
             {
                 ConfigDevices = new List<ConfigDevice>
                 {
-                    Device("ecr", new ConfigRegElcom { CashType = CashType.EuroF500FP, Port = 61, CashNo = 1, ControlFreeJournal = false }),
-                    Device("ekasa", new ConfigRegElcom { CashType = CashType.EuroF150FlexyE, Port = 62 }),
+                    Device("ecr", DeviceType.ElcomReg, new ConfigRegElcom { CashType = CashType.EuroF500FP, Port = 61, CashNo = 1, ControlFreeJournal = false }),
+                    Device("ekasa", DeviceType.ElcomReg, new ConfigRegElcom { CashType = CashType.EuroF150FlexyE, Port = 62 }),
                 }
             };
             GlobalGalviren.CreateOutputDevices();
@@ -45,14 +46,8 @@ namespace Galviren.Tests.Euro
             ekasa.Dispose();
         }
 
-        static ConfigDevice Device(string code, IConfigDevice config) =>
-            new ConfigDevice { Active = true, DeviceType = DeviceType.ElcomReg, Codes = new List<string> { code }, ConfigDeviceInternal = config };
-
-        static Bill Run(Bill bill) => GlobalGalviren.ServerManager.JobExecute(new GalvirenJobData { Bill = bill }, true);
-
         static Answer Command(string code, Command command, decimal value = 0, string text = null) =>
-            Run(new Bill { DeviceInfo = new DeviceInfo { Code = code }, Commands = { new CommandDef(false, command, 1, null, true) { DecValue = value, DisplayText = text } } })
-                .ReturnedAnswerCollection.Single();
+            RunCommand(code, command, c => { c.DecValue = value; c.DisplayText = text; });
 
         static Bill Sale(string code) => new Bill
         {
@@ -64,8 +59,6 @@ namespace Galviren.Tests.Euro
             },
             Payments = { new Bill.Payment { MediumOfPayment = MediumOfPayment.Cash, PaymentValue = 3.49m, CurrencySymbol = GlobalGalviren.PrimaryCurrencySymbol } },
         };
-
-        static string Errors(Bill bill) => string.Join(" | ", bill.ReturnedAnswerCollection.Where(a => a.IsError).Select(a => a.Message));
 
         [Fact]
         public void Ecr_sale_bill_registers_and_answers_its_number()

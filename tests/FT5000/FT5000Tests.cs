@@ -1,6 +1,7 @@
 using Galviren.Devices.FT5000;
 using Galviren.Stubs.FT5000;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.FT5000
 {
@@ -35,14 +36,7 @@ namespace Galviren.Tests.FT5000
             printer.Dispose();
         }
 
-        static Bill Run(Bill bill) => GlobalGalviren.ServerManager.JobExecute(new GalvirenJobData { Bill = bill }, true);
-
-        static Answer Command(Command command, Action<CommandDef> set = null)
-        {
-            var cmd = new CommandDef(false, command, 1, null, true);
-            set?.Invoke(cmd);
-            return Run(new Bill { DeviceInfo = new DeviceInfo { Code = "ft" }, Commands = { cmd } }).ReturnedAnswerCollection.Single();
-        }
+        static Answer Command(Command command, Action<CommandDef> set = null) => RunCommand("ft", command, set);
 
         static Bill Sale(params BillItem[] more)
         {
@@ -63,8 +57,6 @@ namespace Galviren.Tests.FT5000
 
         /// <summary>Commands that get no answer from the module are done when the stand-in has read them.</summary>
         static void Until(Func<bool> done) => System.Threading.SpinWait.SpinUntil(done, 5000);
-
-        static string Errors(Bill bill) => string.Join(" | ", bill.ReturnedAnswerCollection.Where(a => a.IsError).Select(a => a.Message));
 
         [Fact]
         public void Sale_bill_registers_and_answers_its_number_UID_and_OKP()

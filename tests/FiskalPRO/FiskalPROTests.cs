@@ -5,6 +5,7 @@ using Galviren.Stubs.Pty;
 using System.Diagnostics;
 using System.Resources;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.FiskalPRO
 {
@@ -27,45 +28,10 @@ namespace Galviren.Tests.FiskalPRO
         readonly FiskalPROPrinter printer = new FiskalPROPrinter();
         readonly List<OutputDevice> devices = new List<OutputDevice>();
 
-        OutputDevice Device(DeviceType deviceType = DeviceType.FiskalPRO, string config = null)
-        {
-            var configDevice = new ConfigDevice { DeviceType = deviceType, Active = true, Codes = new List<string> { "fpro" } };
-            configDevice.LoadConfigDeviceInternal(deviceType, config ?? $"{{\"CommunicationType\":1,\"IpAddress\":\"127.0.0.1\",\"TcpPort\":{printer.Port}}}");
-            var device = new OutputDevice(configDevice);
-            Assert.True(device.CreateDevice());
-            Assert.IsType<FiskalPRODriver>(device.OutputDriver);
-            devices.Add(device);
-            return device;
-        }
+        OutputDevice Device(DeviceType deviceType = DeviceType.FiskalPRO, string config = null) =>
+            CreateDevice<FiskalPRODriver>(deviceType, "fpro", config ?? $"{{\"CommunicationType\":1,\"IpAddress\":\"127.0.0.1\",\"TcpPort\":{printer.Port}}}", devices);
 
-        static Answer Run(OutputDevice device, Command command, Action<CommandDef> set = null)
-        {
-            var cmd = new CommandDef { Command = command };
-            set?.Invoke(cmd);
-            var answer = device.ExecuteCommand(cmd, CommServerType.FileServer);
-            Assert.NotNull(answer);
-            return answer;
-        }
-
-        static Bill SaleBill(decimal vat2 = 19m)
-        {
-            var bill = new Bill { Guid = Guid.NewGuid().ToString(), EKasaData = EKasaData.Empty };
-            bill.BillItems.Add(new BillItem { Name = "Rožok", Quantity = 2, UnitPrice = 0.15m, Price = 0.30m, Dph = new Dph(23m) });
-            bill.BillItems.Add(new BillItem
-            {
-                Name = "Mlieko", Quantity = 1, UnitPrice = 1.00m, Price = 1.00m, Dph = new Dph(vat2),
-                DiscountItem = new Bill.Discount("Zľava", 20m, 0.20m, new Dph(vat2), SaleItemTask.Discount)
-            });
-            bill.Payments.Add(new Bill.Payment { MediumOfPayment = MediumOfPayment.Cash, PaymentValue = 1.00m });
-            bill.Payments.Add(new Bill.Payment { MediumOfPayment = MediumOfPayment.CreditCard, PaymentValue = 0.10m });
-            return bill;
-        }
-
-        static void Sell(OutputDevice device, Bill bill)
-        {
-            device.SendBill(bill, out var ok, CommServerType.FileServer);
-            Assert.True(ok, string.Join("; ", bill.ReturnedAnswerCollection.Select(a => a.Message)));
-        }
+        static Bill SaleBill(decimal vat2 = 19m) => EKasaSale(0.20m, 0.10m, vat2);
 
         [Fact]
         public void SaleBillIsRegisteredAndAnswersBillNumberAndEKasaData()
@@ -239,11 +205,6 @@ namespace Galviren.Tests.FiskalPRO
             Assert.Equal(1, printer.Last.No);
         }
 
-        public void Dispose()
-        {
-            foreach (var device in devices)
-                device.OutputDriver?.Dispose();
-            printer.Dispose();
-        }
+        public void Dispose() => DisposeDevices(devices, printer);
     }
 }

@@ -1,12 +1,12 @@
 using System.IO;
 using System.Net;
 using System.Text;
-using Galviren.Devices.Printers;
 using Galviren.Devices.ServerService;
 using Galviren.Stubs.EscPosPrinter;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.Http
 {
@@ -43,8 +43,7 @@ namespace Galviren.Tests.Http
                 HttpServer = true,
                 ConfigDevices = new List<ConfigDevice>
                 {
-                    new ConfigDevice { Active = true, DeviceType = DeviceType.CashPrinter, Codes = new List<string> { "kasa1" },
-                        ConfigDeviceInternal = new CashPrinterConfig { CashPrinterType = CashPrinterType.EpsonTM88, CommType = CashPrinterCommType.TCPIP, IpAddress = "127.0.0.1", TcpPort = printer.Port } },
+                    PrinterDevice("kasa1", printer.Port),
                 }
             };
             GlobalGalviren.CreateOutputDevices();

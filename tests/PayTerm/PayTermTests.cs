@@ -1,13 +1,12 @@
-using System.Net;
 using System.Resources;
 using System.Text.RegularExpressions;
 using Galviren.Devices.PayTerm;
-using Galviren.Devices.Printers;
 using Galviren.ProcessingData;
 using Galviren.Stubs.EscPosPrinter;
 using Galviren.Stubs.PayTerm;
 using Newtonsoft.Json;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.PayTerm
 {
@@ -26,7 +25,7 @@ namespace Galviren.Tests.PayTerm
         readonly EcrTerminalStub prtc = new EcrTerminalStub(EcrProtocol.Prtc);
         readonly EcrTerminalStub prsk05 = new EcrTerminalStub(EcrProtocol.Prsk05);
         readonly EcrTerminalStub gpTerminal = new EcrTerminalStub(EcrProtocol.Prtc);
-        readonly NexoServiceStub nexo = new NexoServiceStub(PortFree());
+        readonly NexoServiceStub nexo = new NexoServiceStub(FreePort());
         readonly EscPosPrinterStub printer = new EscPosPrinterStub();
 
         public PayTermTests()
@@ -53,7 +52,7 @@ namespace Galviren.Tests.PayTerm
                     Device("tb5", DeviceType.PayTermEcrTB5, Link(new ConfigPayTermEcrv2 { TerminalID = "TID00001", MaxWaitTransact = 30, PrintMerchant = false }, prsk05)),
                     Device("gp", DeviceType.PayTermGPEcrV3, Link(new ConfigPayTermEcrv2 { TerminalID = "TID00001", MaxWaitTransact = 30 }, gpTerminal)),
                     nexoDevice,
-                    Device("tl", DeviceType.CashPrinter, new CashPrinterConfig { CashPrinterType = CashPrinterType.EpsonTM88, CommType = CashPrinterCommType.TCPIP, IpAddress = "127.0.0.1", TcpPort = printer.Port }),
+                    PrinterDevice("tl", printer.Port),
                 }
             };
             GlobalGalviren.CreateOutputDevices();
@@ -66,9 +65,6 @@ namespace Galviren.Tests.PayTerm
                 stub.Dispose();
         }
 
-        static ConfigDevice Device(string code, DeviceType type, IConfigDevice config) =>
-            new ConfigDevice { Active = true, DeviceType = type, Codes = new List<string> { code }, ConfigDeviceInternal = config };
-
         static T Link<T>(T config, EcrTerminalStub terminal) where T : ConfigPayTermEcr
         {
             config.CommunicationType = PtcCommType.TCPIP;
@@ -77,20 +73,7 @@ namespace Galviren.Tests.PayTerm
             return config;
         }
 
-        static int PortFree()
-        {
-            var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
-        static Answer Run(string code, Command command, PayData payData = null)
-        {
-            var bill = new Bill { DeviceInfo = new DeviceInfo { Code = code }, Commands = { new CommandDef(false, command, 1, null, true) { PayData = payData } } };
-            return GlobalGalviren.ServerManager.JobExecute(new GalvirenJobData { Bill = bill }, true).ReturnedAnswerCollection.Single();
-        }
+        static Answer Run(string code, Command command, PayData payData = null) => RunCommand(code, command, c => c.PayData = payData);
 
         static PayData Pay(decimal amount, PayMode mode = PayMode.Debit, string uid = "", string auth = null) =>
             new PayData(mode, 0, uid, amount, "2024017", DateTime.Now, autorizacny_kod: auth);

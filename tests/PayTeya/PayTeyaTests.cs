@@ -5,11 +5,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using Galviren.Devices.PayTeya;
 using Galviren.Devices.PayTeya.Models;
-using Galviren.Devices.Printers;
 using Galviren.ProcessingData;
 using Galviren.Stubs.EscPosPrinter;
 using Galviren.Stubs.Teya;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.PayTeya
 {
@@ -22,7 +22,7 @@ namespace Galviren.Tests.PayTeya
         static readonly ResourceManager Texts = new ResourceManager("Galviren.Devices.PayTeya.Properties.PayTeyaResources", typeof(PayTeyaDriver).Assembly);
         static bool factoryStarted;
 
-        readonly TeyaCloudStub cloud = new TeyaCloudStub(PortFree());
+        readonly TeyaCloudStub cloud = new TeyaCloudStub(FreePort());
         readonly EscPosPrinterStub printer = new EscPosPrinterStub();
         readonly ConfigPayTeya config;
 
@@ -37,9 +37,7 @@ namespace Galviren.Tests.PayTeya
             GlobalGalviren.Embedded = true;
             cloud.Start();
             config = new ConfigPayTeya { APIUrl = cloud.ApiUrl, AuthUrl = cloud.AuthUrl, MaxWaitTransact = 30, PrintMerchant = false };
-            var printerConfig = new CashPrinterConfig { CashPrinterType = CashPrinterType.EpsonTM88, CommType = CashPrinterCommType.TCPIP, IpAddress = "127.0.0.1", TcpPort = printer.Port };
-            GlobalGalviren.Config = new ConfigDriver { ConfigDevices = new List<ConfigDevice> { Device("teya", DeviceType.PayTeya, config), Device("tl", DeviceType.CashPrinter, printerConfig) } };
-            GlobalGalviren.CreateOutputDevices();
+            Start(Device("teya", DeviceType.PayTeya, config), PrinterDevice("tl", printer.Port));
         }
 
         public void Dispose()
@@ -48,9 +46,6 @@ namespace Galviren.Tests.PayTeya
             cloud.Dispose();
             printer.Dispose();
         }
-
-        static ConfigDevice Device(string code, DeviceType type, IConfigDevice config) =>
-            new ConfigDevice { Active = true, DeviceType = type, Codes = new List<string> { code }, ConfigDeviceInternal = config };
 
         static PayTeyaDriver Driver => (PayTeyaDriver)GlobalGalviren.GetOutputDeviceByCode("teya", true).OutputDriver;
 
@@ -68,11 +63,8 @@ namespace Galviren.Tests.PayTeya
             return start;
         }
 
-        static Answer Run(Command command, PayData payData = null, string taskId = null)
-        {
-            var bill = new Bill { DeviceInfo = new DeviceInfo { Code = "teya" }, Commands = { new CommandDef(false, command, 1, null, true) { PayData = payData, TaskId = taskId } } };
-            return GlobalGalviren.ServerManager.JobExecute(new GalvirenJobData { Bill = bill }, true).ReturnedAnswerCollection.Single();
-        }
+        static Answer Run(Command command, PayData payData = null, string taskId = null) =>
+            RunCommand("teya", command, c => { c.PayData = payData; c.TaskId = taskId; });
 
         static PayData Pay(decimal amount, PayMode mode = PayMode.Debit, string uid = "") => new PayData(mode, 0, uid, amount, "F-2024-17", DateTime.Now);
 
@@ -253,15 +245,6 @@ namespace Galviren.Tests.PayTeya
             Assert.Contains("\"status\":\"NEW\"", written);
             Assert.Contains("\"status_reason\":\"UNKNOWN\"", written);
             Assert.Contains("\"status_reason\":\"DECLINED_ONLINE\"", new TeyaPaymentResponse { StatusReason = TeyaBase.StatusReason.DeclinedOnline }.ToJson());
-        }
-
-        static int PortFree()
-        {
-            var l = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
         }
     }
 }

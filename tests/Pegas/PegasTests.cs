@@ -2,6 +2,7 @@ using Galviren.Devices.Pegas;
 using Galviren.ProcessingData;
 using Galviren.Stubs.Pegas;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.Pegas
 {
@@ -21,45 +22,10 @@ namespace Galviren.Tests.Pegas
         readonly PegasRegister register = new PegasRegister();
         readonly List<OutputDevice> devices = new List<OutputDevice>();
 
-        OutputDevice Device(string settings = "")
-        {
-            var configDevice = new ConfigDevice { DeviceType = DeviceType.PegasEKasa, Active = true, Codes = new List<string> { "pegas" } };
-            configDevice.LoadConfigDeviceInternal(DeviceType.PegasEKasa, $"{{\"CommunicationType\":1,\"IpAddress\":\"127.0.0.1\",\"TcpPort\":{register.Port},\"ReadTimeout\":400{settings}}}");
-            var device = new OutputDevice(configDevice);
-            Assert.True(device.CreateDevice());
-            Assert.IsType<PegasEKasa>(device.OutputDriver);
-            devices.Add(device);
-            return device;
-        }
+        OutputDevice Device(string settings = "") =>
+            CreateDevice<PegasEKasa>(DeviceType.PegasEKasa, "pegas", $"{{\"CommunicationType\":1,\"IpAddress\":\"127.0.0.1\",\"TcpPort\":{register.Port},\"ReadTimeout\":400{settings}}}", devices);
 
-        static Answer Run(OutputDevice device, Command command, Action<CommandDef> set = null)
-        {
-            var cmd = new CommandDef { Command = command };
-            set?.Invoke(cmd);
-            var answer = device.ExecuteCommand(cmd, CommServerType.FileServer);
-            Assert.NotNull(answer);
-            return answer;
-        }
-
-        static Bill SaleBill(decimal card = 0.30m, MediumOfPayment second = MediumOfPayment.CreditCard)
-        {
-            var bill = new Bill { Guid = Guid.NewGuid().ToString(), EKasaData = EKasaData.Empty };
-            bill.BillItems.Add(new BillItem { Name = "Rožok", Quantity = 2, UnitPrice = 0.15m, Price = 0.30m, Dph = new Dph(23m) });
-            bill.BillItems.Add(new BillItem
-            {
-                Name = "Mlieko", Quantity = 1, UnitPrice = 1.00m, Price = 1.00m, Dph = new Dph(19m),
-                DiscountItem = new Bill.Discount("Zľava", 20m, 0.25m, new Dph(19m), SaleItemTask.Discount)
-            });
-            bill.Payments.Add(new Bill.Payment { MediumOfPayment = MediumOfPayment.Cash, PaymentValue = 1.00m });
-            bill.Payments.Add(new Bill.Payment { MediumOfPayment = second, PaymentValue = card });
-            return bill;
-        }
-
-        static void Sell(OutputDevice device, Bill bill)
-        {
-            device.SendBill(bill, out var ok, CommServerType.FileServer);
-            Assert.True(ok, string.Join("; ", bill.ReturnedAnswerCollection.Select(a => a.Message)));
-        }
+        static Bill SaleBill(decimal card = 0.30m, MediumOfPayment second = MediumOfPayment.CreditCard) => EKasaSale(0.25m, card, 19m, second);
 
         [Fact]
         public void SaleBillIsRegisteredAndAnswersBillNumberAndEKasaData()
@@ -219,11 +185,6 @@ namespace Galviren.Tests.Pegas
             Assert.Contains(register.Last.Lines, l => l.StartsWith("Mlieko") && l.EndsWith("1.25"));
         }
 
-        public void Dispose()
-        {
-            foreach (var device in devices)
-                device.OutputDriver?.Dispose();
-            register.Dispose();
-        }
+        public void Dispose() => DisposeDevices(devices, register);
     }
 }

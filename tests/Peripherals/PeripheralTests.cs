@@ -10,6 +10,7 @@ using Galviren.Stubs.Pty;
 using Galviren.Stubs.Scale;
 using Galviren.Stubs.Scanner;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.Peripherals
 {
@@ -50,21 +51,6 @@ namespace Galviren.Tests.Peripherals
             return stub;
         }
 
-        static void Start(params ConfigDevice[] devices)
-        {
-            GlobalGalviren.Config = new ConfigDriver { ConfigDevices = devices.ToList() };
-            GlobalGalviren.CreateOutputDevices();
-        }
-
-        static ConfigDevice Device(string code, DeviceType type, IConfigDevice config) =>
-            new ConfigDevice { Active = true, DeviceType = type, Codes = new List<string> { code }, ConfigDeviceInternal = config };
-
-        static Answer Command(string code, CommandDef cmd) =>
-            GlobalGalviren.ServerManager.JobExecute(new GalvirenJobData { Bill = new Bill { DeviceInfo = new DeviceInfo { Code = code }, Commands = { cmd } } }, true)
-                .ReturnedAnswerCollection.Single();
-
-        static CommandDef Cmd(Command command) => new CommandDef(false, command, 1, null, true);
-
         static ConfigCashDrawer DrawerConfig(int port) => new ConfigCashDrawer { CommType = DrawerCommType.RS232, Port = port, ReadTimeout = 500 };
 
         static ConfigScale ScaleConfig(ScaleCommProtocolAndroid protocol) => new ConfigScale { Port = 73, CommProtocol = protocol, ReadTimeout = 500 };
@@ -76,11 +62,11 @@ namespace Galviren.Tests.Peripherals
             OnPort(drawer, 71, drawer.SlavePath);
             Start(Device("drw", DeviceType.CashDrawer, DrawerConfig(71)));
 
-            Assert.Equal("False", Command("drw", Cmd(Galviren.Command.IsDrawerOpened)).Data);
-            Answer opened = Command("drw", Cmd(Galviren.Command.OpenDrawer));
+            Assert.Equal("False", RunCommand("drw", Galviren.Command.IsDrawerOpened).Data);
+            Answer opened = RunCommand("drw", Galviren.Command.OpenDrawer);
 
             Assert.False(opened.IsError, opened.Message);
-            Assert.Equal("True", Command("drw", Cmd(Galviren.Command.IsDrawerOpened)).Data);
+            Assert.Equal("True", RunCommand("drw", Galviren.Command.IsDrawerOpened).Data);
             Assert.Equal(1, drawer.Pulses);
         }
 
@@ -91,7 +77,7 @@ namespace Galviren.Tests.Peripherals
             OnPort(line, 72, line.SlavePath);
             Start(Device("drw", DeviceType.CashDrawer, DrawerConfig(72)));
 
-            Answer answer = Command("drw", Cmd(Galviren.Command.IsDrawerOpened));
+            Answer answer = RunCommand("drw", Galviren.Command.IsDrawerOpened);
 
             Assert.True(answer.IsError);
             Assert.Equal(new ResourceManager("Galviren.Devices.Drawer.Properties.Resources", typeof(CashDrawer).Assembly).GetString("DrawerCommNotAnswer"), answer.Message);
@@ -117,7 +103,7 @@ namespace Galviren.Tests.Peripherals
                 Payments = { new Bill.Payment { MediumOfPayment = MediumOfPayment.Cash, PaymentValue = 2.50m, Text = "Hotovost" } },
             };
 
-            GlobalGalviren.ServerManager.JobExecute(new GalvirenJobData { Bill = bill }, true);
+            Run(bill);
 
             Assert.Contains("Rohlík", string.Concat(printer.Jobs.Select(j => j.ToString())));
             Assert.True(SpinWait.SpinUntil(() => drawer.Pulses == 1, 2000));
@@ -135,12 +121,12 @@ namespace Galviren.Tests.Peripherals
             ((IBarCodeScanner)GlobalGalviren.GetOutputDeviceByCode("scan", true).OutputDriver).ScannerData += (s, e) => events.Add(e.Data);
 
             scanner.Scan("8594001234567");
-            Answer answer = Command("pos", Cmd(Galviren.Command.ScennerData));
+            Answer answer = RunCommand("pos", Galviren.Command.ScennerData);
 
             Assert.Equal("8594001234567", answer.Data);
             Assert.Equal(new[] { "8594001234567" }, events);
             // Nothing more scanned: the read ends in the scanner's error.
-            Assert.True(Command("pos", Cmd(Galviren.Command.ScennerData)).IsError);
+            Assert.True(RunCommand("pos", Galviren.Command.ScennerData).IsError);
         }
 
         [Fact]
@@ -150,7 +136,7 @@ namespace Galviren.Tests.Peripherals
             OnPort(scale, 73, scale.SlavePath);
             Start(Device("vaha", DeviceType.WeightScale, ScaleConfig(ScaleCommProtocolAndroid.CAS_DC1)));
 
-            Answer answer = Command("vaha", new CommandDef(false, Galviren.Command.ScaleData, 1, null, true) { ScaleData = new ScaleData(ScaleMode.Weight, "t1") });
+            Answer answer = RunCommand("vaha", Galviren.Command.ScaleData, c => c.ScaleData = new ScaleData(ScaleMode.Weight, "t1"));
 
             Assert.False(answer.IsError, answer.Message);
             Assert.Equal(1.234m, answer.ScaleData.hmotnost);
@@ -165,7 +151,7 @@ namespace Galviren.Tests.Peripherals
             OnPort(scale, 73, scale.SlavePath);
             Start(Device("vaha", DeviceType.WeightScale, ScaleConfig(ScaleCommProtocolAndroid.CAS_DC2)));
 
-            Answer answer = Command("vaha", new CommandDef(false, Galviren.Command.ScaleData, 1, null, true) { ScaleData = new ScaleData(ScaleMode.Weight, "t2") });
+            Answer answer = RunCommand("vaha", Galviren.Command.ScaleData, c => c.ScaleData = new ScaleData(ScaleMode.Weight, "t2"));
 
             Assert.Equal(0.5m, answer.ScaleData.hmotnost);
             Assert.Equal(1.99m, answer.ScaleData.suma);
@@ -185,7 +171,7 @@ namespace Galviren.Tests.Peripherals
             OnPort(scale, 73, scale.SlavePath);
             Start(Device("vaha", DeviceType.WeightScale, ScaleConfig(state == "protocol" ? ScaleCommProtocolAndroid.F501 : ScaleCommProtocolAndroid.CAS_DC1)));
 
-            Answer answer = Command("vaha", new CommandDef(false, Galviren.Command.ScaleData, 1, null, true) { ScaleData = new ScaleData(ScaleMode.Weight, "t3") });
+            Answer answer = RunCommand("vaha", Galviren.Command.ScaleData, c => c.ScaleData = new ScaleData(ScaleMode.Weight, "t3"));
 
             Assert.True(answer.IsError);
             Assert.Equal(ScaleTexts.GetString(text), answer.Message);

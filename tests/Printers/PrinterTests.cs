@@ -5,6 +5,7 @@ using Galviren.ProcessingData;
 using Galviren.Stubs.EET;
 using Galviren.Stubs.EscPosPrinter;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.Printers
 {
@@ -50,19 +51,8 @@ namespace Galviren.Tests.Printers
             return config;
         }
 
-        static void Start(params ConfigDevice[] devices)
-        {
-            GlobalGalviren.Config = new ConfigDriver { ConfigDevices = devices.ToList() };
-            GlobalGalviren.CreateOutputDevices();
-        }
-
-        static ConfigDevice Device(string code, DeviceType type, IConfigDevice config) =>
-            new ConfigDevice { Active = true, DeviceType = type, Codes = new List<string> { code }, ConfigDeviceInternal = config };
-
         /// <summary>The connections that printed text (a state check sends only DLE EOT).</summary>
         IEnumerable<EscPosPrinterStub.Job> Printed => printer.Jobs.Where(j => j.Text.ToString().Trim().Length > 0);
-
-        static Bill Run(Bill bill) => GlobalGalviren.ServerManager.JobExecute(new GalvirenJobData { Bill = bill }, true);
 
         static Bill Sale(string code) => new Bill
         {
@@ -176,7 +166,7 @@ namespace Galviren.Tests.Printers
         [Fact]
         public void EET_bill_gets_its_FIK_and_prints_it()
         {
-            using (var eet = new EETServiceStub(PortFree()))
+            using (var eet = new EETServiceStub(FreePort()))
             {
                 Start(Device("eet", DeviceType.EET, EETConfig(eet)));
 
@@ -192,7 +182,7 @@ namespace Galviren.Tests.Printers
         [Fact]
         public void EET_bill_refused_by_the_service_answers_the_error()
         {
-            using (var eet = new EETServiceStub(PortFree()))
+            using (var eet = new EETServiceStub(FreePort()))
             {
                 Start(Device("eet", DeviceType.EET, EETConfig(eet)));
 
@@ -233,15 +223,6 @@ namespace Galviren.Tests.Printers
 
         static bool Contains(List<byte> bytes, byte[] part) =>
             Enumerable.Range(0, bytes.Count - part.Length + 1).Any(i => bytes.Skip(i).Take(part.Length).SequenceEqual(part));
-
-        static int PortFree()
-        {
-            var l = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-            l.Start();
-            int port = ((System.Net.IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
 
         /// <summary>A customer display device (no display driver exists in this version): records what it is told to show.</summary>
         class RecordingDisplay : IOutputDriver, ICustomerDisplay

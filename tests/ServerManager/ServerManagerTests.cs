@@ -1,10 +1,10 @@
 using System.Diagnostics;
 using System.IO;
 using System.Text;
-using System.Threading;
 using System.Xml.Linq;
 using Galviren.Devices.ServerService;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.ServerManager
 {
@@ -59,14 +59,6 @@ namespace Galviren.Tests.ServerManager
             string path = Path.Combine(working, name);
             File.WriteAllText(path, JobXml(deviceCode, Command.CheckState), Encoding.GetEncoding(1250));
             return path;
-        }
-
-        static XElement WaitForXml(string path)
-        {
-            for (int i = 0; i < 100 && !File.Exists(path); i++)
-                Thread.Sleep(100);
-            Thread.Sleep(200);
-            return XDocument.Parse(File.ReadAllText(path, Encoding.GetEncoding(1250))).Root;
         }
 
         [Fact]

@@ -2,10 +2,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Xml.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
-using Galviren.Devices.Printers;
 using Galviren.Devices.ServerService;
 using Galviren.ProcessingData;
 using Galviren.Stubs.EscPosPrinter;
@@ -13,6 +9,7 @@ using Galviren.Stubs.Relay;
 using Newtonsoft.Json;
 using Tools;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 using Res = Galviren.Properties.Resources;
 
 namespace Galviren.Tests.ServerService
@@ -43,23 +40,12 @@ namespace Galviren.Tests.ServerService
             printer.Dispose();
         }
 
-        internal static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
         /// <summary>
         /// The desktop program with its servers started, "kasa1" and the given server client devices.
         /// </summary>
         void Start(Action<ConfigDriver> set, params (string code, object client)[] clients)
         {
-            var kasa = new ConfigDevice { Active = true, DeviceType = DeviceType.CashPrinter, Codes = new List<string> { "kasa1" } };
-            kasa.ConfigDeviceInternal = new CashPrinterConfig { CashPrinterType = CashPrinterType.EpsonTM88, CommType = CashPrinterCommType.TCPIP, IpAddress = "127.0.0.1", TcpPort = printer.Port };
-            var devices = new List<ConfigDevice> { kasa };
+            var devices = new List<ConfigDevice> { PrinterDevice("kasa1", printer.Port) };
             foreach (var (code, client) in clients)
             {
                 var device = new ConfigDevice { Active = true, DeviceType = DeviceType.POSServerClient, Codes = new List<string> { code } };
@@ -144,12 +130,9 @@ namespace Galviren.Tests.ServerService
                 Bill bill = SaleJob().Bill;
                 bill.DeviceInfo.Code = "kasa2";
                 File.WriteAllText(Path.Combine(working, "blocek[1].xout"), bill.BillToXml(), Encoding.GetEncoding(1250));
-                string answer = Path.Combine(working, "blocek[1].xin");
-                for (int i = 0; i < 200 && !File.Exists(answer); i++)
-                    Thread.Sleep(100);
-                Thread.Sleep(200);
+                XElement answer = WaitForXml(Path.Combine(working, "blocek[1].xin"), 200);
 
-                Assert.Equal("false", XDocument.Parse(File.ReadAllText(answer, Encoding.GetEncoding(1250))).Root.Element("odpoved").Element("chyba").Value);
+                Assert.Equal("false", answer.Element("odpoved").Element("chyba").Value);
                 Assert.Contains("Rožok", till.Printed);
                 till.Dispose();
             }
@@ -211,10 +194,8 @@ namespace Galviren.Tests.ServerService
         {
             Galviren.Comm.Factory.Init();
             Galviren.Devices.Printers.Factory.Init();
-            var kasa = new ConfigDevice { Active = true, DeviceType = DeviceType.CashPrinter, Codes = new List<string> { "kasa2" } };
-            kasa.ConfigDeviceInternal = new CashPrinterConfig { CashPrinterType = CashPrinterType.EpsonTM88, CommType = CashPrinterCommType.TCPIP, IpAddress = "127.0.0.1", TcpPort = printer.Port };
             GlobalGalviren.Embedded = false;
-            GlobalGalviren.Config = new ConfigDriver { POSServer = true, POSServerIP = "127.0.0.1", POSServerPort = port, ConfigDevices = new List<ConfigDevice> { kasa } };
+            GlobalGalviren.Config = new ConfigDriver { POSServer = true, POSServerIP = "127.0.0.1", POSServerPort = port, ConfigDevices = new List<ConfigDevice> { PrinterDevice("kasa2", printer.Port) } };
             GlobalGalviren.CreateOutputDevices();
             GlobalGalviren.ServerManager.StartServer(true);
         }

@@ -1,9 +1,9 @@
 using System.Collections.Concurrent;
-using Galviren.Devices.Printers;
 using Galviren.Stubs.EscPosPrinter;
 using Galviren.Stubs.SignalRHub;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.SignalR
 {
@@ -38,8 +38,7 @@ namespace Galviren.Tests.SignalR
                 MirovikClientReconnectIntervalMs = 1000,
                 ConfigDevices = new List<ConfigDevice>
                 {
-                    new ConfigDevice { Active = true, DeviceType = DeviceType.CashPrinter, Codes = new List<string> { "kasa1" },
-                        ConfigDeviceInternal = new CashPrinterConfig { CashPrinterType = CashPrinterType.EpsonTM88, CommType = CashPrinterCommType.TCPIP, IpAddress = "127.0.0.1", TcpPort = printer.Port } },
+                    PrinterDevice("kasa1", printer.Port),
                 }
             };
             GlobalGalviren.CreateOutputDevices();

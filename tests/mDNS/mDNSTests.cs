@@ -1,9 +1,9 @@
 using System.Diagnostics;
 using System.Threading;
 using Galviren.Comm.mDNS;
-using Galviren.Devices.Printers;
 using Galviren.Stubs.EscPosPrinter;
 using Xunit;
+using static Galviren.Tests.DeviceTestHelpers;
 
 namespace Galviren.Tests.mDNS
 {
@@ -26,8 +26,7 @@ namespace Galviren.Tests.mDNS
                 UseHttps = false,
                 ConfigDevices = new List<ConfigDevice>
                 {
-                    new ConfigDevice { Active = true, DeviceType = DeviceType.CashPrinter, Codes = new List<string> { "kasa1" },
-                        ConfigDeviceInternal = new CashPrinterConfig { CashPrinterType = CashPrinterType.EpsonTM88, CommType = CashPrinterCommType.TCPIP, IpAddress = "127.0.0.1", TcpPort = printer.Port } },
+                    PrinterDevice("kasa1", printer.Port),
                 }
             };
             GlobalGalviren.ServerManager.PublishService = new mDNSService(GlobalGalviren.Config.ServerClientKey, () => GlobalGalviren.Config.AppIdent);
