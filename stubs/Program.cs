@@ -42,7 +42,7 @@ namespace Galviren.Stubs
                     Console.Error.WriteLine("usage: Galviren.Stubs.exe escpos|eet|efox|ft5000|fiskalpro|pegas|ecr-legacy|ecr-prtc|ecr-prsk05|nexo|teya|callisto|relay|signalr|euro|euro-ekasa|drawer|scanner|scale [port] [signalr token]");
                     return 1;
             }
-            var at = stub.GetType().GetProperty("SlavePath")?.GetValue(stub) ?? stub.GetType().GetProperty("Url")?.GetValue(stub)
+            var at = stub.GetType().GetProperty("SlavePath")?.GetValue(stub) ?? stub.GetType().GetProperty("Url")?.GetValue(stub) ?? stub.GetType().GetProperty("ApiUrl")?.GetValue(stub)
                 ?? "127.0.0.1:" + stub.GetType().GetProperty("Port")?.GetValue(stub);
             Console.WriteLine($"{name} stand-in at {at}");
             string line;

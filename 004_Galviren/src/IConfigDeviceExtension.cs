@@ -57,9 +57,10 @@ namespace Galviren
             try
             {
                 var _serializer = JsonSerializer.Create(Settings);
-                // The target type is the runtime type of the device, so a derived device
-                // deserializes into its own class, not the interface.
-                return data.ToObject(device.GetType(), _serializer);
+                // The stored values are read into the supplied device, so what its handler set
+                // (a mode for its device type) stays where the data leaves it unset.
+                _serializer.Populate(data.CreateReader(), device);
+                return device;
             }
             catch (Exception ex)
             {

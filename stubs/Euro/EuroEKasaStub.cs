@@ -100,7 +100,7 @@ namespace Galviren.Stubs.Euro
                 case "SETREC":
                     var columns = activeHeader[a[0]];
                     if (a[0] == "DATETIME")
-                        ClockOffset = DateTime.ParseExact(a[2] + a[3], "ddMMyyHHmm", null) - DateTime.Now;
+                        ClockOffset = DateTime.ParseExact(a[2].Insert(4, "20") + a[3], "ddMMyyyyHHmm", null) - DateTime.Now;
                     else
                     {
                         var row = Record(a[0], int.Parse(a[1]));

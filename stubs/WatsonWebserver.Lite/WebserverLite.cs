@@ -78,7 +78,10 @@ namespace WatsonWebserver.Lite
                     {
                         if (Routes.PreRouting != null)
                             await Routes.PreRouting(ctx);
-                        await (Routes.PreAuthentication.Match(ctx) ?? Routes.Default)(ctx);
+                        // No preflight route is registered: a browser's OPTIONS preflight is answered 200 with
+                        // the headers that pre-routing set.
+                        if (ctx.Request.Method != "OPTIONS")
+                            await (Routes.PreAuthentication.Match(ctx) ?? Routes.Default)(ctx);
                     }
                     catch (Exception) when (!ctx.Response.ResponseSent)
                     {

@@ -188,6 +188,8 @@ namespace Galviren.Tests.Euro
             Assert.Equal(1, last.BillNo);
             // the register keeps minutes only
             Assert.InRange(ekasa.ClockOffset.TotalMinutes, -1.1, 0.1);
+            RunCommand("ekasa", Galviren.Command.SetDateTime, c => c.CommandText = "NASTAV_CAS;01.06.2031 10:20:30");
+            Assert.Equal(2031, (DateTime.Now + ekasa.ClockOffset).Year);
         }
 
         [Fact]

@@ -122,9 +122,9 @@ namespace Galviren.Tests.FiskalPRO
         [Fact]
         public void CardPaymentInPTModeIsApprovedOrDeclined()
         {
-            printer.Mode = 3;
             printer.CardBalance = 100m;
-            var device = Device(DeviceType.PayFiskalPRO, $"{{\"CommunicationType\":1,\"IpAddress\":\"127.0.0.1\",\"TcpPort\":{printer.Port},\"AppMode\":3}}");
+            // The device type gives the PT mode where the config leaves it unset.
+            var device = Device(DeviceType.PayFiskalPRO);
             Answer Pay(decimal sum) => Run(device, Command.PAY, c => c.PayData = new PayData(PayMode.Debit, 0, "", sum, "R1", DateTime.MinValue));
 
             var approved = Pay(60m);
@@ -138,6 +138,7 @@ namespace Galviren.Tests.FiskalPRO
             Assert.Equal(new[] { 60m }, printer.CardBatch);
             // A PT device sells nothing.
             Assert.True(Run(device, Command.XReport).EventType != TraceEventType.Information);
+            Assert.Equal(FiskalPROMode.FP, ((ConfigFiskalPRO)Device(DeviceType.PayFiskalPRO, $"{{\"CommunicationType\":1,\"IpAddress\":\"127.0.0.1\",\"TcpPort\":{printer.Port},\"AppMode\":2}}").ConfigDevice.ConfigDeviceInternal).AppMode);
         }
 
         /// <summary>

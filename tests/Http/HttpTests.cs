@@ -135,6 +135,8 @@ namespace Galviren.Tests.Http
             Assert.Equal("Ok", (string)JObject.Parse(Call("GET", "/ping", null).Body)["message"]);
             Assert.Equal("Ok", (string)JObject.Parse(Call("POST", "/api/v1/ping", "").Body)["message"]);
             Assert.Equal(GlobalGalviren.GalvirenShortVersion, (string)JObject.Parse(Call("GET", "/api/v1/version", null).Body)["message"]);
+            var preflight = Call("OPTIONS", "/api/v1/jobexecute/x1", null);
+            Assert.Equal((200, "POST, GET, OPTIONS"), (preflight.Code, preflight.Headers["Access-Control-Allow-Methods"]));
 
             // A job without its own id takes the one in the URL.
             string tag = Guid.NewGuid().ToString();
