@@ -55,8 +55,8 @@ namespace Galviren.Devices.PayTerm
         }
 
         /// <summary>
-        /// The stored config is read into a fresh object, so a setting without the bank gets it
-        /// here again from the device type.
+        /// The device type decides the bank again here, over a stored setting that names another
+        /// (PayTermEcrV2 keeps a stored TB).
         /// </summary>
         internal static void GalvirenEvents_InitDevice(object sender, GalvirenGlobalEvents.InitDeviceArgs e)
         {
