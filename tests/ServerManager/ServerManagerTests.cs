@@ -71,6 +71,7 @@ namespace Galviren.Tests.ServerManager
             XElement answer = WaitForXml(Path.ChangeExtension(job, ".xin")).Element("odpoved");
             Assert.Equal("KONTROLA_STAVU", answer.Element("prikaz").Value);
             Assert.Equal("true", answer.Element("server").Value);
+            Assert.Equal(GlobalGalviren.GalvirenVersion, answer.Element("verzia").Value);
             XElement state = WaitForXml(Path.ChangeExtension(job, ".xstt")).Element("stav");
             Assert.Equal("true", state.Element("server").Value);
             Assert.Equal(answer.Element("zariadenie").Value, state.Element("zariadenie").Value);
