@@ -904,7 +904,7 @@ namespace Galviren.Devices.PayTerm
 
             /// <summary>
             /// A known code's text replaces the terminal's own "m" message. With neither, the
-            /// generic unknown-error text shows the code.
+            /// generic unknown-error text is given.
             /// </summary>
             public string ResponseMessage
             {

@@ -101,7 +101,7 @@ namespace Galviren.Devices.Display.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Alternative text format for cash drawer state {0} and line {1} using font color {2}.
+        ///   Looks up a localized string similar to Alternative font colour.
         /// </summary>
         internal static string CashPrinter_FontFormatsAlternativeFontColour {
             get {
@@ -110,7 +110,7 @@ namespace Galviren.Devices.Display.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Alternative text format for cash drawer state {0} and line {1} using font size {2}.
+        ///   Looks up a localized string similar to Alternative font size.
         /// </summary>
         internal static string CashPrinter_FontFormatsAlternativeFontSize {
             get {
@@ -119,7 +119,7 @@ namespace Galviren.Devices.Display.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Alternative text format for cash drawer state {0} and line {1} using font size {2} and color {3}..
+        ///   Looks up a localized string similar to Alternative font size and colour.
         /// </summary>
         internal static string CashPrinter_FontFormatsAlternativeFontSizeAndColour {
             get {
