@@ -521,6 +521,7 @@ namespace Galviren.Devices.FT5000
         internal void ClearButffer()
         {
             bufferToSend.Clear();
+            addToBuffer = false;
         }
 
         #region convert

@@ -82,6 +82,10 @@ namespace Galviren.Tests.FT5000
             Assert.Equal(0, printer.LastDocNo);
             Assert.Equal(-117, printer.Last.State);
             Assert.Contains(bill.ReturnedAnswerCollection, a => a.IsError && a.Message.Contains("Referenčné číslo dokladu"));
+
+            // a bill the driver refuses (a VAT rate the module lacks) leaves the next good bill to print
+            Run(Sale(new BillItem { Name = "Káva", Quantity = 1, UnitPrice = 1.00m, Price = 1.00m, Dph = new Dph(15m) }));
+            Assert.Equal(1, Run(Sale()).NewBillNo);
         }
 
         [Fact]
