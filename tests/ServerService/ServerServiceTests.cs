@@ -112,6 +112,8 @@ namespace Galviren.Tests.ServerService
 
             AssertPrinted(Relay("pos1"));
             Assert.IsType<WCFClient>(GlobalGalviren.GetOutputDeviceByCode("pos1", true).POSClient.Communicator);
+            // a server of the client's own version is not taken for an old one
+            Assert.DoesNotContain(GlobalGalviren.ServerManager.GetLogData(), l => l.Contains(Res.MSS_OldClientVersion.Split('{')[0]));
         }
 
         [Fact]

@@ -285,7 +285,7 @@ namespace Galviren.Devices.ServerService
                     // The old-version warning is logged once per process, because the flag is
                     // static. A bad version string only gets reported and does not fail the test.
                     Version version = new Version(ret.ServerVersion);
-                    if (version < RequiredServerVersion && !RequiredServerVersionWarningLogged)
+                    if (new Version(version.Major, version.Minor, Math.Max(version.Build, 0), Math.Max(version.Revision, 0)) < RequiredServerVersion && !RequiredServerVersionWarningLogged)
                     {
                         GlobalGalviren.HandleMessage(TraceEventType.Warning, string.Format(Resources.MSS_OldClientVersion, $"{GlobalGalviren.GalvirenVersionObj.ToString(3)}", $"{RequiredServerVersion.ToString(3)}", $"{version.ToString(3)}"));
                         RequiredServerVersionWarningLogged = true;
