@@ -283,6 +283,8 @@ namespace Galviren.Devices.FT5000
 
         public void Close()
         {
+            this.addToBuffer = false;
+
             if (commType == FT5000ConnType.TCPIP)
             {                
                 CloseTCP();
@@ -521,7 +523,6 @@ namespace Galviren.Devices.FT5000
         internal void ClearButffer()
         {
             bufferToSend.Clear();
-            addToBuffer = false;
         }
 
         #region convert

@@ -83,8 +83,11 @@ namespace Galviren.Tests.FT5000
             Assert.Equal(-117, printer.Last.State);
             Assert.Contains(bill.ReturnedAnswerCollection, a => a.IsError && a.Message.Contains("Referenčné číslo dokladu"));
 
-            // a bill the driver refuses (a VAT rate the module lacks) leaves the next good bill to print
+            // a bill the driver refuses (a VAT rate the module lacks) leaves the drawer opening and the next good bill to the module
             Run(Sale(new BillItem { Name = "Káva", Quantity = 1, UnitPrice = 1.00m, Price = 1.00m, Dph = new Dph(15m) }));
+            Command(Galviren.Command.OpenDrawer);
+            Until(() => printer.DrawerOpened > 0);
+            Assert.Equal(1, printer.DrawerOpened);
             Assert.Equal(1, Run(Sale()).NewBillNo);
         }
 
