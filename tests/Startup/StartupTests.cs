@@ -18,15 +18,19 @@ namespace Galviren.Tests.Startup
         [Fact]
         public void Start_runs_device_and_file_server_until_AppExit()
         {
+            string dir = Path.Combine(Path.GetTempPath(), "galviren-start-" + Guid.NewGuid().ToString("N"));
             AppDomain domain = AppDomain.CreateDomain("startup", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
+                domain.SetData("dir", dir);
                 domain.DoCallBack(RunStart);
                 Assert.Null(domain.GetData("failure"));
             }
             finally
             {
+                // The device's timers may still write the log; they end with the domain.
                 AppDomain.Unload(domain);
+                Directory.Delete(dir, true);
             }
         }
 
@@ -39,7 +43,7 @@ namespace Galviren.Tests.Startup
 
         static void Start()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "galviren-start-" + Guid.NewGuid().ToString("N"));
+            string dir = (string)AppDomain.CurrentDomain.GetData("dir");
             string working = Directory.CreateDirectory(Path.Combine(dir, "Working")).FullName;
             GlobalGalviren.AppDataPath = new DirectoryInfo(dir);
             ConfigDriver.ConfigFileFullName = Path.Combine(dir, "POSManagerConfigServer.json");
@@ -63,7 +67,6 @@ namespace Galviren.Tests.Startup
             Assert.True(start.Join(30000), "AppExit did not end the program");
             Assert.Null(error);
             Assert.Contains("<chyba>false</chyba>", File.ReadAllText(Path.Combine(working, "exit.xin")));
-            Directory.Delete(dir, true);
         }
     }
 }
