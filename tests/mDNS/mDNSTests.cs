@@ -71,9 +71,16 @@ namespace Galviren.Tests.mDNS
                 Http.Till.InitFactories();
                 Galviren.Comm.mDNS.Factory.Init();
                 GlobalGalviren.Config = new ConfigDriver { DiscoveryServer = true };
-                GlobalGalviren.ServerManager.PublishService = new mDNSService(GlobalGalviren.Config.ServerClientKey, () => GlobalGalviren.Config.AppIdent);
+                var mdns = new mDNSService(GlobalGalviren.Config.ServerClientKey, () => GlobalGalviren.Config.AppIdent);
+                GlobalGalviren.ServerManager.PublishService = mdns;
                 GlobalGalviren.CreateOutputDevices();
                 GlobalGalviren.ServerManager.StartServer(true);
+                // Attached after the discovery server's handler, so it sees the device list as the
+                // goodbye left it: an announcement still on its way from the till may add it again.
+                string instanceId = till.InstanceId;
+                bool removedOnGoodbye = false;
+                var goodbye = new ManualResetEventSlim();
+                mdns.ServiceTurnedOff += (sender, profile) => { removedOnGoodbye = GlobalGalviren.GetOutputDeviceByClientKey(instanceId) == null; goodbye.Set(); };
 
                 Assert.True(SpinWait.SpinUntil(() => GlobalGalviren.GetOutputDeviceByClientKey(till.InstanceId) != null, 20000), "the publishing till was not discovered");
                 Assert.Equal(new[] { "kasa1" }, Assert.Single(GlobalGalviren.GetKnownLanServices()).Codes);
@@ -83,7 +90,7 @@ namespace Galviren.Tests.mDNS
                 Assert.Equal(1, till.DrawerPulses);
 
                 till.Dispose();
-                Assert.True(SpinWait.SpinUntil(() => GlobalGalviren.GetOutputDeviceByClientKey(till.InstanceId) == null, 10000), "the goodbye did not remove the device");
+                Assert.True(goodbye.Wait(10000) && removedOnGoodbye, "the goodbye did not remove the device");
             }
             finally
             {
