@@ -106,7 +106,12 @@ namespace Galviren.Models.Devices
             this._prefix = prefix;
         }
 
-        public string Category
+        protected override string GetLocalizedString(string value)
+        {
+            return Category;
+        }
+
+        public new string Category
         {
             get
             {
