@@ -53,4 +53,9 @@ internal class LocalizedCategoryAttribute : CategoryAttribute
             }
         }
     }
+
+    protected override string GetLocalizedString(string value)
+    {
+        return Category;
+    }
 }
