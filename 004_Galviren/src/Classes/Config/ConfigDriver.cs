@@ -287,7 +287,7 @@ namespace Galviren.Classes.Config
 
             // With no devices the object is returned indented; with devices the result below is
             // compact.
-            var list = jObject["ConfigDevices"][0]["ConfigDevice"]?.ToList();
+            var list = jObject["ConfigDevices"]?[0]?["ConfigDevice"]?.ToList();
             if (list == null)
                 return jObject.ToString(Newtonsoft.Json.Formatting.Indented);
 
@@ -335,7 +335,7 @@ namespace Galviren.Classes.Config
 
                 // Unwraps the converted <string> elements: none gives [""], several stay an array,
                 // one becomes a one-item array.
-                var itmp = jToken["Codes"][0]["string"];
+                var itmp = jToken["Codes"]?[0]?["string"];
                 if (itmp == null) {
                     jToken["Codes"]?.Replace(new JArray(""));
                 } else if(itmp is JArray) {
