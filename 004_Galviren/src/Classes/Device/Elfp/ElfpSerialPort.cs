@@ -187,9 +187,8 @@ namespace Galviren.Classes.Device.Elfp
                         c = (ushort)(c << 1);
                     }
                 }
-                // The checksum bytes are appended after stuffing, so a checksum byte equal to 0xAA
-                // goes out single. The reader in ReceiveFrameRS232 still reads one extra byte
-                // after it.
+                // The checksum bytes are appended after stuffing, and GetFrame doubles a checksum
+                // byte equal to 0xAA, as the reader in ReceiveFrameRS232 expects.
                 return new List<byte>() { (byte)(crc % 256), (byte)(crc / 256) };
 
             }
@@ -242,7 +241,14 @@ namespace Galviren.Classes.Device.Elfp
                 {
                     frame.Insert(0, (byte)(STB ?? 0xAA));
 
-                    frame.AddRange(FCS);
+                    foreach (byte fcsByte in FCS)
+                    {
+                        frame.Add(fcsByte);
+                        if (fcsByte == 0xAA)
+                        {
+                            frame.Add(0xAA);
+                        }
+                    }
                 }
                 return frame;
             }
@@ -1018,7 +1024,18 @@ namespace Galviren.Classes.Device.Elfp
                     // The length byte counts itself, so count - 1 data bytes follow.
                     int count = data[data.Count - 1];
 
-                    List<int> x = SerialPort.ReadBytes(count - 1);
+                    List<int> x = new List<int>();
+                    int unstuffedCount = 0;
+                    while (unstuffedCount < count - 1)
+                    {
+                        int rb = SerialPort.ReadByte();
+                        x.Add(rb);
+                        if (rb == 170)
+                        {
+                            x.Add(SerialPort.ReadByte());
+                        }
+                        unstuffedCount++;
+                    }
                     result.DATA = x.Select(item => (byte)item).ToList();
                     data.AddRange(x);
                     if (result.DATA.Contains(0xAA))
@@ -1033,6 +1050,7 @@ namespace Galviren.Classes.Device.Elfp
                                 i++;
                             }
                         }
+                        result.DATA = newData;
                     }
                 }
 
@@ -1199,9 +1217,9 @@ namespace Galviren.Classes.Device.Elfp
                 if (this.TcpClient.Client.Poll(0, System.Net.Sockets.SelectMode.SelectWrite) && !this.TcpClient.Client.Poll(0, System.Net.Sockets.SelectMode.SelectError))
                 {
                     byte[] buff = new byte[1];
-                    // A peek that returns 0 bytes on a writable socket means the peer closed the
+                    // A socket that is readable but peeks 0 bytes means the peer closed the
                     // connection.
-                    if (this.TcpClient.Client.Receive(buff, SocketFlags.Peek) == 0)
+                    if (this.TcpClient.Client.Poll(0, System.Net.Sockets.SelectMode.SelectRead) && this.TcpClient.Client.Receive(buff, SocketFlags.Peek) == 0)
                     {
                         return false;
                     }
