@@ -440,9 +440,18 @@ namespace Galviren.Classes.Device.FT5000
             // After an ACK with a nonzero count, countByte is replaced by the two-byte big-endian
             // length the device sends; e.g. bytes 0x01,0x2C give 1*256+44 = 300 bytes.
             byte[] bytes_recived  = new byte[countByte];
-            // A single Read may return fewer bytes than requested; the array still has countByte
-            // entries and the rest stay zero.
-            int    bytes_recieved = Stream.Read(bytes_recived, 0, countByte);
+            // Reading repeats until countByte bytes arrive, or with cropEXT until 0x03 (EXT) is
+            // received; a closed connection ends the read with an exception.
+            int    bytes_recieved = 0;
+            while (bytes_recieved < countByte)
+            {
+              int n = Stream.Read(bytes_recived, bytes_recieved, countByte - bytes_recieved);
+              if (n <= 0)
+                throw new System.IO.EndOfStreamException();
+              bytes_recieved += n;
+              if (cropEXT && Array.IndexOf(bytes_recived, EXT, bytes_recieved - n, n) >= 0)
+                break;
+            }
 
             if (cropEXT)
             {
