@@ -429,7 +429,7 @@ namespace Galviren.Devices.FT5000
 
                             if ((ik.UID != null) || (ik.OKP != null))
                             {
-                                if (ik.UID == null)
+                                if (string.IsNullOrEmpty(ik.UID))
                                 {
                                     y.EventType = TraceEventType.Warning;
                                     y.Message = Resources.EKasa_DocumentNotSent;
@@ -2026,6 +2026,7 @@ namespace Galviren.Devices.FT5000
                     if (value == "NONE")
                     {
                         okp = "";
+                        return;
                     }
                     okp = value;
                 }
