@@ -403,9 +403,9 @@ namespace Galviren.Classes.Device.PayTermEcr
                             do
                             {
 
-                                // Takes only what is already buffered. The loop also ends as soon
-                                // as the buffer is empty.
-                                List<int> d = SerialPort.ReadBytes(SerialPort.BytesToRead);
+                                // Takes what is already buffered, or waits for one byte when the
+                                // buffer is empty. The loop ends once ETX has arrived.
+                                List<int> d = SerialPort.BytesToRead > 0 ? SerialPort.ReadBytes(SerialPort.BytesToRead) : new List<int> { SerialPort.ReadByte() };
                                 if (d.Count > 0)
                                 {
                                     b.AddRange(d.Select(x => (byte)x));
@@ -426,7 +426,7 @@ namespace Galviren.Classes.Device.PayTermEcr
                                     }
                                 }
 
-                            } while (SerialPort.BytesToRead > 0);
+                            } while (true);
                             // ----.{parA, parB, parC, parD}.{CRC}
 
                             if (crc > 0)
@@ -588,9 +588,9 @@ namespace Galviren.Classes.Device.PayTermEcr
         }
 
         /// <summary>
-        /// Connected flags, a write-ready poll without error, then a one-byte peek with a 1500 ms
-        /// timeout. Peek leaves the byte in the buffer for the next read. Zero bytes means the peer
-        /// closed. If nothing arrives in time, the peek throws instead of returning.
+        /// Connected flags, a write-ready poll without error, then a one-byte peek only when the
+        /// socket is readable. Peek leaves the byte in the buffer for the next read. Zero bytes
+        /// means the peer closed. If nothing is waiting, the link counts as open.
         /// </summary>
         public bool IsOpenTCP
         {
@@ -632,7 +632,7 @@ namespace Galviren.Classes.Device.PayTermEcr
                     TcpClient.ReceiveTimeout = 1500;
 
                     byte[] buff = new byte[1];
-                    if (TcpClient.Client.Receive(buff, SocketFlags.Peek) == 0)
+                    if (TcpClient.Client.Poll(0, SelectMode.SelectRead) && TcpClient.Client.Receive(buff, SocketFlags.Peek) == 0)
                     {
                         TcpClient.ReceiveTimeout = ReceiveTimeout;
                         return false;
