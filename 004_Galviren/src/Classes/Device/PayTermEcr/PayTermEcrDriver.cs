@@ -82,9 +82,9 @@ namespace Galviren.Classes.Device.PayTermEcr
                     // The first field (the result code) also passes through this loop; its first
                     // digit just falls to the default case.
                     var dataType = dataPiece.FirstOrDefault();
-                    // Substring(1) throws on an empty piece, so two FS bytes in a row would end
-                    // the payment with an exception that is not a MessageException.
-                    var v = dataPiece.Substring(1);
+                    // An empty piece, such as from two FS bytes in a row, gives an empty value
+                    // and is skipped.
+                    var v = dataPiece.Length > 0 ? dataPiece.Substring(1) : "";
                     if (string.IsNullOrEmpty(v)) continue;
                     switch (dataType)
                     {
@@ -229,9 +229,8 @@ namespace Galviren.Classes.Device.PayTermEcr
             {
                 Comm.SendPacket("P", FS, "v", type);
                 String data = Comm.ReceiveData(1000);
-                // Defaults to continue, so a chunk with no N field... only stops when N is present
-                // and not 'Y'; a terminal that never sends N keeps this loop running.
-                isConfirmNext = true;
+                // Defaults to stop, so only an N field with 'Y' asks for the next chunk.
+                isConfirmNext = false;
 
                 var dataArr = data.Split(new Char[] { (Char)28 });
                 if (dataArr.Length > 0)
