@@ -161,7 +161,7 @@ namespace Galviren.Classes
                     if (ConfigIsNull == false)
                     {
                         var configDevicesFn = new List<string>();
-                        configDevicesFn.AddRange(Config?.ConfigDevices?.Where(x => x.Active)?.Select(x => x.DeviceType.ToString()));
+                        configDevicesFn.AddRange(Config?.ConfigDevices?.Where(x => x.Active)?.Select(x => x.DeviceType.ToString()) ?? Enumerable.Empty<string>());
 
                         if (configDevicesFn.Count > 0)
                         {
@@ -622,8 +622,9 @@ namespace Galviren.Classes
 
                         outputDevice = new OutputDevice(configDevice);
                         outputDevice.DeviceState.ChangeState += DeviceState_ChangeState;
-                        // The config is appended to the in-memory Config.ConfigDevices list.
-                        Config.ConfigDevices.Add(configDevice);
+                        // When addToConfig is set, the config is appended to the in-memory Config.ConfigDevices list.
+                        if (addToConfig)
+                            Config.ConfigDevices.Add(configDevice);
                         OutputDevicesRaw.Add(outputDevice);
                         outputDevice.CreateDevice();
                         GalvirenEvents.OnInitializeDevice(null, new GalvirenGlobalEvents.InitializeDeviceArgs() { Config = outputDevice.ConfigDevice, Device = outputDevice });
