@@ -197,6 +197,8 @@ namespace Galviren.Classes.ProcessingData {
                 if (!deviceBill.NonFiscal && ((GlobalGalviren.Config.OpenDrawerBeforeSale && !GlobalGalviren.Embedded) ||
                                               (GlobalGalviren.Config.Embedded.OpenDrawerBeforeSale && GlobalGalviren.Embedded)))
                     this.OpenDrawerWithPrinter();
+                if (!this.PortOpen)
+                    this.PortOpen = true;
 
                 GlobalGalviren.ServerManager.LogAction(Resources.BillPrintingStarted);
 
@@ -250,14 +252,15 @@ namespace Galviren.Classes.ProcessingData {
                     // embedded or main setting as for the drawer.
                     if (!deviceBill.NonFiscal && ((GlobalGalviren.Config.PrintCopyLastBillAuto && !GlobalGalviren.Embedded) ||
                                                   (GlobalGalviren.Config.Embedded.PrintCopyLastBillAuto && GlobalGalviren.Embedded)))
-                        this.CopyLastBill(false);
+                        try { this.CopyLastBill(false); }
+                        catch (Exception er) { HandleException(er, false); }
 
                     GlobalGalviren.ShowProgress((int)ProgressState.BillDone);
                 }
             }
             catch (Exception ex) {
                 HandleException(ex, false);
-                if (deviceBill.RerutnAnswer)
+                if (deviceBill != null && deviceBill.RerutnAnswer)
                     deviceBill.ReturnedAnswerCollection.Add(new odpoved(Command.Sale, Resources.BillPrintingFailed + ". " + ex.Message));
             }
             finally {
@@ -271,7 +274,7 @@ namespace Galviren.Classes.ProcessingData {
         public void ExecuteCommands(Bill bill, bool isFromBillSale, bool isBeforeSale, ListeningServerType sourceServerType) {
             var collection = new AnswerCollection();
             foreach (var cmd in bill.Commands) {
-                if (cmd.Equals(null)) continue;
+                if (cmd == null) continue;
                 // A command runs when the call does not come from a bill sale, or when its
                 // BeforeSale flag matches the current phase. SendBill calls this twice: first with
                 // isBeforeSale true for pre-sale commands, then with false after a successful
@@ -459,7 +462,7 @@ namespace Galviren.Classes.ProcessingData {
                 // extension text in the full path.
                 var sw = new StreamWriter(cmd.commandFile.FullName.Replace(cmd.commandFile.Extension, ".xstt"), false, System.Text.Encoding.GetEncoding(1250));
                 var text = doc.ToString(SaveOptions.DisableFormatting);
-                var xml = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n";
+                var xml = "<?xml version=\"1.0\" encoding=\"windows-1250\"?>\n";
                 // The XML declaration is prepended only when the text has none. XElement.ToString
                 // never emits one, so it is always added here.
                 if (text.IndexOf("<?xml") < 0)
