@@ -45,9 +45,10 @@ namespace Galviren
             set
             {
                 xml = value;
-                // Clearing the bill makes the next Bill read parse this new text instead of
-                // returning a bill built from the old one.
+                // Clearing the bill and the JSON makes the next Bill read parse this new text
+                // instead of returning a bill built from the old one.
                 bill = null;
+                jsondata = null;
             }
         }
 
@@ -143,9 +144,9 @@ namespace Galviren
             set
             {
                 bill = value;
-                // Only the XML is cleared here, so JSON text set earlier stays and JSONData keeps
-                // returning it for the new bill.
+                // Both texts are cleared here, so XML and JSONData are rebuilt from the new bill.
                 xml = null;
+                jsondata = null;
             }
         }
 
