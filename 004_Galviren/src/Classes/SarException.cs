@@ -174,9 +174,9 @@ namespace Galviren.Classes
                             }
                             catch (Exception e) { }
                             logText.Add(string.Format("Data {0} of Exception object: \n", name));
-                            // Each CustomData entry is logged in full, and its own CustomData is
-                            // expanded in turn.
-                            logText.AddRange(SarException.ObjToStr(ko, itemNo, false, true));
+                            // Each CustomData entry is logged in full, without expanding its own
+                            // CustomData again.
+                            logText.AddRange(SarException.ObjToStr(ko, itemNo, false, false));
                         }
                     }
                 }
