@@ -237,8 +237,8 @@ namespace Galviren
     }
 
     /// <summary>
-    /// Format "cmd;text;total;currency". The length check allows 3 parts, but ls[3] needs 4, so 3
-    /// parts ends in the catch.
+    /// Format "cmd;text;total;currency". With 3 parts the currency falls back to the primary
+    /// currency symbol.
     /// </summary>
     public void ReadDisplayTotal(string command)
     {
@@ -253,7 +253,7 @@ namespace Galviren
 
         DisplayTotal e = new DisplayTotal();
         e.Text = ls[1] ?? "";
-        e.CurrencySymbol = GlobalGalviren.ConvertType(ls[3], typeof(string), GlobalGalviren.PrimaryCurrencySymbol).ToString();
+        e.CurrencySymbol = (ls.Length > 3 ? GlobalGalviren.ConvertType(ls[3], typeof(string), GlobalGalviren.PrimaryCurrencySymbol) : GlobalGalviren.PrimaryCurrencySymbol).ToString();
         e.Total = (decimal)GlobalGalviren.ConvertType(ls[2], typeof(decimal), 0);
         // The € check below runs after the assignment. It still changes the stored object, because
         // e is the same instance.
@@ -270,8 +270,8 @@ namespace Galviren
     }
 
     /// <summary>
-    /// Format "cmd;code;name;qty;unit;unitPrice;itemPrice;currency". The check allows 7 parts, but
-    /// ls[7] needs 8.
+    /// Format "cmd;code;name;qty;unit;unitPrice;itemPrice;currency". With 7 parts the currency
+    /// falls back to the primary currency symbol.
     /// </summary>
     public void ReadDisplaySaleItem(string command)
     {
@@ -291,7 +291,7 @@ namespace Galviren
         e.Unit = ls[4] ?? "";
         e.UnitPrice = (decimal)GlobalGalviren.ConvertType(ls[5], typeof(decimal), 0);
         e.ItemPrice = (decimal)GlobalGalviren.ConvertType(ls[6], typeof(decimal), 0);
-        e.CurrencySymbol = GlobalGalviren.ConvertType(ls[7], typeof(string), GlobalGalviren.PrimaryCurrencySymbol).ToString();
+        e.CurrencySymbol = (ls.Length > 7 ? GlobalGalviren.ConvertType(ls[7], typeof(string), GlobalGalviren.PrimaryCurrencySymbol) : GlobalGalviren.PrimaryCurrencySymbol).ToString();
         DisplayData.DisplaySaleItem = e;
 
         // take bad decision - primary currency is euro
