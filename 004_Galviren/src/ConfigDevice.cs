@@ -150,7 +150,7 @@ namespace Galviren
             // Writes the live config, which first forces the lazy build above; with no config an
             // empty string token is written in its place.
             get => ConfigDeviceInternal?.Serialize() ?? ((JToken)"");
-            set => this.configDeviceInternalSerialized = value;
+            set { this.configDevice = null; this.configDeviceInternalSerialized = value; }
         }
 
         public void LoadConfigDeviceInternal(DeviceType deviceType, string configStr)
