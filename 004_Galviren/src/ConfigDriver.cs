@@ -436,10 +436,10 @@ namespace Galviren
                     // Codes was forced to an array of objects whose "string" child holds one value
                     // or an array. This flattens it to a plain string array. Missing codes become
                     // [""], which matches the default device.
-                    JToken codes = device["Codes"][0]["string"];
+                    JToken codes = ((device["Codes"] as JArray)?.FirstOrDefault() as JObject)?["string"];
                     if (codes == null)
                     {
-                        device["Codes"]?.Replace(new JArray(""));
+                        device["Codes"] = new JArray("");
                     }
                     else if (codes is JArray)
                     {
