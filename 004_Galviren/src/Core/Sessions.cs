@@ -98,8 +98,8 @@ namespace Galviren.Core
         class SarCoreSessionProvider : ISessionsProvider
         { 
             /// <summary>
-            /// A plain dictionary with no lock of its own, so concurrent starts and removals on
-            /// this store are not coordinated.
+            /// A plain dictionary with no lock of its own; every access locks on it so concurrent
+            /// starts and removals on this store are coordinated.
             /// </summary>
             IDictionary<String, Session> sessions = new Dictionary<string, Session>();
 
@@ -107,7 +107,10 @@ namespace Galviren.Core
             {
                 // A null identifier is looked up as the empty key, which StartSession never adds,
                 // so it finds nothing.
-                return sessions.TryGetValue(sessionId ?? "", null);
+                lock (sessions)
+                {
+                    return sessions.TryGetValue(sessionId ?? "", null);
+                }
             }
 
             public Session StartSession(String sessionId)
@@ -115,12 +118,18 @@ namespace Galviren.Core
                 if (String.IsNullOrWhiteSpace(sessionId))
                     throw new Exception("Session ID cannot be empty.");
 
-                return sessions.TryGetOrAdd(sessionId, () => new Session(sessionId));
+                lock (sessions)
+                {
+                    return sessions.TryGetOrAdd(sessionId, () => new Session(sessionId));
+                }
             }
 
             public void RemoveSession(string sessionId)
             {
-                sessions.Remove(sessionId);
+                lock (sessions)
+                {
+                    sessions.Remove(sessionId);
+                }
             }
 
             public string GetSessionId()
