@@ -16,11 +16,11 @@ namespace Galviren;
        
         // A missing key yields the factory result, or default(T) when no factory is given; the
         // dictionary is not changed.
-        if (!dic.ContainsKey(key))
+        if (!dic.TryGetValue(key, out var value))
         {
             return defaultValue == null? default(T):defaultValue();
         }
-        return dic[key];
+        return value;
     }
 
 
@@ -64,9 +64,9 @@ namespace Galviren;
     {
         lock (dic)
         {
-            // Removing from the dictionary while the lazy Where query still enumerates it can
-            // throw on some dictionary types, because the query reads the live collection.
-            IEnumerableExtensions.Iter(dic.Where(predicte), k => dic.Remove(k.Key));
+            // The matching entries are copied to a list first, so removing them does not disturb
+            // an enumeration of the live collection.
+            IEnumerableExtensions.Iter(dic.Where(predicte).ToList(), k => dic.Remove(k.Key));
         }
     }
     #endregion
