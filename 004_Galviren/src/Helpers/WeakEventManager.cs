@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace Galviren.Helpers
 {
@@ -8,6 +9,11 @@ namespace Galviren.Helpers
         private readonly List<WeakReference<EventHandler<TEventArgs>>> _handlers =
                            new List<WeakReference<EventHandler<TEventArgs>>>();
 
+        // Keeps each delegate alive for as long as its target object lives
+        private readonly ConditionalWeakTable<object, List<EventHandler<TEventArgs>>> _keepAlive =
+                           new ConditionalWeakTable<object, List<EventHandler<TEventArgs>>>();
+        private readonly List<EventHandler<TEventArgs>> _staticHandlers = new List<EventHandler<TEventArgs>>();
+
         public void AddHandler(EventHandler<TEventArgs> handler)
         {
             if (handler == null) throw new ArgumentNullException(nameof(handler));
@@ -15,6 +21,8 @@ namespace Galviren.Helpers
             lock (_handlers)
             {
                 _handlers.Add(new WeakReference<EventHandler<TEventArgs>>(handler));
+                if (handler.Target != null) _keepAlive.GetOrCreateValue(handler.Target).Add(handler);
+                else _staticHandlers.Add(handler);
             }
         }
 
@@ -25,6 +33,8 @@ namespace Galviren.Helpers
             lock (_handlers)
             {
                 _handlers.RemoveAll(wr => !wr.TryGetTarget(out var target) || target == handler);
+                if (handler.Target == null) _staticHandlers.RemoveAll(h => h == handler);
+                else if (_keepAlive.TryGetValue(handler.Target, out var kept)) kept.RemoveAll(h => h == handler);
             }
         }
 
