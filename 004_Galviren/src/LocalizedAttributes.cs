@@ -157,6 +157,19 @@ namespace Galviren
         }
 
         /// <summary>
+        /// Supplies the category text to the base class, so reads through a base reference see it too.
+        /// </summary>
+        protected override string GetLocalizedString(string value)
+        {
+            if (_resourceType == null)
+            {
+                return base.GetLocalizedString(value);
+            }
+
+            return _prefix + Country.GetStringOrEmpty(_resourceName, _resourceType);
+        }
+
+        /// <summary>
         ///  Returns the category
         /// </summary>
         public string Category
