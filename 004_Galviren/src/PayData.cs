@@ -72,7 +72,7 @@ namespace Galviren
         public DateTime dat_vykonane;
         [JsonProperty("odpoved")]
         public PayResult odpoved = PayResult.DeclineLocal;
-        [JsonProperty("")]
+        [JsonProperty("podpis_kontrola")]
         public bool? podpis_kontrola;
         [JsonProperty("karta_cislo")]
         public string karta_cislo;
