@@ -286,9 +286,9 @@ namespace Galviren.ProcessingData
         {
             if (state == null)
                 return;
-            if (deviceState.EventType == state.EventType)
+            if (DeviceState.EventType == state.EventType)
                 return;
-            deviceState.SetState(state.EventText, state.EventType, state.DeviceConnected, state.DeviceReadyToSale);
+            DeviceState.SetState(state.EventText, state.EventType, state.DeviceConnected, state.DeviceReadyToSale);
         }
 
         /// <summary>
@@ -380,7 +380,16 @@ namespace Galviren.ProcessingData
                     // option. Its answer is discarded.
                     if (!deviceBill.NonFiscal)
                         if ((GlobalGalviren.Config.PrintCopyLastBillAuto && !GlobalGalviren.Embedded) || (GlobalGalviren.Config.Embedded.PrintCopyLastBillAuto && GlobalGalviren.Embedded))
-                            CopyLastBill(false);
+                        {
+                            try
+                            {
+                                CopyLastBill(false);
+                            }
+                            catch (Exception copyEx)
+                            {
+                                HandleException(copyEx, false);
+                            }
+                        }
 
                     GlobalGalviren.ShowProgress(98, GetDeviceFirstCode(), ConfigDevice.DeviceType);
 
@@ -703,7 +712,7 @@ namespace Galviren.ProcessingData
                     System.IO.StreamWriter fileSttClient = new System.IO.StreamWriter(cmd.commandFile.FullName.Replace(cmd.commandFile.Extension, ".xstt"), false, System.Text.Encoding.GetEncoding(1250));
 
                     var xstt = dsStav.ToString(SaveOptions.DisableFormatting);
-                    var xmlStart = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n";
+                    var xmlStart = "<?xml version=\"1.0\" encoding=\"windows-1250\"?>\n";
 
                     // XElement.ToString never emits a declaration, so one is always prepended
                     // here.
