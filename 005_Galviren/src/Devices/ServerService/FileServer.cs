@@ -29,6 +29,8 @@ namespace Galviren.Devices.ServerService
 
         private object scaningFolderLock = new object();
 
+        private object watcherRaiseLock = new object();
+
         public FileServer()
         {
             this.ServerState.Server = this;
@@ -153,10 +155,14 @@ namespace Galviren.Devices.ServerService
         public void WatcherReise()
         {
             // Reentrancy guard: a handler that fires while the loop is running only increments
-            // WatcherChangesCount, and the running loop picks the extra count up. The flag is a
-            // plain bool, so two watcher threads can both pass this check at the same moment;
+            // WatcherChangesCount, and the running loop picks the extra count up. The flag is
+            // checked and set under a lock, so only one watcher thread runs the loop;
             // CheckWorkingFolder's lock still serializes the scans themselves.
-            if (fileWatcherIsRaised) return;
+            lock (watcherRaiseLock)
+            {
+                if (fileWatcherIsRaised) return;
+                fileWatcherIsRaised = true;
+            }
 
             try
             {
@@ -314,14 +320,14 @@ namespace Galviren.Devices.ServerService
                         // with a prefix before it yields the wrong digits.
                         string stringNumber = fi.Name.Substring(7);
                         int index = stringNumber.IndexOf("]");
-                        // If no "]" follows, index is -1 and Substring throws
-                        // ArgumentOutOfRangeException, which the FormatException catch does not
-                        // handle; the exception reaches CheckWorkingFolder's handler.
+                        // If no "]" follows, the file is skipped.
+                        if (index < 0)
+                            continue;
                         stringNumber = stringNumber.Substring(0, index);
                         try
                         {
-                            // A number too large for int raises OverflowException, which is also
-                            // not caught here. Example: "blocek[12].xout" gives 12.
+                            // A number too large for int raises OverflowException, and the file
+                            // is skipped. Example: "blocek[12].xout" gives 12.
                             int newMaxBillNumber = int.Parse(stringNumber);
                             // Despite the name, this keeps the last matching file in enumeration
                             // order, not the highest number; any non-negative number replaces the
@@ -333,6 +339,7 @@ namespace Galviren.Devices.ServerService
                             }
                         }
                         catch (FormatException) { }
+                        catch (OverflowException) { }
                     }
                 }
             }
@@ -361,6 +368,7 @@ namespace Galviren.Devices.ServerService
                 // ReadFile throws IOException once the retries are used up; the catch below then
                 // writes an error answer because rerutnAnswer is still its default true.
                 bill = ReadFile(fileFullName);
+                ReadBillCommand(ref bill, fileFullName);
 
                 if (bill.BillItems.Count > 0)
                     GlobalGalviren.ServerManager.LogBill(bill.OriginalXml);
@@ -594,6 +602,7 @@ namespace Galviren.Devices.ServerService
             Bill billCommand = Bill.BillFromFile(fiBill.FullName);
             if (billCommand != null)
                 bill.Commands.AddRange(billCommand.Commands.ToList());
+            fiBill.Delete();
         }
 
         public string BillExtension
