@@ -363,6 +363,7 @@ namespace Galviren.Classes.Device.ServerService {
             string data = packet.Serialize();
             data = Compress(data);     
             AutoResetEvent ars = new AutoResetEvent(false);
+            Exception sendError = null;
             try
             {
 
@@ -371,9 +372,17 @@ namespace Galviren.Classes.Device.ServerService {
                 }
 
                 srcSession = ClientSessionManagement.ClientIdentThread;
-                clientProxy.BeginOnSendPacket(data, delegate (IAsyncResult ar) {
+                IMessagingHub proxy = clientProxy;
+                proxy.BeginOnSendPacket(data, delegate (IAsyncResult ar) {
                     if(!string.IsNullOrWhiteSpace(srcSession)) {
                         ClientSessionManagement.SetCurrentSessionId(srcSession);
+                    }
+                    try {
+                        proxy.EndOnSendPacket(ar);
+                    } catch (Exception ex) {
+                        sendError = ex;
+                        ars.Set();
+                        return;
                     }
                     ConnectionState = ConnectionStateType.Connected;
                     ars.Set();
@@ -390,6 +399,10 @@ namespace Galviren.Classes.Device.ServerService {
                 throw new PacketNotSentException();
             }
             ars.WaitOne(receiveTimeout);
+            if (sendError != null) {
+                controlConnectionArs.Set();
+                throw new PacketNotSentException(sendError.Message, sendError);
+            }
         }
 
 
