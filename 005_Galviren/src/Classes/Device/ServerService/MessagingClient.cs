@@ -250,7 +250,7 @@ namespace Galviren.Classes.Device.ServerService
                             // A known final server state, such as a lock or an inactive client,
                             // ends the wait early. The thrown error is then chosen from
                             // POSServerState after the task finishes.
-                            if (MessagingHub.POSServerState != ClientState.NoServerData && MessagingHub.POSServerState != ClientState.RegistrationPending)
+                            if (MessagingHub.POSServerState == ClientState.RejectContract || MessagingHub.POSServerState == ClientState.CreditLock || MessagingHub.POSServerState == ClientState.Inactive || MessagingHub.POSServerState == ClientState.NoContract)
                             {
                                 // With the MSSWaitingLogs debug option off, break skips the log
                                 // line. Both paths leave the loop with Answered still false.
