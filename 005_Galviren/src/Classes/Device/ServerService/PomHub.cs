@@ -426,6 +426,11 @@ namespace Galviren.Classes.Device.ServerService
         /// </summary>
         public bool ReconnectAllClients(int milisecondToReconnect = 10000)
         {
+            string clientKey = GetAuthorizationKeyFromHeader();
+            if (string.IsNullOrEmpty(clientKey) || (clientKey != appDomain && GetOutputDevice(clientKey) == null))
+            {
+                return false;
+            }
             if (GlobalGalviren.AspNetBackgroundApp)
             {
                 // Find the output device
