@@ -116,7 +116,7 @@ namespace Galviren.Classes.Device.ServerService
                 Int32 retval = WTSEnumerateSessions(server, 0, 1, ref ppSessionInfo, ref count);
                 Int32 dataSize = Marshal.SizeOf(typeof(WTS_SESSION_INFO));
 
-                Int32 current = (Int32)ppSessionInfo;
+                Int64 current = ppSessionInfo.ToInt64();
 
                 if (retval != 0)
                 {
@@ -207,7 +207,7 @@ namespace Galviren.Classes.Device.ServerService
                 AddressFamily addFamily = (AddressFamily)clAddress.AddressFamily;
                 if (addFamily == AddressFamily.InterNetworkV6)
                 {
-                    string addr = string.Join(":", clAddress.Address.Skip(2).Take(16).Select(x => string.Format("{0:x}", (int)x)).ToArray()).ToLower();
+                    string addr = new System.Net.IPAddress(clAddress.Address.Skip(2).Take(16).ToArray()).ToString().ToLower();
                     return new ClientAddress() { AddressFamily = addFamily, Address = addr };
                 }
                 else if (addFamily == AddressFamily.InterNetwork)
