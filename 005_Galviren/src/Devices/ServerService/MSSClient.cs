@@ -511,12 +511,23 @@ namespace Galviren.Devices.ServerService
 				}
 
 				string srcSession = ClientSessionManagement.ClientIdentThread;
+				IMessagingHub proxy = clientProxy;
 
-				clientProxy.BeginOnSendPacket(
+				proxy.BeginOnSendPacket(
 					packetData, ar =>
 						{
 							if (!String.IsNullOrWhiteSpace(srcSession)){
 								ClientSessionManagement.SetCurrentSessionId(srcSession);
+							}
+							try
+							{
+								proxy.EndOnSendPacket(ar);
+							}
+							catch (Exception endEx)
+							{
+								GlobalGalviren.HandleException(endEx, false, endEx.Message, TraceEventType.Error, null, null, DeviceCode);
+								ars.Set();
+								return;
 							}
 							ConnectionState = ConnectionStateType.Connected;
 							ars.Set();
