@@ -262,7 +262,10 @@ namespace Galviren.Devices.ServerService
                 task.Task = new Task(() =>
                 {
                     task.LastUpdateJobState = DateTime.Now.AddMilliseconds(WaitingTimeoutForAnswer);
-                    task.State = JobState.Waiting;
+                    lock (task)
+                    {
+                        if (task.State == JobState.Created) task.State = JobState.Waiting;
+                    }
                     // The wait ends at the deadline, on cancellation, or once the state leaves
                     // Waiting. Status events push LastUpdateJobState forward, so a job that keeps
                     // reporting progress can wait longer than one timeout in total.
@@ -413,9 +416,12 @@ namespace Galviren.Devices.ServerService
                 return; 
             }
 
-            task.Answer = job;
-            task.AnswerPacket = packet;
-            task.State = JobState.Completed;
+            lock (task)
+            {
+                task.Answer = job;
+                task.AnswerPacket = packet;
+                task.State = JobState.Completed;
+            }
             task.Ars.Set();
         }
 
