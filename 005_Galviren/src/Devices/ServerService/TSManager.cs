@@ -123,6 +123,7 @@ namespace Galviren.Devices.ServerService
                             WTS_CLIENT_ADDRESS adr;
                             adr = new WTS_CLIENT_ADDRESS();
                             adr = (WTS_CLIENT_ADDRESS)Marshal.PtrToStructure(ppBuffer, adr.GetType());
+                            WTSFreeMemory(ppBuffer);
                             AddressFamily AdressFamily = (AddressFamily)adr.AddressFamily;
 
                             //ipv6
@@ -159,7 +160,9 @@ namespace Galviren.Devices.ServerService
 
             if (found)
             {
-                return Marshal.PtrToStringAnsi(UserName, (Int32)bytes_returned).Replace("\0", "").Trim();
+                string name = Marshal.PtrToStringAnsi(UserName, (Int32)bytes_returned).Replace("\0", "").Trim();
+                WTSFreeMemory(UserName);
+                return name;
             }
 
             return "";
@@ -174,7 +177,9 @@ namespace Galviren.Devices.ServerService
 
             if (found)
             {
-                return Convert.ToInt32(Marshal.PtrToStructure(SessionId, typeof(UInt32)));
+                int id = Convert.ToInt32(Marshal.PtrToStructure(SessionId, typeof(UInt32)));
+                WTSFreeMemory(SessionId);
+                return id;
             }
             return null;
         }
@@ -200,11 +205,12 @@ namespace Galviren.Devices.ServerService
                 WTS_CLIENT_ADDRESS adr;
                 adr = new WTS_CLIENT_ADDRESS();
                 adr = (WTS_CLIENT_ADDRESS)Marshal.PtrToStructure(ttt, adr.GetType());
+                WTSFreeMemory(ttt);
                 AddressFamily AdressFamily = (AddressFamily)adr.AddressFamily;
                 //ipv6
                 if (AdressFamily == AddressFamily.InterNetworkV6)
                 {
-                    return new ClientAddress { AddressFamily = AdressFamily, Address = String.Join(":", adr.Address.Skip(2).Take(16).Select(x => { return String.Format("{0:x}", (int)x); }).ToArray()).ToLower() };
+                    return new ClientAddress { AddressFamily = AdressFamily, Address = String.Join(":", Enumerable.Range(0, 8).Select(i => { return String.Format("{0:x}", (adr.Address[2 + 2 * i] << 8) | adr.Address[3 + 2 * i]); }).ToArray()).ToLower() };
                 }
                 //ipv4
                 else if (AdressFamily == AddressFamily.InterNetwork)
