@@ -136,7 +136,7 @@ namespace Galviren.Devices.ServerService
                                 GlobalGalviren.HandleMessage(TraceEventType.Information, string.Format("Nepodarilo sa zistiť adresu TS klienta."), false);
                             }
                         }
-                        else if (clientAddr.Address == config.ServerIP.ToLower())
+                        else if (!string.IsNullOrEmpty(config.ServerIP) && clientAddr.Address == config.ServerIP.ToLower())
                         {
                             if (GlobalGalviren.IsDebugMode)
                             {
