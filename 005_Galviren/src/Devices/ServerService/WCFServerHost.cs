@@ -131,7 +131,12 @@ namespace Galviren.Devices.ServerService
 			}
 			else
 			{
-				if (POSService.State != CommunicationState.Opened && POSService.State != CommunicationState.Opening)
+				if (POSService.State == CommunicationState.Faulted || POSService.State == CommunicationState.Closed)
+				{
+					POSService.Abort();
+					POSService = new WCFServerHost(posServerUrl, true);
+				}
+				else if (POSService.State != CommunicationState.Opened && POSService.State != CommunicationState.Opening)
 				{
 					POSService.Open();
 				}
