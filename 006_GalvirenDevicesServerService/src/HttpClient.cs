@@ -163,7 +163,7 @@ namespace Galviren.Devices.ServerService
                 if (waitForAnswer)
                 {
                     // Answers stay null when the server returns no job body.
-                    answers = job.ServerAnswer;
+                    answers = job?.ServerAnswer;
                 }
             }
             catch (TimeoutException ex)
