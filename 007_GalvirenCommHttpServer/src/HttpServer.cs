@@ -63,9 +63,9 @@ namespace Galviren.Comm.HttpServer
             {
                 if (e.IsLocalNetwork)
                 {
-                    if (_lanServer == null)
+                    if (_lanServer == null && GlobalGalviren.Config.PublishHttpInMDns)
                     {
-                        StartLanServer();
+                        _ = StartLanServer().ContinueWith(t => GlobalGalviren.HandleException(t.Exception!, false, "HttpServer (LAN) error"), TaskContinuationOptions.OnlyOnFaulted);
                     }
                 }
                 else
