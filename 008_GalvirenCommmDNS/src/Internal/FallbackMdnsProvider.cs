@@ -13,6 +13,8 @@ namespace Galviren.Comm.mDNS.Internal
         private readonly IMdnsProvider primaryProvider;
         private readonly Func<IMdnsProvider> fallbackProviderFactory;
         private bool hasFallenBack = false;
+        private EventHandler<ServerServiceProfile> serviceDiscoveredHandlers;
+        private EventHandler<ServerServiceProfile> serviceTurnedOffHandlers;
         
         /// <summary>
         /// This reports the active implementation's name, which changes after the fallback switch.
@@ -23,16 +25,16 @@ namespace Galviren.Comm.mDNS.Internal
         // Event forwarding
         public event EventHandler<ServerServiceProfile> ServiceDiscovered
         {
-            // Handlers are attached to whichever provider is active at subscribe time. When
-            // currentProvider is null, adding or removing a handler does nothing.
-            add { if (currentProvider != null) currentProvider.ServiceDiscovered += value; }
-            remove { if (currentProvider != null) currentProvider.ServiceDiscovered -= value; }
+            // Handlers are attached to the active provider and kept here so they move to the
+            // fallback on the switch. When currentProvider is null, only the kept list changes.
+            add { serviceDiscoveredHandlers += value; if (currentProvider != null) currentProvider.ServiceDiscovered += value; }
+            remove { serviceDiscoveredHandlers -= value; if (currentProvider != null) currentProvider.ServiceDiscovered -= value; }
         }
         
         public event EventHandler<ServerServiceProfile> ServiceTurnedOff
         {
-            add { if (currentProvider != null) currentProvider.ServiceTurnedOff += value; }
-            remove { if (currentProvider != null) currentProvider.ServiceTurnedOff -= value; }
+            add { serviceTurnedOffHandlers += value; if (currentProvider != null) currentProvider.ServiceTurnedOff += value; }
+            remove { serviceTurnedOffHandlers -= value; if (currentProvider != null) currentProvider.ServiceTurnedOff -= value; }
         }
         
         public FallbackMdnsProvider(IMdnsProvider primary, Func<IMdnsProvider> fallbackFactory)
@@ -159,6 +161,8 @@ namespace Galviren.Comm.mDNS.Internal
                             // The factory is called only on the first failure, so no backup
                             // instance exists until one is needed.
                             currentProvider = fallbackProviderFactory();
+                            if (serviceDiscoveredHandlers != null) currentProvider.ServiceDiscovered += serviceDiscoveredHandlers;
+                            if (serviceTurnedOffHandlers != null) currentProvider.ServiceTurnedOff += serviceTurnedOffHandlers;
                             hasFallenBack = true;
                             MdnsLogger.LogAlways($"[mDNS] Použitý fallback provider: {currentProvider.ProviderName}");
                             
