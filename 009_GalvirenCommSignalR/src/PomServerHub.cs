@@ -711,10 +711,12 @@ namespace Galviren.Comm.SignalR
     /// <param name="commandName">null = CommandName sa nastavi podla commandKey</param>
     public void SendGalvirenJob(GalvirenJob job, string commandKey, string commandName = null)
     {
-      // An existing CommandName is never overwritten. commandName itself is only checked for null
-      // and never assigned.
+      // Without commandName an existing CommandName is kept and a missing one is set from
+      // commandKey. A given commandName is always applied.
       if ((commandName == null) && (job.CommandName == null))
         job.CommandName = commandKey;
+      else if (commandName != null)
+        job.CommandName = commandName;
 
       Packet packet = NewPacket();
       packet.CommandText = commandKey;
