@@ -59,4 +59,12 @@ internal class LocalizedCategoryAttribute : CategoryAttribute
             return _resourceType == null ? LocalResourceManager.GetStringOrEmpty(_resourceName, _prefix) : LocalResourceManager.GetStringOrEmpty(_resourceName, _prefix, _resourceType);
         }
     }
+
+    /// <summary>
+    /// 获取本地化的类别名称
+    /// </summary>
+    protected override string GetLocalizedString(string value)
+    {
+        return Category;
+    }
 }
