@@ -34,9 +34,14 @@ internal class LocalizedCategoryAttribute : CategoryAttribute
     _prefix = prefix;
   }
 
+  protected override string GetLocalizedString(string value)
+  {
+    return Category;
+  }
+
   /// <summary>
-  /// This hides the base Category with new, so code that reads the property through
-  /// CategoryAttribute gets the base value, not this localized one.
+  /// This hides the base Category with new; code that reads the property through
+  /// CategoryAttribute gets the same localized value via GetLocalizedString.
   /// </summary>
   public new string Category
   {
