@@ -618,7 +618,7 @@ namespace Galviren.Devices.Efox
 				Connect();
 				// The VAT table is read once, ids 1..NumVatRates, and is then kept for the
 				// lifetime of the driver.
-				int num = (int)LowGetProperty(PropertyConst.NumVatRates, typeof(int), 7);
+				int num = NumVatRates;
 				List<VatEntry> list = new List<VatEntry>();
 				for (int i = 1; i <= num; i++)
 				{
