@@ -179,10 +179,15 @@ namespace Galviren.Devices.Efox
         // cached property, so set it to null to recompute after the fields change.
         if (!forFCSCounting)
         {
-          // The checksum bytes are appended without escaping. The receiver reads one extra byte
+          // The checksum bytes are appended with escaping. The receiver reads one extra byte
           // after any checksum byte that equals 0xAA.
           buffer.Insert(0, (byte)(STB ?? (int)0xAA));
-          buffer.AddRange(FCS);
+          foreach (byte b in FCS)
+          {
+            buffer.Add(b);
+            if (b == 0xAA)
+              buffer.Add(b);
+          }
         }
 
         return buffer;
@@ -757,15 +762,22 @@ namespace Galviren.Devices.Efox
 
           // count includes the length byte itself, so count - 1 data bytes follow. A count of 0 or
           // 1 is not guarded here.
-          var ptBuffer = SerialPort.ReadBytes(count - 1);
+          var ptBuffer = new List<int>();
+          for (int k = 0; k < count - 1; k++)
+          {
+            int b = SerialPort.ReadByte();
+            ptBuffer.Add(b);
+            if (b == 0xAA)
+              ptBuffer.Add(SerialPort.ReadByte());
+          }
           frame.DATA = ptBuffer.Select(x => (byte)x).ToList();
           receivedBuffer.AddRange(ptBuffer);
 
           //kontrola escape sekvencie v data.
           if (frame.DATA.Contains(0xAA))
           {
-            // Doubled 0xAA bytes are collapsed to one. The count-1 bytes read above include the
-            // escape copies, because the length is taken before escaping on the sending side.
+            // Doubled 0xAA bytes are collapsed to one. The bytes read above include the escape
+            // copies, because the length is taken before escaping on the sending side.
             var dataNoEsq = new List<byte>();
             for (int i = 0; i < frame.DATA.Count; i++)
             {

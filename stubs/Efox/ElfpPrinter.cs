@@ -379,7 +379,7 @@ namespace Galviren.Stubs.Efox
 
         /// <summary>
         /// Serves the same lines over the RS232 link on the master end of the pty: frames AA DST SRC CTRL [LEN DATA] CRC,
-        /// 0xAA doubled in the header and data, CRC-16 (0x1021, init 0) low byte first. This device is address linkedNo
+        /// 0xAA doubled in the header, data and CRC, CRC-16 (0x1021, init 0) low byte first. This device is address linkedNo
         /// and answers to 1. corruptReplies: the first n I frames it sends are damaged on the line (their CRC no longer fits).
         /// </summary>
         public IDisposable AttachSerial(PtyPair pty, int linkedNo = 2, int corruptReplies = 0)
@@ -428,7 +428,8 @@ namespace Galviren.Stubs.Efox
                         int len = escaped();
                         while (data.Count < len - 1) data.Add((byte)escaped());
                     }
-                    var fcs = new[] { (byte)next(), (byte)next() };
+                    Func<int> unescaped = () => { var x = next(); if (x == 0xAA) next(); return x; };
+                    var fcs = new[] { (byte)unescaped(), (byte)unescaped() };
                     if (dst != linkedNo || !Crc(raw).SequenceEqual(fcs)) { FramesRejected++; continue; }
                     if (ctrl == 0x93 || ctrl == 0x53) // SNRM, DISC: UA, link reset
                     {
@@ -473,8 +474,7 @@ namespace Galviren.Stubs.Efox
 
         static List<byte> Escape(IEnumerable<byte> bytes) => bytes.SelectMany(b => b == 0xAA ? new byte[] { 0xAA, 0xAA } : new[] { b }).ToList();
 
-        /// <summary>A frame to the PC (address 1) as its reader takes it: LEN on the wire counts the escaped data,
-        /// the CRC is over the frame with LEN counting the data.</summary>
+        /// <summary>A frame to the PC (address 1): LEN counts the data before escaping, the CRC is over the escaped frame.</summary>
         static byte[] Frame(int ctrl, List<byte> data)
         {
             var head = new List<byte> { 1, 2, (byte)ctrl };
@@ -483,9 +483,8 @@ namespace Galviren.Stubs.Efox
             wire.AddRange(Escape(head));
             if (data != null)
             {
-                var body = Escape(data);
-                wire.Add((byte)(body.Count + 1));
-                wire.AddRange(body);
+                wire.AddRange(Escape(new[] { (byte)(data.Count + 1) }));
+                wire.AddRange(Escape(data));
             }
             wire.AddRange(Escape(Crc(crcInput)));
             return wire.ToArray();
