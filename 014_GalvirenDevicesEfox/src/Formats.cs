@@ -45,10 +45,11 @@ namespace Galviren.Devices.Efox
         public bool ControlNewValue(object newValue)
         {
             BillItemFormats newFormats = (BillItemFormats)newValue;
-            // Clearing first means passing this same list as newValue leaves it empty, since
-            // AddRange then copies nothing.
+            // The entries are copied before clearing, so passing this same list as newValue keeps
+            // its contents.
+            List<BillItemFormat> items = new List<BillItemFormat>(newFormats);
             Clear();
-            AddRange(newFormats);
+            AddRange(items);
             return true;
         }
 
