@@ -2033,10 +2033,9 @@ namespace Galviren.Devices.Euro
             try
             {
                 ProgressStart();
-                // The driver path reads VAT rates but does not assign its result to dphCollection,
-                // so DPHs changes only on the EuroCash path.
+                // Both paths store the VAT rates they read in dphCollection.
                 if (isDriver)
-                    Driver.ReadDPH();
+                    dphCollection = Driver.ReadDPH();
                 else
                     dphCollection = clsCash.ReadDPH();
             }
