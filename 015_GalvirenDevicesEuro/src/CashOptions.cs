@@ -515,6 +515,7 @@ namespace Galviren.Devices.Euro
                     case CashShortType.EuroF50MiniE:
                     case CashShortType.EuroF150FlexyE:
                     case CashShortType.EuroF50CashE:
+                    case CashShortType.EuroF80BE:
                         return 39;
                     default:
 						throw new MessageException("Pre pokladňu " + GetCashName() + " nie je čítanie PLU podporovené.");
@@ -563,6 +564,7 @@ namespace Galviren.Devices.Euro
                     case CashShortType.EuroF50MiniE:
                     case CashShortType.EuroF150FlexyE:
                     case CashShortType.EuroF50CashE:
+                    case CashShortType.EuroF80BE:
                         return 32;
                     default:
 						throw new MessageException("Pre pokladňu " + GetCashName() + " nie je čítanie správy PLU podporovené.");
@@ -612,6 +614,7 @@ namespace Galviren.Devices.Euro
                     case CashShortType.EuroF50MiniE:
                     case CashShortType.EuroF150FlexyE:
                     case CashShortType.EuroF50CashE:
+                    case CashShortType.EuroF80BE:
                         return 29;
                     default:
 						throw new MessageException("Pre pokladňu " + GetCashName() + " nie je čítanie správy PLU podporovené.");
@@ -660,6 +663,7 @@ namespace Galviren.Devices.Euro
                     case CashShortType.EuroF50MiniE:
                     case CashShortType.EuroF150FlexyE:
                     case CashShortType.EuroF50CashE:
+                    case CashShortType.EuroF80BE:
                         return 28;
                     default:
 						throw new MessageException("Pre pokladňu " + GetCashName() + " nie je čítanie predaných PLU s nenulovou hodnotou podporovené.");
