@@ -122,8 +122,8 @@ namespace Galviren.Devices.Euro
         }
 
         /// <summary>
-        /// Hides CategoryAttribute.Category with new instead of overriding, so code reading it
-        /// through the base type gets the base value, not this lookup.
+        /// Hides CategoryAttribute.Category with new; code reading it through the base type gets
+        /// the same lookup through GetLocalizedString.
         /// </summary>
         public new string Category
         {
@@ -142,6 +142,11 @@ namespace Galviren.Devices.Euro
                     (_resourceName, _prefix, _resourceType);
                 }
             }
+        }
+
+        protected override string GetLocalizedString(string value)
+        {
+            return this.Category;
         }
     }
 }
