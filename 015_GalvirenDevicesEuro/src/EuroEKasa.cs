@@ -505,8 +505,8 @@ namespace Galviren.Devices.Euro
             // VAT table, and an unknown index gives a rate of 0.
             plu.DPH = LowGetVatTable(false).Where(x => x.VatId == data.GetValueInt("PLU_TAXRATE", 0)).Select(x => x.VatVal).FirstOrDefault() ?? 0;
 
-            // The device numbers departments from 1, while PLU.Flag.DPT is zero-based. LowSetPLU
-            // writes Flag.DPT back without adding 1.
+            // The device numbers departments from 1, while PLU.Flag.DPT is zero-based. The flag
+            // stores it one-based again, so LowSetPLU writes Flag.DPT back as read.
             plu.Flag.DPT = data.GetValueInt("PLU_DPT", 0).Value - 1;
             plu.Flag.UnitItem = data.GetValueInt("PLU_UNIT", 0).Value;
             plu.Flag.JoinPLU = data.GetValueInt("PLU_LINK", 0).Value;
@@ -2323,7 +2323,9 @@ namespace Galviren.Devices.Euro
                     GlobalGalviren.HandleException(ex, false, Galviren.Properties.Resources.EuroCashError13);
                 }
 
-                if (no > 0)
+                // eKasa's GETFISCALINFO has no report number (the document state, then the
+                // receipt number), so there the drawer report follows without one.
+                if (no > 0 || this.eKasa)
                 {
                     LowMakeReport(ReportType.DRAWER_Z, "DAILY");
                 }
