@@ -55,10 +55,9 @@ namespace Galviren.Devices.Euro
 		/// </summary>
 		public bool PrintQuantityByReport
 		{
-			// On this model the report-quantity bit is in byte 0, unlike the other models, which
-			// use byte 1.
-			get { return GetBit(0, 2); }
-			set { SetBit(0, 2, value); }
+			// The report-quantity bit is in byte 1, next to the other item bits.
+			get { return GetBit(1, 2); }
+			set { SetBit(1, 2, value); }
 		}
 
 		/// <summary>
@@ -100,8 +99,7 @@ namespace Galviren.Devices.Euro
 		/// </summary>
 		public int DPT
 		{
-			// DPT uses the whole of byte 0, so PrintQuantityByReport (bit 2 of byte 0) is
-			// overwritten whenever DPT is set.
+			// DPT uses the whole of byte 0.
 			get { return GetInt(0, 0, 8); }
 			set 
 			{
