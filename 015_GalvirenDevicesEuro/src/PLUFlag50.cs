@@ -23,8 +23,9 @@ namespace Galviren.Devices.Euro
         /// </summary>
 		public PLUFlag50Mini()
 		{
-			// Same default bytes as the 200+ flags.
-			Data = new List<int>(new int[]{ 0, 152, 24, 0, 0 });
+			// The 200+ flags' default bytes without bit 7 of byte 1 (their tax bit), which here
+			// carries the unit index's top bit.
+			Data = new List<int>(new int[]{ 0, 24, 24, 0, 0 });
 		}
 
         /// <summary>
@@ -88,14 +89,13 @@ namespace Galviren.Devices.Euro
 		/// </summary>
 		public int UnitItem 
 		{
-			get { return GetInt(1, 4, 3); }
+			// Bits 4-7 of byte 1; bit 7 is free here (the tax index is not kept in Data), so 8 fits.
+			get { return GetInt(1, 4, 4); }
 			set 
 			{
-                // Accepts 1-8, but the field is three bits wide, so 8 overflows into bit 7 of byte
-                // 1.
                 if (value < 1 || value > 8)
 					throw new MessageException("Index predajnej jednotky mimo rozsah.");
-				SetInt(1, 4, 3, value); 
+				SetInt(1, 4, 4, value); 
 			}
 		}
 
@@ -220,8 +220,8 @@ namespace Galviren.Devices.Euro
         /// </summary>
         public PLUFlag50Cash()
         {
-            // Same default bytes as the Mini and 200+ flags.
-            Data = new List<int>(new int[] { 0, 152, 24, 0, 0 });
+            // Same default bytes as the Mini flags.
+            Data = new List<int>(new int[] { 0, 24, 24, 0, 0 });
         }
 
         /// <summary>
@@ -285,14 +285,13 @@ namespace Galviren.Devices.Euro
         /// </summary>
         public int UnitItem
         {
-            get { return GetInt(1, 4, 3); }
+            // Bits 4-7 of byte 1, as on the Mini flags, so 8 fits.
+            get { return GetInt(1, 4, 4); }
             set
             {
-                // Three-bit field; value 8 spills into bit 7 of byte 1, the tax bit on other
-                // models.
                 if (value < 1 || value > 8)
                     throw new MessageException("Index predajnej jednotky mimo rozsah.");
-                SetInt(1, 4, 3, value);
+                SetInt(1, 4, 4, value);
             }
         }
 
