@@ -180,8 +180,9 @@ namespace Galviren.Devices.Euro
 			public bool IsValidCheckSum()
 			{
 				// Compares the stored checksum with the sum of the data as it is now, so changing
-				// Data after construction can make a valid packet invalid.
-				if(checkSum == GetCheckSum(data))
+				// Data after construction can make a valid packet invalid. Only the low 16 bits
+				// travel, so only those are compared.
+				if((checkSum & 0xFFFF) == (GetCheckSum(data) & 0xFFFF))
 					return true;
 				return false;
 			}
@@ -769,8 +770,9 @@ namespace Galviren.Devices.Euro
 				// vytvorim packet
 				Packet packet = new Packet((PacketType)intb1, block, checkSum, cashType, Commnad.OnLine);
 
-				// kontrola checkSum
-				packet.IsValidCheckSum();
+				// kontrola checkSum (Ack and Eoc are checked by IsAckPacket/IsEocPacket)
+				if(packet.Type == PacketType.DataBlock && !packet.IsValidCheckSum())
+					throw new MessageException("Pokladňa neodpovedala správne. Zistila sa chyba kontrolnej sumy CheckSum.");
 
 				// Optional pause after every answer, taken from the configuration, before the
 				// caller sends the next packet.
