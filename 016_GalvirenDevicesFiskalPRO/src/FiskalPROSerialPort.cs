@@ -380,8 +380,8 @@ namespace Galviren.Devices.FiskalPRO
                         { ErrorCode = 900 };
                     }
 
-                    // ESC replies have no length prefix, so one read of up to 1024 bytes is taken
-                    // as the whole line.
+                    // ESC replies have no length prefix, so reads continue until a line feed
+                    // arrives or 1024 bytes have been taken as the whole line.
                     int len = 1024;
 
                     if (len < 1 || len > 65536)
@@ -390,7 +390,15 @@ namespace Galviren.Devices.FiskalPRO
                         { ErrorCode = 901 };
                     }
                     byte[] recData = new byte[len];
-                    var x = Stream.Read(recData, 0, len);
+                    int x = 0;
+                    do
+                    {
+                        int readNow = Stream.Read(recData, x, len - x);
+                        if (readNow <= 0)
+                            break;
+                        x += readNow;
+                    }
+                    while (x < len && recData[x - 1] != (byte)'\n');
                     recData = recData.Take(x).ToArray();
 
                     if (GlobalGalviren.IsDebugMode)
