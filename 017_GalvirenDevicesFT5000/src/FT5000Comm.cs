@@ -432,7 +432,16 @@ namespace Galviren.Devices.FT5000
                         }
 
                         var buffer = new Byte[countByte];
-                        var data = Stream.Read(buffer, 0, countByte);
+                        var data = 0;
+                        while (data < countByte)
+                        {
+                            var read = Stream.Read(buffer, data, countByte - data);
+                            if (read <= 0)
+                                break;
+                            data += read;
+                            if (cropEXT && Array.IndexOf(buffer, EXT, data - read, read) >= 0)
+                                break;
+                        }
 
                         if (cropEXT)
                         {
