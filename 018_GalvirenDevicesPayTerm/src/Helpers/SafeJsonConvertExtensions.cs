@@ -12,9 +12,11 @@ public static class SafeJsonConvertExtensions
 
     public static object? ToObjectCollectionSafe(this JToken jToken, Type objectType, JsonSerializer jsonSerializer)
     {
-        // Any type implementing IEnumerable counts as a collection, so a string target also counts
+        // Any type implementing IEnumerable, other than string or a dictionary, counts as a collection,
         // and a lone value gets wrapped in an array for it.
-        var isCollection = typeof(System.Collections.IEnumerable).IsAssignableFrom(objectType);
+        var isCollection = typeof(System.Collections.IEnumerable).IsAssignableFrom(objectType)
+            && objectType != typeof(string)
+            && !typeof(System.Collections.IDictionary).IsAssignableFrom(objectType);
 
         if (jToken is JArray jArray)
         {
