@@ -324,7 +324,7 @@ namespace Galviren.Devices.PayTerm.Nexo
             /// Any failure in the base converter yields default(T) instead of an exception. This
             /// covers an unknown name, a wrong token type or an out-of-range number. default(T) is
             /// the enum member with value 0, not the member named in the enum's [DefaultValue]
-            /// attribute. For Result that is Success; for ErrorCondition it is Unknow.
+            /// attribute. Result is the exception and falls back to Failure; for ErrorCondition it is Unknow.
             /// </summary>
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
@@ -336,6 +336,8 @@ namespace Galviren.Devices.PayTerm.Nexo
                 {
                     // Returns a value of T, not of objectType. The converter must therefore be
                     // attached only to properties whose type is T itself.
+                    if (typeof(T) == typeof(Result))
+                        return Result.Failure;
                     return default(T);
                 }
             }
@@ -997,8 +999,8 @@ namespace Galviren.Devices.PayTerm.Nexo
 
         /// <summary>
         /// The numeric values follow the wire codes, Success being 0 and not the first member. The
-        /// [DefaultValue] attribute names Failure, but the tolerant converter falls back to value
-        /// 0.
+        /// [DefaultValue] attribute names Failure, and the tolerant converter also falls back to
+        /// Failure.
         /// </summary>
         [DefaultValue(Failure)]
         public enum Result
