@@ -136,7 +136,7 @@ namespace Galviren.Devices.PayTerm
                 foreach (String row in rows)
                 {
                     Char tag = row.FirstOrDefault();
-                    String value = row.Substring(1);
+                    String value = row.Length > 1 ? row.Substring(1) : "";
 
                     if (String.IsNullOrEmpty(value))
                         continue;
@@ -317,7 +317,7 @@ namespace Galviren.Devices.PayTerm
         /// <summary>
         /// The text is requested in pages with "P" FS "v" plus the type. Page text in 'p' fields is
         /// concatenated, and paging continues while the terminal's N field starts with 'Y'. A reply
-        /// without an N field keeps the loop asking.
+        /// without an N field ends the loop.
         /// </summary>
         private String LowGetPrintText(Char type)
         {
@@ -331,7 +331,7 @@ namespace Galviren.Devices.PayTerm
 
                 String data = this.Comm.ReceiveData(1000);
 
-                more = true;
+                more = false;
 
                 String[] rows = data.Split((char)0x1c);
 
@@ -715,7 +715,7 @@ namespace Galviren.Devices.PayTerm
             foreach (String row in rows)
             {
                 Char tag = row.FirstOrDefault();
-                String value = row.Substring(1);
+                String value = row.Length > 1 ? row.Substring(1) : "";
 
                 if (String.IsNullOrEmpty(value))
                     continue;
