@@ -540,6 +540,8 @@ namespace Galviren.Devices.PayTerm {
                         LowFillPayDataFromPacket(payTran, payData);
                         ShowProgressMethod(90);
                         OnLogDevice(PayResources.PayTermPaymentExecuted + " " + payData.ToString(), TraceEventType.Information);
+                    } else {
+                        throw new MessageException(PayResources.PayTermEcrUnknowStateTryRetry, TraceEventType.Error);
                     }
                     OnLogDevice(" " + payData.ToString(), TraceEventType.Information);
                 }
@@ -760,7 +762,7 @@ namespace Galviren.Devices.PayTerm {
             do {
                 Comm.SendData(packet.ToSend());
                 if (nowaitAck) {
-                    break;
+                    return;
                 }
                 int backCode = Comm.ReadByte();
                 switch (backCode) {
@@ -781,6 +783,7 @@ namespace Galviren.Devices.PayTerm {
                 System.Threading.Thread.Sleep(1000);
                 sendCnt++;
             } while (sendCnt <= 2);
+            throw new MessageException(PayResources.PayTermEcrDeviceBusyState);
         }
 
         private PacketTB5 LowGetResultTask(decimal amount, string taskID) {
