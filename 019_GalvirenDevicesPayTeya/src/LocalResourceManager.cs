@@ -182,5 +182,10 @@ namespace Galviren.Devices.PayTeya
                     return LocalResourceManager.GetStringOrEmpty(_resourceName, _prefix, _resourceType);
             }
         }
+
+        protected override string GetLocalizedString(string value)
+        {
+            return Category;
+        }
     }
 }
