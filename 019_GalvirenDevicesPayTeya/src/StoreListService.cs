@@ -26,7 +26,7 @@ namespace Galviren.Devices.PayTeya
         private static void AddActionToList()
         {
             // A null or empty list gets only a "none" entry, which offers the read action.
-            if ((list?.Count ?? 0) == 0)
+            if (!(list?.Any(e => e.Id != "none") ?? false))
             {
                 // From here on list is never null, so GetAll never returns null.
                 list ??= [];
