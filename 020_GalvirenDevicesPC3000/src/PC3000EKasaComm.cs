@@ -187,7 +187,7 @@ namespace Galviren.Devices.PC3000
         /// <returns>The Raw Response</returns>
         DataResponse<T> GetRequestWithAuth<T>(RestRequest request, int timeout = 15000, IAuthenticator authenticator = null) where T : new()
         {
-            // Retries until a success status is returned. A failing call is tried again every 200
+            // Retries until the service returns an HTTP response. A failing call is tried again every 200
             // ms. The third failure asks for the local service to be started, and the sixth
             // throws. Each attempt is bounded by its own timeout, and the whole loop by timeout +
             // 1000 ms. Example: timeout 15000 gives a 16000 ms overall cancellation.
@@ -228,7 +228,7 @@ namespace Galviren.Devices.PC3000
                     // This blocks the calling thread on the async call. Cancellation of the token
                     // surfaces as an exception, which goes to the catch below.
                     RestResponse communicationResponse = client.ExecuteAsync(request, token).GetAwaiter().GetResult();
-                    connected = communicationResponse.IsSuccessStatusCode;
+                    connected = communicationResponse.IsSuccessStatusCode || communicationResponse.ResponseStatus == ResponseStatus.Completed;
                     if (connected)
                     {
                         ProcessResponse(ret, communicationResponse, _logRequest);
@@ -258,6 +258,10 @@ namespace Galviren.Devices.PC3000
                         throw new MessageException(PC3000Resources.PC3000_NoServiceAvailableDesc, true) { ErrorCode = 500 };
                     }
                 } while ((!connected) && (!token.IsCancellationRequested) && (!_cts.IsCancellationRequested));
+                if (!connected)
+                {
+                    throw new MessageException(PC3000Resources.PC3000_NoServiceAvailableDesc, true) { ErrorCode = 500 };
+                }
             }
             catch (Exception ex)
             {
