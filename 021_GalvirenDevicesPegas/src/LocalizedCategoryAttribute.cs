@@ -53,5 +53,10 @@ namespace Galviren.Devices.Pegas
                 return LocalResourceManager.GetStringOrEmpty(_resourceName, _prefix, _resourceType);
             }
         }
+
+        protected override string GetLocalizedString(string value)
+        {
+            return Category;
+        }
     }
 }
