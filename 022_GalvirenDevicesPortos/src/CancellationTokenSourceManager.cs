@@ -64,7 +64,7 @@ namespace Galviren.Devices.Portos
 
                     foreach (var cts in _cancellationSources)
                     {
-                        cts?.Cancel();
+                        try { cts?.Cancel(); } catch (ObjectDisposedException) { }
                         cts?.Dispose();
                     }
 
