@@ -49,5 +49,10 @@ namespace Galviren.Devices.Portos
                 }
             }
         }
+
+        protected override string GetLocalizedString(string value)
+        {
+            return Category;
+        }
     }
 }
