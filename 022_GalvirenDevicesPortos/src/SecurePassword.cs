@@ -14,7 +14,7 @@ namespace Galviren.Devices.Portos
             if (string.IsNullOrEmpty(strData))
                 return null;
 
-            return Convert.ToBase64String(Encrypt(Encoding.UTF8.GetBytes(strData)));
+            return Convert.ToBase64String(Encrypt(Encoding.UTF8.GetBytes(strData), passwordDeriveBytes));
         }
 
         public static string Decrypt(string strData, PasswordDeriveBytes passwordDeriveBytes = null)
@@ -22,7 +22,7 @@ namespace Galviren.Devices.Portos
             if (string.IsNullOrEmpty(strData))
                 return null;
 
-            return Encoding.UTF8.GetString(Decrypt(Convert.FromBase64String(strData)));
+            return Encoding.UTF8.GetString(Decrypt(Convert.FromBase64String(strData), passwordDeriveBytes));
         }
 
         public static byte[] Encrypt(byte[] strData, PasswordDeriveBytes passwordDeriveBytes = null)
