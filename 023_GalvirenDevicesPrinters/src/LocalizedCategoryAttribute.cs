@@ -39,6 +39,11 @@ namespace Galviren.Devices.Printers
             _prefix = prefix;
         }
 
+        protected override string GetLocalizedString(string value)
+        {
+            return Category;
+        }
+
         public new string Category
         {
             get
