@@ -161,7 +161,8 @@ namespace Galviren.Devices.Scanner
 
 		/// <summary>
 		/// This property is declared without override, so it hides the base Category rather than
-		/// replacing it. Code reading the attribute as a CategoryAttribute gets the base value.
+		/// replacing it. Code reading the attribute as a CategoryAttribute gets the same text through
+		/// GetLocalizedString.
 		/// </summary>
 		public string Category
 		{
@@ -173,6 +174,11 @@ namespace Galviren.Devices.Scanner
 				}
 				return LocalResourceManager.GetStringOrEmpty(_resourceName, _prefix, _resourceType);
 			}
+		}
+
+		protected override string GetLocalizedString(string value)
+		{
+			return Category;
 		}
 
 		public LocalizedCategoryAttribute(string resourceName)
