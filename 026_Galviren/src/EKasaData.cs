@@ -82,7 +82,7 @@ namespace Galviren
 				ToolsLocal.AttributeValue(e, "x-uid") ?? ToolsLocal.ElementValue(e, "x-uid"),
 				ToolsLocal.AttributeValue(e, "x-okp") ?? ToolsLocal.ElementValue(e, "x-okp"),
 				ToolsLocal.AttributeValue(e, "cisloParagon"),
-				ToolsLocal.AttributeValueDate(e, "datumParagon") ?? DateTime.MinValue,
+				ToolsLocal.AttributeValueDate(e, "datumParagon"),
 				ToolsLocal.AttributeValue(e, "email"),
 				"",
 				0);
