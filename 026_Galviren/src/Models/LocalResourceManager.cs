@@ -225,9 +225,11 @@ namespace Galviren.Models
 			_prefix = prefix;
 		}
 
+		protected override string GetLocalizedString(string value) => Category;
+
 		/// <summary>
-		/// Hides the base Category with new, so code that reads through CategoryAttribute gets the
-		/// base value, not this lookup.
+		/// Hides the base Category with new; code that reads through CategoryAttribute gets the
+		/// same lookup through GetLocalizedString.
 		/// </summary>
 		public new string Category
 		{
