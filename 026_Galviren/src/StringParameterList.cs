@@ -186,9 +186,9 @@ namespace Galviren
             {
                 if (!string.IsNullOrEmpty(o))
                 {
-                    // Entries with no '=' or more than one are dropped, so values containing '='
-                    // or the separator cannot round-trip.
-                    string[] q = o.Split('=');
+                    // Entries with no '=' are dropped; the value is everything after the first '=',
+                    // so values containing the separator cannot round-trip.
+                    string[] q = o.Split(new char[] { '=' }, 2);
                     if (q.Length == 2)
                     {
                         l.Add(q[0], q[1], false);
@@ -207,8 +207,8 @@ namespace Galviren
             string value = "";
             if (o != null)
             {
-                // Serialised object is Base64-encoded so its text cannot contain the separator or
-                // '='; null is stored as an empty value.
+                // Serialised object is Base64-encoded so its text cannot contain the separator; its
+                // '=' padding is kept by GetList. Null is stored as an empty value.
                 value = Convert.ToBase64String(Encoding.UTF8.GetBytes(Serialization.SerializeToStr(o, type)));
             }
 
