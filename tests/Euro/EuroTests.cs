@@ -158,6 +158,7 @@ namespace Galviren.Tests.Euro
             Assert.False(answer.IsError, answer.Message);
             Assert.Equal(1, ekasa.LastReportNo);
             Assert.Equal(0, ekasa.DayTotal);
+            Assert.Contains("DRAWER_Z", ekasa.Journal);
         }
 
         [Fact]
