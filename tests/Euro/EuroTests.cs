@@ -235,6 +235,17 @@ namespace Galviren.Tests.Euro
                 var ex = Assert.Throws<AggregateException>(() => call.Wait(10000));
                 Assert.Contains("regnum", ex.InnerException.Message);
 
+                // A data block whose checksum does not add up is refused, not acknowledged and used.
+                call = System.Threading.Tasks.Task.Run(() => driver.GetLastBillNo());
+                pty.Read(7, 3000);
+                pty.Write(new byte[] { 0xFE, 3, 1, 0, 0, 0, 0 });
+                pty.Read(12, 3000);
+                pty.Write(new byte[] { 0xFE, 3, 1, 0, 0, 0, 0 });
+                pty.Read(7, 3000);
+                pty.Write(new byte[] { 0xFE, 2, 3, 0, 1, 2, 3, 0, 0 });
+                ex = Assert.Throws<AggregateException>(() => call.Wait(10000));
+                Assert.Contains("CheckSum", ex.InnerException.Message);
+
                 // System flag: last bill number in bytes 4-5, saving mode split over bytes 12 and 13, clock as text.
                 var flag = new SystemFlag(driver.EuroComm) { LastBillNo = 1234, SafeMode = 3 };
                 Assert.Equal(new[] { 0xD2, 0x04 }, flag.Data.Skip(4).Take(2));
