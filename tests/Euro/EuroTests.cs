@@ -221,6 +221,29 @@ namespace Galviren.Tests.Euro
         }
 
         [Fact]
+        public void EKasa_PLU_read_and_written_back_through_Cash_keeps_unit_8_and_its_department()
+        {
+            Environment.SetEnvironmentVariable("GALVIREN_COM65", ekasa.SlavePath);
+            ekasa.Tables["PLU"] = new Dictionary<int, Dictionary<string, string>>
+            {
+                [3] = new Dictionary<string, string> { ["PLU_NAME"] = "Syr", ["PLU_PRICE"] = "1.50", ["PLU_TAXRATE"] = "1", ["PLU_DPT"] = "4", ["PLU_UNIT"] = "8",
+                    ["PLU_STOCK"] = "10", ["PLU_QUANTITY"] = "0", ["PLU_AMOUNT"] = "0" }
+            };
+            var cash = new Cash();
+            cash.Initialize((int)CashType.EuroF150FlexyE, 65, 115200, 1);
+            cash.ClearPLUs();
+            PLU plu = cash.CreatePLU();
+            plu.PluNumber = 3;
+            cash.AddPLU(plu);
+
+            cash.ReadPLUs(false);
+            cash.SendPLUs();
+
+            Assert.Equal("8", ekasa.Tables["PLU"][3]["PLU_UNIT"]);
+            Assert.Equal("4", ekasa.Tables["PLU"][3]["PLU_DPT"]);
+        }
+
+        [Fact]
         public void Packet_checksum_and_flag_codecs()
         {
             // Regnum frame: FE, type 0, length 1, the cash number, the sum of the data; an Ack whose checksum
