@@ -221,6 +221,14 @@ namespace Galviren.Tests.Printers
             Assert.Equal("Žluťoučký", System.Text.Encoding.GetEncoding(852).GetString(file).Trim());
         }
 
+        [Fact]
+        public void Config_grid_shows_the_localized_category()
+        {
+            // The settings grid reads the category through TypeDescriptor, i.e. through CategoryAttribute.
+            var property = System.ComponentModel.TypeDescriptor.GetProperties(PrinterConfig())[nameof(CashPrinterConfig.CommType)];
+            Assert.Equal("1. " + Texts.GetString("CashPrinter_BasicCategory"), property.Category);
+        }
+
         static bool Contains(List<byte> bytes, byte[] part) =>
             Enumerable.Range(0, bytes.Count - part.Length + 1).Any(i => bytes.Skip(i).Take(part.Length).SequenceEqual(part));
 
