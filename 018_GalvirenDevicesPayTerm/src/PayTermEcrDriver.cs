@@ -340,7 +340,7 @@ namespace Galviren.Devices.PayTerm
                     foreach (String row in rows)
                     {
                         Char tag = row.FirstOrDefault();
-                        String value = row.Substring(1);
+                        String value = row.Length > 1 ? row.Substring(1) : "";
 
                         if (String.IsNullOrEmpty(value))
                             continue;
