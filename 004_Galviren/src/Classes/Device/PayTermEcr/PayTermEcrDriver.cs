@@ -238,7 +238,7 @@ namespace Galviren.Classes.Device.PayTermEcr
                     foreach (var dataPiece in dataArr)
                     {
                         var dataType = dataPiece.FirstOrDefault();
-                        var value = dataPiece.Substring(1);
+                        var value = dataPiece.Length > 0 ? dataPiece.Substring(1) : "";
                         if (string.IsNullOrEmpty(value)) continue;
 
                         switch (dataType)
