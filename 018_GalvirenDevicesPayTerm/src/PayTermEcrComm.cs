@@ -404,9 +404,9 @@ namespace Galviren.Devices.PayTerm
                         List<byte> add = new System.Collections.Generic.List<byte>();
                         do
                         {
-                            // Reads only what is already buffered. The loop ends when the port has
-                            // nothing left, even if ETX has not arrived.
-                            List<int> bytes = SerialPort.ReadBytes(SerialPort.BytesToRead);
+                            // Reads what is already buffered, or waits for one byte when the
+                            // buffer is empty. The loop ends once ETX has arrived.
+                            List<int> bytes = SerialPort.BytesToRead > 0 ? SerialPort.ReadBytes(SerialPort.BytesToRead) : new List<int> { SerialPort.ReadByte() };
                             if (bytes.Count > 0)
                             {
                                 add.AddRange(bytes.Select(x => (byte)x));
@@ -420,7 +420,7 @@ namespace Galviren.Devices.PayTerm
                                     break;
                                 }
                             }
-                        } while (SerialPort.BytesToRead > 0);
+                        } while (true);
                         
                         if (crcCheck > 0 && crcCheck != GetCRC(add.ToArray(), add.Count))
                             throw new CommunicationException(PayResources.PayTermEcrWrongCrc, TraceEventType.Error){ErrorCode = 902};
