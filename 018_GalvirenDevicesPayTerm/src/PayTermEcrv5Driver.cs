@@ -1059,6 +1059,8 @@ namespace Galviren.Devices.PayTerm {
 
             if (finalPacket != null) {
                 FillReportFromPacket(result, finalPacket);
+            } else {
+                throw new MessageException(PayResources.PayTermEcrUnknowStateTryRetry, TraceEventType.Error);
             }
             return result;
         }
