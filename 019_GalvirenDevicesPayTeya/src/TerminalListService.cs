@@ -31,11 +31,9 @@ namespace Galviren.Devices.PayTeya
         {
             // An empty or missing list gets a "none" entry prompting the operator to read the
             // list. A filled list gets a "clear" entry instead. Each entry is added only once.
-            if((list?.Count ?? 0) == 0)
+            if(!(list?.Any(e => e.TerminalId != "none") ?? false))
             {
                 list ??= new List<TeyaRetrieveTerminalResponse.Terminal>();
-                // A list holding only "none" counts as non-empty on later calls, so "clear" is
-                // then appended next to it.
                 if(list?.Where(e => e.TerminalId == "none").FirstOrDefault() == null)
                 {
                     list.Add(new TeyaRetrieveTerminalResponse.Terminal() { TerminalName = PayTeyaResources.PayTeyaTerminalListRead, TerminalId = "none" });
