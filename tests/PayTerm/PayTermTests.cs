@@ -211,5 +211,16 @@ namespace Galviren.Tests.PayTerm
             Assert.False(answer.IsError, answer.Message);
             Assert.Equal(PayResult.Approved, answer.PayData.odpoved);
         }
+
+        [Fact]
+        public void Terminal_silent_past_the_transaction_wait_answers_an_error()
+        {
+            ((ConfigPayTermEcrv2)GlobalGalviren.Config.ConfigDevices.Single(d => d.Codes.Contains("tb5")).ConfigDeviceInternal).MaxWaitTransact = 5;
+            prsk05.ResultDelay = 11000;
+
+            Answer answer = Run("tb5", Command.PAY, Pay(12.50m));
+
+            Assert.True(answer.IsError);
+        }
     }
 }
