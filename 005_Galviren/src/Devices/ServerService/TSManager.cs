@@ -129,7 +129,7 @@ namespace Galviren.Devices.ServerService
                             //ipv6
                             if (AdressFamily == AddressFamily.InterNetworkV6)
                             {
-                                ts.IpAddress = String.Join(":", adr.Address.Skip(2).Take(16).Select(x => { return String.Format("{0:x}", (int)x); }).ToArray());
+                                ts.IpAddress = String.Join(":", Enumerable.Range(0, 8).Select(i => { return String.Format("{0:x}", (adr.Address[2 + 2 * i] << 8) | adr.Address[3 + 2 * i]); }).ToArray());
                             }
                             //ipv4
                             else if (AdressFamily == AddressFamily.InterNetwork)
