@@ -132,10 +132,11 @@ namespace Galviren.Classes.Device.ServerService
                         {
                             WTS_CLIENT_ADDRESS clAddress = new WTS_CLIENT_ADDRESS();
                             clAddress = (WTS_CLIENT_ADDRESS)Marshal.PtrToStructure(sessionInformation, clAddress.GetType());
+                            WTSFreeMemory(sessionInformation);
                             AddressFamily addFamily = (AddressFamily)clAddress.AddressFamily;
                             if (addFamily == AddressFamily.InterNetworkV6)
                             {
-                                se.IpAddress = string.Join(":", clAddress.Address.Skip(2).Take(16).Select(x => string.Format("{0:x}", (int)x)).ToArray());
+                                se.IpAddress = new System.Net.IPAddress(clAddress.Address.Skip(2).Take(16).ToArray()).ToString();
                             }
                             else if (addFamily == AddressFamily.InterNetwork)
                             {
@@ -168,6 +169,7 @@ namespace Galviren.Classes.Device.ServerService
             if (isSuccess)
             {
                 string daddyUsername = Marshal.PtrToStringAnsi(addr, (int)strLength);
+                WTSFreeMemory(addr);
                 daddyUsername = daddyUsername.Replace("\0", "").Trim();
                 return daddyUsername;
             }
@@ -185,6 +187,7 @@ namespace Galviren.Classes.Device.ServerService
             if (isSuccess)
             {
                 int sessionId = Convert.ToInt32(Marshal.PtrToStructure(addr, typeof(UInt32)));
+                WTSFreeMemory(addr);
                 return Convert.ToInt32(sessionId);
             }
 
@@ -204,6 +207,7 @@ namespace Galviren.Classes.Device.ServerService
             {
                 WTS_CLIENT_ADDRESS clAddress = new WTS_CLIENT_ADDRESS();
                 clAddress = (WTS_CLIENT_ADDRESS)Marshal.PtrToStructure(sessionInformation, clAddress.GetType());
+                WTSFreeMemory(sessionInformation);
                 AddressFamily addFamily = (AddressFamily)clAddress.AddressFamily;
                 if (addFamily == AddressFamily.InterNetworkV6)
                 {
