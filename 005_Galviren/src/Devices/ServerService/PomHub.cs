@@ -352,6 +352,11 @@ namespace Galviren.Devices.ServerService
 
         public bool ReconnectAllClients(int milisecondToReconnect = 10000)
         {
+            string clientKey = this.GetAuthorizationKeyFromHeader();
+            if (string.IsNullOrEmpty(clientKey) || (clientKey != this.appDomain && this.GetOutputDevice(clientKey) == null))
+            {
+                return false;
+            }
             if (GlobalGalviren.AspNetBackgroundApp)
             {
                 OutputDevice device = GlobalGalviren.OutputDevices?.Where(x => x.ConfigDevice?.DeviceType == DeviceType.POSClient && (x.ConfigDevice?.ConfigDeviceInternal as POSClientConfig)?.ClientType == CommClientType.SignalR).FirstOrDefault();
