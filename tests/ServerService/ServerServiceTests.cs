@@ -31,6 +31,7 @@ namespace Galviren.Tests.ServerService
         readonly EscPosPrinterStub printer = new EscPosPrinterStub();
         readonly int port = FreePort();
         RelayHub relay;
+        readonly string working = Path.Combine(Path.GetTempPath(), "galviren-ss-" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
         {
@@ -38,6 +39,9 @@ namespace Galviren.Tests.ServerService
             GlobalGalviren.DisposeOutputDevices();
             relay?.Dispose();
             printer.Dispose();
+            foreach (string dir in new[] { working, working + "-ok", working + "-failed" })
+                if (Directory.Exists(dir))
+                    Directory.Delete(dir, true);
         }
 
         /// <summary>
@@ -145,6 +149,27 @@ namespace Galviren.Tests.ServerService
                     if (Directory.Exists(dir))
                         Directory.Delete(dir, true);
             }
+        }
+
+        /// <summary>
+        /// The file exchange server on its own working folder, "kasa1" its printer.
+        /// </summary>
+        void StartFileServer()
+        {
+            Directory.CreateDirectory(working);
+            Start(c => { c.FileServer = true; c.WorkingFolderPath = working; c.SuccessfulFolderPath = working + "-ok"; c.FailedFolderPath = working + "-failed"; });
+        }
+
+        void PutFile(string name, Bill bill) => File.WriteAllText(Path.Combine(working, name), bill.BillToXml(), Encoding.GetEncoding(1250));
+
+        [Fact]
+        public void Bill_file_named_without_its_closing_bracket_does_not_stop_the_other_bills()
+        {
+            StartFileServer();
+            PutFile("blocek[2.xout", SaleJob().Bill);
+            PutFile("blocek[1].xout", SaleJob().Bill);
+
+            Assert.Equal("false", WaitForXml(Path.Combine(working, "blocek[1].xin")).Element("odpoved").Element("chyba").Value);
         }
 
         [Fact]
