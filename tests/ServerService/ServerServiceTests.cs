@@ -173,6 +173,21 @@ namespace Galviren.Tests.ServerService
         }
 
         [Fact]
+        public void Command_file_named_as_its_bill_runs_with_the_bill()
+        {
+            StartFileServer();
+            var commands = new Bill { DeviceInfo = new DeviceInfo { Code = "kasa1" } };
+            commands.Commands.Add(new CommandDef(true, Command.OpenDrawer, 1, null, false));
+            PutFile("blocek[1].xout", SaleJob().Bill);
+            PutFile("blocek[1].xcmd", commands);
+
+            WaitForXml(Path.Combine(working, "blocek[1].xin"));
+            // the drawer opens before the sale is printed, as the command asks
+            List<EscPosPrinterStub.Job> jobs = printer.Jobs;
+            Assert.True(jobs.FindIndex(j => j.Events.Any(e => e.StartsWith("drawer"))) < jobs.FindIndex(j => j.ToString().Contains("Rožok")));
+        }
+
+        [Fact]
         public void Job_sent_through_the_relay_to_a_served_group_is_run_and_answered()
         {
             StartRelay(("cloud1", "shop1"));
