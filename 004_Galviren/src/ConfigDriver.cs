@@ -347,7 +347,7 @@ namespace Galviren
 
             // Because ConfigDevices was forced to an array, its first element holds the
             // ConfigDevice array.
-            List<JToken> configDevices = appConfig["ConfigDevices"][0]["ConfigDevice"]?.ToList();
+            List<JToken> configDevices = appConfig["ConfigDevices"]?[0]?["ConfigDevice"]?.ToList();
             if (configDevices != null)
             {
                 foreach (JToken device in configDevices)
