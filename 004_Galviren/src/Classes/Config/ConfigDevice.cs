@@ -184,7 +184,7 @@ namespace Galviren.Classes.Config
 			// Reading this serializes the live object, forcing deserialization first. Without
 			// settings it returns an empty string token instead of null.
 			get { return this.ConfigDeviceInternal?.Serialize() ?? ""; }
-			set { this.configDeviceInternalSerialized = value; }
+			set { this.configDevice = null; this.configDeviceInternalSerialized = value; }
 		}
 
 		public void LoadConfigDeviceInternal(DeviceType deviceType, string configStr)
