@@ -74,8 +74,7 @@ namespace Galviren
     }
 
     /// <summary>
-    /// x-mod is required. A missing datumParagon becomes DateTime.MinValue instead of null, so
-    /// after loading the date always has a value.
+    /// x-mod is required. A missing datumParagon stays null.
     /// </summary>
     public static EKasaData Get(XElement e)
     {
@@ -94,7 +93,7 @@ namespace Galviren
                              GlobalGalviren.AttributeValue(e, "cisloParagon", false),
 
                              /* datumParagon */
-                             GlobalGalviren.AttributeValueDate(e, "datumParagon") ?? DateTime.MinValue,
+                             GlobalGalviren.AttributeValueDate(e, "datumParagon"),
 
                              /* email */
                              GlobalGalviren.AttributeValue(e, "email", false),
