@@ -71,6 +71,7 @@ namespace Galviren
             {
                 jsondata = value;
                 bill = null;
+                xml = null;
             }
         }
 
