@@ -37,6 +37,10 @@ namespace Galviren.Tests.Models
             AssertSale(jsonJob.Bill);
 
             AssertSale(new GalvirenJobData { XmlData = jsonJob.Bill.BillToXml() }.Bill);
+
+            // An eKasa bill with no paragon date keeps none when it is written back and read again.
+            var eKasaBill = Bill.BillFromXml(SaleXml.Replace("</uctenka>", "<EKasaData x-mod=\"1\" /></uctenka>"));
+            Assert.Null(Bill.BillFromXml(eKasaBill.BillToXml()).EKasaData.datumParagon);
         }
 
         [Fact]
