@@ -415,7 +415,7 @@ namespace Galviren.ProcessingData
 
             foreach (CommandDef cmd in bill.Commands)
             {
-                if (cmd.Equals(null))
+                if (cmd == null)
                     continue;
 
                 if (isFromBillSale)
