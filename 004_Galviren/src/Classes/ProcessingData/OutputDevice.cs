@@ -145,9 +145,9 @@ namespace Galviren.Classes.ProcessingData {
             // State changes from the driver are applied only when the event type differs from the
             // current one. A new text with the same type, such as a second Error, is ignored and
             // the earlier text stays.
-            if (this.deviceState.EventType == state.EventType)//updates only on change event type
+            if (this.DeviceState.EventType == state.EventType)//updates only on change event type
                 return;
-            this.deviceState.SetState(state.EventText, state.EventType, state.DeviceConnected, state.DeviceReadyToSale);
+            this.DeviceState.SetState(state.EventText, state.EventType, state.DeviceConnected, state.DeviceReadyToSale);
         }
 
         /// <summary>
