@@ -55,8 +55,8 @@ namespace Galviren
 		}
 
 		/// <summary>
-		/// The two flags stop recursion: nested Data entries are dumped with both off, nested
-		/// CustomData entries keep only the CustomData flag.
+		/// The two flags stop recursion: nested Data and CustomData entries are dumped with both
+		/// off.
 		/// </summary>
 		static List<string> ObjToStr(object o, int itemNo, bool logExceptionData, bool logMessageExceptionCustomData)
 		{
@@ -181,7 +181,7 @@ namespace Galviren
 							try { n_Name = d?.ToString() ?? n_Name; }
 							catch (Exception) { }
 							strData.Add(string.Format("Data {0} of Exception object: \n", n_Name));
-							strData.AddRange(ObjToStr(m, itemNo, false, true));
+							strData.AddRange(ObjToStr(m, itemNo, false, false));
 						}
 				}
 				catch (Exception upserr)
