@@ -118,6 +118,26 @@ namespace Galviren.Tests.Efox
             Assert.Contains("Kopia dokladu 1", printer.Journal);
         }
 
+        /// <summary>The automatic copy after a printed bill fails: the bill still answers as printed.</summary>
+        [Fact]
+        public void FailedAutomaticCopyLeavesTheSaleAnsweredAsPrinted()
+        {
+            var device = Device();
+            GlobalGalviren.Config.Embedded.PrintCopyLastBillAuto = true;
+            try
+            {
+                printer.FailNext("pDR", "203");
+                var bill = SaleBill();
+                Sell(device, bill);
+                Assert.Equal("", Errors(bill));
+                Assert.Equal(1, printer.Last.No);
+            }
+            finally
+            {
+                GlobalGalviren.Config.Embedded.PrintCopyLastBillAuto = false;
+            }
+        }
+
         [Fact]
         public void DrawerOpensAndReportsOpen()
         {
