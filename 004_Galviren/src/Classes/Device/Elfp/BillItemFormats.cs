@@ -25,11 +25,12 @@ namespace Galviren.Classes.Device.Elfp
 
         public bool ControlNewValue(object newValue)
         {
-            // Throws if newValue is not BillItemFormats; the list is cleared first, so passing
-            // this same list empties it.
+            // Throws if newValue is not BillItemFormats; the entries are copied before clearing,
+            // so passing this same list keeps its contents.
             BillItemFormats formats = (BillItemFormats)newValue;
+            List<BillItemFormat> items = new List<BillItemFormat>(formats);
             Clear();
-            base.AddRange(formats);
+            base.AddRange(items);
             return true;
         }
 
