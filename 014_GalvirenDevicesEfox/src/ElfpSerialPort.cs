@@ -759,6 +759,8 @@ namespace Galviren.Devices.Efox
         {
           receivedBuffer.Add(SerialPort.ReadByte());
           int count = receivedBuffer[receivedBuffer.Count - 1];
+          if (count == 0xAA)
+            receivedBuffer.Add(SerialPort.ReadByte());
 
           // count includes the length byte itself, so count - 1 data bytes follow. A count of 0 or
           // 1 is not guarded here.
