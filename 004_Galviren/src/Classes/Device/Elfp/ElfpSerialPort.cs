@@ -1023,6 +1023,10 @@ namespace Galviren.Classes.Device.Elfp
 
                     // The length byte counts itself, so count - 1 data bytes follow.
                     int count = data[data.Count - 1];
+                    if (count == 170)
+                    {
+                        data.Add(SerialPort.ReadByte());
+                    }
 
                     List<int> x = new List<int>();
                     int unstuffedCount = 0;
