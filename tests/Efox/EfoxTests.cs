@@ -221,6 +221,19 @@ namespace Galviren.Tests.Efox
             Assert.Equal(0, printer.FramesRejected);
         }
 
+        /// <summary>At link address 18 the checksum of the driver's RR frame with N(R) 4 starts with 0xAA, which goes out doubled.</summary>
+        [Fact]
+        public void Rs232LinkEscapesAnAaInTheChecksum()
+        {
+            using var pty = new PtyPair();
+            Environment.SetEnvironmentVariable("GALVIREN_COM44", pty.SlavePath);
+            using var link = printer.AttachSerial(pty, linkedNo: 18);
+            var answer = Run(Device("{\"CommType\":2,\"Port\":44,\"PortAuto\":false,\"LinkedNo\":18,\"EkasaProtocol\":true}"), Command.XReport);
+            Assert.False(answer.IsError, answer.Message);
+            Assert.Equal(1, printer.XReportCount);
+            Assert.Equal(0, printer.FramesRejected);
+        }
+
         public void Dispose() => DisposeDevices(devices, printer);
     }
 }
