@@ -1,4 +1,4 @@
-// A stand-in for the cloud REST API that Callisto.Api.Core (001_CallistoApiCore) calls; not the real service.
+// A stand-in for the cloud REST API that Callisto.Api.Core (Callisto.Api.Core) calls; not the real service.
 // Loopback HttpListener: issues and checks tokens for the users it is given, stores log events and notification tokens.
 using System.Collections.Specialized;
 using System.IO;

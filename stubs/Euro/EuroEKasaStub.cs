@@ -1,5 +1,5 @@
 // A stand-in for an Elcom Euro eKasa cash register (Euro 50/150/80, the text protocol of EuroEKasa in
-// 015_GalvirenDevicesEuro), not the device. It answers on the master end of a pty pair: requests
+// Galviren.Devices.Euro), not the device. It answers on the master end of a pty pair: requests
 // "CMD\tREQ\targ...\n", answers "CMD\tRES\tcode\tvalue...\n" (code 0 = done) in code page 1250. It keeps the
 // register's tables (PLU, DPT, TAXGROUP, MEASUREUNIT, DATETIME ... with the column headers SETHEAD chose), the open
 // receipt, day totals, document and report counters, the journal and the eKasa registration of each document

@@ -1,5 +1,5 @@
 // A stand-in for an Elcom Euro cash register of the older models (the binary protocol of EuroCash/clsComm in
-// 015_GalvirenDevicesEuro), not the device. It answers on the master end of a pty pair and keeps the register's
+// Galviren.Devices.Euro), not the device. It answers on the master end of a pty pair and keeps the register's
 // state: PLU, DPT and VAT tables, unit names, the open receipt, day totals, counters, journal, drawer cash.
 // Frames: FE type lenL lenH data sumL sumH (type 0 Regnum, 1 Init, 2 DataBlock, 3 Ack, 4 Eoc; sum = sum of the
 // data bytes). Ack codes are the numbers of Galviren.Devices.Euro.AckCode; the ReadInfo and ReadFiscalInfo
