@@ -25,8 +25,8 @@ namespace Galviren.Comm.mDNS
 
     public readonly string ServiceName;
     public readonly string InstanceID;
-    private nDNSSendQueryService queryServiceAtype;
-    private nDNSSendQueryService queryServiceTXTtype;
+    private mDNSSendQueryService queryServiceAtype;
+    private mDNSSendQueryService queryServiceTXTtype;
 
     private TimeSpan? srvTtl;
     private TimeSpan? addressTtl;
@@ -376,12 +376,12 @@ namespace Galviren.Comm.mDNS
     /// Each query retries until the matching record arrives in AddResourceRecord or its retries run
     /// out.
     /// </summary>
-    internal void QueryOtherRecords(nDNSSendQueryService nDNSSendQueryServiceA, nDNSSendQueryService nDNSSendQueryServiceTXT)
+    internal void QueryOtherRecords(mDNSSendQueryService mDNSSendQueryServiceA, mDNSSendQueryService mDNSSendQueryServiceTXT)
     {
-      this.queryServiceAtype = nDNSSendQueryServiceA;
+      this.queryServiceAtype = mDNSSendQueryServiceA;
       queryServiceAtype?.Start();
 
-      this.queryServiceTXTtype = nDNSSendQueryServiceTXT;
+      this.queryServiceTXTtype = mDNSSendQueryServiceTXT;
       queryServiceTXTtype?.Start();
     }
 

@@ -55,8 +55,8 @@ namespace Galviren.Comm.mDNS.Internal
         private volatile System.Threading.Tasks.Task? announceTask;
 
         private volatile bool isDiscovering = false;
-        private nDNSSendQueryService? queryServiceSRVtype;
-        private nDNSSendQueryService? queryServicePTRtype;
+        private mDNSSendQueryService? queryServiceSRVtype;
+        private mDNSSendQueryService? queryServicePTRtype;
         private System.Threading.Timer? queryServiceKeepAlive;
         private System.Threading.Timer? livenessTimer;
 
@@ -351,7 +351,7 @@ namespace Galviren.Comm.mDNS.Internal
         {
             // Burst PTR dotazov ("_galviren._tcp.local"), ktorý sa rýchlo ukončí sám (queryMax).
             DisposeSilent(queryServicePTRtype);
-            queryServicePTRtype = new nDNSSendQueryService(() =>
+            queryServicePTRtype = new mDNSSendQueryService(() =>
             {
                 var instance = DomainName.Join(instanceName, "local");
                 mdns?.SendQuery(instance, DnsClass.IN, DnsType.PTR);
@@ -866,14 +866,14 @@ namespace Galviren.Comm.mDNS.Internal
                         // 250 ms.
                         var targetIP = answerSRVRecord.Target.ToString();
                         var targetTXT = answerSRVRecord.CanonicalName;
-                        var queryServiceAtype = new nDNSSendQueryService(() =>
+                        var queryServiceAtype = new mDNSSendQueryService(() =>
                         {
                             mdns.SendQuery(targetIP, type: DnsType.A);
                             MdnsLogger.LogDebug($"[{ProviderName}] Query A '{targetIP}'");
                         },
                         TimeSpan.FromMilliseconds(800), TimeSpan.Zero, 5);
 
-                        var queryServiceTXTtype = new nDNSSendQueryService(() =>
+                        var queryServiceTXTtype = new mDNSSendQueryService(() =>
                         {
                             mdns.SendQuery(targetTXT, type: DnsType.TXT);
                             MdnsLogger.LogDebug($"[{ProviderName}] Query TXT '{targetTXT}'");

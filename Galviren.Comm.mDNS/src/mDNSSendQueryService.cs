@@ -7,7 +7,7 @@ namespace Galviren.Comm.mDNS
   /// Repeats an action on a timer after a start delay until a response is reported or the retry
   /// count runs out.
   /// </summary>
-  public class nDNSSendQueryService : IDisposable
+  public class mDNSSendQueryService : IDisposable
   {
     private Timer _timer;
     private volatile bool _responseReceived = false;
@@ -19,7 +19,7 @@ namespace Galviren.Comm.mDNS
     private int _retryCount;
     private readonly object _lock = new object();
 
-    public nDNSSendQueryService(Action action, TimeSpan interval, TimeSpan startDelay, int maxRetryCount = 5)
+    public mDNSSendQueryService(Action action, TimeSpan interval, TimeSpan startDelay, int maxRetryCount = 5)
     {
       _action = action;
       _interval = interval;
