@@ -198,6 +198,9 @@ namespace Galviren.Devices.PayTeya
                         //Rušenie pri stave new spôsobuje problémy
                         if (payData.PayMode != PayMode.Cancel)
                         {
+                            // The creation response is no outcome: only a final status below
+                            // fills result.
+                            result = null;
                             // Polls the service until the deadline set from
                             // Config.MaxWaitTransact, or until a branch below breaks out. Each
                             // pass first sleeps 1.5 s, so with MaxWaitTransact = 60 there are at

@@ -164,6 +164,20 @@ namespace Galviren.Tests.PayTeya
         }
 
         [Fact]
+        public void Payment_still_running_at_the_deadline_answers_a_communication_error()
+        {
+            Pair();
+            cloud.CardPresented = false;
+            config.MaxWaitTransact = 5;
+
+            Answer answer = Run(Command.PAY, Pay(30m));
+
+            Assert.Equal("IN_PROGRESS", cloud.Payments.Values.Single().Status);
+            Assert.Equal(PayResult.DeclineLocal, answer.PayData.odpoved);
+            Assert.Equal(450, answer.PayData.ErrorNo);
+        }
+
+        [Fact]
         public void Link_test_checks_the_store_and_terminal_in_the_cloud()
         {
             Pair();
