@@ -552,7 +552,7 @@ namespace Galviren.Devices.Printers
 		[LocalizedCategory(BillCategoryNumber, "CashPrinter_BillCategory")]
 		[LocalizedDescription("CashPrinter_ItemsHeaderDesc")]
 		[Browsable(true)]
-		[DefaultValue(false)]
+		[DefaultValue(true)]
 		public virtual bool PrintItemsHeader { get { return printItemsHeader; } set { printItemsHeader = value; } }
 
 		private bool sendDiscountItem = false;

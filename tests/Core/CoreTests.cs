@@ -47,6 +47,8 @@ namespace Galviren.Tests.Core
             var loaded = (Galviren.Devices.PayTeya.ConfigPayTeya)config.Deserialize(config.Serialize());
 
             Assert.False(loaded.PrintMerchant); // the member starts as true
+            var printer = new Galviren.Devices.Printers.CashPrinterConfig { PrintItemsHeader = false };
+            Assert.False(((Galviren.Devices.Printers.CashPrinterConfig)new Galviren.Devices.Printers.CashPrinterConfig().Deserialize(printer.Serialize())).PrintItemsHeader);
         }
 
         [Fact]
