@@ -1402,21 +1402,22 @@ namespace Galviren
         }
 
         /// <summary>
-        /// Version is static, so deserializing any configuration overwrites it for every instance
-        /// and for GetVersion. The migrations stamp this value onto old layouts.
+        /// The current layout's version, reported by GetVersion; the migrations stamp this value
+        /// onto old layouts. Each instance keeps the version it was loaded with.
         /// </summary>
         static string version = "1.3.0.0";
+        string storedVersion = version;
 
         [JsonProperty("Version")]
         public string Version
         {
             get
             {
-                return version;
+                return storedVersion;
             }
             set
             {
-                version = value;
+                storedVersion = value;
             }
         }
 

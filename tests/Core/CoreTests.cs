@@ -18,8 +18,10 @@ namespace Galviren.Tests.Core
         {
             GlobalGalviren.Embedded = false; // other test classes leave the embedded mode on
             string path = TempFile("config.json");
+            string currentVersion = ConfigDriver.GetVersion();
             var config = new ConfigDriver
             {
+                Version = "1.2.0.0",
                 ConfigDevices = new List<ConfigDevice>
                 {
                     new ConfigDevice { Active = true, DeviceType = DeviceType.CashPrinter, Codes = new List<string> { "k1", "k2" } },
@@ -37,6 +39,8 @@ namespace Galviren.Tests.Core
             Assert.True(loaded.ConfigDevices[0].Active);
             Assert.Equal(DeviceType.PayTeya, loaded.ConfigDevices[1].DeviceType);
             Assert.False(loaded.ConfigDevices[1].Active);
+            Assert.Equal("1.2.0.0", loaded.Version);
+            Assert.Equal(currentVersion, ConfigDriver.GetVersion()); // an older stored version leaves the current one
         }
 
         [Fact]

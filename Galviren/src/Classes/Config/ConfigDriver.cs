@@ -435,10 +435,11 @@ namespace Galviren.Classes.Config
         }
 
         /// <summary>
-        /// Static, so the Version setter on any instance changes the value stamped by the
-        /// migrations and GetVersion for the whole process.
+        /// The current layout's version, stamped by the migrations and reported by GetVersion.
+        /// Each instance keeps the version it was loaded with.
         /// </summary>
         private static string version = "1.3.0.0";
+        private string storedVersion = version;
 
         public static ConfigDriver Load(bool throwExIfError, string embeddedStrConfig)
         {
@@ -812,10 +813,10 @@ namespace Galviren.Classes.Config
 
         public string Version {
             get {
-                return version;
+                return storedVersion;
             }
             set {
-                version = value;
+                storedVersion = value;
             }
         }
 
