@@ -27,9 +27,10 @@ namespace Galviren.Devices.ServerService
 		public CommServerAnswer[] SendJob(GalvirenJobData xmlTask)
 		{
 			LogClientRequest("");
-			try
+			// The format flag is shared, so it is set back before the next request takes the lock.
+			lock (lockComm)
 			{
-				lock (lockComm)
+				try
 				{
 					// log the client IP address + port
 					LogClientRequest(string.Format(Properties.Resources.MSS_ActionInProgress, GetAddressAsString(), xmlTask?.Guid));
@@ -42,10 +43,10 @@ namespace Galviren.Devices.ServerService
 					var answers = POSServerBase.JobExecute(xmlTask, null, true);
 					return answers;
 				}
-			}
-			finally
-			{
-				POSServerBase.UseJSON = true;
+				finally
+				{
+					POSServerBase.UseJSON = true;
+				}
 			}
 		}
 
@@ -57,9 +58,9 @@ namespace Galviren.Devices.ServerService
 		public ServerState TestServerDevice(GalvirenJobData xmlTask)
 		{
 			LogClientRequest("");
-			try
+			lock (lockComm)
 			{
-				lock (lockComm)
+				try
 				{
 					// log the client IP address + port
 					LogClientRequest(string.Format(Properties.Resources.MSS_TestActionInProgress, GetAddressAsString()));
@@ -68,10 +69,10 @@ namespace Galviren.Devices.ServerService
 					var result = POSServerBase.TestServerDevice(xmlTask, true);
 					return result;
 				}
-			}
-			finally
-			{
-				POSServerBase.UseJSON = true;
+				finally
+				{
+					POSServerBase.UseJSON = true;
+				}
 			}
 		}
 
