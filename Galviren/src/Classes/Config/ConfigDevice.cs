@@ -94,9 +94,9 @@ namespace Galviren.Classes.Config
 			}
 			set
 			{
-				// The CodesText notification is raised before the list is replaced.
-				this.RaisePropertyChanged(nameof(this.CodesText));
+				// The CodesText notification is raised after the list is replaced, so listeners read the new codes.
 				this.Set(ref this.codes, value);
+				this.RaisePropertyChanged(nameof(this.CodesText));
 			}
 		}
 
