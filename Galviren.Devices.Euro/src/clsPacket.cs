@@ -1227,9 +1227,8 @@ namespace Galviren.Devices.Euro
         /// <returns></returns>
         internal static int[] FillCashData(int[] data, int start, int length, string text)
         {
-            // The loop bound uses <=, so one position more than the given length can be written
-            // when the text is long enough.
-            for (int i = start; i <= start + length; i++)
+            // At most length positions are written; a longer text is cut.
+            for (int i = start; i < start + length; i++)
             {
                 if (i - start >= text.Length)
                 {
