@@ -1602,13 +1602,13 @@ namespace Galviren.Classes.Device.FMVaros {
         /// <param name="text"></param>
         /// <returns></returns>
         public void DisplayText(int position, string text) {
-            GlobalGalviren.DoOnExternalDevice(c => c.DisplayText(position, text), Config.ExternDisplayCodes);
             List<int> newData = new List<int>();
             newData.Add(0x1B);
             newData.Add(0x3E);
             newData.AddRange(CashPrinter.CashPrinter.ConvertToPrintText(text, CashPrinterTextConvertType.Ascii, null).Select(x => (int)x));
             newData.Add(3);
             DisplayClear();
+            GlobalGalviren.DoOnExternalDevice(c => c.DisplayText(position, text), Config.ExternDisplayCodes);
             SendBytes(newData.ToArray());
         }
 
@@ -1624,7 +1624,6 @@ namespace Galviren.Classes.Device.FMVaros {
         /// </summary>
         /// <returns></returns>
         public void DisplayRunDemo() {
-            GlobalGalviren.DoOnExternalDevice(c => c.DisplayRunDemo(), Config.ExternDisplayCodes);
             string text1 = Config.DisplayDemoTextLine1;
             string text2 = Config.DisplayDemoTextLine2;
 
@@ -1643,6 +1642,7 @@ namespace Galviren.Classes.Device.FMVaros {
             }
 
             DisplayClear();
+            GlobalGalviren.DoOnExternalDevice(c => c.DisplayRunDemo(), Config.ExternDisplayCodes);
 
             List<int> newData = new List<int>();
             newData.Add(0x1B);
