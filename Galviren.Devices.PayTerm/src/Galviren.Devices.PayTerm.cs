@@ -1283,7 +1283,7 @@ namespace Galviren.Devices.PayTerm
                     {
                         attempt++;
                         status = LowGetDeviceStatus(fullTest);
-                        // Only P3Pay with a None condition counts as a service not yet running.
+                        // Only P3Pay with an Unknow condition counts as a service not yet running.
                         // Any other answer ends the wait and is judged below.
                         if (Config.BankCommType == PtcBankCommType.P3Pay && !status.IsSuccess && status.ErrorConditionFull == ErrorCondition.Unknow)
                         {
